@@ -1,0 +1,9 @@
+namespace audio {
+	public interface IPlayAndStop {
+		void Play(float fadeInTime);
+		/// <summary>
+		/// Stop either ends at once or fades out over fadeOutTime.
+		/// </summary>
+		void Stop(bool isImmediate, float fadeOutTime);
+	}
+}

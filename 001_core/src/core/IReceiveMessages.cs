@@ -1,0 +1,9 @@
+namespace core {
+	public interface IReceiveMessages {
+
+		/// <summary>
+		/// Messages are plain strings whose meaning sender and receiver share.
+		/// </summary>
+		void GiveMessage(string message);
+	}
+}

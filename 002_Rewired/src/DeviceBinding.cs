@@ -1,0 +1,73 @@
+using System;
+
+using Rewired.Utils;
+
+/// <summary>
+/// Describes one device entry. Two entries match only when their ids, variant, hidden flag and
+/// identifier are all equal.
+/// </summary>
+internal class DeviceBinding {
+    public string Description;
+    public readonly BindingLabels Labels;
+    public readonly InputFlags Metadata;
+    public string Category, Suffix,
+        Alias, Tag,
+        Identifier, Path, Source;
+    public bool IsEnabled, IsHidden;
+    public string Group;
+    public string Caption;
+    public string Tooltip;
+    public int ProductId;
+    public int VendorId;
+    public string Notes;
+    public string Variant;
+    public string Subtitle;
+    public Rewired.PidVid DeviceIds;
+    public Guid HashId;
+
+    public DeviceBinding() {
+        Labels = new BindingLabels();
+        Metadata = new InputFlags();
+    }
+
+    public void ComputeHashId() {
+        // The casts keep only the low 16 bits of each id, so 0x12345 becomes 0x2345.
+        DeviceIds = new Rewired.PidVid((ushort)VendorId, (ushort)ProductId);
+
+        if (!string.IsNullOrEmpty(Suffix))
+            string.Concat(Identifier, Suffix);
+
+        // The hash is built from Identifier alone, so equal identifiers always give the same
+        // HashId.
+        HashId = Rewired.Utils.MiscTools.CreateGuidHashSHA1(Identifier);
+    }
+
+    /// <summary>
+    /// Null never matches. Description, labels and the other text fields are not compared.
+    /// </summary>
+    public bool MatchesBinding(DeviceBinding other) {
+        if (other == null)
+            return false;
+        if (ProductId != other.ProductId)
+            return false;
+        if (VendorId != other.VendorId)
+            return false;
+        if (Variant != other.Variant)
+            return false;
+        if (IsHidden != other.IsHidden)
+            return false;
+        if (Identifier != other.Identifier)
+            return false;
+        return true;
+    }
+
+
+    public class BindingLabels {
+        public string Title, Heading, Summary,
+            Subheading, Footer, Header, ShortName,
+            LongName, Hint;
+
+        public BindingLabels() {
+        }
+    }
+}

@@ -1,0 +1,316 @@
+using System;
+using Rewired;
+using Rewired.HID.Drivers;
+using Rewired.Utils.Classes.Data;
+
+internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
+{
+	private const int CapabilityBitCount = 50;
+
+	private readonly DeviceBinding _deviceInfo;
+
+	private HandleState _handleState;
+
+	protected bool IsRunning;
+
+	private bool _disposed;
+
+	private int _fd = -1;
+
+	public abstract InputKind LoopMode { get; }
+
+	protected abstract void Initialize();
+
+	public abstract void Update(UpdateLoopType updateLoop);
+
+	public abstract void UpdateFinished();
+
+	public abstract void SetVibration(int motorIndex, float strength, bool stopOthers);
+
+	public abstract void StopVibration();
+
+	protected bool IsHandleOpen
+	{
+		get { return _fd >= 0; }
+	}
+
+	protected int Handle
+	{
+		get { return _fd; }
+	}
+
+	/// <summary>
+	/// A handle opened in Closed mode still reports as not connected.
+	/// </summary>
+	protected bool IsConnected
+	{
+		get
+		{
+			if (!IsHandleOpen)
+			{
+				return false;
+			}
+			if (_handleState == HandleState.Ready)
+			{
+				return true;
+			}
+			return _handleState == HandleState.Opened;
+		}
+	}
+
+	public string DisplayName
+	{
+		get { return _deviceInfo.Name; }
+	}
+
+	public DeviceMatcher(DeviceBinding deviceInfo)
+	{
+		if (deviceInfo == null)
+		{
+			throw new ArgumentNullException("deviceInfo");
+		}
+		_deviceInfo = deviceInfo;
+		OpenDevice();
+	}
+
+	public DeviceBinding DeviceInfo
+	{
+		get { return _deviceInfo; }
+	}
+
+	public string Name
+	{
+		get { return _deviceInfo.Name; }
+	}
+
+	public string Path
+	{
+		get { return _deviceInfo.Variant; }
+	}
+
+	public string ProductString
+	{
+		get { return _deviceInfo.Notes; }
+	}
+
+	public int VendorId
+	{
+		get { return _deviceInfo.ProductId; }
+	}
+
+	public int ProductId
+	{
+		get { return _deviceInfo.VendorId; }
+	}
+
+	public PidVid VendorProductId
+	{
+		get { return _deviceInfo.DeviceIds; }
+	}
+
+	public Guid InstanceGuid
+	{
+		get { return _deviceInfo.HashId; }
+	}
+
+	public bool IsVirtual2
+	{
+		get { return _deviceInfo.IsHidden; }
+	}
+
+	public HIDDeviceDriver HidDriver
+	{
+		get { return null; }
+	}
+
+	public Controller.Extension Extension
+	{
+		get { return null; }
+	}
+
+	public bool HasExtendedInfo
+	{
+		get { return _deviceInfo.Metadata.Flag15; }
+	}
+
+	public int ExtendedCapability
+	{
+		get
+		{
+			if (!HasExtendedInfo)
+			{
+				return 0;
+			}
+			return 2;
+		}
+	}
+
+	public void Acquire()
+	{
+	}
+
+	public void Unacquire()
+	{
+	}
+
+	public bool IsAttached()
+	{
+		return IsHandleOpen;
+	}
+
+	public bool Matches(DeviceBinding other)
+	{
+		if (other == null)
+		{
+			return false;
+		}
+		return _deviceInfo.MatchesBinding(other);
+	}
+
+	/// <summary>
+	/// Asking for the current mode returns true without reopening. Any other mode closes the
+	/// current handle first; if that close fails, the old handle and mode are kept and false is
+	/// returned.
+	/// </summary>
+	protected bool TryOpenHandle(HandleState state)
+	{
+		if (IsHandleOpen)
+		{
+			if (_handleState == state)
+			{
+				return true;
+			}
+			if (!CloseHandle())
+			{
+				return false;
+			}
+		}
+		_fd = SyncApi.Open(_deviceInfo.Identifier, GetOpenFlags(state), 0);
+		if (_fd < 0)
+		{
+			return false;
+		}
+		SyncApi.Fcntl(_fd, 4, 4000);
+		_handleState = state;
+		return true;
+	}
+
+	protected bool CloseHandle()
+	{
+		if (!IsHandleOpen)
+		{
+			return true;
+		}
+		if (SyncApi.Close(_fd) < 0)
+		{
+			return false;
+		}
+		// Reset only after a successful close, so a failed close leaves the handle reported as
+		// open.
+		_fd = -1;
+		_handleState = HandleState.Closed;
+		return true;
+	}
+
+	/// <summary>
+	/// Opens in Closed mode to read the capability bits, then reopens in Ready mode. If that reopen
+	/// fails, it falls back to Closed mode so a handle stays open. Initialize runs only when the
+	/// first open succeeded.
+	/// </summary>
+	private void OpenDevice()
+	{
+		if (!TryOpenHandle(HandleState.Closed))
+		{
+			return;
+		}
+		if (ReadCapabilities(_deviceInfo.Metadata) && !TryOpenHandle(HandleState.Ready))
+		{
+			TryOpenHandle(HandleState.Closed);
+		}
+		// This is called from the base constructor, so it runs before the derived constructor body
+		// has set any fields.
+		Initialize();
+	}
+
+	private bool ReadCapabilities(InputFlags flags)
+	{
+		if (!IsHandleOpen)
+		{
+			return false;
+		}
+		// One extra word covers the remainder of the division. With a word size of 32, 50/32 is 1,
+		// so 2 words and 64 bits are requested.
+		int wordCount = 1 + CapabilityBitCount / WordSizeInfo.NativeWordSize;
+		int bitCount = wordCount * WordSizeInfo.NativeWordSize;
+		NativeBuffer buffer = new NativeBuffer(wordCount * (Rewired.Utils.SystemInfo.is64Bit ? 8 : 4));
+		if (IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadRegisterOffset(21, bitCount), (IntPtr)buffer) < 0)
+		{
+			return false;
+		}
+		flags.Flag01 = WordSizeInfo.IsBitSet(90, (IntPtr)buffer);
+		flags.Flag02 = WordSizeInfo.IsBitSet(82, (IntPtr)buffer);
+		flags.Flag03 = WordSizeInfo.IsBitSet(88, (IntPtr)buffer);
+		flags.Flag04 = WordSizeInfo.IsBitSet(89, (IntPtr)buffer);
+		flags.Flag05 = WordSizeInfo.IsBitSet(91, (IntPtr)buffer);
+		flags.Flag06 = WordSizeInfo.IsBitSet(92, (IntPtr)buffer);
+		flags.Flag07 = WordSizeInfo.IsBitSet(87, (IntPtr)buffer);
+		flags.Flag08 = WordSizeInfo.IsBitSet(83, (IntPtr)buffer);
+		flags.Flag09 = WordSizeInfo.IsBitSet(84, (IntPtr)buffer);
+		flags.Flag10 = WordSizeInfo.IsBitSet(85, (IntPtr)buffer);
+		flags.Flag11 = WordSizeInfo.IsBitSet(86, (IntPtr)buffer);
+		flags.Flag12 = WordSizeInfo.IsBitSet(93, (IntPtr)buffer);
+		flags.Flag13 = WordSizeInfo.IsBitSet(96, (IntPtr)buffer);
+		flags.Flag14 = WordSizeInfo.IsBitSet(97, (IntPtr)buffer);
+		flags.Flag15 = WordSizeInfo.IsBitSet(80, (IntPtr)buffer);
+		long index;
+		IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadStatusWord132(), out index);
+		flags.Index = (int)index;
+		return true;
+	}
+
+	private int GetOpenFlags(HandleState state)
+	{
+		switch (state)
+		{
+		case HandleState.Closed:
+			return 0;
+		case HandleState.Opened:
+			return 1;
+		case HandleState.Ready:
+			return 2;
+		default:
+			throw new ArgumentOutOfRangeException("state");
+		}
+	}
+
+	public void Dispose()
+	{
+		Dispose(true);
+		GC.SuppressFinalize(this);
+	}
+
+	~DeviceMatcher()
+	{
+		Dispose(false);
+	}
+
+	/// <summary>
+	/// Only the first call closes the handle; later calls return at once.
+	/// </summary>
+	protected virtual void Dispose(bool disposing)
+	{
+		if (_disposed)
+		{
+			return;
+		}
+		CloseHandle();
+		_disposed = true;
+	}
+
+	protected enum HandleState
+	{
+		Closed = 0,
+		Opened = 1,
+		Ready = 2
+	}
+}

@@ -1,0 +1,452 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Rewired;
+using Rewired.Utils;
+using Rewired.Utils.Classes.Data;
+
+internal class InputDeviceMonitor : IDisposable {
+
+	private const int PollIntervalMs = 250;
+    private const string JoystickPropertyName = "ID_INPUT_JOYSTICK";
+
+    private Thread pollThread;
+	private volatile bool stopRequested;
+	private volatile IntPtr udevContext;
+	private volatile int monitorFd;
+	private volatile IntPtr udevMonitor;
+	private volatile Queue<DeviceAddress> incomingEvents;
+	private volatile Queue<DeviceAddress> pendingEvents;
+	private volatile List<IDeviceUpdater> devices;
+	private NativeBuffer readFdSet;
+	private NativeBuffer timeoutBuffer;
+	private Action devicesChanged;
+	private Boolean disposed;
+
+	/// <summary>
+	/// Add and remove use a compare-exchange retry loop so concurrent subscribers never lose each
+	/// other's handlers.
+	/// </summary>
+	public event Action DevicesChanged {
+		add {
+			System.Action action;
+			System.Action action2 = this.devicesChanged;
+			do {
+				action = action2;
+				System.Action action3 = (System.Action)System.Delegate.Combine(action, value);
+				action2 = Interlocked.CompareExchange<System.Action>(ref this.devicesChanged, action3, action);
+			}
+			while (action2 != action);
+		}
+		remove {
+			System.Action action;
+			System.Action action2 = this.devicesChanged;
+			do {
+				action = action2;
+				System.Action action3 = (System.Action)System.Delegate.Remove(action, value);
+				action2 = Interlocked.CompareExchange<System.Action>(ref this.devicesChanged, action3, action);
+			}
+			while (action2 != action);
+		}
+	}
+
+    public InputDeviceMonitor() {
+		this.incomingEvents = new Queue<DeviceAddress>();
+		this.pendingEvents = new Queue<DeviceAddress>();
+		this.devices = new List<IDeviceUpdater>();
+		try {
+			this.udevContext = UdevBackendRouter.CreateContext();
+			// With no context the constructor returns early: no monitor, no device list and no
+			// poll thread exist, and StopThread later returns at its null check.
+			if (this.udevContext == IntPtr.Zero) {
+				return;
+			}
+		} catch (Exception e) {
+			throw e;
+		}
+		this.InitializeMonitor(this.udevContext);
+		this.EnumerateDevices(this.udevContext);
+		this.pollThread = new Thread(new ThreadStart(this.PollThreadProc));
+		this.pollThread.Start();
+		// Spins without yielding until the poll thread reports alive, so the constructor returns
+		// only once polling has started.
+		while (!this.pollThread.IsAlive) {
+		}
+	}
+
+	public void DispatchPendingEvents() {
+		Queue<DeviceAddress> obj;
+		// Events are moved under the incoming queue's lock into a queue only this caller touches,
+		// so the poll thread is blocked only for the copy and not for the device refresh.
+		Monitor.Enter(obj = this.incomingEvents);
+		try {
+			while (this.incomingEvents.Count > 0) {
+				this.pendingEvents.Enqueue(this.incomingEvents.Dequeue());
+			}
+		} finally {
+			Monitor.Exit(obj);
+		}
+		// Events are counted, not inspected: any number of events in one dispatch causes exactly
+		// one full re-enumeration.
+		var flag = false;
+		while (this.pendingEvents.Count > 0) {
+			this.pendingEvents.Dequeue();
+			flag = true;
+		}
+		if (flag) {
+			this.RefreshDevices();
+		}
+	}
+
+	/// <summary>
+	/// Returns a copy so callers can iterate without holding the device lock.
+	/// </summary>
+	public IDeviceUpdater[] GetDevicesSnapshot() {
+		List<IDeviceUpdater> obj;
+		Monitor.Enter(obj = this.devices);
+		try {
+			return this.devices.ToArray();
+		} finally {
+			Monitor.Exit(obj);
+		}
+	}
+
+	public List<IJoystick> GetDeviceInfos() {
+		var list = new List<IJoystick>();
+		List<IDeviceUpdater> obj;
+		Monitor.Enter(obj = this.devices);
+		try {
+			for (int i = 0; i < this.devices.Count; i++) {
+				if (this.devices[i] is IJoystick) {
+					list.Add(this.devices[i] as IJoystick);
+				}
+			}
+		} finally {
+			Monitor.Exit(obj);
+		}
+		return list;
+	}
+
+	private void InitializeMonitor(IntPtr context) {
+		this.readFdSet = NativeBitArray.CreateBitBuffer();
+		this.timeoutBuffer = new NativeBuffer(NativePair.PairSize);
+		this.udevMonitor = UdevBackendRouter.GetDeviceAttributeValue(context, "udev");
+		UdevBackendRouter.SetDeviceSysattrValue(this.udevMonitor, "input", null);
+		UdevBackendRouter.GetDeviceTagCount(this.udevMonitor);
+		this.monitorFd = UdevBackendRouter.GetDeviceFd(this.udevMonitor);
+	}
+
+	private void EnumerateDevices(IntPtr context) {
+		ControllerIgnoreList.EnsureInitialized();
+		IntPtr enumerator = IntPtr.Zero;
+		var list = new List<DeviceBinding>();
+		try {
+			enumerator = UdevBackendRouter.GetDeviceNode(context);
+			UdevBackendRouter.SetDeviceProperty(enumerator, "input");
+			UdevBackendRouter.GetPropertyValue(enumerator, "event*");
+			UdevBackendRouter.GetDevNum(enumerator);
+			IntPtr entry = UdevBackendRouter.GetNextListEntry(enumerator);
+			while (entry != IntPtr.Zero) {
+				var sysPath = (string)UdevBackendRouter.GetDeviceTagsEntry(entry);
+				IntPtr device = UdevBackendRouter.OpenDeviceByName(context, sysPath);
+				// Only devices whose parent driver text starts with "input" and that pass
+				// IsJoystick become bindings.
+				if (device != IntPtr.Zero) {
+					IntPtr parent = UdevBackendRouter.GetNextDevice(device);
+					if (parent != IntPtr.Zero && UdevBackendRouter.GetDeviceDriver(parent).ToString().StartsWith("input") && IsJoystick(parent)) {
+						var binding = new DeviceBinding();
+						IntPtr bluetoothDevice = UdevBackendRouter.FindDeviceBySubsystem(device, "bluetooth", "link");
+						// A bluetooth link ancestor marks the device hidden; its address is read
+						// later instead of USB strings.
+						binding.IsHidden = (bluetoothDevice != IntPtr.Zero);
+						binding.Description = (string)UdevBackendRouter.GetDeviceSysattrs(parent);
+						binding.Name = StringTools.SanitizeDeviceString((string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "name"));
+						// A missing or non-hex id leaves the field at its default; the failure is
+						// swallowed so one bad device does not stop enumeration.
+						try {
+							binding.ProductId = Convert.ToInt32((string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "id/vendor"), 16);
+						} catch {
+						}
+						try {
+							binding.VendorId = Convert.ToInt32((string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "id/product"), 16);
+						} catch {
+						}
+						// Both ids are truncated to 16 bits for the ignore-list check, for example
+						// 0x1054C becomes 0x054C.
+						if (!ControllerIgnoreList.IsDeviceIgnored((ushort)binding.ProductId, (ushort)binding.VendorId)) {
+							list.Add(binding);
+							binding.Group = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "id/bustype");
+							binding.Tooltip = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "id/version");
+							if (!binding.IsHidden) {
+								IntPtr usbDevice = UdevBackendRouter.FindDeviceBySubsystem(device, "usb", "usb_device");
+								if (usbDevice != IntPtr.Zero) {
+									binding.Notes = StringTools.SanitizeDeviceString((string)UdevBackendRouter.GetDeviceSysattrEntry(usbDevice, "manufacturer"));
+									binding.Variant = StringTools.SanitizeDeviceString((string)UdevBackendRouter.GetDeviceSysattrEntry(usbDevice, "product"));
+									binding.Subtitle = StringTools.SanitizeDeviceString((string)UdevBackendRouter.GetDeviceSysattrEntry(usbDevice, "serial"));
+								} else {
+									// Without a USB ancestor the sanitized device name stands in
+									// for the product string.
+									binding.Variant = binding.Name;
+								}
+							} else {
+								binding.Caption = (string)UdevBackendRouter.GetDeviceSysattrEntry(bluetoothDevice, "address");
+								binding.Variant = binding.Name;
+							}
+							binding.Labels.Abs = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/abs");
+							binding.Labels.Ev = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/ev");
+							binding.Labels.Ff = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/ff");
+							binding.Labels.Key = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/key");
+							binding.Labels.Led = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/led");
+							binding.Labels.Msc = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/msc");
+							binding.Labels.Rel = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/rel");
+							binding.Labels.Snd = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/snd");
+							binding.Labels.Sw = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/sw");
+							binding.Category = (string)UdevBackendRouter.GetDeviceSysattrs(device);
+							binding.Suffix = (string)UdevBackendRouter.GetDeviceDriver(device);
+							binding.Alias = (string)UdevBackendRouter.GetDeviceAction(device);
+							binding.Tag = (string)UdevBackendRouter.GetDeviceSeq(device);
+							binding.Identifier = (string)UdevBackendRouter.GetDeviceSeq(device);
+							binding.Path = (string)UdevBackendRouter.GetDeviceValue(device);
+							binding.IsEnabled = (UdevBackendRouter.GetDeviceIndex(device) == 1);
+							binding.ComputeHashId();
+						}
+					}
+					// Called for every opened device, whether or not it produced a binding.
+					UdevBackendRouter.ReferenceDevice(device);
+				}
+				entry = UdevBackendRouter.GetDeviceSyspathNode(entry);
+			}
+		} catch {
+		} finally {
+			if (enumerator != IntPtr.Zero) {
+				UdevBackendRouter.CloseDevice(enumerator);
+			}
+		}
+		this.UpdateDevices(list);
+	}
+
+	/// <summary>
+	/// Rebuilds the device list in enumeration order. A binding that an existing matcher accepts
+	/// keeps that matcher; otherwise a new filter is made and dropped, and disposed, if invalid.
+	/// Entries not matched again are removed from the list here without being disposed.
+	/// </summary>
+	private void UpdateDevices(List<DeviceBinding> bindings) {
+		var list = new List<IDeviceUpdater>();
+		List<IDeviceUpdater> obj;
+		Monitor.Enter(obj = this.devices);
+		try {
+			for (int i = 0; i < bindings.Count; i++) {
+				DeviceBinding binding = bindings[i];
+				if (binding != null) {
+					DeviceMatcher matcher = this.FindMatchingDevice(this.devices, binding);
+					if (matcher != null) {
+						list.Add(matcher);
+					} else {
+						var filter = new DeviceFilter(binding);
+						if (filter.IsValid) {
+							list.Add(filter);
+						} else {
+							filter.Dispose();
+						}
+					}
+				}
+			}
+			// The list object is cleared and refilled rather than replaced, because it is also the
+			// lock object used by the snapshot methods.
+			this.devices.Clear();
+			for (int i = 0; i < list.Count; i++) {
+				this.devices.Add(list[i]);
+			}
+		} finally {
+			Monitor.Exit(obj);
+		}
+	}
+
+	private void RefreshDevices() {
+		this.EnumerateDevices(this.udevContext);
+		// The handler runs on the thread that called DispatchPendingEvents, after the device list
+		// is already replaced.
+		if (this.devicesChanged != null) {
+			this.devicesChanged();
+		}
+	}
+
+	private DeviceMatcher FindMatchingDevice(List<IDeviceUpdater> deviceList, DeviceBinding binding) {
+		if (deviceList != null && binding != null) {
+			for (int i = 0; i < deviceList.Count; i++) {
+				var matcher = deviceList[i] as DeviceMatcher;
+				if (matcher != null && matcher.Matches(binding)) {
+					return matcher;
+				}
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Checks in order: the joystick property, then js0 to js31 device nodes, then whether
+	/// DeviceFilter supports the vendor and product ids. Unparsable ids count as not a joystick.
+	/// </summary>
+	private static bool IsJoystick(IntPtr device) {
+		if (HasJoystickProperty(device)) {
+			return true;
+		}
+		int num = 0;
+		while (num < 32) {
+			var text = (string)UdevBackendRouter.GetDeviceSysattrEntry(device, "js" + num + "/dev");
+			if (!string.IsNullOrEmpty(text)) {
+				return true;
+			}
+			num++;
+		}
+		try {
+			var vendorId = (ushort)Convert.ToInt32((string)UdevBackendRouter.GetDeviceSysattrEntry(device, "id/vendor"), 16);
+			var productId = (ushort)Convert.ToInt32((string)UdevBackendRouter.GetDeviceSysattrEntry(device, "id/product"), 16);
+			if (DeviceFilter.IsSupported(vendorId, productId)) {
+				return true;
+			}
+		} catch {
+			return false;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// True only when the property parses as an integer greater than zero, for example "1"; empty
+	/// or non-numeric text gives false.
+	/// </summary>
+	private static bool HasJoystickProperty(IntPtr device) {
+		var text = (string)UdevBackendRouter.GetDeviceSysattrValue(device, InputDeviceMonitor.JoystickPropertyName);
+		if (!string.IsNullOrEmpty(text)) {
+			int num;
+			if (int.TryParse(text, out num)) {
+				return num > 0;
+			}
+		}
+		return false;
+	}
+
+	private static void LogProperties(IntPtr device) {
+		IntPtr intPtr = UdevBackendRouter.GetDeviceTags(device);
+		while (intPtr != IntPtr.Zero) {
+			var text = (string)UdevBackendRouter.GetDeviceTagsEntry(intPtr);
+			var text2 = (string)UdevBackendRouter.GetDeviceSeqnumEntry(intPtr);
+			Logger.Log("Property Name = " + text + " Value = " + text2);
+			intPtr = UdevBackendRouter.GetDeviceSyspathNode(intPtr);
+		}
+	}
+
+	private static void LogTags(IntPtr device) {
+		IntPtr intPtr = UdevBackendRouter.GetDeviceDevtype(device);
+		while (intPtr != IntPtr.Zero) {
+			var text = (string)UdevBackendRouter.GetDeviceTagsEntry(intPtr);
+			Logger.Log("Tag Name = " + text);
+			intPtr = UdevBackendRouter.GetDeviceSyspathNode(intPtr);
+		}
+	}
+
+	private static void LogSysattrs(IntPtr device) {
+		IntPtr intPtr = UdevBackendRouter.GetDeviceParentNode(device);
+		while (intPtr != IntPtr.Zero) {
+			var text = (string)UdevBackendRouter.GetDeviceTagsEntry(intPtr);
+			Logger.Log("Sysattr = " + text);
+			intPtr = UdevBackendRouter.GetDeviceSyspathNode(intPtr);
+		}
+	}
+
+	private static void LogDevlinks(IntPtr device) {
+		IntPtr intPtr = UdevBackendRouter.GetDeviceUser(device);
+		while (intPtr != IntPtr.Zero) {
+			var text = (string)UdevBackendRouter.GetDeviceTagsEntry(intPtr);
+			Logger.Log("Devlink = " + text);
+			intPtr = UdevBackendRouter.GetDeviceSyspathNode(intPtr);
+		}
+	}
+
+	private void OnDeviceEvent(DeviceAddress address) {
+	}
+
+	private void PollThreadProc() {
+		// The flag is volatile so a stop request set on another thread is seen on the next loop
+		// check; a stop may still wait up to one sleep interval.
+		while (!this.stopRequested) {
+			this.PollMonitor(this.monitorFd, this.udevMonitor);
+			Thread.Sleep(InputDeviceMonitor.PollIntervalMs);
+		}
+	}
+
+	private void PollMonitor(Int32 fd, IntPtr monitor) {
+		Queue<DeviceAddress> queue;
+		// The incoming queue lock is held for the whole drain, so DispatchPendingEvents blocks
+		// until this pass finishes.
+		Monitor.Enter(queue = this.incomingEvents);
+		try {
+			NativeBitArray.ClearAll(this.readFdSet);
+			NativeBitArray.SetBit(fd, this.readFdSet);
+			// Drains every ready event in one pass: select is re-run with the same timeout buffer,
+			// and the loop ends when the descriptor is no longer readable, select fails, or no
+			// device is returned.
+			while (NativeBitArray.Select(fd + 1, (IntPtr)this.readFdSet, IntPtr.Zero, IntPtr.Zero, (IntPtr)this.timeoutBuffer) >= 0) {
+				if (!NativeBitArray.GetBit(fd, this.readFdSet)) {
+					break;
+				}
+				IntPtr intPtr = UdevBackendRouter.GetDeviceSyspathParent(monitor);
+				if (intPtr == IntPtr.Zero) {
+					break;
+				}
+				var address = new DeviceAddress((string)UdevBackendRouter.GetDeviceSeq(intPtr), (string)UdevBackendRouter.GetDeviceSysname(intPtr), (string)UdevBackendRouter.GetDeviceValue(intPtr), (string)UdevBackendRouter.GetDeviceMinor(intPtr));
+				this.incomingEvents.Enqueue(address);
+				UdevBackendRouter.ReferenceDevice(intPtr);
+			}
+		} finally {
+			Monitor.Exit(queue);
+		}
+	}
+
+	/// <summary>
+	/// Only sets the stop flag and, when disposing, spins until the poll thread exits.
+	/// </summary>
+	private void StopThread(Boolean disposing) {
+		if (this.pollThread == null) {
+			return;
+		}
+		this.stopRequested = true;
+		if (disposing) {
+			while (this.pollThread.IsAlive) {
+			}
+		}
+	}
+
+    public void Dispose() {
+		this.Dispose2(true);
+        GC.SuppressFinalize(this);
+    }
+
+	~InputDeviceMonitor() {
+		this.Dispose2(false);
+	}
+
+	/// <summary>
+	/// Device entries are disposed only on the explicit Dispose path. The disposed flag makes
+	/// repeat calls no-ops.
+	/// </summary>
+	protected virtual void Dispose2(Boolean disposing) {
+		if (this.disposed) {
+			return;
+		}
+		if (disposing) {
+			for (int i = 0; i < this.devices.Count; i++) {
+				if (this.devices[i] != null) {
+					this.devices[i].Dispose();
+				}
+			}
+			this.devices.Clear();
+		}
+		// Always passes true, so the finalizer path also waits for the poll thread to exit.
+		this.StopThread(true);
+		if (this.udevContext != IntPtr.Zero) {
+			UdevBackendRouter.ReleaseHandle(this.udevContext);
+		}
+		this.disposed = true;
+	}
+}

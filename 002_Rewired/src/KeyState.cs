@@ -1,0 +1,26 @@
+using Rewired.Utils;
+
+/// <summary>
+/// Base for the state of one key or axis. Nothing here clears the pressed flag once it is set.
+/// </summary>
+internal abstract class KeyState {
+    public readonly int KeyCode;
+    protected int RawValue;
+    protected bool WasSet;
+
+    public int CurrentValue {
+        get {
+            return RawValue;
+        }
+    }
+
+    public bool IsPressed {
+        get {
+            return WasSet;
+        }
+    }
+
+    public KeyState(int keyCode) {
+        KeyCode = keyCode;
+    }
+}

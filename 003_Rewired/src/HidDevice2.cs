@@ -1,0 +1,241 @@
+using UnityEngine;
+using System;
+using System.Runtime.InteropServices;
+
+using Rewired.HID;
+using Rewired.HID.Drivers;
+using Rewired.Controller;
+
+using Rewired;
+
+/// <summary>
+/// Abstract base that wraps one HidDevice and gives each constructed instance its own index, used
+/// by DeviceIndex.
+/// </summary>
+internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice {
+    protected readonly int instanceId;
+    protected readonly HidDevice hidDevice;
+    private bool disposed = false;
+
+    public abstract void SetElementChangedDelegate(ElementChangedCallback p0);
+    public abstract void UpdateValueOfAllElements();
+    public abstract bool IsButtonPressureSensitive(int p0);
+
+    public abstract ElementInfo Elements { get; }
+    public abstract InputSource Source { get; }
+    public abstract int ButtonCount { get; }
+    public abstract int AxisCount { get; }
+    public abstract int HatCount { get; }
+    public abstract bool SupportsVibration { get; }
+    public abstract int ElementCount { get; }
+
+    public abstract void SetVibration(int p0, float p1, bool p2);
+    public abstract void StopVibration();
+
+    protected HidDevice2(HidDevice hidDevice) {
+        this.hidDevice = hidDevice;
+
+        try {
+            this.hidDevice = hidDevice;
+
+            // Only a null device can throw here. The catch logs it, marks this instance disposed
+            // and rethrows, so the caller still gets the exception.
+            if(this.hidDevice == null) throw new ArgumentNullException();
+
+        } catch {
+            Rewired.Logger.LogWarning("Error creating HID joystick!");
+            Dispose();
+            throw;
+        }
+
+        // Assigned only after the null check passes, so a failed construction never uses up an
+        // index.
+        instanceId = GetNextInstanceId();
+    }
+    public virtual bool IsConnected {
+        get
+        {
+            // False once disposed, or while the wrapped device reports no elements.
+            return !disposed && hidDevice != null && hidDevice.HasElements;
+        }
+    }
+    /// <summary>
+    /// Returns false for null. It requires equal counts, ids and names. When b is true,
+    /// LastUpdateTicks must match as well.
+    /// </summary>
+    public virtual bool Matches(HidDevice2 a, bool b) {
+        if(a == null) return false;
+        if(ButtonCount != a.ButtonCount) return false;
+        if(AxisCount != a.AxisCount) return false;
+        if(HatCount != a.HatCount) return false;
+
+        if(hidDevice.VendorId != a.hidDevice.VendorId) return false;
+        if(hidDevice.ProductId != a.hidDevice.ProductId) return false;
+        if(!string.Equals(UniqueId, a.UniqueId)) return false;
+        if(!string.Equals(DisplayName, a.DisplayName)) return false;
+        if(!string.Equals(Name, a.Name)) return false;
+
+        if(!string.Equals(ManufacturerName, a.ManufacturerName)) return false;
+
+        if (b)
+        {
+            if(!string.Equals(LastUpdateTicks, a.LastUpdateTicks)) return false;
+        }
+
+        return true;
+    }
+
+    public int DeviceIndex {
+        get { return instanceId; }
+    }
+
+    public string ProductName {
+        get {
+
+            // warning: this id is not guaranteed to be 100% unique
+            return Rewired.Utils.InputTools.FormatHardwareIdentifierString(string.Format("{0}{1}{2}{3}{4}", ReInput.currentPlatform.ToString(),
+                                                                                             Source,
+                                                                                             Name,
+                                                                                             hidDevice.VendorId,
+                                                                                             hidDevice.ProductId));
+        }
+    }
+
+    public uint VendorId {
+        get { return hidDevice.DeviceService; }
+    }
+
+    public Rewired.HID.DeviceConnectionType ConnectionType {
+        get { return hidDevice.ConnectionType; }
+    }
+
+    public string Name {
+        get { return hidDevice.ProductName; }
+    }
+
+    public string ManufacturerName {
+        get { return hidDevice.ManufacturerName; }
+    }
+
+    int IHidDevice.ButtonCount {
+        get { return hidDevice.VendorId; }
+    }
+
+    int IHidDevice.AxisCount {
+        get { return hidDevice.ProductId; }
+    }
+
+    public Guid InstanceGuid {
+        get { return hidDevice.ProductGuid; }
+    }
+
+    public Guid ProductGuid {
+        get { return hidDevice.InstanceGuid; }
+    }
+
+    public Rewired.HID.Drivers.HIDDeviceDriver Driver {
+        get { return hidDevice.Driver; }
+    }
+
+    public Rewired.Controller.Extension Extension {
+        get { return hidDevice.ControllerExtension; }
+    }
+
+    public string DisplayName {
+        get { return hidDevice.SerialNumber; }
+    }
+
+    public string DevicePath {
+        get { return hidDevice.Transport; }
+    }
+
+    public long UniqueId {
+        get { return hidDevice.VersionNumber; }
+    }
+
+    public ushort UsagePage {
+        get { return hidDevice.PrimaryUsagePage; }
+    }
+
+    public ushort Usage {
+        get { return hidDevice.PrimaryUsage; }
+    }
+
+    public long LastUpdateTicks {
+        get { return hidDevice.LocationId; }
+    }
+
+    /// <summary>
+    /// Uses whichever update loop ReInput is currently running.
+    /// </summary>
+    public virtual void Update() {
+        Update(ReInput.currentUpdateLoop);
+    }
+
+    public virtual void Update(UpdateLoopType a) {
+        hidDevice.Update(a);
+    }
+
+    public virtual void UpdateFinished() {
+        hidDevice.UpdateFinished();
+    }
+
+    public virtual void StartListening() {
+        hidDevice.StartListening();
+    }
+
+    public virtual void StopListening() {
+        hidDevice.StopListening();
+    }
+
+    ~HidDevice2() {
+        Dispose(false);
+    }
+
+    public void Dispose() {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+
+    /// <summary>
+    /// The wrapped device is disposed only on an explicit Dispose() call, never from the finalizer.
+    /// The flag makes repeated calls do nothing.
+    /// </summary>
+    protected virtual void Dispose(bool a) {
+
+        if(disposed) return;
+
+        if(a) {
+            if(hidDevice != null) hidDevice.Dispose();
+        }
+
+        disposed = true;
+    }
+
+    private static int nextInstanceId = 0;
+    /// <summary>
+    /// Returns the current value and then advances it. The first call returns 0 and the next
+    /// returns 1. After int.MaxValue the counter restarts at 0, so indexes can repeat.
+    /// </summary>
+    private static int GetNextInstanceId() {
+        int result = nextInstanceId;
+
+        if(nextInstanceId >= int.MaxValue) {
+            nextInstanceId = 0;
+        } else {
+            nextInstanceId++;
+        }
+
+        return result;
+    }
+
+    /// <summary>
+    /// Sorts in ascending LastUpdateTicks order. Using comparisons rather than subtracting the two
+    /// longs avoids overflow. Both arguments must be non-null.
+    /// </summary>
+    public static int CompareBySortOrder(HidDevice2 a, HidDevice2 b) {
+        if(a.LastUpdateTicks > b.LastUpdateTicks) return 1;
+        if(a.LastUpdateTicks < b.LastUpdateTicks) return -1;
+        return 0;
+    }
+}

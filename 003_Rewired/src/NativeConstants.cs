@@ -1,0 +1,476 @@
+using System;
+using Rewired.Utils.Platforms.MacOSX.Native;
+
+/// <summary>
+/// Shared numeric values and CoreFoundation UUID lookups for the macOS backend. Every member is
+/// const or computed, so nothing here holds state.
+/// </summary>
+internal static class NativeConstants {
+
+    #region Public Members
+
+    /// <summary>
+    /// This is the largest value a uint can hold.
+    /// </summary>
+    public const uint MaxUnsigned = 0xffffffff;
+
+    public const uint Hundred = 100;
+
+    public const uint TenThousand = 10000;
+
+    public const uint OneMillion = 1000000;
+
+    public const uint Two = 0x00000002;
+
+    public const uint Zero = 0x00000000;
+
+    public const uint Four = 0x00000004;
+
+    public const uint Eight = 0x00000008;
+
+    public const uint Twelve = 0x0000000C;
+
+    public const uint Sixteen = 0x00000010;
+
+    public const uint Twenty = 0x00000014;
+
+    /// <summary>
+    /// IndexPlusN always equals IndexBase + N. That runs from 0x30 to 0x4F, and GetIndexFromBase
+    /// returns the same values.
+    /// </summary>
+    public const uint IndexBase = 0x00000030;
+
+    public const uint IndexPlus1 = 0x00000031;
+
+    public const uint IndexPlus2 = 0x00000032;
+
+    public const uint IndexPlus3 = 0x00000033;
+
+    public const uint IndexPlus4 = 0x00000034;
+
+    public const uint IndexPlus5 = 0x00000035;
+
+    public const uint IndexPlus6 = 0x00000036;
+
+    public const uint IndexPlus7 = 0x00000037;
+
+    public const uint IndexPlus8 = 0x00000038;
+
+    public const uint IndexPlus9 = 0x00000039;
+
+    public const uint IndexPlus10 = 0x0000003a;
+
+    public const uint IndexPlus11 = 0x0000003b;
+
+    public const uint IndexPlus12 = 0x0000003c;
+
+    public const uint IndexPlus13 = 0x0000003d;
+
+    public const uint IndexPlus14 = 0x0000003e;
+
+    public const uint IndexPlus15 = 0x0000003f;
+
+    public const uint IndexPlus16 = 0x00000040;
+
+    public const uint IndexPlus17 = 0x00000041;
+
+    public const uint IndexPlus18 = 0x00000042;
+
+    public const uint IndexPlus19 = 0x00000043;
+
+    public const uint IndexPlus20 = 0x00000044;
+
+    public const uint IndexPlus21 = 0x00000045;
+
+    public const uint IndexPlus22 = 0x00000046;
+
+    public const uint IndexPlus23 = 0x00000047;
+
+    public const uint IndexPlus24 = 0x00000048;
+
+    public const uint IndexPlus25 = 0x00000049;
+
+    public const uint IndexPlus26 = 0x0000004A;
+
+    public const uint IndexPlus27 = 0x0000004B;
+
+    public const uint IndexPlus28 = 0x0000004C;
+
+    public const uint IndexPlus29 = 0x0000004D;
+
+    public const uint IndexPlus30 = 0x0000004E;
+
+    public const uint IndexPlus31 = 0x0000004F;
+
+    /// <summary>
+    /// These are int counterparts of the uint values above, for call sites that need a signed type.
+    /// </summary>
+    public const int SignedZero = 0;
+
+    public const int SignedOne = 1;
+
+    public const int SignedThree = 3;
+
+    public const int SignedFour = 4;
+
+    public const int SignedEight = 8;
+
+    public const int SignedTwelve = 12;
+
+    /// <summary>
+    /// These codes are above int.MaxValue as unsigned numbers. The unchecked cast keeps their bit
+    /// pattern, so each one is stored as a negative int.
+    /// </summary>
+    public const int ErrorCode1 = unchecked((int)0x80040154);
+
+    public const int ErrorCode2 = unchecked((int)0x80000003);
+
+    public const int ErrorCode3 = unchecked((int)0x80000004);
+
+    public const int ErrorCode4 = unchecked((int)0x80000008);
+
+    public const int ErrorCode5 = unchecked((int)0x80000002);
+
+    public const int ErrorCode6 = unchecked((int)0x80000001);
+
+    public const int ErrorCode7 = unchecked((int)0x8000000A);
+
+    public const int ErrorCode8 = unchecked((int)0x80040201);
+
+    public const int ErrorCode9 = unchecked((int)0x80040202);
+
+    public const int ErrorCode10 = unchecked((int)0x80040203);
+
+    public const int ErrorCode11 = unchecked((int)0x80040204);
+
+    public const int ErrorCode12 = unchecked((int)0x80040206);
+
+    public const int ErrorCode13 = unchecked((int)0x80040208);
+
+    public const int ErrorCode14 = unchecked((int)0x80040209);
+
+    public const int ErrorCode15 = unchecked((int)0x80040300);
+
+    public const int ErrorCode16 = unchecked((int)0x80040301);
+
+    public const int ErrorCode17 = unchecked((int)0x80040302);
+
+    public const int ErrorCode18 = unchecked((int)0x80040303);
+
+    public const int ErrorCode19 = unchecked((int)0x80040304);
+
+    public const int ErrorCode20 = unchecked((int)0x80040305);
+
+    public const int ErrorCode21 = unchecked((int)0x80040306);
+
+    public const int ErrorCode22 = unchecked((int)0x80040307);
+
+    /// <summary>
+    /// Each read calls into CoreFoundation again, because the result is never cached here.
+    /// IntPtr.Zero selects the default allocator. A constant UUID from this function is owned by
+    /// CoreFoundation and must not be released by the caller.
+    /// </summary>
+    public static IntPtr ConstantUuid96 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(IntPtr.Zero,
+                                                                0xE5,
+                                                                0x59,
+                                                                0xC4,
+                                                                0x60,
+                                                                0xC5,
+                                                                0xCD,
+                                                                0x11,
+                                                                0xD6,
+                                                                0x8A,
+                                                                0x1C,
+                                                                0x00,
+                                                                0x03,
+                                                                0x93,
+                                                                0x53,
+                                                                0xBD,
+                                                                0x00);
+        }
+    }
+
+    /// <summary>
+    /// The UUID getters from 96 to 107 differ only in their fourth byte, which rises by one each
+    /// time from 0x60 to 0x6B. Keep the other fifteen bytes identical when adding another.
+    /// </summary>
+    public static IntPtr ConstantUuid97 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(IntPtr.Zero,
+                                                                0xE5,
+                                                                0x59,
+                                                                0xC4,
+                                                                0x61,
+                                                                0xC5,
+                                                                0xCD,
+                                                                0x11,
+                                                                0xD6,
+                                                                0x8A,
+                                                                0x1C,
+                                                                0x00,
+                                                                0x03,
+                                                                0x93,
+                                                                0x53,
+                                                                0xBD,
+                                                                0x00);
+        }
+    }
+
+    public static IntPtr ConstantUuid98 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+                IntPtr.Zero,
+                0xE5,
+                0x59,
+                0xC4,
+                0x62,
+                0xC5,
+                0xCD,
+                0x11,
+                0xD6,
+                0x8A,
+                0x1C,
+                0x00,
+                0x03,
+                0x93,
+                0x53,
+                0xBD,
+                0x00);
+        }
+    }
+
+    public static IntPtr ConstantUuid99 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+                IntPtr.Zero,
+                0xE5,
+                0x59,
+                0xC4,
+                0x63,
+                0xC5,
+                0xCD,
+                0x11,
+                0xD6,
+                0x8A,
+                0x1C,
+                0x00,
+                0x03,
+                0x93,
+                0x53,
+                0xBD,
+                0x00);
+        }
+    }
+
+    public static IntPtr ConstantUuid100 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+                IntPtr.Zero,
+                0xE5,
+                0x59,
+                0xC4,
+                0x64,
+                0xC5,
+                0xCD,
+                0x11,
+                0xD6,
+                0x8A,
+                0x1C,
+                0x00,
+                0x03,
+                0x93,
+                0x53,
+                0xBD,
+                0x00);
+        }
+    }
+
+    public static IntPtr ConstantUuid101 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+                IntPtr.Zero,
+                0xE5,
+                0x59,
+                0xC4,
+                0x65,
+                0xC5,
+                0xCD,
+                0x11,
+                0xD6,
+                0x8A,
+                0x1C,
+                0x00,
+                0x03,
+                0x93,
+                0x53,
+                0xBD,
+                0x00);
+        }
+    }
+
+    public static IntPtr ConstantUuid102 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+                IntPtr.Zero,
+                0xE5,
+                0x59,
+                0xC4,
+                0x66,
+                0xC5,
+                0xCD,
+                0x11,
+                0xD6,
+                0x8A,
+                0x1C,
+                0x00,
+                0x03,
+                0x93,
+                0x53,
+                0xBD,
+                0x00);
+        }
+    }
+
+    public static IntPtr ConstantUuid103 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+                IntPtr.Zero,
+                0xE5,
+                0x59,
+                0xC4,
+                0x67,
+                0xC5,
+                0xCD,
+                0x11,
+                0xD6,
+                0x8A,
+                0x1C,
+                0x00,
+                0x03,
+                0x93,
+                0x53,
+                0xBD,
+                0x00);
+        }
+    }
+
+    public static IntPtr ConstantUuid104 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+                IntPtr.Zero,
+                0xE5,
+                0x59,
+                0xC4,
+                0x68,
+                0xC5,
+                0xCD,
+                0x11,
+                0xD6,
+                0x8A,
+                0x1C,
+                0x00,
+                0x03,
+                0x93,
+                0x53,
+                0xBD,
+                0x00);
+        }
+    }
+
+    public static IntPtr ConstantUuid105 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+                IntPtr.Zero,
+                0xE5,
+                0x59,
+                0xC4,
+                0x69,
+                0xC5,
+                0xCD,
+                0x11,
+                0xD6,
+                0x8A,
+                0x1C,
+                0x00,
+                0x03,
+                0x93,
+                0x53,
+                0xBD,
+                0x00);
+        }
+    }
+
+    public static IntPtr ConstantUuid106 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+                IntPtr.Zero,
+                0xE5,
+                0x59,
+                0xC4,
+                0x6A,
+                0xC5,
+                0xCD,
+                0x11,
+                0xD6,
+                0x8A,
+                0x1C,
+                0x00,
+                0x03,
+                0x93,
+                0x53,
+                0xBD,
+                0x00);
+        }
+    }
+
+    public static IntPtr ConstantUuid107 {
+        get {
+            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+                IntPtr.Zero,
+                0xE5,
+                0x59,
+                0xC4,
+                0x6B,
+                0xC5,
+                0xCD,
+                0x11,
+                0xD6,
+                0x8A,
+                0x1C,
+                0x00,
+                0x03,
+                0x93,
+                0x53,
+                0xBD,
+                0x00);
+        }
+    }
+
+    /// <summary>
+    /// This returns 24 plus four bytes per index, so index 3 gives 36. The arithmetic is unchecked
+    /// uint, so a very large index wraps around rather than throwing.
+    /// </summary>
+    public static uint GetOffset24(uint index) {
+        return 24u + (index * 4);
+    }
+
+    /// <summary>
+    /// This works like GetOffset24 but starts at 32, so index 2 gives 40.
+    /// </summary>
+    public static uint GetOffset32(uint index) {
+        return 32u + (index * 4);
+    }
+
+    /// <summary>
+    /// Index 5 gives 0x35, which is IndexPlus5, and index 31 gives 0x4F. Higher indexes continue
+    /// past IndexPlus31 without any check.
+    /// </summary>
+    public static uint GetIndexFromBase(uint index) {
+        return IndexBase + index;
+    }
+
+    #endregion Public Members
+
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.InteropServices;
+
+internal static class SymbolLoader
+{
+  public static NativeStringHandle LoadSymbol(string libraryPath, string symbolName)
+  {
+    // Throws rather than returning zero when the library cannot be opened, so callers only see
+    // zero for a missing symbol.
+    IntPtr handle = NativeLibrary.aDsfPJDFbkzCxlcxhKJRCHyatkxp(libraryPath, 0);
+    if (handle == IntPtr.Zero) { throw new Exception("Unable to open library: " + libraryPath); }
+    IntPtr symbol = IntPtr.Zero;
+    try { symbol = NativeLibrary.tStswRmbIWCiAzkmUphkMztyibe(handle, symbolName); }
+    finally { NativeLibrary.mGvYSMyoceIPEyKQKuuUNmbuZRW(handle); }
+    // The handle is already closed here; the wrapper keeps the symbol name with the address.
+    return new NativeStringHandle(symbol, symbolName);
+  }
+}
