@@ -1,0 +1,279 @@
+// Stand-in for Rewired's core library (Rewired_Core): configuration, hardware maps and the data a platform
+// back-end hands to the core.
+using System;
+using Rewired.Config;
+using Rewired.Data.Mapping;
+using Rewired.Interfaces;
+
+namespace Rewired.Data {
+    public class ConfigVars {
+        public UpdateLoopSetting updateLoop = UpdateLoopSetting.Update;
+        public bool useEnhancedDeviceSupport = true;
+        public bool osxStandalone_useEnhancedDeviceSupport = true;
+        public bool useNativeMouse;
+
+        public bool GetPlatformVar_useNativeMouse() {
+            return useNativeMouse;
+        }
+    }
+
+    public class UserData {
+        public ConfigVars ConfigVars = new ConfigVars();
+    }
+}
+
+namespace Rewired.Data.Mapping {
+    public class HardwareJoystickMap {
+        public abstract class Platform {
+            public InputPlatform platform;
+        }
+
+        public class Platform_Linux_Base : Platform {
+            public Axis[] Axes_orig;
+            public Button[] Buttons_orig;
+
+            public class Axis {
+                public HardwareElementSourceTypeWithHat sourceType;
+                public int sourceAxis;
+                public int sourceButton;
+                public Pole buttonAxisContribution;
+                public int sourceHat;
+                public AxisDirection sourceHatDirection;
+                public AxisRange sourceHatRange;
+                public bool invert;
+            }
+
+            public class Button {
+                public HardwareElementSourceTypeWithHat sourceType;
+                public bool ignoreIfButtonsActive;
+                public int[] ignoreIfButtonsActiveButtons = new int[0];
+                public bool requireMultipleButtons;
+                public int[] requiredButtons = new int[0];
+                public int sourceButton;
+                public int sourceAxis;
+                public float axisDeadZone;
+                public Pole sourceAxisPole;
+                public int sourceHat;
+                public HatDirection sourceHatDirection;
+                public HatType sourceHatType;
+            }
+        }
+    }
+}
+
+namespace Rewired {
+    public class HardwareMapIdentifier {
+        public Guid guid;
+    }
+
+    /// <summary>The map handed to the game for a controller: its name and element counts.</summary>
+    public class HardwareControllerMap_Game {
+        public string controllerName;
+        public int axisCount;
+        public int buttonCount;
+    }
+
+    public class HardwareJoystickMap_InputManager {
+        public HardwareMapIdentifier hardwareMapIdentifier = new HardwareMapIdentifier();
+        public string controllerName { get; set; }
+        public HardwareJoystickMap.Platform map;
+        public bool useSystemName;
+        public int axisCount;
+        public int buttonCount;
+        public bool isUnknownController;
+
+        public HardwareControllerMap_Game ToGameHardwareControllerMap() {
+            return new HardwareControllerMap_Game { controllerName = controllerName, axisCount = axisCount, buttonCount = buttonCount };
+        }
+
+        /// <summary>
+        /// The plain default map: every hardware axis, then each hat as a horizontal and a vertical axis;
+        /// every hardware button, then each hat's up, right, down and left as buttons.
+        /// </summary>
+        internal static HardwareJoystickMap_InputManager CreateDefault(BridgedControllerHWInfo info) {
+            var map = new HardwareJoystickMap_InputManager {
+                controllerName = "Unknown Controller",
+                useSystemName = true,
+                isUnknownController = true,
+                axisCount = info.hardwareAxisCount + info.hardwareHatCount * 2,
+                buttonCount = info.hardwareButtonCount + info.hardwareHatCount * 4
+            };
+            var linux = new HardwareJoystickMap.Platform_Linux_Base { platform = InputPlatform.Linux };
+            linux.Axes_orig = new HardwareJoystickMap.Platform_Linux_Base.Axis[map.axisCount];
+            linux.Buttons_orig = new HardwareJoystickMap.Platform_Linux_Base.Button[map.buttonCount];
+            for (int i = 0; i < info.hardwareAxisCount; i++) {
+                linux.Axes_orig[i] = new HardwareJoystickMap.Platform_Linux_Base.Axis { sourceType = HardwareElementSourceTypeWithHat.Axis, sourceAxis = i };
+            }
+            for (int i = 0; i < info.hardwareButtonCount; i++) {
+                linux.Buttons_orig[i] = new HardwareJoystickMap.Platform_Linux_Base.Button { sourceType = HardwareElementSourceTypeWithHat.Button, sourceButton = i };
+            }
+            for (int h = 0; h < info.hardwareHatCount; h++) {
+                int axis = info.hardwareAxisCount + h * 2;
+                linux.Axes_orig[axis] = new HardwareJoystickMap.Platform_Linux_Base.Axis { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = AxisDirection.Horizontal };
+                linux.Axes_orig[axis + 1] = new HardwareJoystickMap.Platform_Linux_Base.Axis { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = AxisDirection.Vertical };
+                for (int d = 0; d < 4; d++) {
+                    linux.Buttons_orig[info.hardwareButtonCount + h * 4 + d] = new HardwareJoystickMap.Platform_Linux_Base.Button {
+                        sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = (HatDirection)(d * 2)
+                    };
+                }
+            }
+            map.map = linux;
+            return map;
+        }
+    }
+
+    public class BridgedControllerHWInfo {
+        public InputSource inputManagerSource;
+        public InputSource inputSource;
+        public ControlDeviceType deviceType;
+        public string hardwareIdentifier;
+        public int hardwareAxisCount;
+        public int hardwareButtonCount;
+        public int hardwareHatCount;
+        public string hw_productName;
+        public string hw_manufacturer;
+        public string hw_serialNumber;
+        public Guid hw_deviceGuid;
+        public int hw_productId;
+        public int hw_vendorId;
+        public int hw_version;
+        public PidVid hw_pidVid;
+        public bool hw_isBluetoothDevice;
+        public string hw_bluetoothDeviceName;
+        public string hw_systemDeviceName;
+        public bool hw_supportsVibration;
+        public int hw_localVibrationMotorCount;
+    }
+
+    public class BridgedController : BridgedControllerHWInfo {
+        public IInputManagerJoystickPublic sourceJoystick;
+        public HardwareControllerMap_Game gameHardwareMap;
+        public string instanceName;
+        public string productName;
+        public int axisCount;
+        public int buttonCount;
+        public bool[] isButtonPressureSensitive;
+        public bool isXInputDevice;
+        public UnknownControllerHat[] unknownControllerHats;
+        public Guid controllerTypeGuid;
+        public Controller.Extension controllerExtension;
+    }
+
+    public class UnknownControllerHat {
+        public readonly HatButtons buttons;
+
+        public UnknownControllerHat(HatButtons buttons) {
+            this.buttons = buttons;
+        }
+
+        public class HatButtons {
+            public readonly int[] buttons;
+
+            public HatButtons(int[] buttons) {
+                this.buttons = buttons;
+            }
+        }
+    }
+
+    /// <summary>What a back-end fills for one joystick each frame.</summary>
+    public class ControllerDataUpdater {
+        public int axisCount;
+        public int buttonCount;
+        public float[] axisValues;
+        public bool[] axisHasBeenPressedOSXLinux;
+        public bool[] buttonValues;
+        public float[] buttonPressureValues;
+        public bool hasReceivedInput { get; set; }
+
+        public ControllerDataUpdater(int axisCount, int buttonCount) {
+            this.axisCount = axisCount;
+            this.buttonCount = buttonCount;
+            axisValues = new float[axisCount];
+            axisHasBeenPressedOSXLinux = new bool[axisCount];
+            buttonValues = new bool[buttonCount];
+            buttonPressureValues = new float[buttonCount];
+        }
+    }
+
+    public class ControllerDisconnectedEventArgs : EventArgs {
+        public readonly int rewiredId;
+
+        public ControllerDisconnectedEventArgs(int rewiredId) {
+            this.rewiredId = rewiredId;
+        }
+    }
+
+    public class UpdateControllerInfoEventArgs : EventArgs {
+        public readonly IInputManagerJoystickPublic joystick;
+
+        public UpdateControllerInfoEventArgs(IInputManagerJoystickPublic joystick) {
+            this.joystick = joystick;
+        }
+    }
+
+    /// <summary>A product id and vendor id pair, product first.</summary>
+    public struct PidVid {
+        public ushort productId;
+        public ushort vendorId;
+
+        public PidVid(ushort productId, ushort vendorId) {
+            this.productId = productId;
+            this.vendorId = vendorId;
+        }
+
+        /// <summary>The HID product Guid: vendor and product in the first four bytes, "PIDVID" after them.</summary>
+        public Guid ToProductGuid() {
+            return Utils.MiscTools.CreateHIDProductGuid(vendorId, productId);
+        }
+
+        public override string ToString() {
+            return string.Format("{0:x4}:{1:x4}", vendorId, productId);
+        }
+    }
+
+    /// <summary>A data set kept once per enabled update loop; Current is the one of the loop running now.</summary>
+    public abstract class UpdateLoopDataSet<T> {
+        private readonly T[] sets = new T[3];
+        private UpdateLoopType current;
+
+        protected UpdateLoopDataSet(UpdateLoopSetting setting, Func<T> create) {
+            for (int i = 0; i < sets.Length; i++) sets[i] = create();
+        }
+
+        public T Current { get { return sets[(int)current]; } }
+
+        protected T[] All { get { return sets; } }
+
+        public void SetUpdateLoop(UpdateLoopType updateLoop) {
+            current = updateLoop;
+        }
+    }
+
+    public class ButtonLoopSet : UpdateLoopDataSet<ButtonLoopSet.ButtonData> {
+        public ButtonLoopSet(UpdateLoopSetting setting, int count) : base(setting, () => new ButtonData(count)) { }
+
+        /// <summary>Sets a button in every update loop's data.</summary>
+        public void SetValue(int index, bool value, float time) {
+            foreach (ButtonData data in All) data.SetValue(index, value);
+        }
+
+        public class ButtonData {
+            public bool[] effectiveValue;
+            public bool[] wasTrueThisFrame;
+
+            public ButtonData(int count) {
+                effectiveValue = new bool[count];
+                wasTrueThisFrame = new bool[count];
+            }
+
+            public void SetValue(int index, bool value) {
+                effectiveValue[index] = value;
+                if (value) wasTrueThisFrame[index] = true;
+            }
+
+            public void ClearWasTrueThisFrame() {
+                Array.Clear(wasTrueThisFrame, 0, wasTrueThisFrame.Length);
+            }
+        }
+    }
+}

@@ -1,0 +1,222 @@
+// Stand-in for Rewired's core library (Rewired_Core): the helpers the platform back-ends call.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+using Rewired.Data.Mapping;
+using Rewired.Platforms;
+
+namespace Rewired.Utils {
+    public static class UnityTools {
+        /// <summary>The platform the program runs on; a host may set another to start that platform's back-end.</summary>
+        public static Platform platform = RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? Platform.OSX
+            : RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? Platform.Linux
+            : RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? Platform.Windows : Platform.Unknown;
+
+        public static EditorPlatform editorPlatform = EditorPlatform.None;
+    }
+
+    public static class SystemInfo {
+        public static bool is64Bit { get { return IntPtr.Size == 8; } }
+    }
+
+    public static class MathTools {
+        public static float Clamp01(float value) {
+            return value < 0f ? 0f : value > 1f ? 1f : value;
+        }
+
+        public static float Clamp(float value, float min, float max) {
+            return value < min ? min : value > max ? max : value;
+        }
+
+        public static int Clamp(int value, int min, int max) {
+            return value < min ? min : value > max ? max : value;
+        }
+
+        public static float ValueInNewRange(float value, float oldMin, float oldMax, float newMin, float newMax) {
+            if (oldMax == oldMin) return newMin;
+            return (value - oldMin) * (newMax - newMin) / (oldMax - oldMin) + newMin;
+        }
+
+        public static int Min(int a, int b) {
+            return a < b ? a : b;
+        }
+
+        public static float Abs(float value) {
+            return value < 0f ? -value : value;
+        }
+
+        public static int Abs(int value) {
+            return value < 0 ? -value : value;
+        }
+
+        public static int Sign(int value) {
+            return value < 0 ? -1 : 1;
+        }
+
+        public static bool Approximately(float a, float b) {
+            return Math.Abs(a - b) < 1e-6f;
+        }
+    }
+
+    public static class MiscTools {
+        public static Guid CreateGuidHashSHA1(string text) {
+            byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(text ?? string.Empty));
+            byte[] bytes = new byte[16];
+            Array.Copy(hash, bytes, 16);
+            return new Guid(bytes);
+        }
+
+        /// <summary>The HID product Guid: vendor and product in the first four bytes, "PIDVID" in the last six.</summary>
+        public static Guid CreateHIDProductGuid(int vendorId, int productId) {
+            byte[] bytes = new byte[16];
+            BitConverter.GetBytes((ushort)vendorId).CopyTo(bytes, 0);
+            BitConverter.GetBytes((ushort)productId).CopyTo(bytes, 2);
+            Encoding.ASCII.GetBytes("PIDVID").CopyTo(bytes, 10);
+            return new Guid(bytes);
+        }
+    }
+
+    public static class StringTools {
+        /// <summary>Drops control characters and surrounding white space from a name a device reports.</summary>
+        public static string SanitizeDeviceString(string text) {
+            if (text == null) return null;
+            var sb = new StringBuilder(text.Length);
+            foreach (char c in text) if (!char.IsControl(c)) sb.Append(c);
+            return sb.ToString().Trim();
+        }
+    }
+
+    public static class InputTools {
+        /// <summary>Unknown controllers read their hats as four-way: a diagonal direction is never reported.</summary>
+        public static bool HandleForced4WayHatsOnUnknownControllers(int hatDirection, ref HatType hatType) {
+            hatType = HatType.FourWay;
+            return hatDirection % 2 == 0;
+        }
+
+        /// <summary>An identifier made of letters, digits and dashes only.</summary>
+        public static string FormatHardwareIdentifierString(string text) {
+            var sb = new StringBuilder();
+            foreach (char c in text ?? string.Empty) if (char.IsLetterOrDigit(c) || c == '-') sb.Append(c);
+            return sb.ToString();
+        }
+    }
+}
+
+namespace Rewired.Utils.Classes.Data {
+    /// <summary>A zeroed block of unmanaged memory.</summary>
+    public class NativeBuffer : IDisposable {
+        private IntPtr pointer;
+        private readonly int length;
+
+        public NativeBuffer(int length) {
+            this.length = length;
+            pointer = Marshal.AllocHGlobal(Math.Max(length, 1));
+            Clear();
+        }
+
+        ~NativeBuffer() {
+            Dispose();
+        }
+
+        public int Length { get { return length; } }
+
+        public IntPtr Pointer { get { return pointer; } }
+
+        public byte this[int index] {
+            get { return Marshal.ReadByte(pointer, index); }
+            set { Marshal.WriteByte(pointer, index, value); }
+        }
+
+        public IntPtr GetPointer(int offset) {
+            return pointer + offset;
+        }
+
+        public void Clear() {
+            for (int i = 0; i < length; i++) Marshal.WriteByte(pointer, i, 0);
+        }
+
+        public ushort ReadUShort(int offset) {
+            return (ushort)Marshal.ReadInt16(pointer, offset);
+        }
+
+        public short ReadShort(int offset) {
+            return Marshal.ReadInt16(pointer, offset);
+        }
+
+        public void Write(byte value, int offset) {
+            Marshal.WriteByte(pointer, offset, value);
+        }
+
+        public void Write(ushort value, int offset) {
+            Marshal.WriteInt16(pointer, offset, (short)value);
+        }
+
+        public void Write(short value, int offset) {
+            Marshal.WriteInt16(pointer, offset, value);
+        }
+
+        public void Write(int value, int offset) {
+            Marshal.WriteInt32(pointer, offset, value);
+        }
+
+        public static explicit operator IntPtr(NativeBuffer buffer) {
+            return buffer.pointer;
+        }
+
+        public void Dispose() {
+            if (pointer == IntPtr.Zero) return;
+            Marshal.FreeHGlobal(pointer);
+            pointer = IntPtr.Zero;
+            GC.SuppressFinalize(this);
+        }
+    }
+}
+
+namespace Rewired.HID {
+    /// <summary>
+    /// Devices that need special handling, such as relative axes read as absolute ones, keyed by vendor and
+    /// product id. No such device is known to this stand-in, so the table is empty.
+    /// </summary>
+    public static class SpecialDevices {
+        private class Entry {
+            public float relativeToAbsoluteTimeout;
+            public int min, max, center;
+        }
+
+        private static readonly Dictionary<PidVid, Entry> devices = new Dictionary<PidVid, Entry>();
+
+        private static Entry Find(ushort vendorId, ushort productId) {
+            Entry entry;
+            devices.TryGetValue(new PidVid(productId, vendorId), out entry);
+            return entry;
+        }
+
+        public static bool IsSupportedSpecialDevice(ushort vendorId, ushort productId, object options) {
+            return Find(vendorId, productId) != null;
+        }
+
+        public static bool RequiresRelativeToAbsoluteAxisConversion(ushort vendorId, ushort productId, object options) {
+            Entry entry = Find(vendorId, productId);
+            return entry != null && entry.relativeToAbsoluteTimeout > 0f;
+        }
+
+        public static float GetRelativeToAbsoluteAxisEventTimeout(ushort vendorId, ushort productId, object options) {
+            Entry entry = Find(vendorId, productId);
+            return entry != null ? entry.relativeToAbsoluteTimeout : 0f;
+        }
+
+        public static void GetRelativeAxisRanges(ushort vendorId, ushort productId, out int min, out int max, out int center) {
+            Entry entry = Find(vendorId, productId);
+            min = entry != null ? entry.min : -1;
+            max = entry != null ? entry.max : 1;
+            center = entry != null ? entry.center : 0;
+        }
+    }
+}
+
+namespace Rewired.HID.Drivers {
+    /// <summary>A driver that parses a known device's reports itself (enhanced device support).</summary>
+    public abstract class HIDDeviceDriver { }
+}

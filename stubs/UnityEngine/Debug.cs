@@ -1,0 +1,31 @@
+// Stand-in for the Unity engine (assembly UnityEngine): the console. Messages go to standard output and to
+// Application.logMessageReceived.
+namespace UnityEngine {
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    public static class Application {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        public static event LogCallback logMessageReceived;
+
+        internal static void Report(object message, LogType type) {
+            string text = message == null ? "Null" : message.ToString();
+            System.Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+            if (logMessageReceived != null) logMessageReceived(text, string.Empty, type);
+        }
+    }
+
+    public static class Debug {
+        public static void Log(object message) {
+            Application.Report(message, LogType.Log);
+        }
+
+        public static void LogWarning(object message) {
+            Application.Report(message, LogType.Warning);
+        }
+
+        public static void LogError(object message) {
+            Application.Report(message, LogType.Error);
+        }
+    }
+}

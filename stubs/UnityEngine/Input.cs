@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine (assembly UnityEngine): keys and the keyboard. The host presses and releases keys;
+// a key pressed this frame reads as down until the next frame starts.
+using System.Collections.Generic;
+
+namespace UnityEngine {
+    public enum KeyCode {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Plus = 43, Minus = 45, Equals = 61,
+        A = 97, B = 98, D = 100, S = 115, W = 119, Delete = 127, KeypadMinus = 269, KeypadPlus = 270,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
+    }
+
+    public static class Input {
+        private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+
+        public static bool GetKey(KeyCode key) {
+            return held.Contains(key);
+        }
+
+        public static bool GetKeyDown(KeyCode key) {
+            return down.Contains(key);
+        }
+
+        /// <summary>The host presses (or releases) a key.</summary>
+        public static void SetKey(KeyCode key, bool pressed) {
+            if (pressed && held.Add(key)) down.Add(key);
+            if (!pressed) held.Remove(key);
+        }
+
+        internal static void NextFrame() {
+            down.Clear();
+        }
+    }
+}
