@@ -60,6 +60,6 @@ internal class AxisData
 
 	public static implicit operator AxisData(DeviceDescriptorLayouts.IntGridRecord absInfo)
 	{
-		return new AxisData(absInfo.ANtRnZRhOzSgLEzIvYKzdjLJYfy, absInfo.cDtrSGmzKooJeXURWLXPMZAWJIi, absInfo.qRqIAHCcKFDjwQpgpWkaFtAthPW, absInfo.syAWHEFooWybcRsGwBbOetLGXHO, absInfo.EpOAGRPKpSFPFYvhrfyiSCKKguIH, absInfo.nRBHNslfPKEgEkPtJJvrdUegGpAL);
+		return new AxisData(absInfo.Value, absInfo.Minimum, absInfo.Maximum, absInfo.Fuzz, absInfo.Flat, absInfo.Resolution);
 	}
 }

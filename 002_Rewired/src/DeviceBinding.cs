@@ -12,7 +12,7 @@ internal class DeviceBinding {
     public readonly InputFlags Metadata;
     public string Category, Suffix,
         Alias, Tag,
-        Identifier, Path, Source;
+        Identifier, Path, Name;
     public bool IsEnabled, IsHidden;
     public string Group;
     public string Caption;
@@ -63,9 +63,9 @@ internal class DeviceBinding {
 
 
     public class BindingLabels {
-        public string Title, Heading, Summary,
-            Subheading, Footer, Header, ShortName,
-            LongName, Hint;
+        public string Abs, Ev, Ff,
+            Key, Led, Msc, Rel,
+            Snd, Sw;
 
         public BindingLabels() {
         }

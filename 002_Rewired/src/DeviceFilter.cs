@@ -277,7 +277,7 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     public int GetAxisRawValue(int index) {
         if (index < 0 || index >= axisCount) return 0;
-        return axes[index].RawValue;
+        return axes[index].CurrentValue;
     }
 
     public bool GetButtonValue(int index) {
@@ -424,7 +424,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     private bool ReadAbsInfo(int code, NativeAxis info) {
-        int result = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.AbsInfoRequest(code), (IntPtr)info);
+        int result = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadLowBankEntry(code), (IntPtr)info);
         // The info is pushed even when the read fails. Only a non-negative result counts as
         // success.
         info.PushToNative();

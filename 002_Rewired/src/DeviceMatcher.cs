@@ -145,6 +145,20 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		}
 	}
 
+	// IDeviceUpdater names for the members above.
+	public string HardwareName => Name;
+	public string ProductName => Path;
+	public string Manufacturer => ProductString;
+	public string Identifier => _deviceInfo.Identifier;
+	public PidVid PidVid => VendorProductId;
+	public bool IsBluetoothDevice => IsVirtual2;
+	public bool SupportsVibration => HasExtendedInfo;
+	public int VibrationMotorCount => ExtendedCapability;
+	public InputKind DeviceKind => LoopMode;
+	// Tooltip holds the hex sysfs id/version. It is empty when that attribute is missing, and
+	// Convert.ToInt32 throws on an empty string, so that case reads as 0.
+	public int DeviceVersion => string.IsNullOrEmpty(_deviceInfo.Tooltip) ? 0 : Convert.ToInt32(_deviceInfo.Tooltip, 16);
+
 	public void Acquire()
 	{
 	}

@@ -129,7 +129,7 @@ internal class InputDeviceMonitor : IDisposable {
 
 	private void InitializeMonitor(IntPtr context) {
 		this.readFdSet = NativeBitArray.CreateBitBuffer();
-		this.timeoutBuffer = new NativeBuffer(NativePair.PairSize);
+		this.timeoutBuffer = new NativeBuffer(NativeStructs.NativePair.PairSize);
 		this.udevMonitor = UdevBackendRouter.GetDeviceAttributeValue(context, "udev");
 		UdevBackendRouter.SetDeviceSysattrValue(this.udevMonitor, "input", null);
 		UdevBackendRouter.GetDeviceTagCount(this.udevMonitor);
@@ -243,7 +243,7 @@ internal class InputDeviceMonitor : IDisposable {
 						list.Add(matcher);
 					} else {
 						var filter = new DeviceFilter(binding);
-						if (filter.IsValid) {
+						if (filter.IsReady) {
 							list.Add(filter);
 						} else {
 							filter.Dispose();
@@ -302,7 +302,7 @@ internal class InputDeviceMonitor : IDisposable {
 		try {
 			var vendorId = (ushort)Convert.ToInt32((string)UdevBackendRouter.GetDeviceSysattrEntry(device, "id/vendor"), 16);
 			var productId = (ushort)Convert.ToInt32((string)UdevBackendRouter.GetDeviceSysattrEntry(device, "id/product"), 16);
-			if (DeviceFilter.IsSupported(vendorId, productId)) {
+			if (DeviceFilter.IsSupportedSpecialDevice(vendorId, productId)) {
 				return true;
 			}
 		} catch {

@@ -20,6 +20,10 @@ internal abstract class KeyState {
         }
     }
 
+    public int Code { get { return KeyCode; } }
+
+    public bool IsNonStandard { get { return WasSet; } }
+
     public KeyState(int keyCode) {
         KeyCode = keyCode;
     }

@@ -178,27 +178,27 @@ internal static class UdevNative2 {
     private static extern IntPtr udev_queue_get_udev_seqnum(IntPtr queue);
     [DllImport(LibraryName, EntryPoint = "udev_util_encode_string", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
     private static extern int udev_util_encode_string([MarshalAs(UnmanagedType.LPStr)] string str, IntPtr buffer, IntPtr length);
-    public static IntPtr UdevRef(IntPtr udev) {
+    public static IntPtr RetainContext(IntPtr udev) {
         return udev_ref(udev);
     }
     /// <summary>
     /// Releasing the last reference frees the context. Any strings taken from UdevGetSysPath,
     /// UdevGetDevPath or UdevGetRunPath become invalid at that point.
     /// </summary>
-    public static void UdevUnref(IntPtr udev) {
+    public static void ReleaseContext(IntPtr udev) {
         udev_unref(udev);
     }
     /// <summary>
     /// Returns IntPtr.Zero when the library cannot create a context. Every enumerate, monitor,
     /// queue and device created from the context keeps its own reference to it.
     /// </summary>
-    public static IntPtr UdevNew() {
+    public static IntPtr CreateContext() {
         return udev_new();
     }
-    public static int UdevGetLogPriority(IntPtr udev) {
+    public static int ContextLogPriority(IntPtr udev) {
         return udev_get_log_priority(udev);
     }
-    public static void UdevSetLogPriority(IntPtr udev, int priority) {
+    public static void SetContextLogPriority(IntPtr udev, int priority) {
         udev_set_log_priority(udev, priority);
     }
     /// <summary>
@@ -206,90 +206,90 @@ internal static class UdevNative2 {
     /// than copied into a managed string, so it stays valid only while that context is alive. It
     /// must never be freed by the caller.
     /// </summary>
-    public static unsafe NativeUtf8String UdevGetSysPath(IntPtr udev) {
+    public static unsafe NativeUtf8String ReadSysPath(IntPtr udev) {
         return (NativeUtf8String) udev_get_sys_path(udev);
     }
-    public static unsafe NativeUtf8String UdevGetDevPath(IntPtr udev) {
+    public static unsafe NativeUtf8String ReadDevPath(IntPtr udev) {
         return (NativeUtf8String) udev_get_dev_path(udev);
     }
-    public static unsafe NativeUtf8String UdevGetRunPath(IntPtr udev) {
+    public static unsafe NativeUtf8String ReadRunPath(IntPtr udev) {
         return (NativeUtf8String) udev_get_run_path(udev);
     }
-    public static IntPtr UdevGetUserdata(IntPtr udev) {
+    public static IntPtr ReadUserData(IntPtr udev) {
         return udev_get_userdata(udev);
     }
-    public static void UdevSetUserdata(IntPtr udev, IntPtr userdata) {
+    public static void WriteUserData(IntPtr udev, IntPtr userdata) {
         udev_set_userdata(udev, userdata);
     }
     /// <summary>
     /// Each Ref must be paired with one more Unref than the creator's own.
     /// </summary>
-    public static IntPtr UdevEnumerateRef(IntPtr enumerate) {
+    public static IntPtr RetainEnumerator(IntPtr enumerate) {
         return udev_enumerate_ref(enumerate);
     }
-    public static void UdevEnumerateUnref(IntPtr enumerate) {
+    public static void ReleaseEnumerator(IntPtr enumerate) {
         udev_enumerate_unref(enumerate);
     }
-    public static IntPtr UdevEnumerateGetUdev(IntPtr enumerate) {
+    public static IntPtr EnumeratorContext(IntPtr enumerate) {
         return udev_enumerate_get_udev(enumerate);
     }
     /// <summary>
     /// Returns IntPtr.Zero on failure. A non-zero result must be released with UdevEnumerateUnref
     /// after its list entries have been read.
     /// </summary>
-    public static IntPtr UdevEnumerateNew(IntPtr udev) {
+    public static IntPtr CreateEnumerator(IntPtr udev) {
         return udev_enumerate_new(udev);
     }
     /// <summary>
     /// Add-match calls return zero on success or a negative error number. Several match calls of
     /// the same kind combine as alternatives, while different kinds must all hold.
     /// </summary>
-    public static int UdevEnumerateAddMatchSubsystem(IntPtr enumerate, string subsystem) {
+    public static int AddSubsystemMatch(IntPtr enumerate, string subsystem) {
         return udev_enumerate_add_match_subsystem(enumerate, subsystem);
     }
-    public static int UdevEnumerateAddNomatchSubsystem(IntPtr enumerate, string subsystem) {
+    public static int AddSubsystemExclusion(IntPtr enumerate, string subsystem) {
         return udev_enumerate_add_nomatch_subsystem(enumerate, subsystem);
     }
-    public static int UdevEnumerateAddMatchSysattr(IntPtr enumerate, string sysattr, string value) {
+    public static int AddAttributeMatch(IntPtr enumerate, string sysattr, string value) {
         return udev_enumerate_add_match_sysattr(enumerate, sysattr, value);
     }
-    public static int UdevEnumerateAddNomatchSysattr(IntPtr enumerate, string sysattr, string value) {
+    public static int AddAttributeExclusion(IntPtr enumerate, string sysattr, string value) {
         return udev_enumerate_add_nomatch_sysattr(enumerate, sysattr, value);
     }
-    public static int UdevEnumerateAddMatchProperty(IntPtr enumerate, string property, string value) {
+    public static int AddPropertyMatch(IntPtr enumerate, string property, string value) {
         return udev_enumerate_add_match_property(enumerate, property, value);
     }
-    public static int UdevEnumerateAddMatchTag(IntPtr enumerate, string tag) {
+    public static int AddTagMatch(IntPtr enumerate, string tag) {
         return udev_enumerate_add_match_tag(enumerate, tag);
     }
     /// <summary>
     /// The parent device reference is held by the enumerate handle. The caller keeps its own
     /// reference and must still release it.
     /// </summary>
-    public static int UdevEnumerateAddMatchParent(IntPtr enumerate, IntPtr parent) {
+    public static int AddParentMatch(IntPtr enumerate, IntPtr parent) {
         return udev_enumerate_add_match_parent(enumerate, parent);
     }
     /// <summary>
     /// Restricts the scan to devices that the device manager has finished processing. This avoids
     /// reading half-populated properties from a device that was just plugged in.
     /// </summary>
-    public static int UdevEnumerateAddMatchIsInitialized(IntPtr enumerate) {
+    public static int IsInitializedMatch(IntPtr enumerate) {
         return udev_enumerate_add_match_is_initialized(enumerate);
     }
-    public static int UdevEnumerateAddMatchSysname(IntPtr enumerate, string sysname) {
+    public static int AddSysnameMatch(IntPtr enumerate, string sysname) {
         return udev_enumerate_add_match_sysname(enumerate, sysname);
     }
-    public static int UdevEnumerateAddSyspath(IntPtr enumerate, string syspath) {
+    public static int AddSyspathMatch(IntPtr enumerate, string syspath) {
         return udev_enumerate_add_syspath(enumerate, syspath);
     }
     /// <summary>
     /// Match filters must be added before scanning, since the scan applies them. Returns zero on
     /// success or a negative error number.
     /// </summary>
-    public static int UdevEnumerateScanDevices(IntPtr enumerate) {
+    public static int ScanDevices(IntPtr enumerate) {
         return udev_enumerate_scan_devices(enumerate);
     }
-    public static int UdevEnumerateScanSubsystems(IntPtr enumerate) {
+    public static int ScanSubsystems(IntPtr enumerate) {
         return udev_enumerate_scan_subsystems(enumerate);
     }
     /// <summary>
@@ -297,32 +297,32 @@ internal static class UdevNative2 {
     /// with UdevListEntryGetNext until it returns IntPtr.Zero. The entries belong to the enumerate
     /// handle and become invalid once it is unreffed, so read every syspath before releasing it.
     /// </summary>
-    public static IntPtr UdevEnumerateGetListEntry(IntPtr enumerate) {
+    public static IntPtr EnumerateListEntry(IntPtr enumerate) {
         return udev_enumerate_get_list_entry(enumerate);
     }
-    public static IntPtr UdevDeviceRef(IntPtr device) {
+    public static IntPtr RetainDevice(IntPtr device) {
         return udev_device_ref(device);
     }
-    public static void UdevDeviceUnref(IntPtr device) {
+    public static void ReleaseDevice(IntPtr device) {
         udev_device_unref(device);
     }
-    public static IntPtr UdevDeviceGetUdev(IntPtr device) {
+    public static IntPtr DeviceContext(IntPtr device) {
         return udev_device_get_udev(device);
     }
     /// <summary>
     /// Returns IntPtr.Zero if the syspath does not name an existing device. A non-zero result is a
     /// new reference the caller must unref.
     /// </summary>
-    public static IntPtr UdevDeviceNewFromSyspath(IntPtr udev, string syspath) {
+    public static IntPtr DeviceFromSyspath(IntPtr udev, string syspath) {
         return udev_device_new_from_syspath(udev, syspath);
     }
-    public static IntPtr UdevDeviceNewFromDevnum(IntPtr udev, char type, IntPtr devnum) {
+    public static IntPtr DeviceFromDevnum(IntPtr udev, char type, IntPtr devnum) {
         return udev_device_new_from_devnum(udev, type, devnum);
     }
-    public static IntPtr UdevDeviceNewFromSubsystemSysname(IntPtr udev, string subsystem, string sysname) {
+    public static IntPtr DeviceFromSubsystemSysname(IntPtr udev, string subsystem, string sysname) {
         return udev_device_new_from_subsystem_sysname(udev, subsystem, sysname);
     }
-    public static IntPtr UdevDeviceNewFromEnvironment(IntPtr udev) {
+    public static IntPtr DeviceFromEnvironment(IntPtr udev) {
         return udev_device_new_from_environment(udev);
     }
     /// <summary>
@@ -330,14 +330,14 @@ internal static class UdevNative2 {
     /// UdevDeviceUnref on the result without first taking a UdevDeviceRef drops a reference the
     /// caller never held.
     /// </summary>
-    public static IntPtr UdevDeviceGetParent(IntPtr device) {
+    public static IntPtr ParentDevice(IntPtr device) {
         return udev_device_get_parent(device);
     }
     /// <summary>
     /// A null subsystem or devtype is passed through as a null C pointer. No matching ancestor
     /// gives IntPtr.Zero, and the result is owned by the child just like UdevDeviceGetParent.
     /// </summary>
-    public static IntPtr UdevDeviceGetParentWithSubsystemDevtype(IntPtr device, string subsystem, string devtype) {
+    public static IntPtr ParentDeviceBySubsystem(IntPtr device, string subsystem, string devtype) {
         return udev_device_get_parent_with_subsystem_devtype(device, subsystem, devtype);
     }
     /// <summary>
@@ -345,215 +345,215 @@ internal static class UdevNative2 {
     /// before UdevDeviceUnref, because the memory is released with the device. A null pointer means
     /// the value is absent for this device, so callers must expect an empty wrapper.
     /// </summary>
-    public static unsafe NativeUtf8String UdevDeviceGetDevpath(IntPtr device) {
+    public static unsafe NativeUtf8String DevicePath(IntPtr device) {
         return (NativeUtf8String) udev_device_get_devpath(device);
     }
-    public static unsafe NativeUtf8String UdevDeviceGetSubsystem(IntPtr device) {
+    public static unsafe NativeUtf8String DeviceSubsystem(IntPtr device) {
         return (NativeUtf8String) udev_device_get_subsystem(device);
     }
-    public static unsafe NativeUtf8String UdevDeviceGetDevtype(IntPtr device) {
+    public static unsafe NativeUtf8String DeviceType(IntPtr device) {
         return (NativeUtf8String) udev_device_get_devtype(device);
     }
-    public static unsafe NativeUtf8String UdevDeviceGetSyspath(IntPtr device) {
+    public static unsafe NativeUtf8String DeviceSysPath(IntPtr device) {
         return (NativeUtf8String) udev_device_get_syspath(device);
     }
-    public static unsafe NativeUtf8String UdevDeviceGetSysname(IntPtr device) {
+    public static unsafe NativeUtf8String DeviceSysName(IntPtr device) {
         return (NativeUtf8String) udev_device_get_sysname(device);
     }
-    public static unsafe NativeUtf8String UdevDeviceGetSysnum(IntPtr device) {
+    public static unsafe NativeUtf8String DeviceSysNum(IntPtr device) {
         return (NativeUtf8String) udev_device_get_sysnum(device);
     }
-    public static unsafe NativeUtf8String UdevDeviceGetDevnode(IntPtr device) {
+    public static unsafe NativeUtf8String DeviceNode(IntPtr device) {
         return (NativeUtf8String) udev_device_get_devnode(device);
     }
     /// <summary>
     /// Non-zero means the device has been processed by the device manager. Properties read before
     /// that point may be incomplete.
     /// </summary>
-    public static int UdevDeviceGetIsInitialized(IntPtr device) {
+    public static int IsDeviceInitialized(IntPtr device) {
         return udev_device_get_is_initialized(device);
     }
-    public static IntPtr UdevDeviceGetDevlinksListEntry(IntPtr device) {
+    public static IntPtr DeviceLinksEntry(IntPtr device) {
         return udev_device_get_devlinks_list_entry(device);
     }
-    public static IntPtr UdevDeviceGetPropertiesListEntry(IntPtr device) {
+    public static IntPtr DevicePropertiesEntry(IntPtr device) {
         return udev_device_get_properties_list_entry(device);
     }
-    public static IntPtr UdevDeviceGetTagsListEntry(IntPtr device) {
+    public static IntPtr DeviceTagsEntry(IntPtr device) {
         return udev_device_get_tags_list_entry(device);
     }
     /// <summary>
     /// A null result means the property is absent. An empty string means the property is present
     /// with an empty value.
     /// </summary>
-    public static unsafe NativeUtf8String UdevDeviceGetPropertyValue(IntPtr device, string key) {
+    public static unsafe NativeUtf8String DevicePropertyValue(IntPtr device, string key) {
         return (NativeUtf8String) udev_device_get_property_value(device, key);
     }
-    public static unsafe NativeUtf8String UdevDeviceGetDriver(IntPtr device) {
+    public static unsafe NativeUtf8String DeviceDriver(IntPtr device) {
         return (NativeUtf8String) udev_device_get_driver(device);
     }
-    public static IntPtr UdevDeviceGetDevnum(IntPtr device) {
+    public static IntPtr DeviceNumber(IntPtr device) {
         return udev_device_get_devnum(device);
     }
     /// <summary>
     /// Set only on devices received from a monitor, for example "add" or "remove". Devices obtained
     /// by enumeration or syspath lookup return null here.
     /// </summary>
-    public static unsafe NativeUtf8String UdevDeviceGetAction(IntPtr device) {
+    public static unsafe NativeUtf8String DeviceAction(IntPtr device) {
         return (NativeUtf8String) udev_device_get_action(device);
     }
     /// <summary>
     /// The value is cached in the device handle. A missing attribute or a read failure gives a null
     /// pointer.
     /// </summary>
-    public static unsafe NativeUtf8String UdevDeviceGetSysattrValue(IntPtr device, string sysattr) {
+    public static unsafe NativeUtf8String DeviceSysattrValue(IntPtr device, string sysattr) {
         return (NativeUtf8String) udev_device_get_sysattr_value(device, sysattr);
     }
-    public static IntPtr UdevDeviceGetSysattrListEntry(IntPtr device) {
+    public static IntPtr DeviceSysattrEntry(IntPtr device) {
         return udev_device_get_sysattr_list_entry(device);
     }
-    public static IntPtr UdevDeviceGetSeqnum(IntPtr device) {
+    public static IntPtr DeviceSequenceNumber(IntPtr device) {
         return udev_device_get_seqnum(device);
     }
-    public static IntPtr UdevDeviceGetUsecSinceInitialized(IntPtr device) {
+    public static IntPtr DeviceUsecSinceInitialized(IntPtr device) {
         return udev_device_get_usec_since_initialized(device);
     }
-    public static int UdevDeviceHasTag(IntPtr device) {
+    public static int DeviceHasTag(IntPtr device) {
         return udev_device_has_tag(device);
     }
     /// <summary>
     /// IntPtr.Zero marks the end of the list. Entry pointers must not be kept after the handle that
     /// produced the list has been released.
     /// </summary>
-    public static IntPtr UdevListEntryGetNext(IntPtr entry) {
+    public static IntPtr NextListEntry(IntPtr entry) {
         return udev_list_entry_get_next(entry);
     }
     /// <summary>
     /// Searches the list starting from the given entry and returns IntPtr.Zero when no entry has
     /// that name.
     /// </summary>
-    public static IntPtr UdevListEntryGetByName(IntPtr entry, string name) {
+    public static IntPtr ListEntryByName(IntPtr entry, string name) {
         return udev_list_entry_get_by_name(entry, name);
     }
     /// <summary>
     /// The name and value pointers are owned by the list and share its lifetime.
     /// </summary>
-    public static unsafe NativeUtf8String UdevListEntryGetName(IntPtr entry) {
+    public static unsafe NativeUtf8String ListEntryName(IntPtr entry) {
         return (NativeUtf8String) udev_list_entry_get_name(entry);
     }
     /// <summary>
     /// For property lists this is the property value. For device enumeration lists it is usually
     /// null, because the syspath is carried in the name instead.
     /// </summary>
-    public static unsafe NativeUtf8String UdevListEntryGetValue(IntPtr entry) {
+    public static unsafe NativeUtf8String ListEntryValue(IntPtr entry) {
         return (NativeUtf8String) udev_list_entry_get_value(entry);
     }
-    public static IntPtr UdevMonitorRef(IntPtr monitor) {
+    public static IntPtr RetainMonitor(IntPtr monitor) {
         return udev_monitor_ref(monitor);
     }
-    public static void UdevMonitorUnref(IntPtr monitor) {
+    public static void ReleaseMonitor(IntPtr monitor) {
         udev_monitor_unref(monitor);
     }
-    public static IntPtr UdevMonitorGetUdev(IntPtr monitor) {
+    public static IntPtr MonitorContext(IntPtr monitor) {
         return udev_monitor_get_udev(monitor);
     }
     /// <summary>
     /// The name selects the event source, "udev" or "kernel". Returns IntPtr.Zero on failure, for
     /// example when netlink is unavailable.
     /// </summary>
-    public static IntPtr UdevMonitorNewFromNetlink(IntPtr udev, string name) {
+    public static IntPtr CreateNetlinkMonitor(IntPtr udev, string name) {
         return udev_monitor_new_from_netlink(udev, name);
     }
-    public static IntPtr UdevMonitorNewFromSocket(IntPtr udev, string socketPath) {
+    public static IntPtr CreateSocketMonitor(IntPtr udev, string socketPath) {
         return udev_monitor_new_from_socket(udev, socketPath);
     }
     /// <summary>
     /// Must be called before polling the descriptor from UdevMonitorGetFd or calling
     /// UdevMonitorReceiveDevice. Returns zero on success or a negative error number.
     /// </summary>
-    public static int UdevMonitorEnableReceiving(IntPtr monitor) {
+    public static int EnableMonitorReceiving(IntPtr monitor) {
         return udev_monitor_enable_receiving(monitor);
     }
     /// <summary>
     /// Returns zero on success or a negative error number.
     /// </summary>
-    public static int UdevMonitorSetReceiveBufferSize(IntPtr monitor, int size) {
+    public static int SetMonitorBufferSize(IntPtr monitor, int size) {
         return udev_monitor_set_receive_buffer_size(monitor, size);
     }
     /// <summary>
     /// The descriptor stays owned by the monitor. It should be polled for readability and never
     /// closed directly; unreffing the monitor closes it.
     /// </summary>
-    public static int UdevMonitorGetFd(IntPtr monitor) {
+    public static int MonitorFileDescriptor(IntPtr monitor) {
         return udev_monitor_get_fd(monitor);
     }
     /// <summary>
     /// Returns IntPtr.Zero when no event is pending or on error. A non-zero result is a new device
     /// reference the caller must release with UdevDeviceUnref.
     /// </summary>
-    public static IntPtr UdevMonitorReceiveDevice(IntPtr monitor) {
+    public static IntPtr ReceiveDevice(IntPtr monitor) {
         return udev_monitor_receive_device(monitor);
     }
     /// <summary>
     /// Filters take effect for events received after UdevMonitorEnableReceiving. After receiving
     /// has started, UdevMonitorFilterUpdate must be called for a changed filter to apply.
     /// </summary>
-    public static int UdevMonitorFilterAddMatchSubsystemDevtype(IntPtr monitor, string subsystem, string devtype) {
+    public static int AddMonitorSubsystemFilter(IntPtr monitor, string subsystem, string devtype) {
         return udev_monitor_filter_add_match_subsystem_devtype(monitor, subsystem, devtype);
     }
-    public static int UdevMonitorFilterAddMatchTag(IntPtr monitor, string tag) {
+    public static int AddMonitorTagFilter(IntPtr monitor, string tag) {
         return udev_monitor_filter_add_match_tag(monitor, tag);
     }
-    public static int UdevMonitorFilterUpdate(IntPtr monitor) {
+    public static int UpdateMonitorFilter(IntPtr monitor) {
         return udev_monitor_filter_update(monitor);
     }
-    public static int UdevMonitorFilterRemove(IntPtr monitor) {
+    public static int RemoveMonitorFilter(IntPtr monitor) {
         return udev_monitor_filter_remove(monitor);
     }
-    public static IntPtr UdevQueueRef(IntPtr queue) {
+    public static IntPtr RetainQueue(IntPtr queue) {
         return udev_queue_ref(queue);
     }
-    public static void UdevQueueUnref(IntPtr queue) {
+    public static void ReleaseQueue(IntPtr queue) {
         udev_queue_unref(queue);
     }
-    public static IntPtr UdevQueueGetUdev(IntPtr queue) {
+    public static IntPtr QueueContext(IntPtr queue) {
         return udev_queue_get_udev(queue);
     }
     /// <summary>
     /// Returns IntPtr.Zero on failure. A non-zero result must be released with UdevQueueUnref.
     /// </summary>
-    public static IntPtr UdevQueueNew(IntPtr udev) {
+    public static IntPtr QueueContextCopy(IntPtr udev) {
         return udev_queue_new(udev);
     }
-    public static int UdevQueueGetUdevIsActive(IntPtr queue) {
+    public static int IsQueueUdevActive(IntPtr queue) {
         return udev_queue_get_udev_is_active(queue);
     }
-    public static int UdevQueueGetQueueIsEmpty(IntPtr queue) {
+    public static int IsQueueEmpty(IntPtr queue) {
         return udev_queue_get_queue_is_empty(queue);
     }
-    public static int UdevQueueGetSeqnumIsFinished(IntPtr queue, IntPtr seqnum) {
+    public static int IsSeqnumFinished(IntPtr queue, IntPtr seqnum) {
         return udev_queue_get_seqnum_is_finished(queue, seqnum);
     }
-    public static int UdevQueueGetSeqnumSequenceIsFinished(IntPtr queue, IntPtr start, IntPtr end) {
+    public static int IsSeqnumSequenceFinished(IntPtr queue, IntPtr start, IntPtr end) {
         return udev_queue_get_seqnum_sequence_is_finished(queue, start, end);
     }
     /// <summary>
     /// The entries are owned by the queue handle and share its lifetime.
     /// </summary>
-    public static IntPtr UdevQueueGetQueuedListEntry(IntPtr queue) {
+    public static IntPtr QueuedListEntry(IntPtr queue) {
         return udev_queue_get_queued_list_entry(queue);
     }
-    public static IntPtr UdevQueueGetKernelSeqnum(IntPtr queue) {
+    public static IntPtr KernelSeqnum(IntPtr queue) {
         return udev_queue_get_kernel_seqnum(queue);
     }
-    public static IntPtr UdevQueueGetUdevSeqnum(IntPtr queue) {
+    public static IntPtr UdevSeqnum(IntPtr queue) {
         return udev_queue_get_udev_seqnum(queue);
     }
     /// <summary>
     /// The buffer and its length are supplied by the caller. Returns zero on success or a negative
     /// error number.
     /// </summary>
-    public static int UdevUtilEncodeString(string str, IntPtr buffer, IntPtr length) {
+    public static int EncodeString(string str, IntPtr buffer, IntPtr length) {
         return udev_util_encode_string(str, buffer, length);
     }
 }

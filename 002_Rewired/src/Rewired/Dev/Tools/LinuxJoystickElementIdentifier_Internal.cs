@@ -92,7 +92,7 @@ namespace Rewired.Dev.Tools {
 			} else if (currentDeviceId >= num2) {
 				currentDeviceId = 0;
 			}
-			deviceInstanceGuid = joysticks[currentDeviceId].lksHLAfOZygvDOntWfECJBTuQkC;
+			deviceInstanceGuid = joysticks[currentDeviceId].InstanceGuid;
 			bool flag = false;
 			// A device change also counts when the index stays the same but a different device now
 			// sits at that slot.
@@ -115,17 +115,17 @@ namespace Rewired.Dev.Tools {
 				textBuffer = textBuffer + num2 + " connected devices:\n";
 			}
 			for (int i = 0; i < num2; i++) {
-				textBuffer = textBuffer + joysticks[i].BFHVoSwyPJekVlGlMOwuRNCjLTA + "\n";
+				textBuffer = textBuffer + joysticks[i].HardwareName + "\n";
 			}
 			textBuffer += "\n";
 			LinuxJoystickElementIdentifier_Internal linuxJoystickElementIdentifier_Internal = this;
-			linuxJoystickElementIdentifier_Internal.textBuffer = linuxJoystickElementIdentifier_Internal.textBuffer + "Current Device " + currentDeviceId + ": \"" + currentJoystick.BFHVoSwyPJekVlGlMOwuRNCjLTA + "\"\n";
+			linuxJoystickElementIdentifier_Internal.textBuffer = linuxJoystickElementIdentifier_Internal.textBuffer + "Current Device " + currentDeviceId + ": \"" + currentJoystick.HardwareName + "\"\n";
 			textBuffer += "(Press + or - to change monitored device id.)\n\n";
-			Log("System Name", "\"" + currentJoystick.BFHVoSwyPJekVlGlMOwuRNCjLTA + "\"");
-			Log("Is Bluetooth Device", currentJoystick.paMfsTKvLwiOuSoigFnkKgPcUhYq);
-			Log("Product Name", "\"" + currentJoystick.NDBGkSrmYXiLrnBpbUpJqUSRXKb + "\"");
-			Log("Manufacturer", "\"" + currentJoystick.YjsOVpmMICCPWmthixTnJBRyFRNJ + "\"");
-			Log("Identifier", currentJoystick.eNGrnMAYbLHCDCsxiEicDPKdagD);
+			Log("System Name", "\"" + currentJoystick.HardwareName + "\"");
+			Log("Is Bluetooth Device", currentJoystick.IsBluetoothDevice);
+			Log("Product Name", "\"" + currentJoystick.ProductName + "\"");
+			Log("Manufacturer", "\"" + currentJoystick.Manufacturer + "\"");
+			Log("Identifier", currentJoystick.Identifier);
 			textBuffer += "\n";
 			Log("Axis Count", currentJoystick.AxisCount);
 			Log("Button Count", currentJoystick.ButtonCount);
@@ -134,8 +134,8 @@ namespace Rewired.Dev.Tools {
 			// Writes to the log only on a selection change, not every frame.
 			if (flag) {
 				string message = "";
-				message = message + "Device Name: \"" + joysticks[currentDeviceId].NDBGkSrmYXiLrnBpbUpJqUSRXKb + "\"\n";
-				message = message + "Identifier: " + currentJoystick.eNGrnMAYbLHCDCsxiEicDPKdagD + "\n";
+				message = message + "Device Name: \"" + joysticks[currentDeviceId].ProductName + "\"\n";
+				message = message + "Identifier: " + currentJoystick.Identifier + "\n";
 				Logger.Log(message);
 			}
 			for (int j = 0; j < currentJoystick.AxisCount; j++) {
