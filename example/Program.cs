@@ -4,7 +4,7 @@ using Rewired;
 
 public static class Program {
     public static void Main() {
-        ReInput.Initialize(new Rewired.Data.ConfigVars());
+        ReInput.Initialize(new Rewired.Data.UserData());
         for (int i = 0; i < 3; i++) {
             UnityEngine.Engine.Frame();
             ReInput.Update();

@@ -7,7 +7,7 @@ public class LinuxBackendTests {
     [Fact]
     public void CoreStartsTheLinuxManagerThroughMainAndInitializer() {
         UnityTools.platform = Platform.Linux;
-        ReInput.Initialize(new Rewired.Data.ConfigVars());
+        ReInput.Initialize(new Rewired.Data.UserData());
         try {
             Assert.IsType<JoystickInputManager>(ReInput.primaryInputManager);
             Assert.IsType<DeviceInputSource>(ReInput.primaryInputManager.inputSource);

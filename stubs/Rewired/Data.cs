@@ -1,6 +1,7 @@
 // Stand-in for Rewired's core library (Rewired_Core): configuration, hardware maps and the data a platform
 // back-end hands to the core.
 using System;
+using System.Collections.Generic;
 using Rewired.Config;
 using Rewired.Data.Mapping;
 using Rewired.Interfaces;
@@ -11,14 +12,19 @@ namespace Rewired.Data {
         public bool useEnhancedDeviceSupport = true;
         public bool osxStandalone_useEnhancedDeviceSupport = true;
         public bool useNativeMouse;
+        public bool autoAssignJoysticks = true;
 
         public bool GetPlatformVar_useNativeMouse() {
             return useNativeMouse;
         }
     }
 
+    /// <summary>What the input manager of a scene is set up with: settings, players and their default maps.</summary>
     public class UserData {
         public ConfigVars ConfigVars = new ConfigVars();
+        public List<string> players = new List<string> { "Player0", "Player1", "Player2", "Player3" };
+        public List<ControllerMap> joystickMaps = new List<ControllerMap>();
+        public List<ControllerMap> keyboardMaps = new List<ControllerMap>();
     }
 }
 

@@ -10,11 +10,13 @@ using Rewired.Utils;
 
 namespace Rewired {
     public static class ReInput {
+        public const int SystemPlayerId = 9999999;
         private static PlatformInitializer initializer;
         private static PlatformInputManager manager;
         private static int nextJoystickId;
         private static readonly ControllerHelper _controllers = new ControllerHelper();
         private static readonly TimeHelper _time = new TimeHelper();
+        private static readonly PlayerHelper _players = new PlayerHelper();
 
         public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
@@ -31,12 +33,16 @@ namespace Rewired {
         public static UpdateLoopType currentUpdateLoop { get; private set; }
         public static PlatformInputManager primaryInputManager { get { return manager; } }
         public static ControllerHelper controllers { get { return _controllers; } }
+        public static PlayerHelper players { get { return _players; } }
 
         /// <summary>Starts Rewired: loads the platform's back-end by name and lets it enumerate its joysticks.</summary>
-        public static void Initialize(ConfigVars configVars) {
+        public static void Initialize(UserData userData) {
             if (isReady) return;
-            UserData = new UserData { ConfigVars = configVars ?? new ConfigVars() };
+            UserData = userData ?? new UserData();
             isReady = true;
+            for (int i = 0; i < UserData.players.Count; i++) _players.players.Add(new Player(i, UserData.players[i]));
+            _players.systemPlayer = new Player(SystemPlayerId, "System");
+            if (_players.playerCount > 0) _players.players[0].controllers.AddController(ControllerType.Keyboard, 0, false);
             initializer = LoadPlatformInitializer();
             manager = initializer != null ? initializer.Initialize(UserData.ConfigVars) as PlatformInputManager : null;
             if (manager == null) {
@@ -57,6 +63,7 @@ namespace Rewired {
             manager.Update(currentUpdateLoop);
             Action<int, ControllerDataUpdater> fill = manager.GetInputDataUpdateDelegate();
             foreach (Joystick joystick in _controllers.Joysticks) fill(joystick.source.inputManagerId, joystick.data);
+            foreach (Player player in _players.AllPlayers) player.Update();
         }
 
         public static void Shutdown() {
@@ -64,6 +71,7 @@ namespace Rewired {
             manager = null;
             initializer = null;
             _controllers.joysticks.Clear();
+            _players.players.Clear();
             nextJoystickId = 0;
             isReady = false;
         }
@@ -100,6 +108,10 @@ namespace Rewired {
         private static void OnDeviceConnected(BridgedController controller) {
             var joystick = new Joystick(controller);
             _controllers.joysticks.Add(joystick);
+            if (configVars.autoAssignJoysticks) {
+                Player free = _players.players.Find(p => p.controllers.joystickCount == 0);
+                if (free != null) free.controllers.AddController(ControllerType.Joystick, joystick.id, false);
+            }
             if (ControllerConnectedEvent != null) ControllerConnectedEvent(new ControllerStatusChangedEventArgs(joystick.name, joystick.id, ControllerType.Joystick));
         }
 
@@ -107,6 +119,7 @@ namespace Rewired {
             Joystick joystick = _controllers.GetJoystick(args.rewiredId);
             if (joystick == null) return;
             _controllers.joysticks.Remove(joystick);
+            foreach (Player player in _players.AllPlayers) player.controllers.RemoveController(joystick);
             if (ControllerDisconnectedEvent != null) ControllerDisconnectedEvent(new ControllerStatusChangedEventArgs(joystick.name, joystick.id, ControllerType.Joystick));
         }
 
