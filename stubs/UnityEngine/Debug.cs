@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (assembly UnityEngine): the console. Messages go to standard output and to
-// Application.logMessageReceived.
+// Application.logMessageReceived, and the application's settings.
 namespace UnityEngine {
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
@@ -8,10 +8,14 @@ namespace UnityEngine {
 
         public static event LogCallback logMessageReceived;
 
+        public static int targetFrameRate { get; set; } = -1;
+        public static string persistentDataPath { get { return System.IO.Path.Combine(System.AppContext.BaseDirectory, "PersistentData"); } }
+
         internal static void Report(object message, LogType type) {
             string text = message == null ? "Null" : message.ToString();
             System.Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
-            if (logMessageReceived != null) logMessageReceived(text, string.Empty, type);
+            string stackTrace = message is System.Exception e ? e.StackTrace ?? string.Empty : string.Empty;
+            if (logMessageReceived != null) logMessageReceived(text, stackTrace, type);
         }
     }
 
