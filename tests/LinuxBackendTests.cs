@@ -7,15 +7,15 @@ public class LinuxBackendTests {
     [Fact]
     public void CoreStartsTheLinuxManagerThroughMainAndInitializer() {
         UnityTools.platform = Platform.Linux;
-        ReInput.Initialize(new Rewired.Data.UserData());
-        try {
-            Assert.IsType<JoystickInputManager>(ReInput.primaryInputManager);
-            Assert.IsType<DeviceInputSource>(ReInput.primaryInputManager.inputSource);
-            ReInput.Update();
-            Assert.Equal(0, ReInput.primaryInputManager.deviceCount);
-        } finally {
-            ReInput.Shutdown();
-        }
+        var scene = new UnityEngine.GameObject("Rewired Input Manager");
+        scene.AddComponent<InputManager>();
+        UnityEngine.Engine.Frame();
+        Assert.IsType<JoystickInputManager>(ReInput.primaryInputManager);
+        Assert.IsType<DeviceInputSource>(ReInput.primaryInputManager.inputSource);
+        Assert.Equal(0, ReInput.primaryInputManager.deviceCount);
+        UnityEngine.Object.Destroy(scene);
+        UnityEngine.Engine.Frame();
+        Assert.Null(ReInput.primaryInputManager);
     }
 
     [Fact]

@@ -4,8 +4,11 @@ using Rewired.Data;
 
 namespace Rewired {
     public class InputManager : UnityEngine.MonoBehaviour {
+        /// <summary>The settings, players and default maps the scene sets up.</summary>
+        public UserData userData = new UserData();
+
         private void Awake() {
-            ReInput.Initialize(new ConfigVars());
+            ReInput.Initialize(userData);
         }
 
         private void Update() {
