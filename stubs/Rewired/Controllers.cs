@@ -40,7 +40,11 @@ namespace Rewired {
             type = ControllerType.Joystick;
             deviceInstanceGuid = controller.hw_deviceGuid;
             data = new ControllerDataUpdater(controller.axisCount, controller.buttonCount);
+            hardwareInfo = controller;
         }
+
+        /// <summary>What the back-end reported of the device when it connected: ids, element counts, vibration.</summary>
+        public BridgedControllerHWInfo hardwareInfo { get; private set; }
 
         public int axisCount { get { return data.axisCount; } }
         public int buttonCount { get { return data.buttonCount; } }
