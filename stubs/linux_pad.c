@@ -104,7 +104,8 @@ int SteamAPI_IsSteamRunning(void) { return steam; }
 
 /* libudev: enumeration */
 
-void *udev_new(void) { return on ? &S.context : UDEV(udev_new)(); }
+// Without the real libudev there is no context, and the back-end finds no devices.
+void *udev_new(void) { return on ? &S.context : UDEV(udev_new) ? UDEV(udev_new)() : NULL; }
 void *udev_unref(void *u) { return MINE(u) ? NULL : UDEV(udev_unref)(u); }
 void *udev_enumerate_new(void *u) { return MINE(u) ? &S.enumerator : UDEV(udev_enumerate_new)(u); }
 void *udev_enumerate_unref(void *e) { return MINE(e) ? NULL : UDEV(udev_enumerate_unref)(e); }
