@@ -35,7 +35,7 @@ struct node { int pad, parent; const char *action; };
 
 static struct pad pads[PADS];
 static struct { char context, enumerator, monitor, entries[PADS]; struct node nodes[PADS], parents[PADS], events[PADS]; } S;
-static int on, steam, monitor[2] = { -1, -1 }, fdpad[FDS], fdflags[FDS];
+static int on, steam, hotplug[2] = { -1, -1 }, fdpad[FDS], fdflags[FDS];
 
 #define MINE(p) ((char *)(p) >= (char *)&S && (char *)(p) < (char *)(&S + 1))
 #define NODE(d) ((struct node *)(d))
@@ -43,12 +43,13 @@ static int on, steam, monitor[2] = { -1, -1 }, fdpad[FDS], fdflags[FDS];
 
 /* Set-up, called by the tests. */
 
+// Off unplugs and forgets every pad and closes the monitor's pipe.
 void standin_switch(int state) {
 	on = state;
 	if (state) return;
 	memset(pads, 0, sizeof pads);
-	if (monitor[0] >= 0) { LIBC(close)(monitor[0]); LIBC(close)(monitor[1]); }
-	monitor[0] = monitor[1] = -1;
+	if (hotplug[0] >= 0) { LIBC(close)(hotplug[0]); LIBC(close)(hotplug[1]); }
+	hotplug[0] = hotplug[1] = -1;
 }
 
 void standin_steam(int running) { steam = running; }
@@ -76,7 +77,7 @@ void pad_set(int i, const char *name, int vendor, int product, int joystick, int
 void pad_plug(int i, int present) {
 	unsigned char b = i << 1 | !!present;
 	pads[i].present = present;
-	if (monitor[1] >= 0) LIBC(write)(monitor[1], &b, 1);
+	if (hotplug[1] >= 0) LIBC(write)(hotplug[1], &b, 1);
 }
 
 // Queues an input event for the pad's node; the state EVIOCGKEY and EVIOCGABS report follows it.
@@ -155,17 +156,17 @@ const char *udev_device_get_sysattr_value(void *d, const char *key) {
 
 void *udev_monitor_new_from_netlink(void *u, const char *name) {
 	if (!MINE(u)) return UDEV(udev_monitor_new_from_netlink)(u, name);
-	return monitor[0] >= 0 || !pipe(monitor) ? &S.monitor : NULL;
+	return hotplug[0] >= 0 || !pipe(hotplug) ? &S.monitor : NULL;
 }
 
 int udev_monitor_filter_add_match_subsystem_devtype(void *m, const char *s, const char *t) { return MINE(m) ? 0 : UDEV(udev_monitor_filter_add_match_subsystem_devtype)(m, s, t); }
 int udev_monitor_enable_receiving(void *m) { return MINE(m) ? 0 : UDEV(udev_monitor_enable_receiving)(m); }
-int udev_monitor_get_fd(void *m) { return MINE(m) ? monitor[0] : UDEV(udev_monitor_get_fd)(m); }
+int udev_monitor_get_fd(void *m) { return MINE(m) ? hotplug[0] : UDEV(udev_monitor_get_fd)(m); }
 
 void *udev_monitor_receive_device(void *m) {
 	unsigned char b;
 	if (!MINE(m)) return UDEV(udev_monitor_receive_device)(m);
-	if (LIBC(read)(monitor[0], &b, 1) != 1) return NULL;
+	if (LIBC(read)(hotplug[0], &b, 1) != 1) return NULL;
 	S.events[b >> 1].action = b & 1 ? "add" : "remove";
 	return &S.events[b >> 1];
 }
