@@ -80,10 +80,11 @@ void pad_plug(int i, int present) {
 	if (hotplug[1] >= 0) LIBC(write)(hotplug[1], &b, 1);
 }
 
-// Queues an input event for the pad's node; the state EVIOCGKEY and EVIOCGABS report follows it.
+// Queues an input event for the pad's node; the state EVIOCGKEY and EVIOCGABS report follows it. A full queue is
+// dropped for SYN_DROPPED, as evdev does.
 void pad_event(int i, int type, int code, int value) {
 	struct pad *p = &pads[i];
-	if (p->queued == QUEUE) return;
+	if (p->queued == QUEUE) p->queue[0] = (struct input_event){ .type = EV_SYN, .code = SYN_DROPPED }, p->queued = 1;
 	p->queue[p->queued++] = (struct input_event){ .type = type, .code = code, .value = value };
 	if (type == EV_KEY && code <= KEY_MAX) {
 		if (value) p->keys[code / 8] |= 1 << code % 8;

@@ -88,6 +88,16 @@ public class LinuxPadTests : IDisposable {
     }
 
     [Fact]
+    public void WhenEventsWereDroppedTheStateIsReadBackFromThePad() {
+        PlugPad(0, "Pad", 0x045e, 0x028e, 2, 3, 0, 0);
+        Start();
+        Event(0, EvKey, BtnSouth, 1);
+        for (int i = 0; i < 64; i++) Event(0, EvAbs, AbsY, i); // more than the node's queue holds
+        ReInput.Update();
+        Assert.True(ReInput.controllers.Joysticks[0].GetButton(0));
+    }
+
+    [Fact]
     public void VibrationUploadsTheMotorLevelsAndPlaysThemOnTheNextUpdate() {
         PlugPad(0, "Pad", 0x045e, 0x028e, 2, 3, 0, 1);
         Start();
