@@ -41,14 +41,14 @@ internal static class CoreFoundation
 			// repeats the same lookup.
 			if (typeArrayCallBacks == IntPtr.Zero)
 			{
-				// The second argument is the open mode flag passed through unchanged.
-				IntPtr cfHandle = NativeLibrary.aDsfPJDFbkzCxlcxhKJRCHyatkxp("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", 0);
+				// Loaded for this assembly, so the runtime's resolving events apply to the path.
+				IntPtr cfHandle = NativeLibrary.Load("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", typeof(SymbolLoader).Assembly, null);
 				if (cfHandle == IntPtr.Zero) { throw new Exception("Unable to open CoreFoundation"); }
 				// The library handle is closed right after the lookup; the returned address stays
 				// usable only while the framework stays loaded in the process, which a system
 				// framework linked by the DllImports below keeps it.
-				try { typeArrayCallBacks = NativeLibrary.AeLaQAVkLqIYxAAcydxsXgUdxWDE(cfHandle, "kCFTypeArrayCallBacks"); }
-				finally { NativeLibrary.mGvYSMyoceIPEyKQKuuUNmbuZRW(cfHandle); }
+				try { typeArrayCallBacks = NativeLibrary.GetExport(cfHandle, "kCFTypeArrayCallBacks"); }
+				finally { NativeLibrary.Free(cfHandle); }
 			}
 			return typeArrayCallBacks; 
 		}
@@ -102,9 +102,9 @@ internal static class CoreFoundation
 			{
 				// Unlike the array callbacks getter, a failed open is not checked here and a zero
 				// handle is passed straight to the lookup.
-				IntPtr cfHandle = NativeLibrary.aDsfPJDFbkzCxlcxhKJRCHyatkxp("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", 0);
-				try { typeDictionaryKeyCallBacks = NativeLibrary.AeLaQAVkLqIYxAAcydxsXgUdxWDE(cfHandle, "kCFTypeDictionaryKeyCallBacks"); }
-				finally { NativeLibrary.mGvYSMyoceIPEyKQKuuUNmbuZRW(cfHandle); }
+				IntPtr cfHandle = NativeLibrary.Load("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", typeof(SymbolLoader).Assembly, null);
+				try { typeDictionaryKeyCallBacks = NativeLibrary.GetExport(cfHandle, "kCFTypeDictionaryKeyCallBacks"); }
+				finally { NativeLibrary.Free(cfHandle); }
 			}
 			return typeDictionaryKeyCallBacks; 
 		}
@@ -120,9 +120,9 @@ internal static class CoreFoundation
 		{
 			if (typeDictionaryValueCallBacks == IntPtr.Zero)
 			{
-				IntPtr cfHandle = NativeLibrary.aDsfPJDFbkzCxlcxhKJRCHyatkxp("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", 0);
-				try { typeDictionaryValueCallBacks = NativeLibrary.AeLaQAVkLqIYxAAcydxsXgUdxWDE(cfHandle, "kCFTypeDictionaryValueCallBacks"); }
-				finally { NativeLibrary.mGvYSMyoceIPEyKQKuuUNmbuZRW(cfHandle); }
+				IntPtr cfHandle = NativeLibrary.Load("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", typeof(SymbolLoader).Assembly, null);
+				try { typeDictionaryValueCallBacks = NativeLibrary.GetExport(cfHandle, "kCFTypeDictionaryValueCallBacks"); }
+				finally { NativeLibrary.Free(cfHandle); }
 			}
 			return typeDictionaryValueCallBacks; 
 		}
@@ -152,7 +152,7 @@ internal static class CoreFoundation
 	// DLL imports
 
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFGetTypeID"), Rewired.CustomObfuscation(rename = false)]
-	public static extern NativeIntValue CFGetTypeID(IntPtr cf);
+	public static extern CFIndex CFGetTypeID(IntPtr cf);
 
 	/// <summary>
 	/// Balances a CFRetain or a Create call; each owned reference must be released exactly once.
@@ -164,7 +164,7 @@ internal static class CoreFoundation
 	public static extern IntPtr CFRetain(IntPtr cf);
 
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFNumberGetTypeID"), Rewired.CustomObfuscation(rename = false)]
-	public static extern NativeIntValue CFNumberGetTypeID();
+	public static extern CFIndex CFNumberGetTypeID();
 
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFNumberCreate"), Rewired.CustomObfuscation(rename = false)]
 	public static extern IntPtr CFNumberCreate(IntPtr allocator, int theType, IntPtr valuePtr);
@@ -176,10 +176,10 @@ internal static class CoreFoundation
 	public static extern CFIndex CFNumberGetByteSize(IntPtr number);
 
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFBooleanGetTypeID"), Rewired.CustomObfuscation(rename = false)]
-	public static extern NativeIntValue CFBooleanGetTypeID();
+	public static extern CFIndex CFBooleanGetTypeID();
 
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFRunLoopGetTypeID"), Rewired.CustomObfuscation(rename = false)]
-	public static extern NativeIntValue CFRunLoopGetTypeID();
+	public static extern CFIndex CFRunLoopGetTypeID();
 
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFRunLoopGetCurrent"), Rewired.CustomObfuscation(rename = false)]
 	public static extern IntPtr CFRunLoopGetCurrent();
@@ -227,4 +227,15 @@ internal static class CoreFoundation
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFSetGetCount"), Rewired.CustomObfuscation(rename = false)]
 	public static extern CFIndex CFSetGetCount(IntPtr theSet);
 
+	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFArrayGetTypeID"), Rewired.CustomObfuscation(rename = false)]
+	public static extern CFIndex CFArrayGetTypeID();
+
+}
+
+internal static class ArrayTypeIds
+{
+	public static int GetTypeId()
+	{
+		return CoreFoundation.CFArrayGetTypeID();
+	}
 }

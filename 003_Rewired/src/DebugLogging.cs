@@ -1,4 +1,3 @@
-using Rewired.Utils.Interfaces;
 
 /// <summary>
 /// Logging helpers whose calls are removed at compile time unless OSXDEBUG is defined.

@@ -126,9 +126,9 @@ internal static class ForceFeedbackInterop
 
 internal enum SteamControllerType : int
 {
-    FirstLevel = 0,
-    SecondLevel = 1,
-	ThirdLevel = 2
+    None = 0,
+    GamePad = 1,
+	StreamingGamePad = 2
 }
 
 /// <summary>
@@ -161,8 +161,8 @@ internal enum CooperativeLevelFlags : uint
 
 internal enum ElementInfo : int
 {
-    Off = 0,
-	On = 1,
+    Generic = 0,
+	Hid = 1,
 }
 
 internal enum FlagSet : uint
@@ -227,22 +227,22 @@ internal interface ElementChangedCallback
 
 internal interface IHidDevice
 {
-    uint VendorId { get; }
+    uint DeviceService { get; }
     Rewired.HID.DeviceConnectionType ConnectionType { get; }
-    string Name { get; }
+    string ProductName { get; }
     string ManufacturerName { get; }
-    int ButtonCount { get; }
-    int AxisCount { get; }
+    int VendorId { get; }
+    int ProductId { get; }
     Guid InstanceGuid { get; }
     Guid ProductGuid { get; }
     Rewired.HID.Drivers.HIDDeviceDriver Driver { get; }
-    Rewired.Controller.Extension Extension { get; }
-    string DisplayName { get; }
-    string DevicePath { get; }
-    long UniqueId { get; }
-    ushort UsagePage { get; }
-    ushort Usage { get; }
-    long LastUpdateTicks { get; }
+    Rewired.Controller.Extension ControllerExtension { get; }
+    string SerialNumber { get; }
+    string Transport { get; }
+    long VersionNumber { get; }
+    ushort PrimaryUsagePage { get; }
+    ushort PrimaryUsage { get; }
+    long LocationId { get; }
 
     void Update();
     void Update(Rewired.UpdateLoopType updateLoop);
@@ -274,6 +274,26 @@ internal static class ForceFeedbackConstants
         private byte _pWriteDataBuffer;
         private byte _pReadDataBuffer;
     }
+}
+
+/// <summary>
+/// FFCAPABILITIES, 72 bytes: the versions are NumVersion values read as one uint each, and
+/// AxisCount is the number of force-feedback axes (motors).
+/// </summary>
+[StructLayout(LayoutKind.Sequential)]
+internal unsafe struct ForceFeedbackCapabilities
+{
+    public uint SpecVersion;
+    public uint SupportedEffects;
+    public uint EmulatedEffects;
+    public uint SubType;
+    public uint AxisCount;
+    public fixed byte Axes[32];
+    public uint StorageCapacity;
+    public uint PlaybackCapacity;
+    public uint FirmwareVersion;
+    public uint HardwareVersion;
+    public uint DriverVersion;
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Ansi)]

@@ -4,20 +4,17 @@ using System.Runtime.InteropServices;
 using Rewired;
 using Rewired.Data;
 using Rewired.Platforms;
-using Rewired.Platforms.Custom;
-using Rewired.ControllerExtensions;
 using Rewired.Interfaces;
 using Rewired.HID;
 using Rewired.Utils;
 using Rewired.Utils.Classes.Data;
-using Rewired.Utils.Interfaces;
 
 /// <summary>
 /// Rumble for one force-feedback device, driven by stored motor levels; only motor 0 reaches the
 /// uploaded effect.
 /// </summary>
-internal class ForceFeedbackDevice : ForceFeedbackDeviceBase, IVibrationDevice {
-    public ForceFeedbackDevice(IntPtr deviceRef, ForceFeedbackCapabilities capabilities)
+internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
+    public ForceFeedbackDevice(nint deviceRef, ForceFeedbackCapabilities capabilities)
         : base(deviceRef, capabilities) {
     }
 
@@ -39,45 +36,45 @@ internal class ForceFeedbackDevice : ForceFeedbackDeviceBase, IVibrationDevice {
     }
 
     public void SetVibration(int motorIndex, float motorLevel, bool forceUpdate) {
-        if (motorIndex < 0 || motorIndex >= this.motorCount) return;
-        if (!this.isForceFeedbackSupported) return;
+        if (motorIndex < 0 || motorIndex >= this.Index) return;
+        if (!this.HasDevice) return;
         // forceUpdate zeroes every other motor so only the level set here remains.
-        if (forceUpdate) System.Array.Clear(this.motorValues, 0, this.motorValues.Length);
-        // Levels are kept in 0..1; the change is applied on the next Commit via isDirty.
-        this.motorValues[motorIndex] = Rewired.Utils.MathTools.Clamp01(motorLevel);
-        this.isDirty = true;
+        if (forceUpdate) System.Array.Clear(this.ValueBuffer, 0, this.ValueBuffer.Length);
+        // Levels are kept in 0..1; the change is applied on the next Commit via IsDirty.
+        this.ValueBuffer[motorIndex] = Rewired.Utils.MathTools.Clamp01(motorLevel);
+        this.IsDirty = true;
     }
 
     public void StopVibration() {
-        if (!this.isForceFeedbackSupported || this.motorCount == 0) return;
-        System.Array.Clear(this.motorValues, 0, this.motorValues.Length);
+        if (!this.HasDevice || this.Index == 0) return;
+        System.Array.Clear(this.ValueBuffer, 0, this.ValueBuffer.Length);
         Stop();
         ReleaseEffect();
     }
 
 
     private void UpdateEffect() {
-        if (!this.isForceFeedbackSupported) return;
-        if(this.motorCount == 0) return;
+        if (!this.HasDevice) return;
+        if(this.Index == 0) return;
 
         // Any previous effect is torn down first, so at most one effect exists per device.
         ReleaseEffect();
 
-        FFEffectDefinition effect = new FFEffectDefinition();
+        EffectDefinition effect = new EffectDefinition();
         IntWrapper diEffect = new IntWrapper();
 
-        effect.size = (uint)(Marshal.SizeOf(effect)); // structure size
+        effect.Size = (uint)(Marshal.SizeOf(effect)); // structure size
 
         // Maximum duration makes the effect run until stopped or released.
-        effect.duration = uint.MaxValue;
+        effect.Duration = uint.MaxValue;
         // Pinned so the native call can read the payload through a fixed address; freed in finally
         // whatever the outcome.
         GCHandle handle = GCHandle.Alloc(diEffect, GCHandleType.Pinned);
-        effect.typeSpecificParams = handle.AddrOfPinnedObject();
+        effect.ConstantForcePointer = handle.AddrOfPinnedObject();
 
 
         // Level scaled to 0..10000, e.g. 0.5 becomes 5000.
-        diEffect.Payload = Rewired.Utils.MathTools.Clamp((int)(this.motorValues[0] * 10000.0f), 0, 10000); // DirectInput force range is 0-10000
+        diEffect.Payload = Rewired.Utils.MathTools.Clamp((int)(this.ValueBuffer[0] * 10000.0f), 0, 10000); // DirectInput force range is 0-10000
 
 
 
@@ -85,8 +82,8 @@ internal class ForceFeedbackDevice : ForceFeedbackDeviceBase, IVibrationDevice {
         try {
             // A non-zero result or null effect handle counts as failure and leaves no effect
             // behind.
-            if ((int)ForceFeedbackNative.FFDeviceCreateEffect(this.deviceInterface, NativeConstants.ConstantUuid96, ref effect, ref this.effectRef) != 0
-                    || this.effectRef == System.IntPtr.Zero) {
+            if ((int)ForceFeedbackInterop.FFDeviceCreateEffect(this.DeviceHandle, NativeConstants.ConstantUuid96, ref effect, ref this.ViewHandle) != 0
+                    || this.ViewHandle == System.IntPtr.Zero) {
                 throw new System.Exception();
             }
         } catch {
@@ -104,54 +101,54 @@ internal class ForceFeedbackDevice : ForceFeedbackDeviceBase, IVibrationDevice {
     }
 
     private bool Start(uint iterations, AccessFlags flags) {
-        if (!this.isForceFeedbackSupported || !this.isDeviceCreated) return false;
+        if (!this.HasDevice || !this.HasView) return false;
         try {
-            return ForceFeedbackNative.FFEffectStart(this.effectRef, iterations, flags)
-                    == ForceFeedbackResult.Ok;
+            return ForceFeedbackInterop.FFEffectStart(this.ViewHandle, iterations, flags)
+                    == ResultCode.Success;
         } catch {}
         return false;
     }
 
     private bool Stop() {
-        if (!this.isForceFeedbackSupported || !this.isDeviceCreated) return false;
+        if (!this.HasDevice || !this.HasView) return false;
         try {
-            return ForceFeedbackNative.FFEffectStop(this.effectRef)
-                    == ForceFeedbackResult.Ok;
+            return ForceFeedbackInterop.FFEffectStop(this.ViewHandle)
+                    == ResultCode.Success;
         } catch {}
         return false;
     }
 
     private bool Unload() {
-        if (!this.isForceFeedbackSupported || !this.isDeviceCreated) return false;
+        if (!this.HasDevice || !this.HasView) return false;
         try {
-            return ForceFeedbackNative.FFEffectUnload(this.effectRef)
-                    == ForceFeedbackResult.Ok;
+            return ForceFeedbackInterop.FFEffectUnload(this.ViewHandle)
+                    == ResultCode.Success;
         } catch {}
         return false;
     }
 
     private bool Download() {
-        if (!this.isForceFeedbackSupported || !this.isDeviceCreated) return false;
+        if (!this.HasDevice || !this.HasView) return false;
         try {
-            return ForceFeedbackNative.FFEffectDownload(this.effectRef)
-                    == ForceFeedbackResult.Ok;
+            return ForceFeedbackInterop.FFEffectDownload(this.ViewHandle)
+                    == ResultCode.Success;
         } catch {}
         return false;
     }
 
     /// <summary>
-    /// Unloads, then releases; effectRef is cleared even when release fails or throws, so a stale
+    /// Unloads, then releases; ViewHandle is cleared even when release fails or throws, so a stale
     /// handle is never reused.
     /// </summary>
     private bool ReleaseEffect() {
-        if (!this.isForceFeedbackSupported || !this.isDeviceCreated) return false;
+        if (!this.HasDevice || !this.HasView) return false;
         Unload();
         try {
-            return ForceFeedbackNative.FFDeviceReleaseEffect(this.deviceInterface, this.effectRef)
-                    == ForceFeedbackResult.Ok;
+            return ForceFeedbackInterop.FFDeviceReleaseEffect(this.DeviceHandle, this.ViewHandle)
+                    == ResultCode.Success;
         } catch {
         } finally {
-            this.effectRef = IntPtr.Zero;
+            this.ViewHandle = IntPtr.Zero;
         }
         return false;
     }

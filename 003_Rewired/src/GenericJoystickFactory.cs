@@ -36,7 +36,7 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
             // must finish before the elements are registered and the report handler is attached.
             buttons.Sort(HidElement.CompareByUsage);
 
-            hidDevice.SetElements(GetAllElementsList());
+            hidDevice.SetQueueElements(GetAllElementsList());
             hidDevice.InputReportReceived += OnInputReportResult;
         } catch {
             Rewired.Logger.LogWarning("Error creating HID joystick!");
@@ -94,8 +94,8 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
 
         for(int i = 0; i < elements.Count; i++) {
             HidElement element = elements[i];
-            uint usagePage = element.Usage.Page;
-            uint usage = element.Usage.Id;
+            uint usagePage = element.Usage.UsagePage;
+            uint usage = element.Usage.UsageId;
 
             // Only desktop elements (joysticks, gamepads, multi-axis controllers)
             if(usagePage != 1u) continue;
@@ -116,8 +116,8 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         // Parse each element
         for(int i = 0; i < elements.Count; i++) {
             HidElement element = elements[i];
-            uint usagePage = element.Usage.Page;
-            uint usage = element.Usage.Id;
+            uint usagePage = element.Usage.UsagePage;
+            uint usage = element.Usage.UsageId;
             List<HidElement> children = element.Children;
 
             // Check for branch elements (also catches collections inside other collections)
@@ -333,7 +333,7 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
     }
 
     string DiagnosticGetElementList() {
-        string s = hidDevice == null ? string.Empty : hidDevice.Describe();
+        string s = hidDevice == null ? string.Empty : hidDevice.ToString();
         s += "Stick Count = " + StickCount + "\n";
 
         for(int i = 0; i < sticks.Count; i++){
@@ -343,7 +343,7 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
 
         s += "Button Count = " + ButtonCount + "\n";
         for(int i = 0; i < buttons.Count; i++){
-            s += "Button " + i + "\n    usagePage = " + buttons[i].Usage.Page + " (0x" + buttons[i].Usage.Page.ToString("x") + ")\n    usage = " + buttons[i].Usage.Id + " (0x" + buttons[i].Usage.Id.ToString("x") + ")\n    cookie = " + buttons[i].Cookie + "\n";
+            s += "Button " + i + "\n    usagePage = " + buttons[i].Usage.UsagePage + " (0x" + buttons[i].Usage.UsagePage.ToString("x") + ")\n    usage = " + buttons[i].Usage.UsageId + " (0x" + buttons[i].Usage.UsageId.ToString("x") + ")\n    cookie = " + buttons[i].Cookie + "\n";
         }
         return s;
     }
@@ -428,7 +428,7 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         if(forceFeedbackDevice != null) forceFeedbackDevice.Update();
     }
 
-    public override ElementInfo Elements { get { return ElementInfo.Off; } }
+    public override ElementInfo Elements { get { return ElementInfo.Generic; } }
     public override Rewired.InputSource Source { get { return Rewired.InputSource.OSX; } }
 
     public override int ButtonCount { get { return buttons.Count; } }

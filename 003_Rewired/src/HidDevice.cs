@@ -65,7 +65,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
             this.serviceRetained = true;
 
             // Create device ref from service
-            deviceRef = IOHidNative.IOHIDDeviceCreate(CoreFoundationNative.NullPointer, deviceService);
+            deviceRef = IOHidNative.IOHIDDeviceCreate(CoreFoundation.NullPointer, deviceService);
             if(deviceRef == IntPtr.Zero) throw new Exception();
 
             // Populate deviceProperties dictionary from device
@@ -312,7 +312,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
     /// Sends an output report to the device, opening it temporarily if necessary.
     /// </summary>
     /// <returns>Returns false if data could not be written.</returns>
-    public bool WriteOutputReport(OutputReport report) {
+    public bool WriteReport(OutputReport report) {
         if(this.mode != DeviceMode.Output) {
             Rewired.Logger.LogWarning("Cannot write output report in the current device mode.");
             return false;
@@ -538,19 +538,19 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
             }
             // The copied elements are only read as a CFArray after the returned object is
             // confirmed to be one.
-            if((int) CoreFoundationNative.CFGetTypeID(referenceArray) != ArrayTypeIds.GetTypeId()) {
+            if((int) CoreFoundation.CFGetTypeID(referenceArray) != ArrayTypeIds.GetTypeId()) {
                 throw new Exception("Error creating all device elements array!");
             }
 
-            CFIndex count = CoreFoundationNative.CFArrayGetCount(referenceArray);
+            CFIndex count = CoreFoundation.CFArrayGetCount(referenceArray);
 
             array = new nint[(int) count];
 
             for(int i = 0; i < (int) count; i++) {
-                array[i] = CoreFoundationNative.CFArrayGetValueAtIndex(referenceArray, (CFIndex) i);
+                array[i] = CoreFoundation.CFArrayGetValueAtIndex(referenceArray, (CFIndex) i);
             }
 
-            CoreFoundationNative.CFRelease(referenceArray);
+            CoreFoundation.CFRelease(referenceArray);
 
             // gather elements from device
             List<object> deviceElements = HidDeviceInfo.BuildElementList(array, true);
@@ -654,7 +654,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
             return;
         }
         try {
-            this.inputListener.StopListening();
+            this.inputListener.Close();
         } catch {
             // engine is shutting down and disposed all resources already
         }
@@ -731,7 +731,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
         try {
             // The close call is made only while deviceRef is still a live HID device object,
             // checked by its CoreFoundation type id.
-            if((int) IOHidNative.IOHIDDeviceGetTypeID() == (int) CoreFoundationNative.CFGetTypeID(deviceRef)) {
+            if((int) IOHidNative.IOHIDDeviceGetTypeID() == (int) CoreFoundation.CFGetTypeID(deviceRef)) {
                 IOHidNative.IOHIDDeviceClose(deviceRef, 0u);
             }
         } catch {
@@ -789,7 +789,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
             StopListening();
 
             if(deviceRef != IntPtr.Zero) {
-                CoreFoundationNative.CFRelease(deviceRef);
+                CoreFoundation.CFRelease(deviceRef);
                 deviceRef = IntPtr.Zero;
             }
 
@@ -819,7 +819,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
     /// <summary>
     /// Sorts devices by location, then Steam controllers by their index.
     /// </summary>
-    public static int Compare(HidDevice a, HidDevice b) {
+    public static int CompareById(HidDevice a, HidDevice b) {
         // Lower location ids sort first.
         if(a.LocationId > b.LocationId) return 1;
         if(a.LocationId < b.LocationId) return -1;

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 
 using Rewired.HID;
 using Rewired.HID.Drivers;
-using Rewired.Controller;
 
 using Rewired;
 
@@ -61,7 +60,7 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
     }
     /// <summary>
     /// Returns false for null. It requires equal counts, ids and names. When b is true,
-    /// LastUpdateTicks must match as well.
+    /// LocationId must match as well.
     /// </summary>
     public virtual bool Matches(HidDevice2 a, bool b) {
         if(a == null) return false;
@@ -71,15 +70,15 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
 
         if(hidDevice.VendorId != a.hidDevice.VendorId) return false;
         if(hidDevice.ProductId != a.hidDevice.ProductId) return false;
-        if(!string.Equals(UniqueId, a.UniqueId)) return false;
-        if(!string.Equals(DisplayName, a.DisplayName)) return false;
-        if(!string.Equals(Name, a.Name)) return false;
+        if(!string.Equals(VersionNumber, a.VersionNumber)) return false;
+        if(!string.Equals(SerialNumber, a.SerialNumber)) return false;
+        if(!string.Equals(ProductName, a.ProductName)) return false;
 
         if(!string.Equals(ManufacturerName, a.ManufacturerName)) return false;
 
         if (b)
         {
-            if(!string.Equals(LastUpdateTicks, a.LastUpdateTicks)) return false;
+            if(!string.Equals(LocationId, a.LocationId)) return false;
         }
 
         return true;
@@ -89,19 +88,19 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
         get { return instanceId; }
     }
 
-    public string ProductName {
+    public string HardwareIdentifier {
         get {
 
             // warning: this id is not guaranteed to be 100% unique
             return Rewired.Utils.InputTools.FormatHardwareIdentifierString(string.Format("{0}{1}{2}{3}{4}", ReInput.currentPlatform.ToString(),
                                                                                              Source,
-                                                                                             Name,
+                                                                                             ProductName,
                                                                                              hidDevice.VendorId,
                                                                                              hidDevice.ProductId));
         }
     }
 
-    public uint VendorId {
+    public uint DeviceService {
         get { return hidDevice.DeviceService; }
     }
 
@@ -109,7 +108,7 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
         get { return hidDevice.ConnectionType; }
     }
 
-    public string Name {
+    public string ProductName {
         get { return hidDevice.ProductName; }
     }
 
@@ -117,51 +116,51 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
         get { return hidDevice.ManufacturerName; }
     }
 
-    int IHidDevice.ButtonCount {
+    public int VendorId {
         get { return hidDevice.VendorId; }
     }
 
-    int IHidDevice.AxisCount {
+    public int ProductId {
         get { return hidDevice.ProductId; }
     }
 
     public Guid InstanceGuid {
-        get { return hidDevice.ProductGuid; }
+        get { return hidDevice.InstanceGuid; }
     }
 
     public Guid ProductGuid {
-        get { return hidDevice.InstanceGuid; }
+        get { return hidDevice.ProductGuid; }
     }
 
     public Rewired.HID.Drivers.HIDDeviceDriver Driver {
         get { return hidDevice.Driver; }
     }
 
-    public Rewired.Controller.Extension Extension {
+    public Rewired.Controller.Extension ControllerExtension {
         get { return hidDevice.ControllerExtension; }
     }
 
-    public string DisplayName {
+    public string SerialNumber {
         get { return hidDevice.SerialNumber; }
     }
 
-    public string DevicePath {
+    public string Transport {
         get { return hidDevice.Transport; }
     }
 
-    public long UniqueId {
+    public long VersionNumber {
         get { return hidDevice.VersionNumber; }
     }
 
-    public ushort UsagePage {
+    public ushort PrimaryUsagePage {
         get { return hidDevice.PrimaryUsagePage; }
     }
 
-    public ushort Usage {
+    public ushort PrimaryUsage {
         get { return hidDevice.PrimaryUsage; }
     }
 
-    public long LastUpdateTicks {
+    public long LocationId {
         get { return hidDevice.LocationId; }
     }
 
@@ -230,12 +229,12 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
     }
 
     /// <summary>
-    /// Sorts in ascending LastUpdateTicks order. Using comparisons rather than subtracting the two
+    /// Sorts in ascending LocationId order. Using comparisons rather than subtracting the two
     /// longs avoids overflow. Both arguments must be non-null.
     /// </summary>
-    public static int CompareBySortOrder(HidDevice2 a, HidDevice2 b) {
-        if(a.LastUpdateTicks > b.LastUpdateTicks) return 1;
-        if(a.LastUpdateTicks < b.LastUpdateTicks) return -1;
+    public static int CompareById(HidDevice2 a, HidDevice2 b) {
+        if(a.LocationId > b.LocationId) return 1;
+        if(a.LocationId < b.LocationId) return -1;
         return 0;
     }
 }

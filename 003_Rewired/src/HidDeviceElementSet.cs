@@ -47,7 +47,7 @@ internal sealed class HidDeviceElementSet {
         // Elements without an overridden range are kept only as POVs; everything else they could
         // be is rejected.
         if(!element.IsRangeOverridden) {
-            if(!HidUsageClassifier.IsPovUsage(usagePage, usageId)) return false;
+            if(!HidUsageClassifier.IsHatSwitch(usagePage, usageId)) return false;
             _povs.Add(element);
             return true;
         }

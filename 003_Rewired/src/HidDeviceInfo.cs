@@ -46,7 +46,7 @@ internal static class HidDeviceInfo
             IntPtr element = elements[i];
             // Entries that are null or not HID elements are skipped silently rather than failing
             // the whole list.
-            if (element == IntPtr.Zero || (int)CoreFoundationNative.CFGetTypeID(element) != (int)IOHidNative.IOHIDElementGetTypeID())
+            if (element == IntPtr.Zero || (int)CoreFoundation.CFGetTypeID(element) != (int)IOHidNative.IOHIDElementGetTypeID())
                 continue;
 
             bool hasParent = IOHidNative.IOHIDElementGetParent(element) != IntPtr.Zero;
@@ -63,9 +63,9 @@ internal static class HidDeviceInfo
             dict.Add("Usage", usage);
             // Values are stored boxed as their native types (uint, bool, long, IntPtr), so readers
             // must unbox to exactly these types.
-            dict.Add("ElementCookie", IOHidNative.IOHIDElementGetCookie(element).Value);
+            dict.Add("ElementCookie", IOHidNative.CreateElementCookie(element).Value);
             dict.Add("ElementRefPtr", element); // this is needed for setting queue
-            dict.Add("Name", CoreFoundationInterop.CFStringToString(IOHidNative.IOHIDElementGetName(element)));
+            dict.Add("Name", CoreFoundationInterop.StringRefToString(IOHidNative.IOHIDElementGetName(element)));
             dict.Add("HasNullState", IOHidNative.IOHIDElementHasNullState(element));
             dict.Add("IsArray", IOHidNative.IOHIDElementIsArray(element));
             dict.Add("IsRelative", IOHidNative.IOHIDElementIsRelative(element));
@@ -80,7 +80,7 @@ internal static class HidDeviceInfo
             // "Elements", one level per collection depth.
             if (IOHidNative.IOHIDElementGetType(element) == DeviceKeys.ReportOptions.Option513)
             {
-                IntPtr[] children = CoreFoundationInterop.CFArrayToArray(IOHidNative.IOHIDElementGetChildren(element));
+                IntPtr[] children = CoreFoundationInterop.ArrayToIntPtrArray(IOHidNative.IOHIDElementGetChildren(element));
                 if (children != null)
                 {
                     List<object> childElements = BuildElementList(children, false);
@@ -105,7 +105,7 @@ internal static class HidDeviceInfo
             throw new ArgumentNullException();
 
         IntPtr prop = IOHidNative.IOHIDDeviceGetProperty(device, (IntPtr)key);
-        if (prop == IntPtr.Zero || (int)CoreFoundationNative.CFGetTypeID(prop) != CfStringRef.GetTypeID())
+        if (prop == IntPtr.Zero || (int)CoreFoundation.CFGetTypeID(prop) != CfStringRef.GetTypeID())
         {
             if (add_not_found)
                 dict.Add(key_name, string.Empty);
@@ -124,7 +124,7 @@ internal static class HidDeviceInfo
             throw new ArgumentNullException();
 
         IntPtr prop = IOHidNative.IOHIDDeviceGetProperty(device, (IntPtr)key);
-        if (prop == IntPtr.Zero || (int)CoreFoundationNative.CFGetTypeID(prop) != (int)CoreFoundationNative.CFNumberGetTypeID())
+        if (prop == IntPtr.Zero || (int)CoreFoundation.CFGetTypeID(prop) != (int)CoreFoundation.CFNumberGetTypeID())
         {
             if (add_not_found)
                 dict.Add(key_name, 0L);
@@ -133,12 +133,12 @@ internal static class HidDeviceInfo
 
         // Only 4- and 8-byte CFNumbers are accepted; any other width throws instead of guessing a
         // conversion. A 4-byte value is sign-extended into the long.
-        long bytes = (long)CoreFoundationNative.CFNumberGetByteSize(prop);
+        long bytes = (long)CoreFoundation.CFNumberGetByteSize(prop);
         long value;
         if (bytes == 8)
-            value = CoreFoundationNative.CFNumberToInt64(prop);
+            value = CoreFoundation.CFNumberToInt64(prop);
         else if (bytes == 4)
-            value = CoreFoundationNative.CFNumberToInt32(prop);
+            value = CoreFoundation.CFNumberToInt32(prop);
         else
             throw new Exception("Unexpected number of bytes in CFNumber: " + bytes);
 

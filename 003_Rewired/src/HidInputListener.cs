@@ -171,14 +171,14 @@ internal sealed class HidInputListener : IDisposable {
         if(_deviceRef == IntPtr.Zero) return false;
         IntPtr runLoop;
         try {
-            runLoop = CoreFramework.CFRunLoopGetCurrent();
+            runLoop = CoreFoundation.CFRunLoopGetCurrent();
         } catch {
             return false;
         }
         try {
             // The run loop is retained so the reference stays valid until UnscheduleFromRunLoop
             // releases it.
-            _runLoopRef = CoreFramework.CFRetain(runLoop); // get runloop ref
+            _runLoopRef = CoreFoundation.CFRetain(runLoop); // get runloop ref
         } catch {
             return false;
         }
@@ -186,10 +186,10 @@ internal sealed class HidInputListener : IDisposable {
         try {
             // Reports arrive on whichever thread owns this run loop, so StartListening must be
             // called on the thread that runs it.
-            IOHidNative.IOHIDDeviceScheduleWithRunLoop(_deviceRef, _runLoopRef, CoreFramework.DefaultRunLoopMode);
+            IOHidNative.IOHIDDeviceScheduleWithRunLoop(_deviceRef, _runLoopRef, CoreFoundation.DefaultRunLoopMode);
 
         } catch {
-            if(_runLoopRef != IntPtr.Zero) CoreFramework.CFRelease(_runLoopRef);
+            if(_runLoopRef != IntPtr.Zero) CoreFoundation.CFRelease(_runLoopRef);
             return false;
         }
         return true;
@@ -199,12 +199,12 @@ internal sealed class HidInputListener : IDisposable {
         if(_deviceRef == IntPtr.Zero) return false;
         if(_runLoopRef == IntPtr.Zero) return false;
         try {
-            IOHidNative.IOHIDDeviceUnscheduleFromRunLoop(_deviceRef, _runLoopRef, CoreFramework.DefaultRunLoopMode);
+            IOHidNative.IOHIDDeviceUnscheduleFromRunLoop(_deviceRef, _runLoopRef, CoreFoundation.DefaultRunLoopMode);
         } catch {
             return false;
         }
         try {
-            CoreFramework.CFRelease(_runLoopRef);
+            CoreFoundation.CFRelease(_runLoopRef);
         } catch {
             return false;
         }

@@ -30,7 +30,7 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
     private HidJoystickBuilder(HidDevice hidDevice, HIDDeviceDriver driver, HidOutputReportHandler hidOutputReportHandler) : base(hidDevice) {
         try {
             if((object)driver == null) throw new System.ArgumentNullException("driver");
-            hidDevice.SetHIDOutputReportHandler(hidOutputReportHandler, driver);
+            hidDevice.SetDriver(hidOutputReportHandler, driver);
             // Init elements
             InitElements();
             // Subscribed last so OnReportParsed never runs before InitElements has allocated the
@@ -96,6 +96,11 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
         inputArrivedDelegate = del;
     }
 
+    // The driver already holds every element's latest value, so this reads them all again.
+    public override void UpdateValueOfAllElements() {
+        OnReportParsed();
+    }
+
     public override bool IsButtonPressureSensitive(int buttonIndex) {
         if(buttonIndex < 0 || buttonIndex >= buttonCount) return false;
         return false;
@@ -122,7 +127,7 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
         lock(currentPolledDataSet) { currentPolledDataSet.Current.ClearWasTrueThisFrame(); }
     }
 
-    public override ElementInfo Elements { get { return ElementInfo.On; } }
+    public override ElementInfo Elements { get { return ElementInfo.Hid; } }
     public override InputSource Source { get { return (InputSource)49; } }
     public override int ButtonCount { get { return buttonCount; } }
     public override int AxisCount { get { return axisCount; } }

@@ -28,7 +28,7 @@ internal struct HidValueHandle
         {
             try
             {
-                cookie = (uint)IOHidNative.IOHIDElementGetCookie(element);
+                cookie = (uint)IOHidNative.CreateElementCookie(element);
             }
             catch
             {
@@ -43,7 +43,7 @@ internal struct HidValueHandle
             try
             {
                 // Native exceptions are swallowed so that teardown continues.
-                CoreFoundationNative.CFRelease(valueRef);
+                CoreFoundation.CFRelease(valueRef);
             }
             catch
             {

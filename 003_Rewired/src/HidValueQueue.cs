@@ -59,9 +59,9 @@ internal sealed class HidValueQueue : IDisposable {
         try {
             if(hidDeviceRef == IntPtr.Zero) throw new System.ArgumentNullException("hidDeviceRef");
             // The uint size is cast through int, so values above int.MaxValue wrap negative.
-            _hidQueueRef = IOHidNative.IOHIDQueueCreate(CF.NullPointer, hidDeviceRef, (CFIndex)(int)size, 0);
+            _hidQueueRef = IOHidNative.IOHIDQueueCreate(CoreFoundation.NullPointer, hidDeviceRef, (CFIndex)(int)size, 0);
             if(_hidQueueRef != IntPtr.Zero) {
-                IOHidNative.IOHIDQueueStart(hidDeviceRef, _hidQueueRef);
+                IOHidNative.SetNamedIntProperty(hidDeviceRef, _hidQueueRef);
             }
         } catch {
             Rewired.Logger.LogWarning("Error creating HID queue!");
@@ -106,7 +106,7 @@ internal sealed class HidValueQueue : IDisposable {
 
     public void ScheduleOnCurrentRunLoop() {
         try {
-            ScheduleOnRunLoop(CF.CFRunLoopGetCurrent());
+            ScheduleOnRunLoop(CoreFoundation.CFRunLoopGetCurrent());
         } catch {
             // Failsafe in case something goes wrong
         }
@@ -116,7 +116,7 @@ internal sealed class HidValueQueue : IDisposable {
         // A second schedule is ignored while running, so the run loop is retained at most once.
         if(_isRunning) return;
         try {
-            _rlSource = CF.CFRetain(cfRunLoop);
+            _rlSource = CoreFoundation.CFRetain(cfRunLoop);
         } catch { return; }
         if(_queueCallback == null) {
             _queueCallback = new ValueAvailableCallback(Internal_ValueAvailableCallback);
@@ -125,11 +125,11 @@ internal sealed class HidValueQueue : IDisposable {
             // The context is the tracker id, matched by the cast back to uint in the static
             // callback.
             IOHidNative.IOHIDQueueRegisterValueAvailableCallback(_hidQueueRef, Marshal.GetFunctionPointerForDelegate(_queueCallback), new IntPtr((int)_instanceId));
-            IOHidNative.IOHIDQueueScheduleWithRunLoop(_hidQueueRef, _rlSource, CF.DefaultRunLoopMode);
+            IOHidNative.IOHIDQueueScheduleWithRunLoop(_hidQueueRef, _rlSource, CoreFoundation.DefaultRunLoopMode);
             IOHidNative.IOHIDQueueStart(_hidQueueRef);
         } catch {
             // Undoes the retain taken above so a failed schedule leaves no extra reference.
-            if(_rlSource != IntPtr.Zero) CF.CFRelease(_rlSource);
+            if(_rlSource != IntPtr.Zero) CoreFoundation.CFRelease(_rlSource);
             return;
         }
         // Set only after every native call succeeded, so Unschedule runs only for a fully
@@ -140,9 +140,9 @@ internal sealed class HidValueQueue : IDisposable {
     public void UnscheduleFromRunLoop() {
         if(!_isRunning) return;
         try {
-            IOHidNative.IOHIDQueueUnscheduleFromRunLoop(_hidQueueRef, _rlSource, CF.DefaultRunLoopMode);
+            IOHidNative.IOHIDQueueUnscheduleFromRunLoop(_hidQueueRef, _rlSource, CoreFoundation.DefaultRunLoopMode);
             IOHidNative.IOHIDQueueStop(_hidQueueRef);
-            CF.CFRelease(_rlSource);
+            CoreFoundation.CFRelease(_rlSource);
         } catch { }
         // Cleared even if the native calls threw, so the queue can be scheduled again.
         _rlSource = IntPtr.Zero;
@@ -160,7 +160,7 @@ internal sealed class HidValueQueue : IDisposable {
             return false;
         }
         if(valueRef == IntPtr.Zero) return false;
-        e.LoadFromHIDValueRef(valueRef);
+        e.Assign(valueRef);
         return true;
     }
 
@@ -184,7 +184,7 @@ internal sealed class HidValueQueue : IDisposable {
         if(disposing) {
             UnscheduleFromRunLoop();
             if(_hidQueueRef != IntPtr.Zero) {
-                CF.CFRelease(_hidQueueRef);
+                CoreFoundation.CFRelease(_hidQueueRef);
                 _hidQueueRef = IntPtr.Zero;
             }
             ObjectInstanceTracker.Default.Unregister(_instanceId);

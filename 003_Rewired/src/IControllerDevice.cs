@@ -16,7 +16,7 @@ internal interface IControllerDevice : IHidDevice
 
     int ElementCount { get; }
 
-    string ProductName { get; }
+    string HardwareIdentifier { get; }
 
     void SetVibration(int motorIndex, float level, bool option);
     void StopVibration();

@@ -61,7 +61,7 @@ internal static class IOHidNative {
     // IOHIDDeviceRef
     [CustomObfuscation(rename = false)]
     [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
-    public static extern NativeIntValue IOHIDDeviceGetTypeID();
+    public static extern CFIndex IOHIDDeviceGetTypeID();
 
     /// <summary>
     /// Functions named Create or Copy return a reference that the caller owns and must pass to
@@ -191,7 +191,7 @@ internal static class IOHidNative {
     // IOHIDElementRef
     [CustomObfuscation(rename = false)]
     [DllImport (IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
-    public static extern NativeIntValue IOHIDElementGetTypeID();
+    public static extern CFIndex IOHIDElementGetTypeID();
     
     [CustomObfuscation(rename = false)]
     [DllImport (IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]    
@@ -331,7 +331,7 @@ internal static class IOHidNative {
     // IOHIDManagerRef        
     [CustomObfuscation(rename = false)]
     [DllImport (IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
-    public static extern NativeIntValue IOHIDManagerGetTypeID();
+    public static extern CFIndex IOHIDManagerGetTypeID();
 
     [CustomObfuscation(rename = false)]
     [DllImport (IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
@@ -387,7 +387,7 @@ internal static class IOHidNative {
     // IOHIDQueueRef
     [CustomObfuscation(rename = false)]
     [DllImport (IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]    
-    public static extern NativeIntValue IOHIDQueueGetTypeID ();
+    public static extern CFIndex IOHIDQueueGetTypeID ();
 
     [CustomObfuscation(rename = false)]
     [DllImport (IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]

@@ -156,6 +156,11 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 		}
 		
 		public void SetStickValue(StickElementKind type, int stickIndex, int index, int value) {
+			// Buttons belong to no stick, so they are set before the stick index is checked.
+			if (type == StickElementKind.Button) {
+				this.SetButtonValue(index, value);
+				return;
+			}
 			if (stickIndex < 0) throw new ArgumentOutOfRangeException("stickIndex");
 			if (stickIndex >= this.stickCount) throw new ArgumentOutOfRangeException("stickIndex");
 			StickState stick = this.sticks[stickIndex];
@@ -184,10 +189,6 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 				}
 				case StickElementKind.Hat: {
 					stick.SetHatValue(index, value);
-					return;
-				}
-				case StickElementKind.Button: {
-					this.SetButtonValue(index, value);
 					return;
 				}
 				default:
@@ -268,7 +269,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 		this.output += "Current OSX device " + this.selectedIndex + ": " + current.Joystick.ProductName + "\n";
 		this.output += "(Press + or - to change monitored device id.)\n\n";
 		this.AddValue("Product Name", current.Joystick.ProductName);
-		this.AddValue("Manufacturer", current.Joystick.Manufacturer);
+		this.AddValue("Manufacturer", current.Joystick.ManufacturerName);
 		this.AddValue("Vendor Id", current.Joystick.VendorId);
 		this.AddValue("Product Id", current.Joystick.ProductId);
 		this.AddValue("Serial Number", current.Joystick.SerialNumber);
@@ -391,7 +392,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 			this.joysticks.Add(new JoystickEntry(devices[i]));
 			var message = "Found joystick! :\n";
 			message = message + "ProductName: \"" + devices[i].ProductName + "\"\n";
-			message = message + "Manufacturer: \"" + devices[i].Manufacturer + "\"";
+			message = message + "Manufacturer: \"" + devices[i].ManufacturerName + "\"";
 			Rewired.Logger.Log(message);
 		}
 	}

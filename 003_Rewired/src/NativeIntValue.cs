@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Wraps an IntPtr value that can be converted to an int or long.
 /// </summary>
-internal struct NativeIntValue {
+internal struct CFIndex {
 
     IntPtr value;
 
@@ -21,7 +21,7 @@ internal struct NativeIntValue {
         get { return value.ToInt64(); }
     }
 
-    private NativeIntValue(IntPtr value) {
+    private CFIndex(IntPtr value) {
         this.value = value;
     }
 
@@ -29,29 +29,29 @@ internal struct NativeIntValue {
     /// ToInt32 throws OverflowException on a 64-bit process when the value does not fit in an int,
     /// for example 2^32.
     /// </summary>
-    public static implicit operator int(NativeIntValue index) {
+    public static implicit operator int(CFIndex index) {
         return index.value.ToInt32();
     }
     /// <summary>
     /// Only an int can be converted in, so the stored value always fits in 32 bits unless it was
     /// set some other way.
     /// </summary>
-    public static implicit operator NativeIntValue(int value) {
-        return new NativeIntValue(new IntPtr(value));
+    public static implicit operator CFIndex(int value) {
+        return new CFIndex(new IntPtr(value));
     }
-    public static implicit operator long(NativeIntValue index) {
+    public static implicit operator long(CFIndex index) {
         return index.value.ToInt64();
     }
 
     public override bool Equals(object obj) {
         if(obj == null) return false;
-        if(!(obj is NativeIntValue)) return false;
-        NativeIntValue ind = (NativeIntValue)obj;
+        if(!(obj is CFIndex)) return false;
+        CFIndex ind = (CFIndex)obj;
         // Equality compares the raw pointer-sized value, so 5 stored from an int equals any other
         // 5.
         return value == ind.value;
     }
-    public bool IsSameAs(NativeIntValue ind) {
+    public bool IsSameAs(CFIndex ind) {
         return value == ind.value;
     }
     public override int GetHashCode() {

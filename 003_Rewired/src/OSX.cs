@@ -4,13 +4,10 @@ using System;
 using Rewired;
 using Rewired.Data;
 using Rewired.Platforms;
-using Rewired.Platforms.Custom;
-using Rewired.ControllerExtensions;
 using Rewired.Interfaces;
 using Rewired.HID;
 using Rewired.Utils;
 using Rewired.Utils.Classes.Data;
-using Rewired.Utils.Interfaces;
 
 /// <summary>
 /// One HID usage page: its numeric id, a display name, and the names of the usages it defines.

@@ -65,7 +65,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             get {
                 return controllerName != "Unknown Controller"
                     ? controllerName
-                    : hardwareJoystick.dZhgPoLnHeAMluNXeRriNPxvYIL;
+                    : hardwareJoystick.ProductName;
             }
         }
 
@@ -86,7 +86,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         [Rewired.CustomObfuscation(rename=false)]
         public Guid instanceGuid {
             get {
-                return (IsActive) ? hardwareJoystick.NhWjMwFhETOMFZOVJYStmKgOeTgD : Guid.Empty;
+                return (IsActive) ? hardwareJoystick.InstanceGuid : Guid.Empty;
             }
         }
 
@@ -100,7 +100,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         [Rewired.CustomObfuscation(rename=false)]
         public Rewired.Controller.Extension extension {
             get {
-                return IsActive ? hardwareJoystick.FxHjujIeGiFqKDdXzyrwcZJnvjH : null;
+                return IsActive ? hardwareJoystick.ControllerExtension : null;
             }
         }
 
@@ -127,7 +127,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             this.hardwareJoystick = joystick;
             this.getHardwareMap = getHardwareJoystickMap_InputManager;
             this.wakeSystem = wakeSystemDelegate;
-            this.hardwareStickCount = joystick.Elements == ElementInfo.dgFbJJWlNVdQKVgIXsbSxsBfIfN ? ((object)joystick as GenericJoystickFactory).zLIGVUehWTsYSDjfxVWpgnmcRzm : 0;
+            this.hardwareStickCount = joystick.Elements == ElementInfo.Generic ? ((object)joystick as GenericJoystickFactory).StickCount : 0;
             this.axisCount = joystick.AxisCount;
             this.buttonCount = joystick.ButtonCount;
             this.hardwareAxisCount = this.axisCount;
@@ -152,15 +152,15 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             // empty. Polled devices use the flat arrays and get no sticks. Any other element
             // layout throws.
             switch(joystick.Elements) {
-                case ElementInfo.dgFbJJWlNVdQKVgIXsbSxsBfIfN:
+                case ElementInfo.Generic:
                     for(int i = 0; i < this.hardwareStickCount; i++) {
-                        this.sticks[i] = new AxisState(((object)joystick as GenericJoystickFactory).aabJbJGduCdODvwFWgKwAcHcFuj(i));
+                        this.sticks[i] = new AxisState(((object)joystick as GenericJoystickFactory).GetStick(i));
                     }
                     this.axisRawValues = new float[0];
                     this.hatValues = new int[0];
                     Rewired.Utils.ArrayTools.Fill<float>(this.axisRawValues, -1.0f);
                     break;
-                case ElementInfo.nhhqIvghmIsuefOdeVUZKCgFARx:
+                case ElementInfo.Hid:
                     this.axisRawValues = new float[this.hardwareAxisCount];
                     this.hatValues = new int[this.hardwareHatCount];
                     break;
@@ -184,7 +184,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         /// </summary>
         public bool IsActive {
             get {
-                return !this.disposed && this.hardwareJoystick != null && this.hardwareJoystick.OOAZpZdTOjAFXGdjUxHqSIxYAqA;
+                return !this.disposed && this.hardwareJoystick != null && this.hardwareJoystick.IsConnected;
             }
         }
 
@@ -198,6 +198,13 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         // Called when a native input event sets a hardware value to a new value
         public void ApplyStickValue(OsxJoystickInputManager.StickEventKind kind, int stickIndex, int elementIndex, int value, float timestamp) {
             if(!this.IsActive) return;
+            // Button events are routed through SetButtonValue with timed set to true, so the
+            // timestamp of the native event reaches the button's loop set. Buttons belong to no
+            // stick, so this comes before the stick index check.
+            if(kind == StickEventKind.HatValue) {
+                this.SetButtonValue(elementIndex, value, timestamp);
+                return;
+            }
             // The stick index must lie in 0..hardwareStickCount-1. The sticks array has exactly
             // that many entries and stays empty for devices that do not report sticks.
             if(stickIndex < 0 || stickIndex >= this.hardwareStickCount) throw new System.ArgumentOutOfRangeException("stickIndex"); // no stick with this index
@@ -218,11 +225,6 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
                     return;
                 case StickEventKind.ButtonValue:
                     stick.SetHat(elementIndex, value, timestamp);
-                    return;
-                // Button events are routed through SetButtonValue with timed set to true, so the
-                // timestamp of the native event reaches the button's loop set.
-                case StickEventKind.HatValue:
-                    this.SetButtonValue(elementIndex, value, timestamp);
                     return;
                 default: throw new System.NotSupportedException();
             }
@@ -284,7 +286,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         public void Update() {
             if(!this.IsActive) return;
             this.hardwareJoystick.Update();
-            if(this.hardwareJoystick.Elements == ElementInfo.nhhqIvghmIsuefOdeVUZKCgFARx) this.PollDevice();
+            if(this.hardwareJoystick.Elements == ElementInfo.Hid) this.PollDevice();
             this.UpdateAxes();
             this.UpdateButtons();
         }
@@ -752,16 +754,16 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             info.inputManagerSource = this.hardwareJoystick.Source;
             info.inputSource = info.inputManagerSource;
             info.deviceType = Rewired.ControlDeviceType.Joystick;
-            info.hardwareIdentifier = this.hardwareJoystick.ProductName;
+            info.hardwareIdentifier = this.hardwareJoystick.HardwareIdentifier;
             info.hardwareAxisCount = this.hardwareAxisCount;
             info.hardwareButtonCount = this.hardwareButtonCount;
             info.hardwareHatCount = this.hardwareHatCount;
-            info.hw_productName = this.hardwareJoystick.dZhgPoLnHeAMluNXeRriNPxvYIL;
-            info.hw_productId = this.hardwareJoystick.gxatJIGcyRnQYCfCfGfoDMcMpXeb;
-            info.hw_manufacturer = this.hardwareJoystick.qZWUxROYBxvHAjwRhkDSuCaIIQd;
-            info.hw_serialNumber = this.hardwareJoystick.eChVcGFOtApyfdvCYMsMrZHkWQz;
-            info.hw_vendorId = this.hardwareJoystick.iNSgwmeABcpADkSTBPWcBPqdkaZH;
-            info.hw_version = (int)this.hardwareJoystick.GjcWoiAvLRCGYRPggoImcFOQBEk;
+            info.hw_productName = this.hardwareJoystick.ProductName;
+            info.hw_productId = this.hardwareJoystick.ProductId;
+            info.hw_manufacturer = this.hardwareJoystick.ManufacturerName;
+            info.hw_serialNumber = this.hardwareJoystick.SerialNumber;
+            info.hw_vendorId = this.hardwareJoystick.VendorId;
+            info.hw_version = (int)this.hardwareJoystick.VersionNumber;
             info.hw_supportsVibration = this.hardwareJoystick.SupportsVibration;
             // Vibration motor count is taken from the device's ElementCount. The result is 0 when
             // there is no device.
@@ -772,14 +774,14 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             this.FillHWInfo((Rewired.BridgedControllerHWInfo)controller);
             controller.sourceJoystick = this;
             controller.gameHardwareMap = this.hardwareMap.ToGameHardwareControllerMap();
-            controller.instanceName = this.hardwareJoystick.dZhgPoLnHeAMluNXeRriNPxvYIL;
+            controller.instanceName = this.hardwareJoystick.ProductName;
             controller.axisCount = this.axisCount;
             controller.buttonCount = this.buttonCount;
             controller.isButtonPressureSensitive = new bool[this.buttonCount];
             for(int i = 0; i < this.buttonCount; i++) {
                 controller.isButtonPressureSensitive[i] = this.buttonStates[i].isPressureSensitive;
             }
-            controller.productName = this.hardwareJoystick.dZhgPoLnHeAMluNXeRriNPxvYIL;
+            controller.productName = this.hardwareJoystick.ProductName;
             controller.isXInputDevice = false;
             controller.unknownControllerHats = this.CreateUnknownControllerHats();
             controller.controllerTypeGuid = this.controllerGuid;
@@ -817,13 +819,13 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             for(int i = 0; i < this.hardwareButtonCount; i++) {
                 // Polled buttons are written without timing, with a timestamp of 0, directly into
                 // the current data set.
-                this.buttons[i].SetValue(device.RKtJfufoYUClybXGhmDFdmHVonRe(i) ? 1 : 0, 0.0f, false);
+                this.buttons[i].SetValue(device.IsButtonPressed(i) ? 1 : 0, 0.0f, false);
             }
             for(int i = 0; i < this.hardwareAxisCount; i++) {
-                this.axisRawValues[i] = device.lFaZnNVjAlKzgHDHFVdEZvZfBlW(i);
+                this.axisRawValues[i] = device.GetAxisValue(i);
             }
             for(int i = 0; i < this.hatValues.Length; i++) {
-                this.hatValues[i] = device.sSGeNOcEJAZErQFtTPqgkDHkmwAh(i);
+                this.hatValues[i] = device.GetHatValue(i);
             }
         }
 
@@ -1762,13 +1764,13 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
                     entries[i].hardwareAxisCount = joystick.hardwareAxisCount;
                     entries[i].hardwareButtonCount = joystick.hardwareButtonCount;
                     entries[i].hardwareHatCount = joystick.hardwareHatCount;
-                    entries[i].productName = joystick.hardwareJoystick.dZhgPoLnHeAMluNXeRriNPxvYIL;
-                    entries[i].manufacturer = joystick.hardwareJoystick.qZWUxROYBxvHAjwRhkDSuCaIIQd;
-                    entries[i].serialNumber = joystick.hardwareJoystick.eChVcGFOtApyfdvCYMsMrZHkWQz;
-                    entries[i].vendorId = joystick.hardwareJoystick.iNSgwmeABcpADkSTBPWcBPqdkaZH;
-                    entries[i].productId = joystick.hardwareJoystick.gxatJIGcyRnQYCfCfGfoDMcMpXeb;
-                    entries[i].version = joystick.hardwareJoystick.GjcWoiAvLRCGYRPggoImcFOQBEk;
-                    entries[i].locationId = joystick.hardwareJoystick.wWJsXCwtgmsgfNOwpfsmwKOTGTG;
+                    entries[i].productName = joystick.hardwareJoystick.ProductName;
+                    entries[i].manufacturer = joystick.hardwareJoystick.ManufacturerName;
+                    entries[i].serialNumber = joystick.hardwareJoystick.SerialNumber;
+                    entries[i].vendorId = joystick.hardwareJoystick.VendorId;
+                    entries[i].productId = joystick.hardwareJoystick.ProductId;
+                    entries[i].version = joystick.hardwareJoystick.VersionNumber;
+                    entries[i].locationId = joystick.hardwareJoystick.LocationId;
                     this.RemoveDuplicates(joystick.rewiredId, i);
                     return;
                 }
@@ -1785,13 +1787,13 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             entry.hardwareAxisCount = joystick.hardwareAxisCount;
             entry.hardwareButtonCount = joystick.hardwareButtonCount;
             entry.hardwareHatCount = joystick.hardwareHatCount;
-            entry.productName = joystick.hardwareJoystick.dZhgPoLnHeAMluNXeRriNPxvYIL;
-            entry.manufacturer = joystick.hardwareJoystick.qZWUxROYBxvHAjwRhkDSuCaIIQd;
-            entry.serialNumber = joystick.hardwareJoystick.eChVcGFOtApyfdvCYMsMrZHkWQz;
-            entry.vendorId = joystick.hardwareJoystick.iNSgwmeABcpADkSTBPWcBPqdkaZH;
-            entry.productId = joystick.hardwareJoystick.gxatJIGcyRnQYCfCfGfoDMcMpXeb;
-            entry.version = joystick.hardwareJoystick.GjcWoiAvLRCGYRPggoImcFOQBEk;
-            entry.locationId = joystick.hardwareJoystick.wWJsXCwtgmsgfNOwpfsmwKOTGTG;
+            entry.productName = joystick.hardwareJoystick.ProductName;
+            entry.manufacturer = joystick.hardwareJoystick.ManufacturerName;
+            entry.serialNumber = joystick.hardwareJoystick.SerialNumber;
+            entry.vendorId = joystick.hardwareJoystick.VendorId;
+            entry.productId = joystick.hardwareJoystick.ProductId;
+            entry.version = joystick.hardwareJoystick.VersionNumber;
+            entry.locationId = joystick.hardwareJoystick.LocationId;
             list.Add(entry);
             this.RemoveDuplicates(joystick.rewiredId, this.entries.Count - 1);
         }
@@ -1855,19 +1857,19 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
                 if(this.hardwareHatCount != joystick.hardwareHatCount) return false;
                 switch (mode) {
                     case JoystickRegistry.MatchMode.Strict:
-                        if(this.vendorId != joystick.hardwareJoystick.iNSgwmeABcpADkSTBPWcBPqdkaZH) return false;
-                        if(this.productId != joystick.hardwareJoystick.gxatJIGcyRnQYCfCfGfoDMcMpXeb) return false;
-                        if(this.version != joystick.hardwareJoystick.GjcWoiAvLRCGYRPggoImcFOQBEk) return false;
-                        if(this.serialNumber != joystick.hardwareJoystick.eChVcGFOtApyfdvCYMsMrZHkWQz) return false;
-                        if(this.productName != joystick.hardwareJoystick.dZhgPoLnHeAMluNXeRriNPxvYIL) return false;
-                        if(this.manufacturer != joystick.hardwareJoystick.qZWUxROYBxvHAjwRhkDSuCaIIQd) return false;
+                        if(this.vendorId != joystick.hardwareJoystick.VendorId) return false;
+                        if(this.productId != joystick.hardwareJoystick.ProductId) return false;
+                        if(this.version != joystick.hardwareJoystick.VersionNumber) return false;
+                        if(this.serialNumber != joystick.hardwareJoystick.SerialNumber) return false;
+                        if(this.productName != joystick.hardwareJoystick.ProductName) return false;
+                        if(this.manufacturer != joystick.hardwareJoystick.ManufacturerName) return false;
                         return true;
                     case JoystickRegistry.MatchMode.Relaxed:
-                        if(this.vendorId != joystick.hardwareJoystick.iNSgwmeABcpADkSTBPWcBPqdkaZH) return false;
-                        if(this.productId != joystick.hardwareJoystick.gxatJIGcyRnQYCfCfGfoDMcMpXeb) return false;
-                        if(this.version != joystick.hardwareJoystick.GjcWoiAvLRCGYRPggoImcFOQBEk) return false;
-                        if(this.productName != joystick.hardwareJoystick.dZhgPoLnHeAMluNXeRriNPxvYIL) return false;
-                        if(this.manufacturer != joystick.hardwareJoystick.qZWUxROYBxvHAjwRhkDSuCaIIQd) return false;
+                        if(this.vendorId != joystick.hardwareJoystick.VendorId) return false;
+                        if(this.productId != joystick.hardwareJoystick.ProductId) return false;
+                        if(this.version != joystick.hardwareJoystick.VersionNumber) return false;
+                        if(this.productName != joystick.hardwareJoystick.ProductName) return false;
+                        if(this.manufacturer != joystick.hardwareJoystick.ManufacturerName) return false;
                         return true;
                 }
                 // Only the two declared modes are handled. Any other value throws.

@@ -4,6 +4,7 @@ using System;
 using Rewired.Config;
 using Rewired.Data.Mapping;
 using Rewired.Interfaces;
+using Rewired.Platforms;
 
 namespace Rewired.Data {
     public class ConfigVars {
@@ -58,6 +59,79 @@ namespace Rewired.Data.Mapping {
                 public HatType sourceHatType;
             }
         }
+
+        public class Platform_OSX_Base : Platform {
+            public Axis[] Axes_orig;
+            public Button[] Buttons_orig;
+
+            public class Axis {
+                public HardwareElementSourceTypeWithHat sourceType;
+                public OSXAxis sourceAxis;
+                public int sourceStick;
+                public int sourceOtherAxis;
+                public int sourceButton;
+                public Pole buttonAxisContribution;
+                public int sourceHat;
+                public AxisDirection sourceHatDirection;
+                public AxisRange sourceHatRange;
+                public bool invert;
+                public bool calibrateAxis;
+                public float axisZero;
+            }
+
+            public class Button {
+                public HardwareElementSourceTypeWithHat sourceType;
+                public bool ignoreIfButtonsActive;
+                public int[] ignoreIfButtonsActiveButtons = new int[0];
+                public bool requireMultipleButtons;
+                public int[] requiredButtons = new int[0];
+                public int sourceButton;
+                public int sourceStick;
+                public OSXAxis sourceAxis;
+                public int sourceOtherAxis;
+                public float axisDeadZone;
+                public Pole sourceAxisPole;
+                public int sourceHat;
+                public HatDirection sourceHatDirection;
+                public HatType sourceHatType;
+            }
+        }
+
+        public class Platform_Custom : Platform {
+            public class Element {
+                public HardwareElementSourceTypeWithHat sourceType;
+                public int sourceAxis;
+                public int sourceButton;
+                public float axisDeadZone;
+            }
+
+            public class Axis : Element {
+                public Pole buttonAxisContribution;
+                public bool invert;
+            }
+
+            public class Button : Element {
+                public Pole sourceAxisPole;
+            }
+        }
+
+        /// <summary>The map of a joystick that a custom driver reads (enhanced device support).</summary>
+        public class Platform_InternalDriver_Base : Platform {
+            public Axis[] Axes_orig;
+            public Button[] Buttons_orig;
+
+            public class Axis : Platform_Custom.Axis {
+                public int sourceHat;
+                public AxisDirection sourceHatDirection;
+                public AxisRange sourceHatRange;
+            }
+
+            public class Button : Platform_Custom.Button {
+                public int sourceHat;
+                public HatDirection sourceHatDirection;
+                public HatType sourceHatType;
+            }
+        }
     }
 }
 
@@ -98,6 +172,10 @@ namespace Rewired {
                 axisCount = info.hardwareAxisCount + info.hardwareHatCount * 2,
                 buttonCount = info.hardwareButtonCount + info.hardwareHatCount * 4
             };
+            if (info.inputManagerSource == InputSource.OSX) {
+                map.map = CreateDefaultOSX(info, map.axisCount, map.buttonCount);
+                return map;
+            }
             var linux = new HardwareJoystickMap.Platform_Linux_Base { platform = InputPlatform.Linux };
             linux.Axes_orig = new HardwareJoystickMap.Platform_Linux_Base.Axis[map.axisCount];
             linux.Buttons_orig = new HardwareJoystickMap.Platform_Linux_Base.Button[map.buttonCount];
@@ -119,6 +197,32 @@ namespace Rewired {
             }
             map.map = linux;
             return map;
+        }
+
+        /// <summary>The same layout for macOS, whose back-end reads elements per stick: all on stick 0, axes X, Y, then the others.</summary>
+        private static HardwareJoystickMap.Platform_OSX_Base CreateDefaultOSX(BridgedControllerHWInfo info, int axisCount, int buttonCount) {
+            var osx = new HardwareJoystickMap.Platform_OSX_Base { platform = InputPlatform.MacOSX };
+            osx.Axes_orig = new HardwareJoystickMap.Platform_OSX_Base.Axis[axisCount];
+            osx.Buttons_orig = new HardwareJoystickMap.Platform_OSX_Base.Button[buttonCount];
+            for (int i = 0; i < info.hardwareAxisCount; i++) {
+                osx.Axes_orig[i] = new HardwareJoystickMap.Platform_OSX_Base.Axis {
+                    sourceType = HardwareElementSourceTypeWithHat.Axis, sourceAxis = i == 0 ? OSXAxis.X : i == 1 ? OSXAxis.Y : OSXAxis.Other, sourceOtherAxis = i - 2
+                };
+            }
+            for (int i = 0; i < info.hardwareButtonCount; i++) {
+                osx.Buttons_orig[i] = new HardwareJoystickMap.Platform_OSX_Base.Button { sourceType = HardwareElementSourceTypeWithHat.Button, sourceButton = i };
+            }
+            for (int h = 0; h < info.hardwareHatCount; h++) {
+                int axis = info.hardwareAxisCount + h * 2;
+                osx.Axes_orig[axis] = new HardwareJoystickMap.Platform_OSX_Base.Axis { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = AxisDirection.Horizontal };
+                osx.Axes_orig[axis + 1] = new HardwareJoystickMap.Platform_OSX_Base.Axis { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = AxisDirection.Vertical };
+                for (int d = 0; d < 4; d++) {
+                    osx.Buttons_orig[info.hardwareButtonCount + h * 4 + d] = new HardwareJoystickMap.Platform_OSX_Base.Button {
+                        sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = (HatDirection)(d * 2)
+                    };
+                }
+            }
+            return osx;
         }
     }
 

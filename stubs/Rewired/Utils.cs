@@ -102,6 +102,141 @@ namespace Rewired.Utils {
             return sb.ToString();
         }
     }
+
+    public static class CollectionTools {
+        /// <summary>The value under key cast to T, or T's default when the key is absent or holds another type.</summary>
+        public static T GetDictionaryValueSafe<T>(Dictionary<string, object> dictionary, string key) {
+            object value;
+            if (dictionary == null || key == null || !dictionary.TryGetValue(key, out value) || !(value is T)) return default(T);
+            return (T)value;
+        }
+
+        public static TValue GetDictionaryValueSafe<TKey, TValue>(Dictionary<TKey, TValue> dictionary, TKey key) {
+            TValue value;
+            if (dictionary == null || key == null || !dictionary.TryGetValue(key, out value)) return default(TValue);
+            return value;
+        }
+    }
+
+    public static class ArrayTools {
+        public static void Fill<T>(T[] array, T value) {
+            if (array != null) Array.Fill(array, value);
+        }
+    }
+}
+
+namespace Rewired.Utils.Attributes {
+    /// <summary>Marks a static method that native code calls back through a delegate of the given type.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class MonoPInvokeCallbackAttribute : Attribute {
+        public MonoPInvokeCallbackAttribute(Type delegateType) { }
+    }
+}
+
+namespace Rewired.Utils.Classes.Utility {
+    /// <summary>Hands out ids for objects so that native callbacks can carry an id as their context and find the object.</summary>
+    public class ObjectInstanceTracker {
+        public static readonly ObjectInstanceTracker Default = new ObjectInstanceTracker();
+
+        private readonly Dictionary<uint, object> instances = new Dictionary<uint, object>();
+        private uint nextId = 1;
+
+        public uint Register(object instance) {
+            lock (instances) {
+                uint id = nextId++;
+                instances[id] = instance;
+                return id;
+            }
+        }
+
+        public void Unregister(uint id) {
+            lock (instances) instances.Remove(id);
+        }
+
+        public bool TryGetInstance<T>(uint id, out T instance) where T : class {
+            object value;
+            lock (instances) instances.TryGetValue(id, out value);
+            instance = value as T;
+            return instance != null;
+        }
+    }
+
+    /// <summary>Seconds elapsed since it was created, on the engine's real-time clock.</summary>
+    public class Stopwatch {
+        public static readonly Stopwatch Global = new Stopwatch();
+
+        private readonly double start = UnityEngine.Time.realtimeSinceStartup;
+
+        public double elapsedSeconds { get { return UnityEngine.Time.realtimeSinceStartup - start; } }
+    }
+
+    /// <summary>Reuses objects: Get takes a returned one or makes a new one.</summary>
+    public class ObjectPool<T> where T : class {
+        private readonly Stack<T> pool = new Stack<T>();
+        private readonly Func<T> create;
+        private readonly Action<T> onReturn;
+
+        public ObjectPool(int initialSize, Func<T> create, Action<T> onReturn) {
+            this.create = create;
+            this.onReturn = onReturn;
+            for (int i = 0; i < initialSize; i++) pool.Push(create());
+        }
+
+        public T Get() {
+            return pool.Count > 0 ? pool.Pop() : create();
+        }
+
+        public void Return(T item) {
+            if (item == null) return;
+            if (onReturn != null) onReturn(item);
+            pool.Push(item);
+        }
+    }
+
+    /// <summary>Processes messages on worker threads in the order they were queued; the oldest is dropped when full.</summary>
+    public class ThreadedMessageQueue<T> : IDisposable {
+        private readonly Queue<T> queue = new Queue<T>();
+        private readonly int capacity;
+        private readonly int sleepMilliseconds;
+        private readonly Action<T> process;
+        private bool disposed;
+
+        public ThreadedMessageQueue(int threadCount, int capacity, int sleepMilliseconds, bool isBackground, Action<T> process) {
+            this.capacity = capacity;
+            this.sleepMilliseconds = sleepMilliseconds;
+            this.process = process;
+            for (int i = 0; i < threadCount; i++) new System.Threading.Thread(Run) { IsBackground = true }.Start();
+        }
+
+        public void Enqueue(T message) {
+            lock (queue) {
+                if (disposed) return;
+                if (queue.Count >= capacity) queue.Dequeue();
+                queue.Enqueue(message);
+                System.Threading.Monitor.Pulse(queue);
+            }
+        }
+
+        private void Run() {
+            while (true) {
+                T message;
+                lock (queue) {
+                    while (queue.Count == 0 && !disposed) System.Threading.Monitor.Wait(queue);
+                    if (disposed) return;
+                    message = queue.Dequeue();
+                }
+                process(message);
+                if (sleepMilliseconds > 0) System.Threading.Thread.Sleep(sleepMilliseconds);
+            }
+        }
+
+        public void Dispose() {
+            lock (queue) {
+                disposed = true;
+                System.Threading.Monitor.PulseAll(queue);
+            }
+        }
+    }
 }
 
 namespace Rewired.Utils.Classes.Data {
@@ -216,7 +351,3 @@ namespace Rewired.HID {
     }
 }
 
-namespace Rewired.HID.Drivers {
-    /// <summary>A driver that parses a known device's reports itself (enhanced device support).</summary>
-    public abstract class HIDDeviceDriver { }
-}
