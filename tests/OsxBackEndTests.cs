@@ -1,24 +1,168 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Runtime.Loader;
+using System.Threading;
 using Rewired;
+using Rewired.Data;
+using Rewired.Interfaces;
+using Rewired.Internal;
 using Rewired.Platforms;
 using Rewired.Utils;
+using UnityEngine;
 using Xunit;
 
+/// <summary>The macOS back-end as Rewired's core starts it, on the framework stand-in stubs/osx_frameworks.c.</summary>
 [Collection("ReInput")]
-public class OsxBackEndTests {
-    [Fact]
-    public void CoreToldMacOSStartsTheOsxInputManager() {
-        Platform platform = UnityTools.platform;
+public class OsxBackEndTests : IDisposable {
+    private const string Frameworks = "osx_frameworks";
+    [DllImport(Frameworks)] private static extern void osx_reset();
+    [DllImport(Frameworks)] private static extern int osx_add_pad(string product, string manufacturer, string serial, string transport, int vendorId, int productId,
+        int version, int location, int usagePage, int usage, string classes, int motors, int[] elements, int count);
+    [DllImport(Frameworks)] private static extern void osx_remove_pad(int id);
+    [DllImport(Frameworks)] private static extern void osx_input(int id, int cookie, long value);
+    [DllImport(Frameworks)] private static extern int osx_escape(int index, int[] record);
+    [DllImport(Frameworks)] private static extern int osx_activity();
+
+    // A game pad collection holding X, Y (0..255), a hat (0..7) and two buttons: cookies 1 to 6.
+    private static readonly int[] Pad = {
+        -1, 513, 1, 5, 0, 0, 0,
+        0, 3, 1, 0x30, 0, 255, 8,
+        0, 3, 1, 0x31, 0, 255, 8,
+        0, 1, 1, 0x39, 0, 7, 4,
+        0, 2, 9, 1, 0, 1, 1,
+        0, 2, 9, 2, 0, 1, 1 };
+
+    private readonly Platform platform = UnityTools.platform;
+
+    static OsxBackEndTests() {
+        // The frameworks' absolute paths do not load here; the runtime then asks this handler.
+        AssemblyLoadContext.Default.ResolvingUnmanagedDll += (assembly, name) => name.StartsWith("/System/Library/Frameworks/")
+            ? NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "lib" + Frameworks + ".so")) : IntPtr.Zero;
+        Environment.SetEnvironmentVariable("SDL_GAMECONTROLLER_IGNORE_DEVICES", "0x1234/0x028e");
+    }
+
+    public OsxBackEndTests() {
+        osx_reset();
         UnityTools.platform = Platform.OSX;
-        try {
-            // No framework is loadable here, so the manager's constructor stops at its first CoreFoundation call.
-            var ex = Assert.Throws<TypeInitializationException>(() => ReInput.Initialize(new Rewired.Data.ConfigVars()));
-            Assert.Equal("Rewired.OSX.SystemSleepHelper", ex.TypeName);
-            Assert.Contains("OsxJoystickInputManager..ctor", ex.StackTrace);
-            Assert.Contains("Rewired.InputManagers.Initializer.Initialize", ex.StackTrace);
-        } finally {
-            ReInput.Shutdown();
-            UnityTools.platform = platform;
-        }
+        ReInput.Initialize(new ConfigVars());
+    }
+
+    public void Dispose() {
+        ReInput.Shutdown();
+        UnityTools.platform = platform;
+    }
+
+    private static int Plug(string name = "Pad", int vendorId = 0x045e, int location = 0x14100000, int usage = 5, string classes = "", int motors = 0, int[] elements = null) {
+        elements = elements ?? Pad;
+        return osx_add_pad(name, "Maker", "S1", "USB", vendorId, 0x028e, 0x110, location, 1, usage, classes, motors, elements, elements.Length / 7);
+    }
+
+    private static void Frame(float seconds = Engine.DefaultFrameTime) {
+        Engine.Frame(seconds);
+        ReInput.Update();
+    }
+
+    [Fact]
+    public void PadsAreMatchedEnumeratedAndKeepTheirIdWhenTheyComeBack() {
+        int pad = Plug();
+        Plug(vendorId: 0x1234);
+        Plug("Keyboard", usage: 6);
+        Frame();
+        Assert.Equal("OsxJoystickInputManager", ReInput.primaryInputManager.GetType().Name);
+        Joystick joystick = Assert.Single(ReInput.controllers.Joysticks);
+        Assert.Equal("Pad", joystick.name);
+        Assert.Equal(4, joystick.axisCount);
+        Assert.Equal(6, joystick.buttonCount);
+        Plug("Second Pad", location: 2);
+        Frame();
+        Assert.Same(joystick, ReInput.controllers.Joysticks[0]);
+        osx_remove_pad(pad);
+        Frame();
+        Assert.Equal("Second Pad", Assert.Single(ReInput.controllers.Joysticks).name);
+        Plug();
+        Frame();
+        Assert.Equal("Pad", ReInput.controllers.GetJoystick(joystick.id).name);
+    }
+
+    [Fact]
+    public void QueuedValuesReachTheControllerDataThroughTheMap() {
+        int pad = Plug();
+        Frame();
+        Joystick joystick = ReInput.controllers.Joysticks[0];
+        Assert.False(joystick.hasReceivedInput);
+        osx_input(pad, 2, 255);
+        osx_input(pad, 3, 0);
+        osx_input(pad, 4, 2);
+        osx_input(pad, 6, 1);
+        Frame();
+        Assert.Equal(new[] { 1f, -1f, 1f, 0f }, Enumerable.Range(0, 4).Select(joystick.GetAxis));
+        Assert.Equal(new[] { false, true, false, true, false, false }, Enumerable.Range(0, 6).Select(joystick.GetButton));
+        Assert.True(joystick.hasReceivedInput);
+        int buttons = Plug("Buttons", location: 2, elements: new[] { -1, 513, 1, 5, 0, 0, 0, 0, 2, 9, 1, 0, 1, 1 });
+        Frame();
+        osx_input(buttons, 2, 1);
+        Frame();
+        Assert.True(ReInput.controllers.Joysticks[1].GetButton(0));
+    }
+
+    [Fact]
+    public void RumbleReachesA360ControllerClassPadOnly() {
+        Plug("360 Pad", location: 1, classes: "Xbox360ControllerClass", motors: 2);
+        Plug("Other Pad", location: 2, motors: 2);
+        Frame();
+        int[] record = new int[3];
+        Assert.Equal(1, osx_escape(0, record));
+        Assert.Equal(new[] { 0, 1, -1 }, record);
+        ReInput.controllers.Joysticks[1].SetVibration(0, 1f);
+        ReInput.controllers.Joysticks[0].SetVibration(0, 1f);
+        ReInput.controllers.Joysticks[0].SetVibration(1, 0.5f);
+        Frame();
+        for (int i = 0; i < 200 && osx_escape(1, record) < 2; i++) Thread.Sleep(10);
+        Assert.Equal(new[] { 1, 255, 127 }, record);
+        Thread.Sleep(50);
+        Assert.Equal(2, osx_escape(0, record));
+    }
+
+    [Fact]
+    public void InputKeepsTheSystemAwakeAtMostOnceEvery30Seconds() {
+        // Off macOS the OS version is below 10.7, so the back-end reports activity instead of taking an assertion.
+        int pad = Plug();
+        Frame(31f);
+        Assert.Equal(0, osx_activity());
+        osx_input(pad, 6, 1);
+        Frame();
+        Assert.Equal(1, osx_activity());
+        osx_input(pad, 6, 0);
+        Frame(10f);
+        Assert.Equal(1, osx_activity());
+        Frame(25f);
+        Assert.Equal(2, osx_activity());
+        Frame(40f);
+        Assert.Equal(2, osx_activity());
+    }
+
+    [Fact]
+    public void ElementIdentifierToolShowsTheSelectedPadAndItsValues() {
+        IElementIdentifierTool tool = ReInput.CreateElementIdentifierTool();
+        var text = new GUIText();
+        tool.Initialize(text);
+        int first = Plug("First Pad", location: 1);
+        Plug("Second Pad", location: 2);
+        tool.Update();
+        Assert.Contains("Current OSX device 0: First Pad", text.text);
+        Assert.Contains("Vendor Id = 1118\n", text.text);
+        osx_input(first, 2, 255);
+        osx_input(first, 5, 1);
+        tool.Update();
+        Assert.Contains("Stick 0 Axis X: = 65536\n", text.text);
+        Assert.Contains("Buttons  = 0\n", text.text);
+        UnityEngine.Input.SetKey(KeyCode.Plus, true);
+        tool.Update();
+        UnityEngine.Input.SetKey(KeyCode.Plus, false);
+        Engine.Frame();
+        Assert.Contains("Current OSX device 1: Second Pad", text.text);
+        tool.OnDestroy();
     }
 }
