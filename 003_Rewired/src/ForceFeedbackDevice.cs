@@ -14,7 +14,7 @@ using Rewired.Utils.Classes.Data;
 /// uploaded effect.
 /// </summary>
 internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
-    public ForceFeedbackDevice(nint deviceRef, ForceFeedbackCapabilities capabilities)
+    public ForceFeedbackDevice(IntPtr deviceRef, ForceFeedbackCapabilities capabilities)
         : base(deviceRef, capabilities) {
     }
 

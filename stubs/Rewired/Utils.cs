@@ -193,27 +193,30 @@ namespace Rewired.Utils.Classes.Utility {
         }
     }
 
-    /// <summary>Processes messages on worker threads in the order they were queued; the oldest is dropped when full.</summary>
+    /// <summary>Processes messages on worker threads in the order they were queued; when full, Enqueue waits or drops the oldest.</summary>
     public class ThreadedMessageQueue<T> : IDisposable {
         private readonly Queue<T> queue = new Queue<T>();
         private readonly int capacity;
         private readonly int sleepMilliseconds;
+        private readonly bool blockWhenFull;
         private readonly Action<T> process;
         private bool disposed;
 
-        public ThreadedMessageQueue(int threadCount, int capacity, int sleepMilliseconds, bool isBackground, Action<T> process) {
+        public ThreadedMessageQueue(int threadCount, int capacity, int sleepMilliseconds, bool blockWhenFull, Action<T> process) {
             this.capacity = capacity;
             this.sleepMilliseconds = sleepMilliseconds;
+            this.blockWhenFull = blockWhenFull;
             this.process = process;
             for (int i = 0; i < threadCount; i++) new System.Threading.Thread(Run) { IsBackground = true }.Start();
         }
 
         public void Enqueue(T message) {
             lock (queue) {
+                while (blockWhenFull && queue.Count >= capacity && !disposed) System.Threading.Monitor.Wait(queue);
                 if (disposed) return;
                 if (queue.Count >= capacity) queue.Dequeue();
                 queue.Enqueue(message);
-                System.Threading.Monitor.Pulse(queue);
+                System.Threading.Monitor.PulseAll(queue);
             }
         }
 
@@ -224,6 +227,7 @@ namespace Rewired.Utils.Classes.Utility {
                     while (queue.Count == 0 && !disposed) System.Threading.Monitor.Wait(queue);
                     if (disposed) return;
                     message = queue.Dequeue();
+                    System.Threading.Monitor.PulseAll(queue);
                 }
                 process(message);
                 if (sleepMilliseconds > 0) System.Threading.Thread.Sleep(sleepMilliseconds);
