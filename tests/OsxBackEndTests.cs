@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.Loader;
 using System.Threading;
 using Rewired;
-using Rewired.Data;
 using Rewired.Interfaces;
 using Rewired.Internal;
 using Rewired.Platforms;
@@ -14,7 +13,6 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The macOS back-end as Rewired's core starts it, on the framework stand-in stubs/osx_frameworks.c.</summary>
-[Collection("ReInput")]
 public class OsxBackEndTests : IDisposable {
     private const string Frameworks = "osx_frameworks";
     [DllImport(Frameworks)] private static extern void osx_reset();
@@ -35,6 +33,7 @@ public class OsxBackEndTests : IDisposable {
         0, 2, 9, 2, 0, 1, 1 };
 
     private readonly Platform platform = UnityTools.platform;
+    private readonly GameObject scene = new GameObject("Rewired Input Manager");
 
     static OsxBackEndTests() {
         // The frameworks' absolute paths do not load here; the runtime then asks this handler.
@@ -46,11 +45,13 @@ public class OsxBackEndTests : IDisposable {
     public OsxBackEndTests() {
         osx_reset();
         UnityTools.platform = Platform.OSX;
-        ReInput.Initialize(new ConfigVars());
+        scene.AddComponent<InputManager>();
+        Engine.Frame();
     }
 
     public void Dispose() {
-        ReInput.Shutdown();
+        UnityEngine.Object.Destroy(scene);
+        Engine.Frame();
         UnityTools.platform = platform;
     }
 
@@ -59,51 +60,46 @@ public class OsxBackEndTests : IDisposable {
         return osx_add_pad(name, "Maker", "S1", "USB", vendorId, 0x028e, 0x110, location, 1, usage, classes, motors, elements, elements.Length / 7);
     }
 
-    private static void Frame(float seconds = Engine.DefaultFrameTime) {
-        Engine.Frame(seconds);
-        ReInput.Update();
-    }
-
     [Fact]
     public void PadsAreMatchedEnumeratedAndKeepTheirIdWhenTheyComeBack() {
         int pad = Plug();
         Plug(vendorId: 0x1234);
         Plug("Keyboard", usage: 6);
-        Frame();
+        Engine.Frame();
         Assert.Equal("OsxJoystickInputManager", ReInput.primaryInputManager.GetType().Name);
         Joystick joystick = Assert.Single(ReInput.controllers.Joysticks);
         Assert.Equal("Pad", joystick.name);
         Assert.Equal(4, joystick.axisCount);
         Assert.Equal(6, joystick.buttonCount);
         Plug("Second Pad", location: 2);
-        Frame();
+        Engine.Frame();
         Assert.Same(joystick, ReInput.controllers.Joysticks[0]);
         osx_remove_pad(pad);
-        Frame();
+        Engine.Frame();
         Assert.Equal("Second Pad", Assert.Single(ReInput.controllers.Joysticks).name);
         Plug();
-        Frame();
+        Engine.Frame();
         Assert.Equal("Pad", ReInput.controllers.GetJoystick(joystick.id).name);
     }
 
     [Fact]
     public void QueuedValuesReachTheControllerDataThroughTheMap() {
         int pad = Plug();
-        Frame();
+        Engine.Frame();
         Joystick joystick = ReInput.controllers.Joysticks[0];
         Assert.False(joystick.hasReceivedInput);
         osx_input(pad, 2, 255);
         osx_input(pad, 3, 0);
         osx_input(pad, 4, 2);
         osx_input(pad, 6, 1);
-        Frame();
+        Engine.Frame();
         Assert.Equal(new[] { 1f, -1f, 1f, 0f }, Enumerable.Range(0, 4).Select(joystick.GetAxis));
         Assert.Equal(new[] { false, true, false, true, false, false }, Enumerable.Range(0, 6).Select(joystick.GetButton));
         Assert.True(joystick.hasReceivedInput);
         int buttons = Plug("Buttons", location: 2, elements: new[] { -1, 513, 1, 5, 0, 0, 0, 0, 2, 9, 1, 0, 1, 1 });
-        Frame();
+        Engine.Frame();
         osx_input(buttons, 2, 1);
-        Frame();
+        Engine.Frame();
         Assert.True(ReInput.controllers.Joysticks[1].GetButton(0));
     }
 
@@ -111,14 +107,14 @@ public class OsxBackEndTests : IDisposable {
     public void RumbleReachesA360ControllerClassPadOnly() {
         Plug("360 Pad", location: 1, classes: "Xbox360ControllerClass", motors: 2);
         Plug("Other Pad", location: 2, motors: 2);
-        Frame();
+        Engine.Frame();
         int[] record = new int[3];
         Assert.Equal(1, osx_escape(0, record));
         Assert.Equal(new[] { 0, 1, -1 }, record);
         ReInput.controllers.Joysticks[1].SetVibration(0, 1f);
         ReInput.controllers.Joysticks[0].SetVibration(0, 1f);
         ReInput.controllers.Joysticks[0].SetVibration(1, 0.5f);
-        Frame();
+        Engine.Frame();
         for (int i = 0; i < 200 && osx_escape(1, record) < 2; i++) Thread.Sleep(10);
         Assert.Equal(new[] { 1, 255, 127 }, record);
         Thread.Sleep(50);
@@ -129,17 +125,17 @@ public class OsxBackEndTests : IDisposable {
     public void InputKeepsTheSystemAwakeAtMostOnceEvery30Seconds() {
         // Off macOS the OS version is below 10.7, so the back-end reports activity instead of taking an assertion.
         int pad = Plug();
-        Frame(31f);
+        Engine.Frame(31f);
         Assert.Equal(0, osx_activity());
         osx_input(pad, 6, 1);
-        Frame();
+        Engine.Frame();
         Assert.Equal(1, osx_activity());
         osx_input(pad, 6, 0);
-        Frame(10f);
+        Engine.Frame(10f);
         Assert.Equal(1, osx_activity());
-        Frame(25f);
+        Engine.Frame(25f);
         Assert.Equal(2, osx_activity());
-        Frame(40f);
+        Engine.Frame(40f);
         Assert.Equal(2, osx_activity());
     }
 
