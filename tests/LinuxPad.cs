@@ -38,7 +38,6 @@ internal static class LinuxPad {
 
     [ModuleInitializer]
     internal static void MapBackEndLibraries() {
-        Environment.SetEnvironmentVariable("SDL_GAMECONTROLLER_IGNORE_DEVICES", "0x1234/0x5678");
         SteamRunning(1);
         IntPtr pad = NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "liblinux_pad.so"));
         NativeLibrary.SetDllImportResolver(typeof(JoystickInputManager).Assembly, (name, assembly, path) =>
