@@ -15,12 +15,12 @@ namespace core
 	public static class YamlHandler
 	{
 		//because building these is kinda slow
-		private static Deserializer yamlDeserializer_s;
+		private static IDeserializer yamlDeserializer_s;
 		/// <summary>
 		/// Both use PascalCase naming, so YAML keys must be the PascalCase form of the member
 		/// names.
 		/// </summary>
-		private static Serializer yamlSerializer_s;
+		private static ISerializer yamlSerializer_s;
 
 		static YamlHandler()
 		{

@@ -132,19 +132,19 @@ namespace board.monster {
 		public void GetColorsForGoals(out Color32 red, out Color32 green, out Color32 blue) {
 			// This needs at least two goals. With only two, the third colour is fully transparent
 			// black.
-			red = Type.GetBGColor(sharedData.TypesToScore[0]);
-			green = Type.GetBGColor(sharedData.TypesToScore[1]);
-			blue = sharedData.TypesToScore.Count > 2 ? 
-																	Type.GetBGColor(sharedData.TypesToScore[2]) :
+			red = Type.GetBGColor(SharedData.TypesToScore[0]);
+			green = Type.GetBGColor(SharedData.TypesToScore[1]);
+			blue = SharedData.TypesToScore.Count > 2 ? 
+																	Type.GetBGColor(SharedData.TypesToScore[2]) :
 																	new Color32(0, 0, 0, 0);
 		}
 		
 		/// <summary>Counts how many of the monster's goals are of a type, and the goal has not been met yet.</summary>
 		public int HowManyOfTypeLeft(Types type) {
 			int count = 0;
-			for (int i = 0; i < sharedData.TypesToScore.Count; i++) {
+			for (int i = 0; i < SharedData.TypesToScore.Count; i++) {
 				// Goal types are stored as strings, so they are compared by the enum name.
-				if (sharedData.TypesToScore[i] == type.ToString() && !GoalsMet[i])
+				if (SharedData.TypesToScore[i] == type.ToString() && !GoalsMet[i])
 					count++;
 			}
 

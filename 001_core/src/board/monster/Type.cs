@@ -28,7 +28,7 @@ namespace board.monster {
 		}
 		
 		public static Color32 GetBGColor(this Types type) {
-			if (type == Types.Activity) {
+			if (type == Types.Fire) {
 				return new Color32(255, 178, 178, 255);
 			}
 			else if (type == Types.Ice) {
