@@ -105,7 +105,7 @@ namespace UnityEngine {
             for (Type type = c.GetType(); type.Assembly != typeof(Object).Assembly; type = type.BaseType) {
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
                     object value = f.GetValue(c);
-                    if (value is IList list && (value is Array || value.GetType().IsGenericType)) {
+                    if (value is IList list && (value is Array || value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>))) {
                         IList copy = value is Array a ? (IList)a.Clone() : (IList)Activator.CreateInstance(value.GetType(), list);
                         for (int i = 0; i < copy.Count; i++) copy[i] = Remap(copy[i], map);
                         f.SetValue(c, copy);
