@@ -5,6 +5,10 @@ using System.Collections.Generic;
 using Rewired.Config;
 using Rewired.Data.Mapping;
 using Rewired.Interfaces;
+using LinuxAxisMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_Linux_Base.Axis;
+using LinuxButtonMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_Linux_Base.Button;
+using OSXAxisMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_OSX_Base.Axis;
+using OSXButtonMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_OSX_Base.Button;
 using Rewired.Platforms;
 
 namespace Rewired.Data {
@@ -179,56 +183,40 @@ namespace Rewired {
                 buttonCount = info.hardwareButtonCount + info.hardwareHatCount * 4
             };
             if (info.inputManagerSource == InputSource.OSX) {
-                map.map = CreateDefaultOSX(info, map.axisCount, map.buttonCount);
+                var osx = new HardwareJoystickMap.Platform_OSX_Base { platform = InputPlatform.MacOSX };
+                osx.Axes_orig = new OSXAxisMap[map.axisCount];
+                osx.Buttons_orig = new OSXButtonMap[map.buttonCount];
+                // The macOS back-end reads elements per stick: all on stick 0, axes X, Y, then the others.
+                Lay(info, osx.Axes_orig, osx.Buttons_orig,
+                    i => new OSXAxisMap { sourceType = HardwareElementSourceTypeWithHat.Axis, sourceAxis = i == 0 ? OSXAxis.X : i == 1 ? OSXAxis.Y : OSXAxis.Other, sourceOtherAxis = i - 2 },
+                    i => new OSXButtonMap { sourceType = HardwareElementSourceTypeWithHat.Button, sourceButton = i },
+                    (h, direction) => new OSXAxisMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction },
+                    (h, direction) => new OSXButtonMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction });
+                map.map = osx;
                 return map;
             }
             var linux = new HardwareJoystickMap.Platform_Linux_Base { platform = InputPlatform.Linux };
-            linux.Axes_orig = new HardwareJoystickMap.Platform_Linux_Base.Axis[map.axisCount];
-            linux.Buttons_orig = new HardwareJoystickMap.Platform_Linux_Base.Button[map.buttonCount];
-            for (int i = 0; i < info.hardwareAxisCount; i++) {
-                linux.Axes_orig[i] = new HardwareJoystickMap.Platform_Linux_Base.Axis { sourceType = HardwareElementSourceTypeWithHat.Axis, sourceAxis = i };
-            }
-            for (int i = 0; i < info.hardwareButtonCount; i++) {
-                linux.Buttons_orig[i] = new HardwareJoystickMap.Platform_Linux_Base.Button { sourceType = HardwareElementSourceTypeWithHat.Button, sourceButton = i };
-            }
-            for (int h = 0; h < info.hardwareHatCount; h++) {
-                int axis = info.hardwareAxisCount + h * 2;
-                linux.Axes_orig[axis] = new HardwareJoystickMap.Platform_Linux_Base.Axis { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = AxisDirection.Horizontal };
-                linux.Axes_orig[axis + 1] = new HardwareJoystickMap.Platform_Linux_Base.Axis { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = AxisDirection.Vertical };
-                for (int d = 0; d < 4; d++) {
-                    linux.Buttons_orig[info.hardwareButtonCount + h * 4 + d] = new HardwareJoystickMap.Platform_Linux_Base.Button {
-                        sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = (HatDirection)(d * 2)
-                    };
-                }
-            }
+            linux.Axes_orig = new LinuxAxisMap[map.axisCount];
+            linux.Buttons_orig = new LinuxButtonMap[map.buttonCount];
+            Lay(info, linux.Axes_orig, linux.Buttons_orig,
+                i => new LinuxAxisMap { sourceType = HardwareElementSourceTypeWithHat.Axis, sourceAxis = i },
+                i => new LinuxButtonMap { sourceType = HardwareElementSourceTypeWithHat.Button, sourceButton = i },
+                (h, direction) => new LinuxAxisMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction },
+                (h, direction) => new LinuxButtonMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction });
             map.map = linux;
             return map;
         }
 
-        /// <summary>The same layout for macOS, whose back-end reads elements per stick: all on stick 0, axes X, Y, then the others.</summary>
-        private static HardwareJoystickMap.Platform_OSX_Base CreateDefaultOSX(BridgedControllerHWInfo info, int axisCount, int buttonCount) {
-            var osx = new HardwareJoystickMap.Platform_OSX_Base { platform = InputPlatform.MacOSX };
-            osx.Axes_orig = new HardwareJoystickMap.Platform_OSX_Base.Axis[axisCount];
-            osx.Buttons_orig = new HardwareJoystickMap.Platform_OSX_Base.Button[buttonCount];
-            for (int i = 0; i < info.hardwareAxisCount; i++) {
-                osx.Axes_orig[i] = new HardwareJoystickMap.Platform_OSX_Base.Axis {
-                    sourceType = HardwareElementSourceTypeWithHat.Axis, sourceAxis = i == 0 ? OSXAxis.X : i == 1 ? OSXAxis.Y : OSXAxis.Other, sourceOtherAxis = i - 2
-                };
-            }
-            for (int i = 0; i < info.hardwareButtonCount; i++) {
-                osx.Buttons_orig[i] = new HardwareJoystickMap.Platform_OSX_Base.Button { sourceType = HardwareElementSourceTypeWithHat.Button, sourceButton = i };
-            }
+        /// <summary>Fills a platform's map in the default layout.</summary>
+        private static void Lay<TAxis, TButton>(BridgedControllerHWInfo info, TAxis[] axes, TButton[] buttons, Func<int, TAxis> axis, Func<int, TButton> button,
+            Func<int, AxisDirection, TAxis> hatAxis, Func<int, HatDirection, TButton> hatButton) {
+            for (int i = 0; i < info.hardwareAxisCount; i++) axes[i] = axis(i);
+            for (int i = 0; i < info.hardwareButtonCount; i++) buttons[i] = button(i);
             for (int h = 0; h < info.hardwareHatCount; h++) {
-                int axis = info.hardwareAxisCount + h * 2;
-                osx.Axes_orig[axis] = new HardwareJoystickMap.Platform_OSX_Base.Axis { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = AxisDirection.Horizontal };
-                osx.Axes_orig[axis + 1] = new HardwareJoystickMap.Platform_OSX_Base.Axis { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = AxisDirection.Vertical };
-                for (int d = 0; d < 4; d++) {
-                    osx.Buttons_orig[info.hardwareButtonCount + h * 4 + d] = new HardwareJoystickMap.Platform_OSX_Base.Button {
-                        sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = (HatDirection)(d * 2)
-                    };
-                }
+                axes[info.hardwareAxisCount + h * 2] = hatAxis(h, AxisDirection.Horizontal);
+                axes[info.hardwareAxisCount + h * 2 + 1] = hatAxis(h, AxisDirection.Vertical);
+                for (int d = 0; d < 4; d++) buttons[info.hardwareButtonCount + h * 4 + d] = hatButton(h, (HatDirection)(d * 2));
             }
-            return osx;
         }
     }
 
