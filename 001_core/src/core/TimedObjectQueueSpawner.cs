@@ -16,7 +16,9 @@ namespace core
             // We always loop after spawning, because devs should not need to reset this guy after being done spawning.
             if (prefabsToSpawn.Count == 0)
 			{
-				// An empty queue is rejected up front.
+				// An empty queue is rejected up front. The base constructor has already registered for
+				// updates, so this unregisters first.
+				Dispose();
 				throw new System.ArgumentException("Expected at least one prefab in the queue for TimedObjectQueueSpawner.");
 			}
 			this.prefabsToSpawn = prefabsToSpawn;

@@ -42,6 +42,24 @@ namespace core
 			Game.Instance.Updater.RegisterForUpdate(OnUpdate);
 		}
 
+		/// <summary>
+		/// This overload spawns at once, or else waits the period first, with the fudge applied to that
+		/// first wait too if fudgeBeforeSpawningNotAfter.
+		/// </summary>
+		public TimedObjectSpawner(GameObject baseObject, Transform spawnedObjectParent,
+			IDoOnGameObject doOnSpawnedObject, float spawnPeriod, float spawnFudge,
+			bool doImmediatelySpawnInsteadOfStartBelow, bool fudgeBeforeSpawningNotAfter,
+			Callbacks.Void onStartSpawnCallback, Callbacks.Void onSpawnCallback, bool shouldLoop = true)
+			: this(baseObject, spawnedObjectParent, doOnSpawnedObject, spawnPeriod, spawnFudge, shouldLoop,
+				doImmediatelySpawnInsteadOfStartBelow, onStartSpawnCallback, onSpawnCallback)
+		{
+			if (!doImmediatelySpawnInsteadOfStartBelow && fudgeBeforeSpawningNotAfter)
+			{
+				this.timeUntilSpawn = 0f;
+				RefreshTimer();
+			}
+		}
+
 		/// <summary>Once the time reaches this, spawn a new object.</summary>
 		public float spawnPeriod { get; set; }
 		/// <summary>This variance is added or substracted from the time until the next spawn.</summary>

@@ -1,0 +1,42 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Extension methods of the game. They are in the global namespace, the one namespace that every
+/// file calling them can see.
+/// </summary>
+public static partial class Extensions
+{
+	/// <summary>
+	/// The box around every renderer and collider of the object and its children.
+	/// </summary>
+	public static Bounds GetBoundsOrThrow(this GameObject gameObject)
+	{
+		bool hasBounds = false;
+		Vector3 min = Vector3.zero, max = Vector3.zero;
+		foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>())
+		{
+			Encapsulate(renderer.bounds, ref hasBounds, ref min, ref max);
+		}
+
+		foreach (Collider collider in gameObject.GetComponentsInChildren<Collider>())
+		{
+			Encapsulate(collider.bounds, ref hasBounds, ref min, ref max);
+		}
+
+		if (!hasBounds)
+		{
+			throw new InvalidOperationException(gameObject.name + " has no renderer or collider to take bounds from.");
+		}
+
+		return new Bounds((min + max) * 0.5f, max - min);
+	}
+
+	private static void Encapsulate(Bounds bounds, ref bool hasBounds, ref Vector3 min, ref Vector3 max)
+	{
+		Vector3 lo = bounds.min, hi = bounds.max;
+		min = hasBounds ? new Vector3(Math.Min(min.x, lo.x), Math.Min(min.y, lo.y), Math.Min(min.z, lo.z)) : lo;
+		max = hasBounds ? new Vector3(Math.Max(max.x, hi.x), Math.Max(max.y, hi.y), Math.Max(max.z, hi.z)) : hi;
+		hasBounds = true;
+	}
+}
