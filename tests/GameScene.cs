@@ -40,6 +40,10 @@ public sealed class GameScene : IDisposable {
         UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<InputManager>().gameObject);
         Engine.Frame();
         PadSwitch(0);
+        // The finalizers of the tests' spawners and timed actions unregister from the game's Updater: they run now,
+        // while the game is still there.
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
         // The game lives as long as the program, so it never lets go of its instance or of Rewired's controller
         // events: the tests after these start without it.
         GameReset.Reset();
