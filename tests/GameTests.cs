@@ -23,6 +23,13 @@ public class GameTests : IClassFixture<GameScene> {
         public void DoOnGameObject(GameObject go) { Done.Add(Name + " on " + go.name); }
     }
 
+    private class Handlers {
+        public readonly List<string> Calls = new List<string>();
+        public void Plain(float dt) { Calls.Add("plain " + dt.ToString("0.0")); }
+        public void Slow(float dt) { Calls.Add("slow " + dt.ToString("0.0")); }
+        public void NoPause(float dt) { Calls.Add("no-pause " + dt.ToString("0.0")); }
+    }
+
     private readonly GameScene scene;
 
     public GameTests(GameScene scene) {
@@ -115,6 +122,25 @@ public class GameTests : IClassFixture<GameScene> {
         Plug(1, 0);
         GameScene.FramesUntil(() => ReInput.controllers.joystickCount == 1);
         Game.Instance.Messenger.Unregister(log);
+    }
+
+    [Fact]
+    public void TheUpdaterHoldsPlainAndSlowHandlersWhilePausedAndLetsGoOfAHandlerByAnEqualDelegate() {
+        time.Updater updater = Game.Instance.Updater;
+        var handlers = new Handlers();
+        updater.RegisterForUpdate(handlers.Plain);
+        updater.RegisterForUpdateSlow(handlers.Slow);
+        updater.RegisterForUpdateNoPause(handlers.NoPause);
+        Engine.Frame(0.3f);
+        Engine.Frame(0.3f); // a slow update every half second, with the time since the last
+        time.Time.SetPaused(true);
+        Engine.Frame(0.3f);
+        time.Time.SetPaused(false);
+        updater.UnregisterForUpdate(handlers.Plain);
+        updater.UnregisterForUpdateSlow(handlers.Slow);
+        updater.UnregisterForUpdateNoPause(handlers.NoPause);
+        Engine.Frame(1f);
+        Assert.Equal(new[] { "no-pause 0.3", "plain 0.3", "no-pause 0.3", "plain 0.3", "slow 0.6", "no-pause 0.3" }, handlers.Calls);
     }
 
     [Fact]
