@@ -4,6 +4,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
     public class Material : Object {
+        public Material() {
+        }
+
+        public Material(Material source) {
+            name = source.name;
+            color = source.color;
+        }
+
+        public Color color { get; set; } = Color.white;
     }
 
     public class Texture : Object {
