@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -38,5 +39,19 @@ public static partial class Extensions
 		min = hasBounds ? new Vector3(Math.Min(min.x, lo.x), Math.Min(min.y, lo.y), Math.Min(min.z, lo.z)) : lo;
 		max = hasBounds ? new Vector3(Math.Max(max.x, hi.x), Math.Max(max.y, hi.y), Math.Max(max.z, hi.z)) : hi;
 		hasBounds = true;
+	}
+
+	/// <summary>
+	/// Puts the list in a random order, drawn from core.Random, so a seed set there gives the same order again.
+	/// </summary>
+	public static void Shuffle<T>(this IList<T> list)
+	{
+		for (int i = list.Count - 1; i > 0; i--)
+		{
+			int j = core.Random.Range(0, i + 1);
+			T swapped = list[i];
+			list[i] = list[j];
+			list[j] = swapped;
+		}
 	}
 }

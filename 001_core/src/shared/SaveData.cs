@@ -15,6 +15,14 @@ namespace shared
 
 		public BoardSaveData DefaultBoard { get; set; } = new BoardSaveData();
 
+		/// <summary>
+		/// The volume levels of the options, all at full in a new save.
+		/// </summary>
+		public audio.CurrentAudioMaster.AudioConfig AudioConfig { get; set; } = new audio.CurrentAudioMaster.AudioConfig
+		{
+			MasterVolume_All = 1, MasterVolume_Sfx = 1, MasterVolume_Music = 1, MasterVolume_Voice = 1
+		};
+
 		public BoardSaveData GetDefaultBoard()
 		{
 			return DefaultBoard;

@@ -161,7 +161,7 @@ namespace minigame.Lootenanny
 
                     itemStatsCanvas.SetText("Total", accumulatedScore + "G");
                     // Restarted for each item, so quick counts do not stack.
-                    countSfxPlayer.Stop(immediately: true, fadeDuration: 0.4f);
+                    countSfxPlayer.Stop(isImmediate: true, fadeOutTime: 0.4f);
                     countSfxPlayer.Play();
 
                     yield return new WaitForSeconds(0.4f);
