@@ -148,6 +148,7 @@ namespace FMOD.Studio {
             return RESULT.OK;
         }
 
+        /// <summary>Either mode ends at once: a placeholder event has no fade-out of its own.</summary>
         public RESULT stop(STOP_MODE mode) {
             if (Advance()) Stop();
             return Result(!released);
