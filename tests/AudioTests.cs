@@ -30,9 +30,14 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         Engine.Frame();
     }
 
+    /// <summary>A place away from the objects of the other tests.</summary>
+    private static Vector3 At(float x, float y = 0f) {
+        return new Vector3(x, y, 1000f);
+    }
+
     private GameObject Make(float x, float y = 0f) {
         var go = new GameObject("test " + made.Count);
-        go.transform.position = new Vector3(x, y, 0f);
+        go.transform.position = At(x, y);
         made.Add(go);
         return go;
     }
@@ -167,7 +172,7 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         GameObject ground = Body(0f, 0f, 10f);
         ground.GetComponent<Rigidbody>().velocity = new Vector3(6f, 0f, 0f);
         var player = Player<AudioPlayOnGround>("event:/Sfx/Ground", 0f);
-        player.transform.position = new Vector3(0f, 2f, 0f);
+        player.transform.position = At(0f, 2f);
         Set(Set(Set(player, "raycastVector", new Vector3(0f, -3f, 0f)), "minSpeed", 2f), "maxSpeed", 10f);
         Engine.Frame();
         EventInstance e = Instance(player);
@@ -191,9 +196,9 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         EventInstance e = Instance(once);
         Assert.Equal((true, false), (Playing(e), Playing(Instance(inRegion))));
         once.Stop(true);
-        hitter.transform.position = new Vector3(5f, 0f, 0f);
+        hitter.transform.position = At(5f);
         Engine.Frame();
-        hitter.transform.position = Vector3.zero;
+        hitter.transform.position = At(0f);
         Engine.Frame();
         Assert.False(Playing(e));
 
@@ -201,9 +206,9 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         Body(10f, 0f, 3f).AddComponent<AudioTag>();
         Engine.Frame();
         Assert.False(Playing(Instance(inRegion)));
-        other.transform.position = new Vector3(15f, 0f, 0f);
+        other.transform.position = At(15f);
         Engine.Frame();
-        other.transform.position = new Vector3(10.5f, 0f, 0f);
+        other.transform.position = At(10.5f);
         Engine.Frame();
         Assert.True(Playing(Instance(inRegion)));
     }
