@@ -1,5 +1,4 @@
 using core;
-using core.Extensions;
 using UnityEngine;
 
 namespace input.ai
