@@ -43,7 +43,7 @@ public class AiInputTests : IClassFixture<GameScene>, IDisposable {
     [Fact]
     public void PressButtonsOverTimePressesAndReleasesOnTimeOnceTheMinigameStartsAndAfterAnUndispose() {
         var machine = new StateMachine(new State[] { new DoNothing(),
-            new PressButtonsOverTime(null, new Press(0.5f, true, false), new Press(0.25f, false, true), new Press(0.25f, false, false)) },
+            new PressButtonsOverTime(null, new Press(0.5f, true, false), new Press(0.5f, false, true), new Press(0.25f, false, false)) },
             player, PlayerProfile.PlayerType.AI_Easy);
         player.SetInputSource(machine, PlayerProfile.PlayerType.AI_Easy);
         for (int i = 0; i < 4; i++) Engine.Frame(Dt);
@@ -60,10 +60,35 @@ public class AiInputTests : IClassFixture<GameScene>, IDisposable {
         Engine.Frame(Dt);
         Assert.True(Input.IsAButtonHit());
         Engine.Frame(Dt);
+        Assert.False(Input.IsAButtonReleased()); // held for half a second
+        Engine.Frame(Dt);
         Assert.Equal((false, true, true), (Input.IsAButtonHit(), Input.IsAButtonReleased(), Input.IsBButtonHit()));
         Engine.Frame(Dt);
         Assert.True(Input.IsBButtonReleased());
         machine.OnMinigameEnd();
+    }
+
+    [Fact]
+    public void InputThenWaitForConditionSendsItsInputsAgainAfterItsRetryTimeUntilTheConditionHoldsThenARandomDelayWaits() {
+        bool ready = false;
+        Run(new DoNothing(), new PressButtonsOverTime(null, new Press(0f, false, true), new Press(1f, false, false)), new RandomDelay(0.5f, 0.5f),
+            new InputThenWaitForCondition(() => ready, 1f, new InputThenWaitForCondition.InputState(true, false, 0.5f, 0f),
+                new InputThenWaitForCondition.InputState(false, false, 0f, -1f)));
+        var seen = new List<(bool, float, float)>();
+        for (int i = 0; i < 5; i++) {
+            Engine.Frame(Dt);
+            seen.Add((Input.IsAButtonHit(), Input.GetHorizontalInput(), Input.GetVerticalInput()));
+        }
+        Assert.Equal(new[] { (true, 0.5f, 0f), (false, 0f, -1f), (false, 0f, 0f), (false, 0f, 0f), (true, 0.5f, 0f) }, seen);
+
+        ready = true;
+        var bHits = new List<bool>();
+        for (int i = 0; i < 6; i++) {
+            Engine.Frame(Dt);
+            bHits.Add(Input.IsBButtonHit());
+        }
+        // the list's last input, the condition, more than half a second's delay, then the next state
+        Assert.Equal(new[] { false, false, false, false, false, true }, bHits);
     }
 
     [Fact]
@@ -178,7 +203,7 @@ public class AiInputTests : IClassFixture<GameScene>, IDisposable {
 
         // the player is given another source: the old one is disposed and presses no more
         player.SetInputSource(new DoNothing(), PlayerProfile.PlayerType.AI_Medium);
-        for (int i = 0; i < 3; i++) Engine.Frame(Dt);
+        Engine.Frame(Dt); // when its wait would run out
         Assert.False(wait.IsAButtonHit());
     }
 
