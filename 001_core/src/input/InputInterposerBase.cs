@@ -6,6 +6,7 @@ namespace input
 	/// Stands between a player and the input source meant for it (the desired source) and passes that
 	/// source's input on. A subclass puts its own input in between by overriding what it replaces, or
 	/// adds presses of A through isAButtonHit. Disposing the interposer disposes the desired source too.
+	/// Like StateMachine it is told the player and the AI types it is made for, and needs none of them itself.
 	/// </summary>
 	public abstract class InputInterposerBase : IInputSource
 	{
@@ -16,12 +17,9 @@ namespace input
 		/// </summary>
 		protected bool isAButtonHit;
 
-		public PlayerProfile targetPlayer { get; protected set; }
-
 		public InputInterposerBase(IInputSource desiredInput, PlayerProfile targetPlayer, PlayerProfile.PlayerType interposerType, PlayerProfile.PlayerType desiredType)
 		{
 			this.desiredInput = desiredInput;
-			this.targetPlayer = targetPlayer;
 		}
 
 		public virtual void Dispose()
