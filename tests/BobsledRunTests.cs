@@ -171,6 +171,8 @@ public class BobsledRunTests : IClassFixture<GameScene>, IDisposable {
         Input.SetKey(KeyCode.RightArrow, false);
         Assert.True(player.transform.forward.x > 0.1f && body.velocity.x > 0f); // turned right, and its way with it
         Assert.True(player.IsOnGround);
+        Transform trail = player.GetComponentInChildren<ParticleSystem>().transform;
+        Assert.True(trail.GetComponent<ParticleSystem>().isPlaying && Vector3.Dot(trail.forward, body.velocity.normalized) < -0.99f); // trailing behind
 
         var tracker = player.GetComponent<TrackHighestCollidedCheckpoint>();
         for (int i = 0; i < 300 && tracker.HighestCollidedCheckpointIndex < 1; i++) Engine.Frame();
