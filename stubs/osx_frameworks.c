@@ -12,7 +12,8 @@ typedef struct { Obj h; int count, cap; void **items; } Array;
 typedef struct { Obj h; Array *keys, *values; } Dict;
 typedef struct Element { Obj h; struct Element *parent; Array *children; int type, page, usage, cookie, reportSize; long min, max; } Element;
 typedef struct { int id, present, motors; char classes[128]; Dict *props; Array *elements; } Service;
-typedef struct { Obj h; Service *service; } Device;
+typedef void (*ReportCallback)(void *context, int result, void *sender, int type, uint32_t id, uint8_t *report, long length);
+typedef struct { Obj h; Service *service; ReportCallback report; uint8_t *buffer; long length; void *context; } Device;
 typedef struct { Obj h; Device *device; Array *elements, *values; int head, started; void (*callback)(void *, int, void *); void *context; } Queue;
 typedef struct { Obj h; Element *element; long value; } Value;
 typedef void (*DeviceCallback)(void *context, int result, void *sender, void *device);
@@ -27,6 +28,9 @@ static int managerCount;
 static Queue *queues[64];
 static int queueCount;
 static int escapes[256][3];
+static Device *devices[64];
+static int deviceCount, outputCount;
+static uint8_t outputs[64][32];
 static Obj runLoop = { T_RUNLOOP, 1 };
 
 const char kCFTypeArrayCallBacks[40], kCFTypeDictionaryKeyCallBacks[48], kCFTypeDictionaryValueCallBacks[40];
@@ -150,7 +154,7 @@ void *IOHIDDeviceCreate(void *allocator, uint32_t id) {
     if (!s || !s->present) return 0;
     Device *d = create(T_DEVICE, sizeof(Device));
     d->service = s;
-    return d;
+    return devices[deviceCount++ % 64] = d;
 }
 long IOHIDDeviceGetTypeID(void) { return T_DEVICE; }
 int IOHIDDeviceOpen(Device *d, uint32_t options) { return 0; }
@@ -161,6 +165,16 @@ void *IOHIDDeviceCopyMatchingElements(Device *d, void *matching, uint32_t option
     Array *a = CFArrayCreateMutable(0, 0, 0);
     for (int i = 0; i < d->service->elements->count; i++) CFArrayAppendValue(a, d->service->elements->items[i]);
     return a;
+}
+void IOHIDDeviceRegisterInputReportCallback(Device *d, uint8_t *report, long length, ReportCallback callback, void *context) { d->buffer = report; d->length = length; d->report = callback; d->context = context; }
+void IOHIDDeviceScheduleWithRunLoop(Device *d, void *runLoop, void *mode) { }
+void IOHIDDeviceUnscheduleFromRunLoop(Device *d, void *runLoop, void *mode) { }
+int IOHIDDeviceSetReport(Device *d, int type, long id, const uint8_t *report, long length) {
+    uint8_t *record = outputs[outputCount++ % 64];
+    record[0] = (uint8_t)type;
+    record[1] = (uint8_t)id;
+    memcpy(record + 2, report, length < 30 ? length : 30);
+    return 0;
 }
 long IOHIDElementGetTypeID(void) { return T_ELEMENT; }
 void *IOHIDElementGetParent(Element *e) { return e->parent; }
@@ -236,7 +250,7 @@ long IOPMAssertionRelease(uint32_t id) { assertionCount--; return 0; }
 short UpdateSystemActivity(uint8_t activity) { activityCount++; return 0; }
 
 /* The host's side: describe, plug and unplug pads, move their elements, read what the back-end sent. */
-void osx_reset(void) { serviceCount = managerCount = queueCount = escapeCount = activityCount = assertionCount = 0; }
+void osx_reset(void) { serviceCount = managerCount = queueCount = escapeCount = activityCount = assertionCount = deviceCount = outputCount = 0; }
 /* elements: 7 ints each (parent index or -1, type, usage page, usage, logical min, max, report size); cookies count from 1. */
 int osx_add_pad(const char *product, const char *manufacturer, const char *serial, const char *transport, int vendorId, int productId,
         int version, int location, int usagePage, int usage, const char *classes, int motors, const int *elements, int count) {
@@ -282,6 +296,21 @@ void osx_input(int id, int cookie, long value) {
             if (q->callback) q->callback(q->context, 0, q);
         }
     }
+}
+/* A report of this type (0 input) from the pad reaches every device of it with a report callback; its first byte is the id. */
+void osx_report(int id, int type, const uint8_t *report, int length) {
+    for (int i = 0; i < deviceCount && i < 64; i++) {
+        Device *d = devices[i];
+        if (d->service != service(id) || !d->report) continue;
+        long n = length < d->length ? length : d->length;
+        memcpy(d->buffer, report, n);
+        d->report(d->context, 0, d, type, report[0], d->buffer, n);
+    }
+}
+/* The index-th output report sent: type, id, up to 30 bytes; returns how many were sent. */
+int osx_output(int index, uint8_t *record) {
+    if (index < outputCount) memcpy(record, outputs[index % 64], 32);
+    return outputCount;
 }
 /* The index-th escape sent: command, first and second input byte (-1 when not sent); returns how many were sent. */
 int osx_escape(int index, int *record) {

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.Loader;
 using System.Threading;
 using Rewired;
+using Rewired.HID.Drivers;
 using Rewired.Interfaces;
 using Rewired.Internal;
 using Rewired.Platforms;
@@ -22,6 +23,8 @@ public class OsxBackEndTests : IDisposable {
     [DllImport(Frameworks)] private static extern void osx_input(int id, int cookie, long value);
     [DllImport(Frameworks)] private static extern int osx_escape(int index, int[] record);
     [DllImport(Frameworks)] private static extern int osx_activity();
+    [DllImport(Frameworks)] private static extern void osx_report(int id, int type, byte[] report, int length);
+    [DllImport(Frameworks)] private static extern int osx_output(int index, byte[] record);
 
     // A game pad collection holding X, Y (0..255), a hat (0..7) and two buttons: cookies 1 to 6.
     private static readonly int[] Pad = {
@@ -100,6 +103,24 @@ public class OsxBackEndTests : IDisposable {
         osx_input(buttons, 2, 1);
         Engine.Frame();
         Assert.True(ReInput.controllers.Joysticks[1].GetButton(0));
+    }
+
+    [Fact]
+    public void DriverPadReportsReachTheDataAndVibrationGoesOutAsAReport() {
+        HIDDeviceDriver.Register(new ReportLayout { vendorId = 0x1209, productId = 0x028e, reportId = 1, axes = 2, buttons = 3, hats = 1, motors = 2 });
+        int pad = Plug("Driver Pad", vendorId: 0x1209);
+        Engine.Frame();
+        Joystick joystick = ReInput.controllers.Joysticks[0];
+        osx_report(pad, 0, new byte[] { 1, 255, 0, 5, 3 }, 5);
+        osx_report(pad, 2, new byte[] { 1, 0, 255, 2, 1 }, 5); // a feature report is no input
+        Engine.Frame();
+        Assert.Equal(new[] { 1f, -1f, 1f, 0f }, Enumerable.Range(0, 4).Select(joystick.GetAxis));
+        Assert.Equal(new[] { true, false, true, false, true, false, false }, Enumerable.Range(0, 7).Select(joystick.GetButton));
+        joystick.SetVibration(0, 1f);
+        joystick.SetVibration(1, 0.5f);
+        byte[] record = new byte[32];
+        Assert.Equal(2, osx_output(1, record));
+        Assert.Equal(new byte[] { 1, 1, 1, 255, 127 }, record.Take(5));
     }
 
     [Fact]

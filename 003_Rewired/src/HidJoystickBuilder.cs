@@ -134,8 +134,8 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
     public override int HatCount { get { return hatCount; } }
     public override bool SupportsVibration { get { return hidDevice.Driver.VibrationMotorCount > 0; } }
     public override int ElementCount { get { return hidDevice.Driver.VibrationMotorCount; } }
-    public override void SetVibration(int index, float power, bool autoStop) {}
-    public override void StopVibration() {}
+    public override void SetVibration(int index, float power, bool autoStop) { hidDevice.Driver.SetVibration(index, power); }
+    public override void StopVibration() { for(int i = 0; i < ElementCount; i++) SetVibration(i, 0f, false); }
 
     private float NormalizeAxisValue(int value) {
         if(value == 0) return 0.0f;

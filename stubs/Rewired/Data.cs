@@ -9,6 +9,8 @@ using LinuxAxisMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_Linux_Bas
 using LinuxButtonMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_Linux_Base.Button;
 using OSXAxisMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_OSX_Base.Axis;
 using OSXButtonMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_OSX_Base.Button;
+using DriverAxisMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_InternalDriver_Base.Axis;
+using DriverButtonMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_InternalDriver_Base.Button;
 using Rewired.Platforms;
 
 namespace Rewired.Data {
@@ -193,6 +195,18 @@ namespace Rewired {
                     (h, direction) => new OSXAxisMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction },
                     (h, direction) => new OSXButtonMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction });
                 map.map = osx;
+                return map;
+            }
+            if (info.inputManagerSource == InputSource.InternalDriver) {
+                var driver = new HardwareJoystickMap.Platform_InternalDriver_Base { platform = InputPlatform.InternalDriver };
+                driver.Axes_orig = new DriverAxisMap[map.axisCount];
+                driver.Buttons_orig = new DriverButtonMap[map.buttonCount];
+                Lay(info, driver.Axes_orig, driver.Buttons_orig,
+                    i => new DriverAxisMap { sourceType = HardwareElementSourceTypeWithHat.Axis, sourceAxis = i },
+                    i => new DriverButtonMap { sourceType = HardwareElementSourceTypeWithHat.Button, sourceButton = i },
+                    (h, direction) => new DriverAxisMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction },
+                    (h, direction) => new DriverButtonMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction });
+                map.map = driver;
                 return map;
             }
             var linux = new HardwareJoystickMap.Platform_Linux_Base { platform = InputPlatform.Linux };

@@ -1,6 +1,9 @@
 // Stand-in for Rewired's core library (Rewired_Core): the HID report types and the custom-driver base the back-ends use.
 using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using Rewired.Config;
+using Rewired.Utils.Classes.Data;
 
 namespace Rewired.HID {
     public enum DeviceConnectionType { Unknown = 0, USB = 1, Bluetooth = 2 }
@@ -93,18 +96,28 @@ namespace Rewired.HID.Drivers {
         public int TouchpadCount { get { return touchpads.Length; } }
         public virtual int VibrationMotorCount { get { return 0; } }
 
-        /// <summary>The id of the driver for a device, or -1. No driver ships with this stand-in.</summary>
+        private static readonly List<ReportLayout> layouts = new List<ReportLayout>();
+
+        /// <summary>Gives the device of the layout's vendor and product id a driver.</summary>
+        public static void Register(ReportLayout layout) {
+            layouts.Add(layout);
+        }
+
+        /// <summary>The id of the driver for a device, or -1.</summary>
         public static int FindDriverId(int vendorId, int productId) {
-            return -1;
+            return layouts.FindIndex(l => l.vendorId == vendorId && l.productId == productId);
         }
 
         public static HIDDeviceDriver GetDriver(int driverId, InitArgs args) {
-            return null;
+            return driverId >= 0 && driverId < layouts.Count ? new ReportLayoutDriver(layouts[driverId], args) : null;
         }
 
         public abstract void ParseInputReport(IntPtr buffer, int length, float timestamp);
 
         public virtual void Update(UpdateLoopType updateLoop) { }
+
+        /// <summary>Sets a vibration motor's level, 0 to 1.</summary>
+        public virtual void SetVibration(int motor, float level) { }
 
         public virtual Controller.Extension CreateControllerExtension() {
             return null;
@@ -126,6 +139,67 @@ namespace Rewired.HID.Drivers {
                 this.writeReport = writeReport;
                 this.writeReportAsync = writeReportAsync;
             }
+        }
+    }
+
+    /// <summary>
+    /// A device's reports as the host registers them: the report id, a byte per axis, a bit per button, a nibble per hat
+    /// (0 centred, 1 up to 8 clockwise). An output report is the report id, then a byte per vibration motor.
+    /// </summary>
+    public class ReportLayout {
+        public int vendorId, productId, axes, buttons, hats, motors;
+        public byte reportId;
+    }
+
+    /// <summary>The driver of a device whose reports follow a registered layout.</summary>
+    public sealed class ReportLayoutDriver : HIDDeviceDriver {
+        private readonly ReportLayout layout;
+        private readonly Action<OutputReport> write;
+        private readonly NativeBuffer output;
+        private readonly int buttonIndex, length;
+
+        public ReportLayoutDriver(ReportLayout layout, InitArgs args) {
+            this.layout = layout;
+            write = args.writeReportAsync;
+            axes = new HIDAxis[layout.axes];
+            buttons = new HIDButton[layout.buttons];
+            hats = new HIDHat[layout.hats];
+            buttonIndex = 1 + axes.Length;
+            int hatIndex = buttonIndex + (buttons.Length + 7) / 8;
+            length = hatIndex + (hats.Length + 1) / 2;
+            for (int i = 0; i < axes.Length; i++) axes[i] = new HIDAxis { reportId = layout.reportId, hidInfo = Info(0x30 + i, 1 + i, 8, 0, 255) };
+            for (int i = 0; i < buttons.Length; i++) buttons[i] = new HIDButton();
+            for (int i = 0; i < hats.Length; i++) hats[i] = new HIDHat { reportId = layout.reportId, hidInfo = Info(0x39, hatIndex + i / 2, 4, 1, 8) };
+            output = new NativeBuffer(1 + layout.motors);
+            output[0] = layout.reportId;
+        }
+
+        public override int VibrationMotorCount { get { return layout.motors; } }
+
+        private static HIDControllerElement.HIDInfo Info(int usage, int dataIndex, int bitSize, int min, int max) {
+            return new HIDControllerElement.HIDInfo { usagePage = 1, usage = (ushort)usage, dataIndex = dataIndex, bitSize = bitSize, logicalMin = min, logicalMax = max };
+        }
+
+        /// <summary>Reads a report of the layout's id and length into the raw values; any other report is left alone.</summary>
+        public override void ParseInputReport(IntPtr buffer, int length, float timestamp) {
+            if (length < this.length || Marshal.ReadByte(buffer) != layout.reportId) return;
+            foreach (HIDAxis axis in axes) axis.rawValue = Marshal.ReadByte(buffer, axis.hidInfo.dataIndex);
+            for (int i = 0; i < buttons.Length; i++) {
+                buttons[i].rawValue = (Marshal.ReadByte(buffer, buttonIndex + i / 8) >> (i % 8) & 1) != 0;
+                buttons[i].timestamp = timestamp;
+            }
+            for (int i = 0; i < hats.Length; i++) hats[i].rawValue = Marshal.ReadByte(buffer, hats[i].hidInfo.dataIndex) >> (i % 2 * 4) & 15;
+        }
+
+        /// <summary>Sends an output report with every motor's level.</summary>
+        public override void SetVibration(int motor, float level) {
+            if (motor < 0 || motor >= layout.motors) return;
+            output[1 + motor] = (byte)(Math.Clamp(level, 0f, 1f) * 255);
+            write(new OutputReport { reportId = layout.reportId, buffer = output.Pointer, reportLength = output.Length });
+        }
+
+        public override void Dispose() {
+            output.Dispose();
         }
     }
 }
