@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -55,5 +56,18 @@ public static partial class Extensions
 	private static bool IsColor(Color a, Color b)
 	{
 		return Math.Abs(a.r - b.r) + Math.Abs(a.g - b.g) + Math.Abs(a.b - b.b) < 0.02f;
+	}
+
+	public static Vector3 AddTo(this Vector3 vector, float x = 0f, float y = 0f, float z = 0f)
+	{
+		return new Vector3(vector.x + x, vector.y + y, vector.z + z);
+	}
+
+	/// <summary>
+	/// Runs the routines one after the other on the behaviour.
+	/// </summary>
+	public static Coroutine StartCoroutineSequence(this MonoBehaviour behaviour, params IEnumerator[] sequence)
+	{
+		return behaviour.StartCoroutine(shared.Coroutines.DoCoroutineSequence(sequence));
 	}
 }

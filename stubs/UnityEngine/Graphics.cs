@@ -113,6 +113,7 @@ namespace UnityEngine.UI {
     }
 
     public class Image : MaskableGraphic {
+        public float fillAmount { get; set; } = 1f;
     }
 
     public class RawImage : MaskableGraphic {
