@@ -115,13 +115,14 @@ public class DreamsTests : IClassFixture<GameScene>, IDisposable {
         }).ToArray();
         var animators = Enumerable.Range(0, 2).Select(i => Make("Animator " + i, Vector3.zero, root.transform, typeof(Animator)).GetComponent<Animator>()).ToArray();
 
+        var outside = Enumerable.Range(0, 4).Select(i => new Material()).ToArray();
         var controller = root.AddComponent<DreamsController>();
         var fields = new Dictionary<string, object> {
             { "mainCanvas", canvas }, { "dreamContainer", Make("Dream", new Vector3(0f, 0f, 100f), root.transform).transform },
-            { "wakingSpawnPositions", Enumerable.Range(0, 4).Select(i => new Vector3(5f * i, 1f, 0f)).ToArray() },
+            { "wakingSpawnPositions", Enumerable.Range(0, 4).Select(i => new Vector3(5f * i, 1.4f, 0f)).ToArray() },
             { "dreamSpawnPositions", Enumerable.Range(0, 4).Select(i => new Vector3(8f * i - 12f, 0f, 100f)).ToArray() },
             { "dodgeMeBaseObject", nightmare }, { "wakingDodgeBaseObject", fruits },
-            { "fruitWakingMaterials_outside", Enumerable.Range(0, 4).Select(i => new Material()).ToArray() },
+            { "fruitWakingMaterials_outside", outside },
             { "fruitWakingMaterials_inside", Enumerable.Range(0, 4).Select(i => new Material()).ToArray() },
             { "spawnerRegions", regions },
             { "timesToActivateSpawners", new List<float> { 10f, 20f, 30f, 40f, 50f } }, // one time too many
@@ -162,6 +163,7 @@ public class DreamsTests : IClassFixture<GameScene>, IDisposable {
         Assert.True(regions[1].bounds.bounds.Contains(first.transform.position));
         var thrown = root.GetComponentInChildren<DreamsFruit>().GetComponent<Rigidbody>();
         Assert.Contains(thrown.velocity.y, new[] { 2f, 3f });
+        Assert.Contains(thrown.GetComponent<MeshRenderer>().materials[0], outside);
         Frames(0.5f);
         Assert.Equal(0.95f, bars[0].fillAmount, 3);
         Assert.True(thrown.velocity.z < 0f);
@@ -174,7 +176,19 @@ public class DreamsTests : IClassFixture<GameScene>, IDisposable {
         // instructions for 6 s, then ready, go: the game starts and its time runs
         Frames(4.2f);
         Assert.Equal("Go!", canvas.GetComponentsInChildren<Text>().Single().text);
-        Frames(10.5f);
+        // the first sleeper swats the next fruit as it comes: blocked, it is chopped and goes
+        DreamsFruit swatted = null;
+        for (int fruitCount = root.GetComponentsInChildren<DreamsFruit>().Length, i = 0; i < 105; i++) {
+            Engine.Frame(Dt);
+            Input.SetKey(KeyCode.Space, false);
+            DreamsFruit[] all = root.GetComponentsInChildren<DreamsFruit>();
+            if (swatted == null && all.Length > fruitCount) {
+                swatted = all.Last();
+                Input.SetKey(KeyCode.Space, true);
+            }
+        }
+        Assert.Equal(10f, swatted.transform.position.z);
+        Assert.False(swatted.GetComponent<MeshRenderer>().enabled);
         Assert.Equal(5, regions.Count(r => NightmaresIn(r.bounds) > 0)); // one more region after 10 s of game
         Assert.Equal(4.25f, Get<TimedObjectSpawner>(controller, "wakingSpawner").spawnPeriod, 3);
 
