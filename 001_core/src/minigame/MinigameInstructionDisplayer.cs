@@ -62,8 +62,7 @@ namespace minigame
 		private void OnUpdate(float dt)
 		{
 			timeShown += dt;
-			var menuInput = Game.Instance.MenuPlayer.inputSource;
-			if (timeShown >= displaySeconds || isSkippable && menuInput != null && menuInput.IsAButtonHit())
+			if (timeShown >= displaySeconds || isSkippable && Game.Instance.MenuPlayer.inputSource.IsAButtonHit())
 			{
 				Game.Instance.Updater.UnregisterForUpdate(OnUpdate);
 				Object.Destroy(panel);

@@ -84,7 +84,7 @@ namespace minigame.Dreams
 		private void Update()
 		{
 			swatTimeLeft -= time.Time.deltaTime;
-			var input = playerProfile == null ? null : playerProfile.inputSource;
+			var input = playerProfile.inputSource;
 			if (!isInputEnabled || !isAsleep || input == null)
 			{
 				return;
