@@ -141,7 +141,7 @@ public class DreamsTests : IClassFixture<GameScene>, IDisposable {
         Assert.Equal(4, players.Length);
         Assert.IsType<InputSourceHuman>(profiles[0].inputSource);
         Assert.All(profiles.Skip(1), p => Assert.IsType<InputMultiSource>(p.inputSource));
-        Transform[] dreamers = players.Select(p => p.GetComponentsInChildren<CollisionProxy>()[1].transform).ToArray();
+        Transform[] dreamers = players.Select(p => p.GetComponentsInChildren<CollisionProxy>().First(c => c.gameObject.name == "Dreaming").transform).ToArray();
 
         // the intro fades in, moves the camera, shows the health bars and plays the clouds
         Frames(5.5f);
