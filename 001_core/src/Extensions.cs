@@ -54,4 +54,22 @@ public static partial class Extensions
 			list[j] = swapped;
 		}
 	}
+
+	/// <summary>
+	/// The list's items in a random order (as Shuffle), in a new queue; the list is left as it is.
+	/// </summary>
+	public static Queue<T> ShuffleToQueue<T>(this IList<T> list)
+	{
+		List<T> shuffled = new List<T>(list);
+		shuffled.Shuffle();
+		return new Queue<T>(shuffled);
+	}
+
+	public static void EnqueueAll<T>(this Queue<T> queue, IEnumerable<T> items)
+	{
+		foreach (T item in items)
+		{
+			queue.Enqueue(item);
+		}
+	}
 }

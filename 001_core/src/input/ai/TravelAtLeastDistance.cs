@@ -22,12 +22,19 @@ namespace input.ai
         Vector3 vertMoveAxis;
         Callbacks.Bool interruptCondition;
         float timeout;
+        float extentsForCast;
 
         Callbacks.TVoid<Vector3> getTarget;
 
-        public TravelAtLeastDistance(GetNextState nextState, Transform current, Vector3 targetDirection, float minimumDistance, ThingToDo thingToDo, float maxInputNormalizedMagnitude, Vector3 horizMoveAxis, Vector3 vertMoveAxis, Callbacks.Bool interruptCondition = null, float timeout = -1f)
+        /// <summary>
+        /// Unset move axes are x and z. With extentsForCast above 0, the travel also ends once a box
+        /// of that half size, cast along the direction over the distance left, meets a solid
+        /// collider that is not the object's own.
+        /// </summary>
+        public TravelAtLeastDistance(GetNextState nextState, Transform current, Vector3 targetDirection, float minimumDistance, ThingToDo thingToDo = null, float maxInputNormalizedMagnitude = 1f, Vector3 horizMoveAxis = default, Vector3 vertMoveAxis = default, Callbacks.Bool interruptCondition = null, float timeout = -1f, float extentsForCast = 0f)
         {
-            Construct(nextState, current, targetDirection, minimumDistance, thingToDo, maxInputNormalizedMagnitude, horizMoveAxis, vertMoveAxis, interruptCondition, timeout);
+            Construct(nextState, current, targetDirection, minimumDistance, thingToDo, maxInputNormalizedMagnitude, horizMoveAxis == Vector3.zero ? Vector3.right : horizMoveAxis, vertMoveAxis == Vector3.zero ? Vector3.forward : vertMoveAxis, interruptCondition, timeout);
+            this.extentsForCast = extentsForCast;
         }
 
         public TravelAtLeastDistance(GetNextState nextState, Transform current, Callbacks.TVoid<Vector3> getTarget, ThingToDo thingToDo, float maxInputNormalizedMagnitude, Vector3 horizMoveAxis, Vector3 vertMoveAxis, Callbacks.Bool interruptCondition = null, float timeout = -1f)
@@ -76,7 +83,7 @@ namespace input.ai
                 thingToDo(this);
             }
 
-            if (myDistanceToTarget < 0.01f || (interruptCondition != null && interruptCondition()) || (timeout > 0f && timeout - dt <= 0f))
+            if (myDistanceToTarget < 0.01f || (interruptCondition != null && interruptCondition()) || (timeout > 0f && timeout - dt <= 0f) || IsBlocked(myDistanceToTarget))
             {
                 this.horizontalInput = 0f;
                 this.verticalInput = 0f;
@@ -98,6 +105,12 @@ namespace input.ai
 
                 return false;
             }
+        }
+
+        private bool IsBlocked(float distanceLeft)
+        {
+            return extentsForCast > 0f && System.Array.Exists(Physics.BoxCastAll(myTransform.position, Vector3.one * extentsForCast, targetDirection, Quaternion.identity, distanceLeft, Physics.DefaultRaycastLayers),
+                hit => !hit.collider.isTrigger && hit.collider.transform != myTransform && (hit.collider.attachedRigidbody == null || hit.collider.attachedRigidbody.transform != myTransform));
         }
     }
 }

@@ -2,7 +2,7 @@ using player;
 using UnityEngine;
 using input.ai;
 using core;
-using core.Callbacks;
+using static core.Callbacks;
 using input;
 using time;
 using System.Collections.Generic;
