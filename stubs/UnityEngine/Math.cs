@@ -268,6 +268,11 @@ namespace UnityEngine {
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 
+        public static Color Lerp(Color a, Color b, float t) {
+            t = Mathf.Clamp01(t);
+            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+
         public static implicit operator Color(Color32 c) {
             return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         }

@@ -48,6 +48,11 @@ namespace minigame.Lootenanny
 			currentlyQueuedItems = new LootenannyItem[3];
 			canvasForPlayerItemInfo = playerItemCanvas;
 			this.playerIndex = playerIndex;
+			// The slots' proxies, each with its slot index as args, report the blocks over them.
+			foreach (CollisionProxy slotProxy in GetComponentsInChildren<CollisionProxy>())
+			{
+				slotProxy.RegisterHandler(this);
+			}
 		}
 
 		public void SpawnInitialItems()

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace shared.move
+{
+	/// <summary>
+	/// The one that hits or holds an IInteractable.
+	/// </summary>
+	public class Interactor : MonoBehaviour
+	{
+	}
+}
