@@ -4,12 +4,12 @@ namespace shared.move
 {
 	/// <summary>
 	/// Something a Pickupper can hold. The CollisionProxies under it report the Pickuppers that come
-	/// over it and leave it; while held it follows the Pickupper, and it is put down where it was
-	/// parented before.
+	/// over it and leave it; while held it moves as the Pickupper moves.
 	/// </summary>
 	public abstract class PickupableBounds : MonoBehaviour, IHaveCollisionProxy
 	{
-		private Transform parentBeforePickup;
+		private Pickupper holder;
+		private Vector3 lastHolderPosition;
 
 		protected virtual void Awake()
 		{
@@ -19,15 +19,24 @@ namespace shared.move
 			}
 		}
 
+		private void LateUpdate()
+		{
+			if (holder != null)
+			{
+				transform.position += holder.transform.position - lastHolderPosition;
+				lastHolderPosition = holder.transform.position;
+			}
+		}
+
 		public virtual void OnPickup(Pickupper pickupper)
 		{
-			parentBeforePickup = transform.parent;
-			transform.SetParent(pickupper.transform, true);
+			holder = pickupper;
+			lastHolderPosition = pickupper.transform.position;
 		}
 
 		public virtual void OnPutDown(Pickupper pickupper)
 		{
-			transform.SetParent(parentBeforePickup, true);
+			holder = null;
 		}
 
 		public virtual bool CanPutDown()
