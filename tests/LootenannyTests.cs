@@ -155,7 +155,7 @@ public class LootenannyTests : IClassFixture<GameScene>, IDisposable {
         Engine.Frame();
         player.Initialize(profile, prefabs);
         var recorder = new Recorder { OnAlert = alerts.Add };
-        foreach (LootenannyItem item in queue.CurrentlyQueuedItems) item.AddObserver(recorder);
+        foreach (LootenannyItem item in queue.CurrentlyQueuedItems.Where(i => i != null)) item.AddObserver(recorder);
         Frames(1f); // the items slide into their slots
     }
 
@@ -170,6 +170,11 @@ public class LootenannyTests : IClassFixture<GameScene>, IDisposable {
         pad.A = a;
         pad.B = b;
         Frames(0.3f);
+        pad.A = false; // a press goes unread while the hand is disabled
+    }
+
+    private static T Get<T>(object target, string field) {
+        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
     }
 
     private static bool Playing(AudioPlayer player) {
@@ -227,5 +232,61 @@ public class LootenannyTests : IClassFixture<GameScene>, IDisposable {
         Assert.Equal(new[] { "Cup(Clone)", "Ring(Clone)", null }, queue.CurrentlyQueuedItems.Select(i => i?.name));
         Assert.Equal(new[] { "ItemPickedUp", "ItemPlacedInGrid", "ItemPickedUp", "ItemRotated", "ItemPlacedInGrid",
             "ItemPickedUp", "ItemPlacedInTrash", "ItemPickedUp", "ItemPlacedInTrash" }, alerts);
+    }
+
+    [Fact]
+    public void ThePlayerTakesInputInTheIntroAndTheGameAnimatesItsHandPlacesTheHeldItemAtTheEndAndCountsItsScore() {
+        Build(Item("Gem", 0, Vector2.zero), Item("Sword", 4, new Vector2(0, 0), new Vector2(1, 0))); // too few for the 3 slots
+        LootenannyItem gem = queue.CurrentlyQueuedItems[0], sword = queue.CurrentlyQueuedItems[1];
+        var hand = cursor.GetComponent<Animator>();
+        Func<string> handState = () => new[] { "Idle", "CanGrab", "IsHolding" }.Single(hand.GetBool);
+
+        // the intro lets the hand move and sounds come from the origin; its end stops both
+        player.OnIntroStart();
+        Assert.Equal(Vector3.zero, Get<Transform>(player, "audioPlayerContainer").position);
+        player.OnIntroEnd();
+        Assert.Equal(Vector3.zero, Get<Transform>(player, "audioPlayerContainer").localPosition);
+        Do(gem.transform.position);
+        Assert.Equal("CanGrab", handState());
+        Assert.Null(player.HeldItemCurrent);
+
+        // in the game the hand grabs, holds and lets go; another observable's alert does not move the hand
+        player.OnGameStart();
+        Do(gem.transform.position);
+        Assert.Equal("IsHolding", handState());
+        player.Alert(gem, "OnNotOverPickuppable");
+        Assert.Equal("IsHolding", handState());
+        Do(gem.transform.position + new Vector3(0.4f, 0.3f, 0f)); // let go over its own slot: back in its place
+        Assert.Equal(("CanGrab", "ItemPlacedInQueue"), (handState(), alerts.Last()));
+        Assert.True(gem.transform.position == new Vector3(6f, -5f, 0f));
+        Do(gem.transform.position);
+        Do(Vector3.zero);
+        Do(new Vector3(1f, 1f, 0f), a: false);
+        Assert.Equal("Idle", handState());
+
+        // the sword still held over free cells when the game ends is placed there, and the input stops
+        Do(sword.transform.position);
+        Do(new Vector3(1.5f, 0f, 0f), a: false);
+        player.OnGameEnd();
+        Assert.False(cursor.GetComponentInChildren<Canvas>(true).gameObject.activeSelf);
+        Frames(0.2f);
+        Assert.Same(sword, cells[2, 0].CurrentPlacedBlock.ParentItem);
+        pad.B = true;
+        Frames(0.2f);
+        Assert.Equal(0, sword.NumTimesRotated);
+
+        // the count pops out each item's value over its first cell with a tick, and reports the total
+        (int score, int index) reported = (-1, -1);
+        player.StartCoroutine(player.AnimateScore((score, index) => reported = (score, index)));
+        Assert.Equal("25", cells[0, 0].GetComponentInChildren<Text>().text);
+        Assert.True(Playing(Get<AudioPlayer>(player, "countSfxPlayer")));
+        Frames(0.5f);
+        Assert.Equal("300", cells[1, 0].GetComponentInChildren<Text>().text);
+        Assert.Equal(new[] { "Total", "325G" }, Get<LootenannyItemCanvas>(player, "itemStatsCanvas").GetComponentsInChildren<Text>().Select(t => t.text));
+        Assert.False(cells[2, 0].hasBlock);
+        Frames(1.2f);
+        Assert.Equal((-1, -1), reported); // a second after the last item
+        Frames(0.4f);
+        Assert.Equal((325, 0), reported);
     }
 }
