@@ -7,7 +7,7 @@ namespace minigame
 {
 	/// <summary>
 	/// A player's object in a minigame: set up for its player, it takes input between EnableInput and
-	/// DisableInput, and it reacts to the game's start and end and to winning or losing with its
+	/// DisableInput (by default the game's start and end), and it reacts to winning or losing with its
 	/// character's animation and voice.
 	/// </summary>
 	public abstract class MinigamePlayer : MonoBehaviour, IHavePlayerIndex, IInitializeWithPlayerProfile
@@ -32,10 +32,12 @@ namespace minigame
 
 		public virtual void OnGameStart()
 		{
+			this.EnableInput();
 		}
 
 		public virtual void OnGameEnd()
 		{
+			this.DisableInput();
 		}
 
 		public virtual void OnGameWin(bool shouldVoiceBeDelayed)

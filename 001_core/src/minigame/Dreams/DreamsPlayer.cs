@@ -61,16 +61,6 @@ namespace minigame.Dreams
 			return child;
 		}
 
-		public override void OnGameStart()
-		{
-			EnableInput();
-		}
-
-		public override void OnGameEnd()
-		{
-			DisableInput();
-		}
-
 		protected override void EnableInput()
 		{
 			isInputEnabled = true;

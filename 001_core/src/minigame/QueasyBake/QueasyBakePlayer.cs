@@ -8,16 +8,6 @@ namespace minigame.QueasyBake
 	/// </summary>
 	public class QueasyBakePlayer : MinigamePlayer
 	{
-		public override void OnGameStart()
-		{
-			this.EnableInput();
-		}
-
-		public override void OnGameEnd()
-		{
-			this.DisableInput();
-		}
-
 		protected override void EnableInput()
 		{
 			Movement2D movement = this.GetComponentInChildren<Movement2D>();
