@@ -8,7 +8,7 @@ namespace shared
 	/// this proxy's args, so that a handler listening to several proxies can tell them apart (for example by a slot
 	/// index).
 	/// </summary>
-	public class CollisionProxy : MonoBehaviour
+	public class CollisionProxy : CollisionBehaviour
 	{
 		[SerializeField]
 		[Tooltip("Handed to the handlers with every contact.")]
@@ -21,27 +21,7 @@ namespace shared
 			handlers.Add(handler);
 		}
 
-		private void OnCollisionEnter(Collision collision)
-		{
-			Enter(collision.gameObject);
-		}
-
-		private void OnCollisionExit(Collision collision)
-		{
-			Exit(collision.gameObject);
-		}
-
-		private void OnTriggerEnter(Collider other)
-		{
-			Enter(other.gameObject);
-		}
-
-		private void OnTriggerExit(Collider other)
-		{
-			Exit(other.gameObject);
-		}
-
-		private void Enter(GameObject other)
+		protected override void HandleCollisionEnter(GameObject other)
 		{
 			foreach (IHaveCollisionProxy handler in handlers.ToArray())
 			{
@@ -49,7 +29,7 @@ namespace shared
 			}
 		}
 
-		private void Exit(GameObject other)
+		protected override void HandleCollisionExit(GameObject other)
 		{
 			foreach (IHaveCollisionProxy handler in handlers.ToArray())
 			{
