@@ -13,32 +13,30 @@ public static partial class Extensions
 	/// </summary>
 	public static Bounds GetBoundsOrThrow(this GameObject gameObject)
 	{
-		bool hasBounds = false;
-		Vector3 min = Vector3.zero, max = Vector3.zero;
+		List<Bounds> all = new List<Bounds>();
 		foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>())
 		{
-			Encapsulate(renderer.bounds, ref hasBounds, ref min, ref max);
+			all.Add(renderer.bounds);
 		}
 
 		foreach (Collider collider in gameObject.GetComponentsInChildren<Collider>())
 		{
-			Encapsulate(collider.bounds, ref hasBounds, ref min, ref max);
+			all.Add(collider.bounds);
 		}
 
-		if (!hasBounds)
+		if (all.Count == 0)
 		{
 			throw new InvalidOperationException(gameObject.name + " has no renderer or collider to take bounds from.");
 		}
 
-		return new Bounds((min + max) * 0.5f, max - min);
-	}
+		Vector3 min = all[0].min, max = all[0].max;
+		foreach (Bounds bounds in all)
+		{
+			min = new Vector3(Math.Min(min.x, bounds.min.x), Math.Min(min.y, bounds.min.y), Math.Min(min.z, bounds.min.z));
+			max = new Vector3(Math.Max(max.x, bounds.max.x), Math.Max(max.y, bounds.max.y), Math.Max(max.z, bounds.max.z));
+		}
 
-	private static void Encapsulate(Bounds bounds, ref bool hasBounds, ref Vector3 min, ref Vector3 max)
-	{
-		Vector3 lo = bounds.min, hi = bounds.max;
-		min = hasBounds ? new Vector3(Math.Min(min.x, lo.x), Math.Min(min.y, lo.y), Math.Min(min.z, lo.z)) : lo;
-		max = hasBounds ? new Vector3(Math.Max(max.x, hi.x), Math.Max(max.y, hi.y), Math.Max(max.z, hi.z)) : hi;
-		hasBounds = true;
+		return new Bounds((min + max) * 0.5f, max - min);
 	}
 
 	/// <summary>
