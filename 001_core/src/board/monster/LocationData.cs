@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using core;
 
 namespace board.monster {
@@ -12,10 +13,7 @@ namespace board.monster {
 
 		public static LocationData GetLocation(string name) {
 			if (locations_s == null) {
-				locations_s = new Dictionary<string, LocationData>();
-				foreach (var location in YamlHandler.LoadYamlResource<List<LocationData>>(locationsResourcesPath_c)) {
-					locations_s.Add(location.Name, location);
-				}
+				locations_s = YamlHandler.LoadYamlResource<List<LocationData>>(locationsResourcesPath_c).ToDictionary(location => location.Name);
 			}
 			return locations_s[name];
 		}

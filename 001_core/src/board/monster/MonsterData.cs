@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using core;
 
 namespace board.monster {
@@ -16,10 +17,7 @@ namespace board.monster {
 
 		public static MonsterData GetMonster(string name) {
 			if (monsters_s == null) {
-				monsters_s = new Dictionary<string, MonsterData>();
-				foreach (var monster in YamlHandler.LoadYamlResource<List<MonsterData>>(monstersResourcesPath_c)) {
-					monsters_s.Add(monster.Name, monster);
-				}
+				monsters_s = YamlHandler.LoadYamlResource<List<MonsterData>>(monstersResourcesPath_c).ToDictionary(monster => monster.Name);
 			}
 			return monsters_s[name];
 		}
