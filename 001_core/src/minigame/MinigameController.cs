@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using core;
 using player;
 using shared;
@@ -145,15 +146,7 @@ namespace minigame
 
 		private List<IWantMinigameState> MinigameStateListeners()
 		{
-			var listeners = new List<IWantMinigameState>();
-			foreach (var player in currentPlayers)
-			{
-				if (player.inputSource is IWantMinigameState state)
-				{
-					listeners.Add(state);
-				}
-			}
-			return listeners;
+			return currentPlayers.Select(player => player.inputSource).OfType<IWantMinigameState>().ToList();
 		}
 	}
 }
