@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (assembly UnityEngine): the console. Messages go to standard output and to
 // Application.logMessageReceived, and the application's settings.
 namespace UnityEngine {
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Application {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);

@@ -66,10 +66,7 @@ namespace UnityEngine {
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
-        public int stateNameHash { get; private set; }
-
         public void Play(int stateNameHash, int layer, float normalizedTime) {
-            this.stateNameHash = stateNameHash;
         }
 
         public void SetBool(string name, bool value) { bools[name] = value; }
@@ -109,18 +106,15 @@ namespace UnityEngine.UI {
         }
     }
 
-    public class MaskableGraphic : Graphic {
-    }
-
-    public class Image : MaskableGraphic {
+    public class Image : Graphic {
         public float fillAmount { get; set; } = 1f;
     }
 
-    public class RawImage : MaskableGraphic {
+    public class RawImage : Graphic {
         public Texture texture { get; set; }
     }
 
-    public class Text : MaskableGraphic {
+    public class Text : Graphic {
         public virtual string text { get; set; }
     }
 }

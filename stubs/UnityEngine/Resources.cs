@@ -15,7 +15,7 @@ namespace UnityEngine {
     }
 
     public static class Resources {
-        private static readonly string[] textExtensions = { ".txt", ".csv", ".yaml", ".yml", ".json", ".xml", ".bytes" };
+        private static readonly string[] textExtensions = { ".csv", ".yaml" };
         private static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
 
         /// <summary>The host makes an object an asset under a path; a game object leaves the scene to become a prefab.</summary>

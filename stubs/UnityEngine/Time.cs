@@ -5,12 +5,10 @@ namespace UnityEngine {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float seconds) {
-            unscaledDeltaTime = seconds;
             unscaledTime += seconds;
             deltaTime = seconds * timeScale;
             time += deltaTime;
