@@ -57,24 +57,22 @@ namespace UnityEngine {
             return found.ToArray();
         }
 
-        public static T Instantiate<T>(T original, Transform parent = null, bool instantiateInWorldSpace = false) where T : Object {
-            GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
+        public static GameObject Instantiate(GameObject original, Transform parent, bool instantiateInWorldSpace) {
             var map = new Dictionary<Object, Object>();
-            GameObject clone = CloneTree(source, map);
-            clone.name = source.name + "(Clone)";
-            clone.transform.localPosition = source.transform.position;
-            clone.transform.localRotation = source.transform.rotation;
+            GameObject clone = CloneTree(original, map);
+            clone.name = original.name + "(Clone)";
+            clone.transform.localPosition = original.transform.position;
+            clone.transform.localRotation = original.transform.rotation;
             foreach (Object copy in map.Values) if (copy is Component c) RemapFields(c, map);
             clone.transform.SetParent(parent, instantiateInWorldSpace);
-            Engine.Activate(clone);
-            return (T)map[original];
+            Engine.ActivationChanged(clone, false);
+            return clone;
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object {
-            T clone = Instantiate(original, parent, false);
-            Transform t = clone is GameObject go ? go.transform : ((Component)(Object)clone).transform;
-            t.position = position;
-            t.rotation = rotation;
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent) {
+            GameObject clone = Instantiate(original, parent, false);
+            clone.transform.position = position;
+            clone.transform.rotation = rotation;
             return clone;
         }
 
@@ -126,9 +124,6 @@ namespace UnityEngine {
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfField = true;
         internal bool isAsset;
-
-        public GameObject() : this("New Game Object") {
-        }
 
         public GameObject(string name) : this(name, new Transform()) {
         }
@@ -266,10 +261,7 @@ namespace UnityEngine {
         }
     }
 
-    public class YieldInstruction {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction {
+    public sealed class WaitForSeconds {
         internal readonly float seconds;
 
         public WaitForSeconds(float seconds) {
@@ -278,7 +270,7 @@ namespace UnityEngine {
     }
 
     /// <summary>A running routine: it waits a frame on null, game time on WaitForSeconds, and for a routine it yields.</summary>
-    public sealed class Coroutine : YieldInstruction {
+    public sealed class Coroutine {
         internal readonly MonoBehaviour owner;
         internal readonly int startFrame = Time.frameCount;
         private readonly IEnumerator routine;
@@ -321,7 +313,6 @@ namespace UnityEngine {
         public int childCount { get { return children.Count; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public Vector3 position {
             get { return parentField == null ? localPosition : parentField.TransformPoint(localPosition); }

@@ -135,30 +135,24 @@ namespace UnityEngine {
             return hits;
         }
 
-        private static List<Collider> Colliders() {
-            var found = new List<Collider>();
-            foreach (GameObject go in Engine.objects) {
-                if (!go.activeInHierarchy) continue;
-                foreach (Component c in go.components) if (c is Collider collider && collider.enabled && !c.destroyed) found.Add(collider);
-            }
-            return found;
+        private static Collider[] Colliders() {
+            return Array.FindAll(Object.FindObjectsOfType<Collider>(), c => c.enabled && !c.destroyed);
         }
 
         /// <summary>One fixed step: bodies move by their velocity (slowed by drag), then contacts are found and reported.</summary>
         internal static void Step(float dt) {
-            foreach (GameObject go in Engine.objects.ToArray()) {
-                Rigidbody body = go.activeInHierarchy ? go.GetComponent<Rigidbody>() : null;
-                if (body == null || body.isKinematic) continue;
-                go.transform.position += body.velocity * dt;
+            foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) {
+                if (body.isKinematic) continue;
+                body.transform.position += body.velocity * dt;
                 body.velocity *= Mathf.Clamp01(1f - body.drag * dt);
                 if (!body.freezeRotation && body.angularVelocity != Vector3.zero) {
-                    go.transform.rotation = Quaternion.AngleAxis(body.angularVelocity.magnitude * dt * Mathf.Rad2Deg, body.angularVelocity) * go.transform.rotation;
+                    body.transform.rotation = Quaternion.AngleAxis(body.angularVelocity.magnitude * dt * Mathf.Rad2Deg, body.angularVelocity) * body.transform.rotation;
                 }
             }
-            List<Collider> all = Colliders();
+            Collider[] all = Colliders();
             var now = new HashSet<(Collider, Collider)>();
-            for (int i = 0; i < all.Count; i++) {
-                for (int j = i + 1; j < all.Count; j++) {
+            for (int i = 0; i < all.Length; i++) {
+                for (int j = i + 1; j < all.Length; j++) {
                     Rigidbody a = all[i].attachedRigidbody, b = all[j].attachedRigidbody;
                     if ((a != null || b != null) && a != b && all[i].bounds.Intersects(all[j].bounds)) now.Add((all[i], all[j]));
                 }
