@@ -80,7 +80,6 @@ namespace UnityEngine {
         public Collider collider { get; internal set; }
         public float distance { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public Vector3 point { get; internal set; }
     }
 
     public static class Physics {
@@ -129,8 +128,8 @@ namespace UnityEngine {
                     exit = Math.Min(exit, Math.Max(t1, t2));
                 }
                 if (exit < Math.Max(enter, 0f) || enter > maxDistance) continue;
-                if (enter < 0f) hits.Add(new RaycastHit { collider = c, normal = -dir, point = origin });
-                else hits.Add(new RaycastHit { collider = c, distance = enter, normal = normal, point = origin + dir * enter });
+                if (enter < 0f) hits.Add(new RaycastHit { collider = c, normal = -dir });
+                else hits.Add(new RaycastHit { collider = c, distance = enter, normal = normal });
             }
             return hits;
         }
