@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (assembly UnityEngine): the console. Messages go to standard output and to
+// Stand-in for the Unity engine (assembly UnityEngine): the console, whose messages go to standard output and to
 // Application.logMessageReceived, and the application's settings.
 namespace UnityEngine {
     public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (assembly UnityEngine): keys and the keyboard. The host presses and releases keys;
-// a key pressed this frame reads as down until the next frame starts.
+// a key pressed reads as down during the next frame only.
 using System.Collections.Generic;
 
 namespace UnityEngine {

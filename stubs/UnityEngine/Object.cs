@@ -46,12 +46,11 @@ namespace UnityEngine {
             return all.Length > 0 ? all[0] : null;
         }
 
-        /// <summary>Every live object of the type on an active game object; prefabs and inactive objects are skipped.</summary>
+        /// <summary>Every component of the type on an active game object; prefabs and inactive objects are skipped.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object {
             var found = new List<T>();
             foreach (GameObject go in Engine.objects) {
                 if (!go.activeInHierarchy) continue;
-                if (go is T g) found.Add(g);
                 foreach (Component c in go.components) if (c is T t) found.Add(t);
             }
             return found.ToArray();

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (assembly UnityEngine): assets and stored settings. Text assets are the files of the
-// Resources folder beside the program; other assets (prefabs) are the objects a host registers under a path.
+// Stand-in for the Unity engine (assembly UnityEngine): assets and stored settings. Text assets are the .csv and .yaml
+// files of the Resources folder beside the program; other assets (prefabs) are the objects a host registers under a path.
 // PlayerPrefs live in memory.
 using System;
 using System.Collections.Generic;
