@@ -4,8 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
     public enum KeyCode {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Plus = 43, Minus = 45, Equals = 61,
-        A = 97, B = 98, D = 100, S = 115, W = 119, Delete = 127, KeypadMinus = 269, KeypadPlus = 270,
+        Backspace = 8, Escape = 27, Space = 32, Plus = 43, Minus = 45, Equals = 61, KeypadMinus = 269, KeypadPlus = 270,
         UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
     }
 
