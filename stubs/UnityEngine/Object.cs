@@ -177,8 +177,7 @@ namespace UnityEngine {
         }
 
         public T GetComponent<T>() {
-            foreach (Component c in components) if (c is T t && !c.destroyed) return t;
-            return default(T);
+            return (T)(object)GetComponent(typeof(T));
         }
 
         public Component GetComponent(Type type) {
