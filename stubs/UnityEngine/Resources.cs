@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (assembly UnityEngine): assets and stored settings. Text assets are the files of the
-// Resources folder beside the program; other assets (prefabs) are the objects a host registers under a path.
+// Stand-in for the Unity engine (assembly UnityEngine): assets and stored settings. Text assets are the .csv and .yaml
+// files of the Resources folder beside the program; other assets (prefabs) are the objects a host registers under a path.
 // PlayerPrefs live in memory.
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace UnityEngine {
     }
 
     public static class Resources {
-        private static readonly string[] textExtensions = { ".txt", ".csv", ".yaml", ".yml", ".json", ".xml", ".bytes" };
+        private static readonly string[] textExtensions = { ".csv", ".yaml" };
         private static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
 
         /// <summary>The host makes an object an asset under a path; a game object leaves the scene to become a prefab.</summary>
