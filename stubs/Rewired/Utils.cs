@@ -11,8 +11,7 @@ namespace Rewired.Utils {
     public static class UnityTools {
         /// <summary>The platform the program runs on; a host may set another to start that platform's back-end.</summary>
         public static Platform platform = RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? Platform.OSX
-            : RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? Platform.Linux
-            : RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? Platform.Windows : Platform.Unknown;
+            : RuntimeInformation.IsOSPlatform(OSPlatform.Linux) ? Platform.Linux : Platform.Unknown;
 
         public static EditorPlatform editorPlatform = EditorPlatform.None;
     }
