@@ -246,7 +246,7 @@ int FFDeviceEscape(Device *d, Escape *e) {
 
 /* power management and system activity */
 long IOPMAssertionCreateWithDescription(void *type, void *name, void *details, void *reason, void *bundle, double timeout, void *action, uint32_t *id) { *id = ++assertionCount; return 0; }
-long IOPMAssertionRelease(uint32_t id) { assertionCount--; return 0; }
+long IOPMAssertionRelease(uint32_t id) { return 0; }
 short UpdateSystemActivity(uint8_t activity) { activityCount++; return 0; }
 
 /* The host's side: describe, plug and unplug pads, move their elements, read what the back-end sent. */
@@ -319,4 +319,3 @@ int osx_escape(int index, int *record) {
     return count;
 }
 int osx_activity(void) { return activityCount; }
-int osx_assertions(void) { return assertionCount; }

@@ -19,7 +19,6 @@ namespace Rewired.Data {
         public bool useEnhancedDeviceSupport = true;
         public bool osxStandalone_useEnhancedDeviceSupport = true;
         public bool useNativeMouse;
-        public bool autoAssignJoysticks = true;
 
         public bool GetPlatformVar_useNativeMouse() {
             return useNativeMouse;
@@ -152,12 +151,8 @@ namespace Rewired {
         public Guid guid;
     }
 
-    /// <summary>The map handed to the game for a controller: its name and element counts.</summary>
-    public class HardwareControllerMap_Game {
-        public string controllerName;
-        public int axisCount;
-        public int buttonCount;
-    }
+    /// <summary>The map handed to the game for a controller; nothing reads it.</summary>
+    public class HardwareControllerMap_Game { }
 
     public class HardwareJoystickMap_InputManager {
         public HardwareMapIdentifier hardwareMapIdentifier = new HardwareMapIdentifier();
@@ -169,7 +164,7 @@ namespace Rewired {
         public bool isUnknownController;
 
         public HardwareControllerMap_Game ToGameHardwareControllerMap() {
-            return new HardwareControllerMap_Game { controllerName = controllerName, axisCount = axisCount, buttonCount = buttonCount };
+            return new HardwareControllerMap_Game();
         }
 
         /// <summary>

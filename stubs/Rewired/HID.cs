@@ -126,17 +126,11 @@ namespace Rewired.HID.Drivers {
         public virtual void Dispose() { }
 
         public class InitArgs {
-            public readonly UpdateLoopSetting updateLoopSetting;
-            public readonly DeviceConnectionType connectionType;
-            public readonly Func<OutputReport, bool> writeReport;
             public readonly Action<OutputReport> writeReportAsync;
 
             public InitArgs(UpdateLoopSetting updateLoopSetting, DeviceConnectionType connectionType, int axisMax, int axisMin,
                 int hatCentered, int hatStep, int maxInputReportSize, int maxOutputReportSize,
                 Func<OutputReport, bool> writeReport, Action<OutputReport> writeReportAsync) {
-                this.updateLoopSetting = updateLoopSetting;
-                this.connectionType = connectionType;
-                this.writeReport = writeReport;
                 this.writeReportAsync = writeReportAsync;
             }
         }

@@ -7,12 +7,6 @@ using Rewired.Interfaces;
 namespace Rewired {
     /// <summary>What a back-end's Main hands to the core: it creates the platform's input manager and its tool.</summary>
     public abstract class PlatformInitializer {
-        public static PlatformInitializer Instance { get { return null; } }
-
-        public static PlatformInitializer GetPlatformInitializer() {
-            return null;
-        }
-
         public abstract object Initialize(ConfigVars configVars);
 
         public abstract IElementIdentifierTool CreateTool(string inputSourceString);

@@ -24,7 +24,6 @@ namespace Rewired {
     /// <summary>The actions of one category bound to the elements of one controller.</summary>
     public class ControllerMap {
         public int categoryId;
-        public int layoutId;
         public ControllerType controllerType;
         public int controllerId;
         public List<ActionElementMap> AllMaps = new List<ActionElementMap>();

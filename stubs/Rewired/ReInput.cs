@@ -108,10 +108,8 @@ namespace Rewired {
         private static void OnDeviceConnected(BridgedController controller) {
             var joystick = new Joystick(controller);
             _controllers.joysticks.Add(joystick);
-            if (configVars.autoAssignJoysticks) {
-                Player free = _players.players.Find(p => p.controllers.joystickCount == 0);
-                if (free != null) free.controllers.AddController(ControllerType.Joystick, joystick.id, false);
-            }
+            Player free = _players.players.Find(p => p.controllers.joystickCount == 0);
+            if (free != null) free.controllers.AddController(ControllerType.Joystick, joystick.id, false);
             if (ControllerConnectedEvent != null) ControllerConnectedEvent(new ControllerStatusChangedEventArgs(joystick.name, joystick.id, ControllerType.Joystick));
         }
 
