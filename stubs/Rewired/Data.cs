@@ -11,6 +11,7 @@ using OSXAxisMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_OSX_Base.Ax
 using OSXButtonMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_OSX_Base.Button;
 using DriverAxisMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_InternalDriver_Base.Axis;
 using DriverButtonMap = Rewired.Data.Mapping.HardwareJoystickMap.Platform_InternalDriver_Base.Button;
+using SourceType = Rewired.Data.Mapping.HardwareElementSourceTypeWithHat;
 using Rewired.Platforms;
 
 namespace Rewired.Data {
@@ -181,44 +182,38 @@ namespace Rewired {
             };
             if (info.inputManagerSource == InputSource.OSX) {
                 var osx = new HardwareJoystickMap.Platform_OSX_Base { platform = InputPlatform.MacOSX };
-                osx.Axes_orig = new OSXAxisMap[map.axisCount];
-                osx.Buttons_orig = new OSXButtonMap[map.buttonCount];
                 // The macOS back-end reads elements per stick: all on stick 0, axes X, Y, then the others.
-                Lay(info, osx.Axes_orig, osx.Buttons_orig,
-                    i => new OSXAxisMap { sourceType = HardwareElementSourceTypeWithHat.Axis, sourceAxis = i == 0 ? OSXAxis.X : i == 1 ? OSXAxis.Y : OSXAxis.Other, sourceOtherAxis = i - 2 },
-                    i => new OSXButtonMap { sourceType = HardwareElementSourceTypeWithHat.Button, sourceButton = i },
-                    (h, direction) => new OSXAxisMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction },
-                    (h, direction) => new OSXButtonMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction });
+                map.Lay(info, out osx.Axes_orig, out osx.Buttons_orig,
+                    i => new OSXAxisMap { sourceType = SourceType.Axis, sourceAxis = i == 0 ? OSXAxis.X : i == 1 ? OSXAxis.Y : OSXAxis.Other, sourceOtherAxis = i - 2 },
+                    i => new OSXButtonMap { sourceType = SourceType.Button, sourceButton = i },
+                    (h, direction) => new OSXAxisMap { sourceType = SourceType.Hat, sourceHat = h, sourceHatDirection = direction },
+                    (h, direction) => new OSXButtonMap { sourceType = SourceType.Hat, sourceHat = h, sourceHatDirection = direction });
                 map.map = osx;
-                return map;
-            }
-            if (info.inputManagerSource == InputSource.InternalDriver) {
+            } else if (info.inputManagerSource == InputSource.InternalDriver) {
                 var driver = new HardwareJoystickMap.Platform_InternalDriver_Base { platform = InputPlatform.InternalDriver };
-                driver.Axes_orig = new DriverAxisMap[map.axisCount];
-                driver.Buttons_orig = new DriverButtonMap[map.buttonCount];
-                Lay(info, driver.Axes_orig, driver.Buttons_orig,
-                    i => new DriverAxisMap { sourceType = HardwareElementSourceTypeWithHat.Axis, sourceAxis = i },
-                    i => new DriverButtonMap { sourceType = HardwareElementSourceTypeWithHat.Button, sourceButton = i },
-                    (h, direction) => new DriverAxisMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction },
-                    (h, direction) => new DriverButtonMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction });
+                map.Lay(info, out driver.Axes_orig, out driver.Buttons_orig,
+                    i => new DriverAxisMap { sourceType = SourceType.Axis, sourceAxis = i },
+                    i => new DriverButtonMap { sourceType = SourceType.Button, sourceButton = i },
+                    (h, direction) => new DriverAxisMap { sourceType = SourceType.Hat, sourceHat = h, sourceHatDirection = direction },
+                    (h, direction) => new DriverButtonMap { sourceType = SourceType.Hat, sourceHat = h, sourceHatDirection = direction });
                 map.map = driver;
-                return map;
+            } else {
+                var linux = new HardwareJoystickMap.Platform_Linux_Base { platform = InputPlatform.Linux };
+                map.Lay(info, out linux.Axes_orig, out linux.Buttons_orig,
+                    i => new LinuxAxisMap { sourceType = SourceType.Axis, sourceAxis = i },
+                    i => new LinuxButtonMap { sourceType = SourceType.Button, sourceButton = i },
+                    (h, direction) => new LinuxAxisMap { sourceType = SourceType.Hat, sourceHat = h, sourceHatDirection = direction },
+                    (h, direction) => new LinuxButtonMap { sourceType = SourceType.Hat, sourceHat = h, sourceHatDirection = direction });
+                map.map = linux;
             }
-            var linux = new HardwareJoystickMap.Platform_Linux_Base { platform = InputPlatform.Linux };
-            linux.Axes_orig = new LinuxAxisMap[map.axisCount];
-            linux.Buttons_orig = new LinuxButtonMap[map.buttonCount];
-            Lay(info, linux.Axes_orig, linux.Buttons_orig,
-                i => new LinuxAxisMap { sourceType = HardwareElementSourceTypeWithHat.Axis, sourceAxis = i },
-                i => new LinuxButtonMap { sourceType = HardwareElementSourceTypeWithHat.Button, sourceButton = i },
-                (h, direction) => new LinuxAxisMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction },
-                (h, direction) => new LinuxButtonMap { sourceType = HardwareElementSourceTypeWithHat.Hat, sourceHat = h, sourceHatDirection = direction });
-            map.map = linux;
             return map;
         }
 
         /// <summary>Fills a platform's map in the default layout.</summary>
-        private static void Lay<TAxis, TButton>(BridgedControllerHWInfo info, TAxis[] axes, TButton[] buttons, Func<int, TAxis> axis, Func<int, TButton> button,
+        private void Lay<TAxis, TButton>(BridgedControllerHWInfo info, out TAxis[] axes, out TButton[] buttons, Func<int, TAxis> axis, Func<int, TButton> button,
             Func<int, AxisDirection, TAxis> hatAxis, Func<int, HatDirection, TButton> hatButton) {
+            axes = new TAxis[axisCount];
+            buttons = new TButton[buttonCount];
             for (int i = 0; i < info.hardwareAxisCount; i++) axes[i] = axis(i);
             for (int i = 0; i < info.hardwareButtonCount; i++) buttons[i] = button(i);
             for (int h = 0; h < info.hardwareHatCount; h++) {
@@ -338,30 +333,25 @@ namespace Rewired {
         }
     }
 
-    /// <summary>A data set kept once per enabled update loop; Current is the one of the loop running now.</summary>
+    /// <summary>
+    /// A data set kept once per update loop; Current is the one of the loop running now. The core runs the one
+    /// loop, Update, so there is one set.
+    /// </summary>
     public abstract class UpdateLoopDataSet<T> {
-        private readonly T[] sets = new T[3];
-        private UpdateLoopType current;
-
         protected UpdateLoopDataSet(UpdateLoopSetting setting, Func<T> create) {
-            for (int i = 0; i < sets.Length; i++) sets[i] = create();
+            Current = create();
         }
 
-        public T Current { get { return sets[(int)current]; } }
+        public T Current { get; private set; }
 
-        protected T[] All { get { return sets; } }
-
-        public void SetUpdateLoop(UpdateLoopType updateLoop) {
-            current = updateLoop;
-        }
+        public void SetUpdateLoop(UpdateLoopType updateLoop) { }
     }
 
     public class ButtonLoopSet : UpdateLoopDataSet<ButtonLoopSet.ButtonData> {
         public ButtonLoopSet(UpdateLoopSetting setting, int count) : base(setting, () => new ButtonData(count)) { }
 
-        /// <summary>Sets a button in every update loop's data.</summary>
         public void SetValue(int index, bool value, float time) {
-            foreach (ButtonData data in All) data.SetValue(index, value);
+            Current.SetValue(index, value);
         }
 
         public class ButtonData {

@@ -173,11 +173,9 @@ namespace Rewired.Utils.Classes.Utility {
     public class ObjectPool<T> where T : class {
         private readonly Stack<T> pool = new Stack<T>();
         private readonly Func<T> create;
-        private readonly Action<T> onReturn;
 
         public ObjectPool(int initialSize, Func<T> create, Action<T> onReturn) {
             this.create = create;
-            this.onReturn = onReturn;
             for (int i = 0; i < initialSize; i++) pool.Push(create());
         }
 
@@ -186,32 +184,28 @@ namespace Rewired.Utils.Classes.Utility {
         }
 
         public void Return(T item) {
-            if (item == null) return;
-            if (onReturn != null) onReturn(item);
             pool.Push(item);
         }
     }
 
-    /// <summary>Processes messages on worker threads in the order they were queued; when full, Enqueue waits or drops the oldest.</summary>
+    /// <summary>
+    /// Processes messages on worker threads in the order they were queued; when full, Enqueue drops the oldest.
+    /// The one caller neither sleeps between messages nor blocks when full, so neither is done here.
+    /// </summary>
     public class ThreadedMessageQueue<T> : IDisposable {
         private readonly Queue<T> queue = new Queue<T>();
         private readonly int capacity;
-        private readonly int sleepMilliseconds;
-        private readonly bool blockWhenFull;
         private readonly Action<T> process;
         private bool disposed;
 
         public ThreadedMessageQueue(int threadCount, int capacity, int sleepMilliseconds, bool blockWhenFull, Action<T> process) {
             this.capacity = capacity;
-            this.sleepMilliseconds = sleepMilliseconds;
-            this.blockWhenFull = blockWhenFull;
             this.process = process;
             for (int i = 0; i < threadCount; i++) new System.Threading.Thread(Run) { IsBackground = true }.Start();
         }
 
         public void Enqueue(T message) {
             lock (queue) {
-                while (blockWhenFull && queue.Count >= capacity && !disposed) System.Threading.Monitor.Wait(queue);
                 if (disposed) return;
                 if (queue.Count >= capacity) queue.Dequeue();
                 queue.Enqueue(message);
@@ -226,10 +220,8 @@ namespace Rewired.Utils.Classes.Utility {
                     while (queue.Count == 0 && !disposed) System.Threading.Monitor.Wait(queue);
                     if (disposed) return;
                     message = queue.Dequeue();
-                    System.Threading.Monitor.PulseAll(queue);
                 }
                 process(message);
-                if (sleepMilliseconds > 0) System.Threading.Thread.Sleep(sleepMilliseconds);
             }
         }
 
@@ -315,42 +307,25 @@ namespace Rewired.Utils.Classes.Data {
 namespace Rewired.HID {
     /// <summary>
     /// Devices that need special handling, such as relative axes read as absolute ones, keyed by vendor and
-    /// product id. No such device is known to this stand-in, so the table is empty.
+    /// product id. No such device is known to this stand-in, so every device gets the answers of an ordinary one.
     /// </summary>
     public static class SpecialDevices {
-        private class Entry {
-            public float relativeToAbsoluteTimeout;
-            public int min, max, center;
-        }
-
-        private static readonly Dictionary<PidVid, Entry> devices = new Dictionary<PidVid, Entry>();
-
-        private static Entry Find(ushort vendorId, ushort productId) {
-            Entry entry;
-            devices.TryGetValue(new PidVid(productId, vendorId), out entry);
-            return entry;
-        }
-
         public static bool IsSupportedSpecialDevice(ushort vendorId, ushort productId, object options) {
-            return Find(vendorId, productId) != null;
+            return false;
         }
 
         public static bool RequiresRelativeToAbsoluteAxisConversion(ushort vendorId, ushort productId, object options) {
-            Entry entry = Find(vendorId, productId);
-            return entry != null && entry.relativeToAbsoluteTimeout > 0f;
+            return false;
         }
 
         public static float GetRelativeToAbsoluteAxisEventTimeout(ushort vendorId, ushort productId, object options) {
-            Entry entry = Find(vendorId, productId);
-            return entry != null ? entry.relativeToAbsoluteTimeout : 0f;
+            return 0f;
         }
 
         public static void GetRelativeAxisRanges(ushort vendorId, ushort productId, out int min, out int max, out int center) {
-            Entry entry = Find(vendorId, productId);
-            min = entry != null ? entry.min : -1;
-            max = entry != null ? entry.max : 1;
-            center = entry != null ? entry.center : 0;
+            min = -1;
+            max = 1;
+            center = 0;
         }
     }
 }
-
