@@ -41,34 +41,42 @@ namespace Rewired.Data.Mapping {
             public InputPlatform platform;
         }
 
+        /// <summary>What an axis of the Linux and the macOS map hold besides the axis it reads.</summary>
+        public abstract class AxisBase {
+            public HardwareElementSourceTypeWithHat sourceType;
+            public int sourceButton;
+            public Pole buttonAxisContribution;
+            public int sourceHat;
+            public AxisDirection sourceHatDirection;
+            public AxisRange sourceHatRange;
+            public bool invert;
+        }
+
+        /// <summary>What a button of the Linux and the macOS map hold besides the axis it reads.</summary>
+        public abstract class ButtonBase {
+            public HardwareElementSourceTypeWithHat sourceType;
+            public bool ignoreIfButtonsActive;
+            public int[] ignoreIfButtonsActiveButtons = new int[0];
+            public bool requireMultipleButtons;
+            public int[] requiredButtons = new int[0];
+            public int sourceButton;
+            public float axisDeadZone;
+            public Pole sourceAxisPole;
+            public int sourceHat;
+            public HatDirection sourceHatDirection;
+            public HatType sourceHatType;
+        }
+
         public class Platform_Linux_Base : Platform {
             public Axis[] Axes_orig;
             public Button[] Buttons_orig;
 
-            public class Axis {
-                public HardwareElementSourceTypeWithHat sourceType;
+            public class Axis : AxisBase {
                 public int sourceAxis;
-                public int sourceButton;
-                public Pole buttonAxisContribution;
-                public int sourceHat;
-                public AxisDirection sourceHatDirection;
-                public AxisRange sourceHatRange;
-                public bool invert;
             }
 
-            public class Button {
-                public HardwareElementSourceTypeWithHat sourceType;
-                public bool ignoreIfButtonsActive;
-                public int[] ignoreIfButtonsActiveButtons = new int[0];
-                public bool requireMultipleButtons;
-                public int[] requiredButtons = new int[0];
-                public int sourceButton;
+            public class Button : ButtonBase {
                 public int sourceAxis;
-                public float axisDeadZone;
-                public Pole sourceAxisPole;
-                public int sourceHat;
-                public HatDirection sourceHatDirection;
-                public HatType sourceHatType;
             }
         }
 
@@ -76,36 +84,18 @@ namespace Rewired.Data.Mapping {
             public Axis[] Axes_orig;
             public Button[] Buttons_orig;
 
-            public class Axis {
-                public HardwareElementSourceTypeWithHat sourceType;
+            public class Axis : AxisBase {
                 public OSXAxis sourceAxis;
                 public int sourceStick;
                 public int sourceOtherAxis;
-                public int sourceButton;
-                public Pole buttonAxisContribution;
-                public int sourceHat;
-                public AxisDirection sourceHatDirection;
-                public AxisRange sourceHatRange;
-                public bool invert;
                 public bool calibrateAxis;
                 public float axisZero;
             }
 
-            public class Button {
-                public HardwareElementSourceTypeWithHat sourceType;
-                public bool ignoreIfButtonsActive;
-                public int[] ignoreIfButtonsActiveButtons = new int[0];
-                public bool requireMultipleButtons;
-                public int[] requiredButtons = new int[0];
-                public int sourceButton;
+            public class Button : ButtonBase {
                 public int sourceStick;
                 public OSXAxis sourceAxis;
                 public int sourceOtherAxis;
-                public float axisDeadZone;
-                public Pole sourceAxisPole;
-                public int sourceHat;
-                public HatDirection sourceHatDirection;
-                public HatType sourceHatType;
             }
         }
 
