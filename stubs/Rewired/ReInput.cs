@@ -134,7 +134,7 @@ namespace Rewired {
             public int joystickCount { get { return joysticks.Count; } }
 
             public int GetControllerCount(ControllerType type) {
-                return type == ControllerType.Joystick ? joysticks.Count : type == ControllerType.Keyboard ? 1 : 0;
+                return type == ControllerType.Joystick ? joysticks.Count : 1;
             }
 
             public Joystick GetJoystick(int joystickId) {
