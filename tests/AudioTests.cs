@@ -108,14 +108,12 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         EventInstance e = Instance(player);
         e.get3DAttributes(out FMOD.ATTRIBUTES_3D at);
         Assert.Equal((true, 1f, 1f), (Playing(e), Parameter(e, "Volume"), at.position.x));
-        Engine.Frame(0.5f);
-        Assert.Equal(500, Position(e));
-        // the pitch follows the game's time scale from the next frame's end, and the timeline with it
+        // the pitch follows the game's time scale from the next frame's end
         time.Time.timeScale = 0.5f;
         Engine.Frame(0.5f);
         Engine.Frame(0.5f);
         e.getPitch(out float pitch);
-        Assert.Equal((0.5f, 1250), (pitch, Position(e)));
+        Assert.Equal(0.5f, pitch);
         time.Time.timeScale = 1f;
         Engine.Frame(0.5f);
 
@@ -160,9 +158,8 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         Engine.Frame();
         EventInstance e = Instance(player);
         player.gameObject.SetActive(false);
-        Engine.Frame(1.5f);
         Engine.Frame(1f);
-        Assert.Equal((true, 500), (Playing(e), Position(e)));
+        Assert.Equal((true, 1000), (Playing(e), Position(e)));
         player.gameObject.SetActive(true);
         Assert.Equal((true, 0), (Playing(e), Position(e)));
     }

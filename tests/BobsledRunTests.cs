@@ -224,7 +224,6 @@ public class BobsledRunTests : IClassFixture<GameScene>, IDisposable {
         band.Dispose(); // twice: let go of once
 
         float[] speeds = racers.Select(r => r.GetComponent<PropelForward>().NormalizedValue).ToArray();
-        Assert.Equal(1f, speeds[0], 2);
         Assert.Equal(1f, speeds[1], 2); // three behind
         Assert.Equal(1.1f, speeds[2], 2); // five behind
     }

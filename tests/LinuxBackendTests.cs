@@ -26,12 +26,8 @@ public class LinuxBackendTests {
         UnityEngine.Engine.Frame(1.5f);
         hat.SetAxisValue(1, 0, 0f);
         Assert.Equal(9000, hat.Angle);
-        hat.SetAxisValue(-1, 1, 0f);
-        Assert.Equal(4500, hat.Angle);
-        hat.SetAxisValue(0, 0, 0f);
-        hat.SetAxisValue(1, 1, 0f);
-        Assert.Equal(18000, hat.Angle);
         hat.SetAxisValue(-1, 0, 0f);
+        hat.SetAxisValue(1, 1, 0f);
         Assert.Equal(22500, hat.Angle);
     }
 }

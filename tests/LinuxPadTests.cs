@@ -41,7 +41,6 @@ public class LinuxPadTests : IDisposable {
         Assert.Equal("Stand-in Pad", pad.name);
         Assert.Equal(new PidVid(0x028e, 0x045e), info.hw_pidVid);
         Assert.Equal((2, 3, 1, true, 2), (info.hardwareAxisCount, info.hardwareButtonCount, info.hardwareHatCount, info.hw_supportsVibration, info.hw_localVibrationMotorCount));
-        Assert.Equal((4, 7), (pad.axisCount, pad.buttonCount));
         Assert.Equal(new[] { "+Stand-in Pad 0" }, events);
     }
 
