@@ -8,6 +8,7 @@ using FMOD.Studio;
 using shared;
 using UnityEngine;
 using Xunit;
+using static GameScene;
 
 // The audio jobs on objects built as a scene would hold them, in the game as the program starts it, with the events of
 // the placeholder bank StreamingAssets/Audio.bank.
@@ -49,39 +50,14 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         return go;
     }
 
-    /// <summary>Sets a serialized field as the scene file would.</summary>
-    private static T Set<T>(T target, string field, object value) {
-        for (Type t = target.GetType(); ; t = t.BaseType) {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (f != null) {
-                f.SetValue(target, value);
-                return target;
-            }
-        }
-    }
-
-    private static object Get(object target, Type type, string field) {
-        return type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-    }
-
     private T Player<T>(string path, float x = 0f, params string[] parameters) where T : AudioPlayer {
         var player = Make(x).AddComponent<T>();
         player.AudioEventPath = path;
         return Set(player, "audioEventParams", new List<string>(parameters));
     }
 
-    private static EventInstance Instance(AudioPlayer player) {
-        return (EventInstance)Get(player, typeof(AudioPlayer), "audioEventInstance");
-    }
-
     private static T Container<T>(UnityEngine.Object target) where T : new() {
         return Set(new T(), "target", target);
-    }
-
-    private static bool Playing(EventInstance e) {
-        PLAYBACK_STATE state = PLAYBACK_STATE.STOPPED;
-        e.getPlaybackState(ref state);
-        return state == PLAYBACK_STATE.PLAYING;
     }
 
     private static int Position(EventInstance e) {
@@ -296,7 +272,7 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         Set(Set(Set(cycle, "audioEventPaths", paths), "playbackFlagTime", "musicTime"), "playbackFlagSeed", "musicSeed");
         cycle.Initialize();
         cycle.Play(true);
-        var tracks = (List<EventInstance>)Get(cycle, typeof(AudioCycleMultiple), "audioEventInstances");
+        var tracks = Get<List<EventInstance>>(cycle, "audioEventInstances");
         Assert.Equal(new[] { "event:/Music/B", "event:/Music/C", "event:/Music/A" }, paths);
         Assert.Equal((false, true, 1000), (Playing(tracks[0]), Playing(tracks[1]), Position(tracks[1])));
         Engine.Frame(0.5f);

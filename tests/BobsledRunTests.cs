@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using audio;
 using core;
 using minigame;
@@ -12,6 +11,7 @@ using shared.initialize;
 using shared.move;
 using UnityEngine;
 using Xunit;
+using static GameScene;
 
 // Bobsled Run as its scene holds it: the host registers the track's segment prefabs (straight pieces 20 long, each with
 // ground, a kill plane below, an AI node, a checkpoint trigger and background props) and builds the players' sleds.
@@ -62,13 +62,6 @@ public class BobsledRunTests : IClassFixture<GameScene>, IDisposable {
         go.transform.localPosition = localPosition;
         foreach (Type type in components) go.AddComponent(type);
         return go;
-    }
-
-    /// <summary>Sets a serialized field as the scene file holds it.</summary>
-    private static void Set(object target, string field, object value) {
-        Type type = target.GetType();
-        while (type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) == null) type = type.BaseType;
-        type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).SetValue(target, value);
     }
 
     private static void Frames(float seconds) {

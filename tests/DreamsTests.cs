@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using audio;
 using core;
 using input;
@@ -13,6 +12,7 @@ using shared;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameScene;
 
 // Dreams as its scene holds it: the host builds the controller with its views, spawner regions and templates, and
 // registers the player prefab (a sleeper in the waking view and a self in the dream, each a collider with a proxy).
@@ -37,20 +37,6 @@ public class DreamsTests : IClassFixture<GameScene>, IDisposable {
         foreach (Type type in components) go.AddComponent(type);
         if (parent == null) built.Add(go);
         return go;
-    }
-
-    private static void Set(object target, string field, object value) {
-        FieldInfo f = null;
-        for (Type t = target.GetType(); f == null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-        f.SetValue(target, value);
-    }
-
-    private static T Get<T>(object target, string field) {
-        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-    }
-
-    private static void Frames(float seconds) {
-        for (float t = 0f; t < seconds - 0.001f; t += Dt) Engine.Frame(Dt);
     }
 
     private static int NightmaresIn(Collider region) {

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Rewired;
 using Rewired.Platforms;
@@ -12,13 +11,10 @@ using UnityEngine;
 /// "Pad A" plugged in, two frames and the main menu entered.
 /// </summary>
 public sealed class GameScene : IDisposable {
-    [DllImport("linux_pad", EntryPoint = "standin_switch")]
-    private static extern void PadSwitch(int on);
-
     public readonly core.Game Game;
 
     public GameScene() {
-        PadSwitch(1);
+        LinuxPad.Switch(1);
         LinuxPad.PlugPad(0, "Pad A", 0x045e, 0x028e, 2, 8, 0, 0);
         UnityTools.platform = Platform.Linux;
         Game = FirstScene.Build();
@@ -35,11 +31,42 @@ public sealed class GameScene : IDisposable {
         }
     }
 
+    /// <summary>Sets a serialized field as the scene file holds it.</summary>
+    public static T Set<T>(T target, string field, object value) {
+        Field(target, field).SetValue(target, value);
+        return target;
+    }
+
+    public static T Get<T>(object target, string field) {
+        return (T)Field(target, field).GetValue(target);
+    }
+
+    private static FieldInfo Field(object target, string field) {
+        FieldInfo f = null;
+        for (Type t = target.GetType(); f == null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+        return f;
+    }
+
+    /// <summary>Runs frames of a tenth of a second for the time given.</summary>
+    public static void Frames(float seconds) {
+        for (float t = 0f; t < seconds - 0.001f; t += 0.1f) Engine.Frame(0.1f);
+    }
+
+    public static FMOD.Studio.EventInstance Instance(audio.AudioPlayer player) {
+        return Get<FMOD.Studio.EventInstance>(player, "audioEventInstance");
+    }
+
+    public static bool Playing(FMOD.Studio.EventInstance e) {
+        var state = FMOD.Studio.PLAYBACK_STATE.STOPPED;
+        e.getPlaybackState(ref state);
+        return state == FMOD.Studio.PLAYBACK_STATE.PLAYING;
+    }
+
     public void Dispose() {
         UnityEngine.Object.Destroy(Game.gameObject);
         UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<InputManager>().gameObject);
         Engine.Frame();
-        PadSwitch(0);
+        LinuxPad.Switch(0);
         // The finalizers of the tests' spawners and timed actions unregister from the game's Updater: they run now,
         // while the game is still there.
         GC.Collect();

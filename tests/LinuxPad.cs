@@ -19,7 +19,7 @@ internal static class LinuxPad {
     public const int IgnoredVendor = 0x1234, IgnoredProduct = 0x5678;
 
     [DllImport(Library, EntryPoint = "standin_switch")]
-    private static extern void Switch(int on);
+    public static extern void Switch(int on);
 
     [DllImport(Library, EntryPoint = "standin_steam")]
     private static extern void SteamRunning(int running);

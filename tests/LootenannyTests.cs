@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using audio;
 using core;
 using input;
@@ -13,6 +12,7 @@ using shared.move;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameScene;
 
 // Lootenanny as its scene holds it, in the xy plane: a player with a 3x3 grid of cells at z 0, a cursor hand in
 // front of it at z -1, three queue slots (proxies with their slot index) and a trash. Each item prefab is a
@@ -64,13 +64,6 @@ public class LootenannyTests : IClassFixture<GameScene>, IDisposable {
         foreach (Type type in components) go.AddComponent(type);
         if (parent == null) built.Add(go);
         return go;
-    }
-
-    private static T Set<T>(T target, string field, object value) {
-        FieldInfo f = null;
-        for (Type t = target.GetType(); f == null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-        f.SetValue(target, value);
-        return target;
     }
 
     private static Collider Box(GameObject go, Vector3 size, Vector3 center = default(Vector3)) {
@@ -159,10 +152,6 @@ public class LootenannyTests : IClassFixture<GameScene>, IDisposable {
         Frames(1f); // the items slide into their slots
     }
 
-    private static void Frames(float seconds) {
-        for (float t = 0f; t < seconds - 0.001f; t += 0.1f) Engine.Frame(0.1f);
-    }
-
     /// <summary>The hand goes there, then the buttons are pressed one frame each.</summary>
     private void Do(Vector3 at, bool a = true, bool b = false) {
         cursor.position = new Vector3(at.x, at.y, -1f);
@@ -171,16 +160,6 @@ public class LootenannyTests : IClassFixture<GameScene>, IDisposable {
         pad.B = b;
         Frames(0.3f);
         pad.A = false; // a press goes unread while the hand is disabled
-    }
-
-    private static T Get<T>(object target, string field) {
-        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-    }
-
-    private static bool Playing(AudioPlayer player) {
-        var state = FMOD.Studio.PLAYBACK_STATE.STOPPED;
-        ((FMOD.Studio.EventInstance)typeof(AudioPlayer).GetField("audioEventInstance", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(player)).getPlaybackState(ref state);
-        return state == FMOD.Studio.PLAYBACK_STATE.PLAYING;
     }
 
     [Fact]
@@ -202,7 +181,7 @@ public class LootenannyTests : IClassFixture<GameScene>, IDisposable {
         Assert.Null(player.HeldItemCurrent);
         Assert.Same(gem, cells[1, 1].CurrentPlacedBlock.ParentItem);
         Assert.False(gem.FirstBlock.GetComponent<SpriteRenderer>().enabled);
-        Assert.True(Playing(placedSfx));
+        Assert.True(Playing(Instance(placedSfx)));
         Assert.Equal("Ring", queue.CurrentlyQueuedItems[1].name.Replace("(Clone)", ""));
 
         // the sword is labelled and turned upright with B; over the gem's cell it is refused and the cell shows red
@@ -279,7 +258,7 @@ public class LootenannyTests : IClassFixture<GameScene>, IDisposable {
         (int score, int index) reported = (-1, -1);
         player.StartCoroutine(player.AnimateScore((score, index) => reported = (score, index)));
         Assert.Equal("25", cells[0, 0].GetComponentInChildren<Text>().text);
-        Assert.True(Playing(Get<AudioPlayer>(player, "countSfxPlayer")));
+        Assert.True(Playing(Instance(Get<AudioPlayer>(player, "countSfxPlayer"))));
         Frames(0.5f);
         Assert.Equal("300", cells[1, 0].GetComponentInChildren<Text>().text);
         Assert.Equal(new[] { "Total", "325G" }, Get<LootenannyItemCanvas>(player, "itemStatsCanvas").GetComponentsInChildren<Text>().Select(t => t.text));
