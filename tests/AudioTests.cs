@@ -13,13 +13,6 @@ using static GameScene;
 // The audio jobs on objects built as a scene would hold them, in the game as the program starts it, with the events of
 // the placeholder bank StreamingAssets/Audio.bank.
 public class AudioTests : IClassFixture<GameScene>, IDisposable {
-    private class Alerter : MonoBehaviour, IObservable {
-        private readonly List<IObserver> observers = new List<IObserver>();
-        public void AddObserver(IObserver observer) { observers.Add(observer); }
-        public void RemoveObserver(IObserver observer) { observers.Remove(observer); }
-        public void Send(string info) { foreach (IObserver o in observers.ToArray()) o.Alert(this, info); }
-    }
-
     private readonly List<GameObject> made = new List<GameObject>();
 
     public AudioTests(GameScene scene) {
@@ -190,17 +183,17 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
     public void AlertsPlayTheMessagedPlayerIgnoringCaseAndTheAnimationEventOfTheirTag() {
         GameObject alerterObject = Make(0f);
         Make(0f).transform.parent = alerterObject.transform;
-        var alerter = alerterObject.transform.GetChild(0).gameObject.AddComponent<Alerter>();
+        var alerter = alerterObject.transform.GetChild(0).gameObject.AddComponent<minigame.AnimatorAlerter>();
         var messaged = Player<AudioPlayerMessaged>("event:/Sfx/Hit");
         Set(Set(messaged, "expectedMessages", new[] { "Hit" }), "targetObservable", Container<IObservableContainer>(alerter));
         var target = Player<AudioPlayer>("event:/Sfx/Hit");
         var animationEvent = Make(0f).AddComponent<AudioAnimationEvent>();
         Set(Set(Set(animationEvent, "goWithAlerter", alerterObject), "audioTag", "jump"), "targetAudio", Container<IPlayAndStopContainer>(target));
         Engine.Frame();
-        alerter.Send("Play audio jumped");
+        alerter.Alert("Play audio jumped");
         Assert.Equal((false, false), (Playing(Instance(messaged)), Playing(Instance(target))));
-        alerter.Send("HIT");
-        alerter.Send("Play audio jump");
+        alerter.Alert("HIT");
+        alerter.Alert("Play audio jump");
         Assert.Equal((true, true), (Playing(Instance(messaged)), Playing(Instance(target))));
     }
 
