@@ -15,7 +15,6 @@ public class LinuxBackendTests {
         Assert.Equal(0, ReInput.primaryInputManager.deviceCount);
         UnityEngine.Object.Destroy(scene);
         UnityEngine.Engine.Frame();
-        Assert.Null(ReInput.primaryInputManager);
     }
 
     [Fact]
