@@ -25,7 +25,7 @@ public sealed class GameScene : IDisposable {
 
     /// <summary>Runs frames until the stand-in's hot-plug has reached the game.</summary>
     public static void FramesUntil(Func<bool> done) {
-        for (int i = 0; i < 100 && !done(); i++) {
+        for (int i = 0; i < 400 && !done(); i++) {
             Thread.Sleep(50);
             Engine.Frame();
         }

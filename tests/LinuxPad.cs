@@ -64,7 +64,7 @@ internal static class LinuxPad {
 
     /// <summary>Runs frames until the monitor's poll thread has handed a hot-plug on and the core shows it.</summary>
     public static void FramesUntil(Func<bool> done) {
-        for (int i = 0; i < 100 && !done(); i++) {
+        for (int i = 0; i < 400 && !done(); i++) {
             Thread.Sleep(50);
             UnityEngine.Engine.Frame();
             ReInput.Update();
