@@ -79,6 +79,7 @@ public class OsxBackEndTests : IDisposable {
         osx_remove_pad(pad);
         Engine.Frame();
         Assert.Equal("Second Pad", Assert.Single(ReInput.controllers.Joysticks).name);
+        Plug("Third Pad", location: 1);
         Plug();
         Engine.Frame();
         Assert.Equal("Pad", ReInput.controllers.GetJoystick(joystick.id).name);

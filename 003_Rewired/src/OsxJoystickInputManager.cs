@@ -1618,7 +1618,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             if(joystick == null) continue;
             if(joystick.inputManagerId >= 0) continue;
             JoystickRegistry.RegistryEntry entry = this.FindRegistryEntry(joystick, current, mode);
-            if(entry == null) return;
+            if(entry == null) continue;
             int inputManagerId = entry.inputManagerId;
             if(inputManagerId < 0) continue;
             if(!this.IsInputManagerIdFree(current, inputManagerId)) {
