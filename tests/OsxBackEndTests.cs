@@ -42,6 +42,8 @@ public class OsxBackEndTests : IDisposable {
         // The frameworks' absolute paths do not load here; the runtime then asks this handler.
         AssemblyLoadContext.Default.ResolvingUnmanagedDll += (assembly, name) => name.StartsWith("/System/Library/Frameworks/")
             ? NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "lib" + Frameworks + ".so")) : IntPtr.Zero;
+        // Pads of vendor 0x1209 have a driver: reports of id 1 with two axes, three buttons and a hat; two motors.
+        HIDDeviceDriver.Register(new ReportLayout { vendorId = 0x1209, productId = 0x028e, reportId = 1, axes = 2, buttons = 3, hats = 1, motors = 2 });
     }
 
     public OsxBackEndTests() {
@@ -108,7 +110,6 @@ public class OsxBackEndTests : IDisposable {
 
     [Fact]
     public void DriverPadReportsReachTheDataAndVibrationGoesOutAsAReport() {
-        HIDDeviceDriver.Register(new ReportLayout { vendorId = 0x1209, productId = 0x028e, reportId = 1, axes = 2, buttons = 3, hats = 1, motors = 2 });
         int pad = Plug("Driver Pad", vendorId: 0x1209);
         Engine.Frame();
         Joystick joystick = ReInput.controllers.Joysticks[0];
@@ -166,7 +167,7 @@ public class OsxBackEndTests : IDisposable {
         var text = new GUIText();
         tool.Initialize(text);
         int first = Plug("First Pad", location: 1);
-        Plug("Second Pad", location: 2);
+        int second = Plug("Second Pad", vendorId: 0x1209, location: 2);
         tool.Update();
         Assert.Contains("Current OSX device 0: First Pad", text.text);
         Assert.Contains("Vendor Id = 1118\n", text.text);
@@ -180,6 +181,9 @@ public class OsxBackEndTests : IDisposable {
         UnityEngine.Input.SetKey(KeyCode.Plus, false);
         Engine.Frame();
         Assert.Contains("Current OSX device 1: Second Pad", text.text);
+        osx_report(second, 0, new byte[] { 1, 255, 0, 5, 3 }, 5);
+        tool.Update();
+        Assert.Contains("Buttons  = 0, 2\n", text.text);
         tool.OnDestroy();
     }
 }

@@ -181,6 +181,7 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
             HIDButton[] buttons = hidDevice.Driver.buttons;
             for(int i = 0; i < buttonCount; i++) {
                 currentPolledDataSet.SetValue(i, buttons[i].rawValue, buttons[i].timestamp);
+                inputArrivedDelegate.ElementValueChanged_Button(this, i, buttons[i].rawValue ? 1 : 0);
             }
         }
     }
