@@ -217,18 +217,17 @@ void IOHIDManagerRegisterDeviceMatchingCallback(Manager *m, DeviceCallback callb
 void IOHIDManagerRegisterDeviceRemovalCallback(Manager *m, DeviceCallback callback, void *context) { m->removed = callback; m->removedContext = context; }
 void IOHIDManagerScheduleWithRunLoop(Manager *m, void *runLoop, void *mode) { }
 void IOHIDManagerUnscheduleFromRunLoop(Manager *m, void *runLoop, void *mode) { }
-int IOHIDManagerOpen(Manager *m, uint32_t options) { m->open = 1; return 0; }
 int IOHIDManagerClose(Manager *m, uint32_t options) { m->open = 0; return 0; }
-/* Calls the matching or removal callback of every open manager that matches the pad, as the run loop would. */
-static void notify(Service *s, int attached) {
-    for (int i = 0; i < managerCount && i < 16; i++) {
-        Manager *m = managers[i];
-        DeviceCallback callback = attached ? m->matched : m->removed;
-        int match = !m->matching;
-        for (int j = 0; m->matching && j < m->matching->count; j++) match |= matches(m->matching->items[j], s);
-        if (m->open && callback && match) callback(attached ? m->matchedContext : m->removedContext, 0, m, 0);
-    }
+/* Calls the manager's matching or removal callback when it is open and matches the pad, as the run loop would. */
+static void announce(Manager *m, Service *s, int attached) {
+    DeviceCallback callback = attached ? m->matched : m->removed;
+    int match = !m->matching;
+    for (int j = 0; m->matching && j < m->matching->count; j++) match |= matches(m->matching->items[j], s);
+    if (m->open && callback && match) callback(attached ? m->matchedContext : m->removedContext, 0, m, 0);
 }
+static void notify(Service *s, int attached) { for (int i = 0; i < managerCount && i < 16; i++) announce(managers[i], s, attached); }
+/* An opened manager is told of the pads already present, as the run loop would. */
+int IOHIDManagerOpen(Manager *m, uint32_t options) { m->open = 1; for (int i = 0; i < serviceCount; i++) if (services[i].present) announce(m, &services[i], 1); return 0; }
 
 /* force feedback */
 int FFIsForceFeedback(uint32_t id) { Service *s = service(id); return s && s->motors ? 0 : (int)0x80000002; }

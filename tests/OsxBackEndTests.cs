@@ -49,8 +49,8 @@ public class OsxBackEndTests : IDisposable {
     public OsxBackEndTests() {
         osx_reset();
         UnityTools.platform = Platform.OSX;
+        // Rewired starts with a test's first frame, so the pads it plugs before are present at the start.
         scene.AddComponent<InputManager>();
-        Engine.Frame();
     }
 
     public void Dispose() {
@@ -163,6 +163,7 @@ public class OsxBackEndTests : IDisposable {
 
     [Fact]
     public void ElementIdentifierToolShowsTheSelectedPadAndItsValues() {
+        Engine.Frame();
         IElementIdentifierTool tool = ReInput.CreateElementIdentifierTool();
         var text = new GUIText();
         tool.Initialize(text);
