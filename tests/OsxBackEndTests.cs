@@ -101,9 +101,10 @@ public class OsxBackEndTests : IDisposable {
         Assert.Equal(new[] { 1f, -1f, 1f, 0f }, Enumerable.Range(0, 4).Select(joystick.GetAxis));
         Assert.Equal(new[] { false, true, false, true, false, false }, Enumerable.Range(0, 6).Select(joystick.GetButton));
         Assert.True(joystick.hasReceivedInput);
-        int buttons = Plug("Buttons", location: 2, elements: new[] { -1, 513, 1, 5, 0, 0, 0, 0, 2, 9, 1, 0, 1, 1 });
+        // A button-only pad whose one button is pressure-sensitive (8 bits), held at half.
+        int buttons = Plug("Buttons", location: 2, elements: new[] { -1, 513, 1, 5, 0, 0, 0, 0, 2, 9, 1, 0, 255, 8 });
         Engine.Frame();
-        osx_input(buttons, 2, 1);
+        osx_input(buttons, 2, 128);
         Engine.Frame();
         Assert.True(ReInput.controllers.Joysticks[1].GetButton(0));
     }

@@ -55,7 +55,7 @@ namespace Rewired {
         }
 
         public bool GetButton(int index) {
-            return data.buttonValues[index];
+            return data.buttonValues[index] || data.buttonPressureValues[index] > 0f;
         }
 
         public void SetVibration(int motorIndex, float motorLevel) {
