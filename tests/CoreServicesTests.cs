@@ -143,6 +143,19 @@ public class CoreServicesTests {
         MonsterScorer.OnNewBoardStart();
     }
 
+    [Fact]
+    public void AMonsterRevertedToItsCloneGetsBackItsHappinessAndKeepsItsName() {
+        core.Random.SetSeed(7);
+        for (int i = 0; i < 10; i++) {
+            var cow = new MonsterInstanceData(MonsterData.GetMonster("Avocowboy"));
+            string name = cow.Name;
+            MonsterInstanceData clone = cow.Clone();
+            cow.DrainHappiness();
+            cow.RevertToClone(clone);
+            Assert.Equal((name, 5), (cow.Name, cow.CurrentHappiness));
+        }
+    }
+
     private static SpaceLocation Space(string locationName) {
         var space = new GameObject(locationName).AddComponent<SpaceLocation>();
         typeof(SpaceLocation).GetField("locationName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(space, locationName);

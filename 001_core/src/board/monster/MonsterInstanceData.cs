@@ -97,6 +97,7 @@ namespace board.monster {
 			// The lists are copied element by element, so the clone shares no list with this
 			// instance.
 			MonsterInstanceData clone = new MonsterInstanceData(SharedData);
+			clone.Name = Name;
 			clone.CurrentHappiness = CurrentHappiness;
 			clone.GoalsMet.Clear();
 			for (int i = 0; i < GoalsMet.Count; i++) {
