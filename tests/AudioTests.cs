@@ -22,6 +22,7 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         time.Time.timeScale = 1f;
         foreach (GameObject go in made) UnityEngine.Object.Destroy(go);
         Engine.Frame();
+        File.Delete(Path.Combine(Application.persistentDataPath, "Save.yaml"));
     }
 
     /// <summary>A place away from the objects of the other tests.</summary>
@@ -256,17 +257,22 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         Assert.Equal(1f, Volume(Instance(other)));
     }
 
-    [Fact]
-    public void MusicPlaysTheSavedShuffleFromTheSavedTimeGoesOnToTheNextTrackWrapsAndSavesItsTimeWhenDestroyed() {
-        var paths = new List<string> { "event:/Music/A", "event:/Music/B", "event:/Music/C" };
+    /// <summary>Music of three 2 s tracks started from the saved time, with the saved shuffle.</summary>
+    private AudioCycleMultiple Music(double savedTime) {
         Game.Instance.Save.SetFlag("musicSeed", 1);
-        Game.Instance.Save.SetFlag("musicTime", 3);
+        Game.Instance.Save.SetFlag("musicTime", savedTime);
         var cycle = Make(0f).AddComponent<AudioCycleMultiple>();
-        Set(Set(Set(cycle, "audioEventPaths", paths), "playbackFlagTime", "musicTime"), "playbackFlagSeed", "musicSeed");
+        Set(Set(Set(cycle, "audioEventPaths", new List<string> { "event:/Music/A", "event:/Music/B", "event:/Music/C" }), "playbackFlagTime", "musicTime"), "playbackFlagSeed", "musicSeed");
         cycle.Initialize();
         cycle.Play(true);
+        return cycle;
+    }
+
+    [Fact]
+    public void MusicPlaysTheSavedShuffleFromTheSavedTimeGoesOnToTheNextTrackWrapsAndSavesItsTimeWhenDestroyed() {
+        var cycle = Music(3);
         var tracks = Get<List<EventInstance>>(cycle, "audioEventInstances");
-        Assert.Equal(new[] { "event:/Music/B", "event:/Music/C", "event:/Music/A" }, paths);
+        Assert.Equal(new[] { "event:/Music/B", "event:/Music/C", "event:/Music/A" }, Get<List<string>>(cycle, "audioEventPaths"));
         Assert.Equal((false, true, 1000), (Playing(tracks[0]), Playing(tracks[1]), Position(tracks[1])));
         Engine.Frame(0.5f);
         Engine.Frame(0.5f);
@@ -276,7 +282,18 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         Engine.Frame(0.5f);
         UnityEngine.Object.Destroy(cycle.gameObject);
         Engine.Frame();
-        File.Delete(Path.Combine(Application.persistentDataPath, "Save.yaml"));
         Assert.Equal((false, 0.5), (Playing(tracks[0]), Game.Instance.Save.TryGetFlag("musicTime").Value));
+    }
+
+    [Fact]
+    public void MusicSavedNearTheEndOfItsLastTrackResumesThereOnTheNextStart() {
+        // the game's slow updates come with each frame of 0.9 s, and pass each track's end by 0.7 s
+        Engine.Frame(0.9f);
+        var cycle = Music(0);
+        for (int i = 0; i < 8; i++) Engine.Frame(0.9f);
+        UnityEngine.Object.Destroy(cycle.gameObject);
+        Engine.Frame();
+        var tracks = Get<List<EventInstance>>(Music(Game.Instance.Save.TryGetFlag("musicTime").Value), "audioEventInstances");
+        Assert.Equal((true, 1800), (Playing(tracks[2]), Position(tracks[2])));
     }
 }

@@ -173,11 +173,12 @@ namespace audio
         {
             playbackTimeCurrent_total += dt;
             playbackTimeCurrent_track += dt;
-            // When a track ends, playback moves to the next one from 0. After the last track it
-            // wraps to the first and resets the total, so the total again equals the position in
-            // the shuffled list.
+            // When a track ends, playback moves to the next one from 0, and the total drops the
+            // time past the track's end, so it stays the position in the shuffled list. After the
+            // last track it wraps to the first and resets the total.
             if (playbackTimeCurrent_track >= currentAudioDuration) {
                 Stop(true);
+                playbackTimeCurrent_total -= playbackTimeCurrent_track - currentAudioDuration;
                 playbackIndexCurrent += 1;
                 playbackTimeCurrent_track = 0f;
                 if (playbackIndexCurrent >= audioEventInstances.Count) {
