@@ -151,12 +151,12 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
     }
 
     [Fact]
-    public void CollisionAudioPlaysOnContactsPassedByItsProxyOnceAnObjectOrOnlyInsideItsRegion() {
+    public void CollisionAudioSetOnAProxyInTheScenePlaysOnItsContactsOnceAnObjectOrOnlyInsideItsRegion() {
         var once = Set(Player<AudioPlayCollision>("event:/Sfx/Hit", 0f), "shouldIgnoreRepeats", true);
         var inRegion = Set(Player<AudioPlayCollisionInRegion>("event:/Sfx/Hit", 10f), "targetRegionTypeName", "audio.AudioTag");
         foreach (AudioPlayer player in new AudioPlayer[] { once, inRegion }) {
             player.gameObject.AddComponent<BoxCollider>();
-            player.gameObject.AddComponent<CollisionProxy>().RegisterHandler((IHaveCollisionProxy)player);
+            Set(player.gameObject.AddComponent<CollisionProxy>(), "sceneHandlers", new List<MonoBehaviour> { player });
         }
         GameObject hitter = Body(0f), other = Body(10f);
         Engine.Frame();

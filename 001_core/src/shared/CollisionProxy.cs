@@ -14,7 +14,19 @@ namespace shared
 		[Tooltip("Handed to the handlers with every contact.")]
 		private string args;
 
+		[SerializeField]
+		[Tooltip("Handlers in the scene (each an IHaveCollisionProxy), registered when this wakes.")]
+		private List<MonoBehaviour> sceneHandlers = new List<MonoBehaviour>();
+
 		private List<IHaveCollisionProxy> handlers = new List<IHaveCollisionProxy>();
+
+		private void Awake()
+		{
+			foreach (MonoBehaviour handler in sceneHandlers)
+			{
+				RegisterHandler((IHaveCollisionProxy)handler);
+			}
+		}
 
 		public void RegisterHandler(IHaveCollisionProxy handler)
 		{
