@@ -60,12 +60,6 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         return position;
     }
 
-    private static float Parameter(EventInstance e, string name) {
-        e.getParameter(name, out ParameterInstance parameter);
-        parameter.getValue(out float value);
-        return value;
-    }
-
     private static float Volume(EventInstance e) {
         e.getVolume(out float volume);
         return volume;

@@ -201,6 +201,26 @@ public class DreamsTests : IClassFixture<GameScene>, IDisposable {
     }
 
     [Fact]
+    public void EachCloneOfThePlayerPrefabVoicesItsOwnWinOrLoss() {
+        var prefab = new GameObject("Voiced");
+        var voice = prefab.AddComponent<AudioPlayer>();
+        voice.AudioEventPath = "event:/Voice/Character";
+        Set(voice, "audioEventParams", new List<string> { "Voice Index" });
+        Set(prefab.AddComponent<DreamsPlayer>(), "sfxCharacterVoice", voice);
+        Resources.Register("Test/Dreams/Voiced", prefab);
+        DreamsPlayer[] players = Game.Instance.CurrentPlayers.Take(2).Select(p => {
+            var player = UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity, null).GetComponent<DreamsPlayer>();
+            built.Add(player.gameObject);
+            player.Initialize(p);
+            return player;
+        }).ToArray();
+        Engine.Frame(Dt);
+        players[0].OnGameWin(false);
+        players[1].OnGameLose();
+        Assert.Equal(new[] { 1f, 2f }, players.Select(p => Parameter(Instance(p.GetComponent<AudioPlayer>()), "Voice Index")));
+    }
+
+    [Fact]
     public void TheWakingAIHoldsAWhileFruitIsInItsBoxAndTheDreamingAIFleesNightmaresAndPushesOffWalls() {
         var profile = new PlayerProfile(0);
         profile.SetInputSource(null, PlayerProfile.PlayerType.AI_Hard);

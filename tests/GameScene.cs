@@ -56,6 +56,12 @@ public sealed class GameScene : IDisposable {
         return Get<FMOD.Studio.EventInstance>(player, "audioEventInstance");
     }
 
+    public static float Parameter(FMOD.Studio.EventInstance e, string name) {
+        e.getParameter(name, out FMOD.Studio.ParameterInstance parameter);
+        parameter.getValue(out float value);
+        return value;
+    }
+
     public static bool Playing(FMOD.Studio.EventInstance e) {
         var state = FMOD.Studio.PLAYBACK_STATE.STOPPED;
         e.getPlaybackState(ref state);

@@ -79,7 +79,14 @@ namespace UnityEngine {
             var go = new GameObject(source.name, null) { activeSelfField = source.activeSelf, layer = source.layer };
             map[source] = go;
             foreach (Component c in source.components) {
-                var copy = (Component)c.MemberwiseClone();
+                // A new component, its field initializers run, with the engine's state and the serialized fields
+                // (public or [SerializeField], not [NonSerialized]) of the original, as the engine clones.
+                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                for (Type type = c.GetType(); type != typeof(object); type = type.BaseType) {
+                    foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                        if (type.Assembly == typeof(Object).Assembly || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized) f.SetValue(copy, f.GetValue(c));
+                    }
+                }
                 copy.go = go;
                 copy.stage = 0;
                 if (copy is Transform t) {
