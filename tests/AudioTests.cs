@@ -22,7 +22,8 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         time.Time.timeScale = 1f;
         foreach (GameObject go in made) UnityEngine.Object.Destroy(go);
         Engine.Frame();
-        File.Delete(Path.Combine(Application.persistentDataPath, "Save.yaml"));
+        string save = Path.Combine(Application.persistentDataPath, "Save.yaml");
+        if (File.Exists(save)) File.Delete(save);
     }
 
     /// <summary>A place away from the objects of the other tests.</summary>
