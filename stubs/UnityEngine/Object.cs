@@ -84,7 +84,7 @@ namespace UnityEngine {
                 var copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 for (Type type = c.GetType(); type != typeof(object); type = type.BaseType) {
                     foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-                        if (type.Assembly == typeof(Object).Assembly || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized) f.SetValue(copy, f.GetValue(c));
+                        if (type.Assembly == typeof(Object).Assembly || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute))) f.SetValue(copy, f.GetValue(c));
                     }
                 }
                 copy.go = go;
