@@ -207,7 +207,6 @@ public class DreamsTests : IClassFixture<GameScene>, IDisposable {
         voice.AudioEventPath = "event:/Voice/Character";
         Set(voice, "audioEventParams", new List<string> { "Voice Index" });
         Set(prefab.AddComponent<DreamsPlayer>(), "sfxCharacterVoice", voice);
-        Resources.Register("Test/Dreams/Voiced", prefab);
         DreamsPlayer[] players = Game.Instance.CurrentPlayers.Take(2).Select(p => {
             var player = UnityEngine.Object.Instantiate(prefab, Vector3.zero, Quaternion.identity, null).GetComponent<DreamsPlayer>();
             built.Add(player.gameObject);
