@@ -386,7 +386,9 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
     public override void UpdateValueOfAllElements() {
         // Update all buttons
         for(int i = 0; i < buttons.Count; i++) {
-            elementChangedCallback.ElementValueChanged_Button(this, i, hidDevice.GetElementValue(buttons[i]));
+            // Converted as the report path converts them: pressure buttons to the button range, others to 0 or 1.
+            int value = hidDevice.GetElementValue(buttons[i]);
+            elementChangedCallback.ElementValueChanged_Button(this, i, buttons[i].IsSpecialRange ? ConvertValue(buttons[i], value, true) : (value > 0 ? 1 : 0));
         }
 
         for(int d = 0; d < sticks.Count; d++) {
