@@ -710,7 +710,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
         if(this.opened) return true; // already open
 
         try {
-            var status = IOHidNative.IOHIDDeviceOpen(deviceRef, 0u);
+            var status = IOHidNative.IOHIDDeviceOpen(deviceRef, openFlags);
 
             if(status != 0) return false;
 
@@ -823,9 +823,9 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
         // Lower location ids sort first.
         if(a.LocationId > b.LocationId) return 1;
         if(a.LocationId < b.LocationId) return -1;
-        // At equal locations, the result is 0 whenever a is not a virtual pad, whatever b is.
+        // At equal locations, devices sort by virtual pad type (plain devices first); two plain devices compare equal.
+        if(a.SteamControllerTypeValue != b.SteamControllerTypeValue) return a.SteamControllerTypeValue.CompareTo(b.SteamControllerTypeValue);
         if(a.SteamControllerTypeValue == SteamControllerType.None) return 0;
-        if(a.SteamControllerTypeValue != b.SteamControllerTypeValue) return -1;
         // A pad with a parsed index (0 or more) sorts before one without. Between two indexed
         // pads, indices 0 and 2 give -1.
         if(a.SteamControllerIndex >= 0 && b.SteamControllerIndex < 0) return -1;
