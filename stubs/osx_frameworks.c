@@ -185,6 +185,7 @@ uint32_t IOHIDElementGetCookie(Element *e) { return e->cookie; }
 int IOHIDElementGetType(Element *e) { return e->type; }
 void *IOHIDElementGetName(Element *e) { return 0; }
 int IOHIDElementHasNullState(Element *e) { return 0; }
+int IOHIDElementHasPreferredState(Element *e) { return 0; }
 int IOHIDElementIsArray(Element *e) { return 0; }
 int IOHIDElementIsRelative(Element *e) { return 0; }
 int IOHIDElementIsWrapping(Element *e) { return 0; }

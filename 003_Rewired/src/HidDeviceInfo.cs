@@ -67,6 +67,7 @@ internal static class HidDeviceInfo
             dict.Add("ElementRefPtr", element); // this is needed for setting queue
             dict.Add("Name", CoreFoundationInterop.StringRefToString(IOHidNative.IOHIDElementGetName(element)));
             dict.Add("HasNullState", IOHidNative.IOHIDElementHasNullState(element));
+            dict.Add("HasPreferredState", IOHidNative.IOHIDElementHasPreferredState(element));
             dict.Add("IsArray", IOHidNative.IOHIDElementIsArray(element));
             dict.Add("IsRelative", IOHidNative.IOHIDElementIsRelative(element));
             dict.Add("IsWrapping", IOHidNative.IOHIDElementIsWrapping(element));

@@ -89,7 +89,7 @@ internal sealed class HidElement
     {
         get
         {
-            return (bool)elementProperties["HasNullState"];
+            return (bool)elementProperties["HasPreferredState"];
         }
     }
 
