@@ -217,7 +217,7 @@ internal class HidUsageClassifier {
 			SetupMenu = 162,
 			SystemBreak = 163,
 			SystemDebugBreak = 164,
-			ApplicationBreak = 166,
+			ApplicationBreak = 165,
 			ApplicationDebugBreak = 166,
 			SystemSpeakerMute = 167,
 			SystemHibernate = 168,

@@ -93,7 +93,7 @@ internal sealed class UsageTable {
                     { 0x42, "Vz" },
                     { 0x43, "Vbrx" },
                     { 0x44, "Vbry" },
-                    { 0x45, "Vbrx" },
+                    { 0x45, "Vbrz" },
                     { 0x46, "Vno" },
                     { 0x80, "System Control" },
                     { 0x81, "System Power Down" },
