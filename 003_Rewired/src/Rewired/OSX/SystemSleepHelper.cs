@@ -163,14 +163,10 @@ namespace Rewired.OSX
             if (_isDisposed)
                 return;
 
-            if (disposing)
+            // The assertion is a system resource: it is released on Dispose and in the finalizer alike.
+            if (_assertionSleepSupported)
             {
-                // The assertion is released only on explicit Dispose; the finalizer path only
-                // marks the object disposed.
-                if (_assertionSleepSupported)
-                {
-                    ReleaseNoSleepAssertion();
-                }
+                ReleaseNoSleepAssertion();
             }
 
             _isDisposed = true;
