@@ -1603,6 +1603,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
                 // held during a rebuild from reading as released.
                 joystick.CopyStateFrom(previousJoystick);
                 this.registry.Register(joystick);
+                break;
             }
         }
     }
