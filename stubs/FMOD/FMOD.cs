@@ -118,7 +118,7 @@ namespace FMOD.Studio {
             float now = Time.unscaledTime;
             if (state == PLAYBACK_STATE.PLAYING && !paused && !released) {
                 position += (now - lastTime) * 1000.0 * pitch;
-                if (description.length > 0 && position >= description.length) {
+                if (description.length > 0 && Math.Round(position) >= description.length) {
                     if (description.loops) position %= description.length;
                     else Stop();
                 }
