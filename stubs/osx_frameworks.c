@@ -3,11 +3,12 @@
 #include <stdlib.h>
 #include <string.h>
 
-enum { T_STRING = 7, T_NUMBER = 22, T_DICT = 18, T_ARRAY = 19, T_RUNLOOP = 43, T_MANAGER = 100, T_DEVICE, T_ELEMENT, T_QUEUE, T_VALUE, T_FFDEVICE };
+enum { T_STRING = 7, T_BOOLEAN = 21, T_NUMBER = 22, T_DICT = 18, T_ARRAY = 19, T_RUNLOOP = 43, T_MANAGER = 100, T_DEVICE, T_ELEMENT, T_QUEUE, T_VALUE, T_FFDEVICE };
 
 typedef struct { int type, refs; } Obj;
 typedef struct { Obj h; int len; uint16_t *chars; } String;
 typedef struct { Obj h; long long value; int size; } Number;
+typedef struct { Obj h; uint8_t value; } Boolean;
 typedef struct { Obj h; int count, cap; void **items; } Array;
 typedef struct { Obj h; Array *keys, *values; } Dict;
 typedef struct Element { Obj h; struct Element *parent; Array *children; int type, page, usage, cookie, reportSize; long min, max; } Element;
@@ -81,6 +82,12 @@ int CFNumberGetValue(Number *n, int type, void *value) {
     return 1;
 }
 
+/* booleans */
+static Boolean falseObject = { { T_BOOLEAN, 1 }, 0 }, trueObject = { { T_BOOLEAN, 1 }, 1 };
+void *kCFBooleanFalse = &falseObject, *kCFBooleanTrue = &trueObject;
+long CFBooleanGetTypeID(void) { return T_BOOLEAN; }
+uint8_t CFBooleanGetValue(Boolean *b) { return b->value; }
+
 /* arrays and dictionaries */
 void *CFArrayCreateMutable(void *allocator, long capacity, const void *callbacks) { return create(T_ARRAY, sizeof(Array)); }
 void CFArrayAppendValue(Array *a, void *value) {
@@ -99,6 +106,13 @@ void *CFDictionaryCreateMutable(void *allocator, long capacity, const void *keyC
 static void *get(Dict *d, void *key) {
     for (int i = 0; i < d->keys->count; i++) if (equals(d->keys->items[i], key)) return d->values->items[i];
     return 0;
+}
+void *CFDictionaryGetValue(Dict *d, void *key) { return get(d, key); }
+long CFDictionaryGetCount(Dict *d) { return d->keys->count; }
+/* Fills the caller's arrays, each of CFDictionaryGetCount entries; either may be null. */
+void CFDictionaryGetKeysAndValues(Dict *d, void **keys, void **values) {
+    if (keys) memcpy(keys, d->keys->items, d->keys->count * sizeof(void *));
+    if (values) memcpy(values, d->values->items, d->values->count * sizeof(void *));
 }
 void CFDictionarySetValue(Dict *d, void *key, void *value) {
     for (int i = 0; i < d->keys->count; i++) if (equals(d->keys->items[i], key)) { d->values->items[i] = CFRetain(value); return; }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Loader;
 using System.Threading;
@@ -25,6 +26,8 @@ public class OsxBackEndTests : IDisposable {
     [DllImport(Frameworks)] private static extern int osx_activity();
     [DllImport(Frameworks)] private static extern void osx_report(int id, int type, byte[] report, int length);
     [DllImport(Frameworks)] private static extern int osx_output(int index, byte[] record);
+    [DllImport(Frameworks)] private static extern IntPtr CFDictionaryCreateMutable(IntPtr allocator, long capacity, IntPtr keyCallBacks, IntPtr valueCallBacks);
+    [DllImport(Frameworks)] private static extern void CFDictionarySetValue(IntPtr dictionary, IntPtr key, IntPtr value);
 
     // A game pad collection holding X, Y (0..255), a hat (0..7) and two buttons: cookies 1 to 6.
     private static readonly int[] Pad = {
@@ -187,5 +190,24 @@ public class OsxBackEndTests : IDisposable {
         tool.Update();
         Assert.Contains("Buttons  = 0, 2\n", text.text);
         tool.OnDestroy();
+    }
+
+    [Fact]
+    public void PropertyDictionariesGiveEveryEntryAndBooleansTheirValue() {
+        Assembly osx = Assembly.Load("Rewired_OSX");
+        IntPtr frameworks = NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "lib" + Frameworks + ".so"));
+        IntPtr yes = Marshal.ReadIntPtr(NativeLibrary.GetExport(frameworks, "kCFBooleanTrue")), no = Marshal.ReadIntPtr(NativeLibrary.GetExport(frameworks, "kCFBooleanFalse"));
+        object[] keys = { Activator.CreateInstance(osx.GetType("CfStringRef"), "Wired"), Activator.CreateInstance(osx.GetType("CfStringRef"), "Queued") };
+        IntPtr[] handles = keys.Select(key => (IntPtr)key.GetType().GetProperty("Handle").GetValue(key)).ToArray();
+        IntPtr dictionary = CFDictionaryCreateMutable(IntPtr.Zero, 0, IntPtr.Zero, IntPtr.Zero);
+        CFDictionarySetValue(dictionary, handles[0], yes);
+        CFDictionarySetValue(dictionary, handles[1], no);
+        IntPtr[] readKeys = new IntPtr[2], readValues = new IntPtr[2];
+        osx.GetType("CoreFoundation").GetMethod("CFDictionaryGetKeysAndValues").Invoke(null, new object[] { dictionary, readKeys, readValues });
+        Assert.Equal(handles, readKeys);
+        Assert.Equal(new[] { yes, no }, readValues);
+        Type interop = osx.GetType("CoreFoundationInterop");
+        Assert.Equal(new object[] { true, false }, keys.Select(key => interop.GetMethod("GetBoolean").Invoke(null, new[] { dictionary, key, true })));
+        Assert.False((bool)interop.GetMethod("BooleanToBool").Invoke(null, new object[] { no }));
     }
 }

@@ -178,6 +178,10 @@ internal static class CoreFoundation
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFBooleanGetTypeID"), Rewired.CustomObfuscation(rename = false)]
 	public static extern CFIndex CFBooleanGetTypeID();
 
+	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFBooleanGetValue"), Rewired.CustomObfuscation(rename = false)]
+	[return: MarshalAs(UnmanagedType.I1)]
+	public static extern bool CFBooleanGetValue(IntPtr boolean);
+
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFRunLoopGetTypeID"), Rewired.CustomObfuscation(rename = false)]
 	public static extern CFIndex CFRunLoopGetTypeID();
 
@@ -206,11 +210,11 @@ internal static class CoreFoundation
 	public static extern void CFDictionarySetValue(IntPtr theDict, IntPtr key, IntPtr value);
 
 	/// <summary>
-	/// Both out parameters receive a single pointer each, so the caller must size the native
-	/// buffers to CFDictionaryGetCount entries before relying on this signature.
+	/// Fills keys and values with one pointer per entry, so the caller sizes both arrays to
+	/// CFDictionaryGetCount entries.
 	/// </summary>
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFDictionaryGetKeysAndValues"), Rewired.CustomObfuscation(rename = false)]
-	public static extern void CFDictionaryGetKeysAndValues(IntPtr theDict, out IntPtr keys, out IntPtr values);
+	public static extern void CFDictionaryGetKeysAndValues(IntPtr theDict, [Out] IntPtr[] keys, [Out] IntPtr[] values);
 
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFArrayCreateMutable"), Rewired.CustomObfuscation(rename = false)]
 	public static extern IntPtr CFArrayCreateMutable(IntPtr allocator, CFIndex capacity, IntPtr callbacks);

@@ -95,9 +95,8 @@ static class CoreFoundationInterop {
 				throw new Exception("Dictionary key \"" + key.Value + "\" not found!");
 			return false;
 		}
-		// Reads the first byte at the handle's address and treats any non-zero byte as true; no
-		// type check is made here, unlike BooleanToBool.
-		return Marshal.ReadByte(value) != 0;
+		// No type check is made here, unlike BooleanToBool.
+		return CoreFoundation.CFBooleanGetValue(value);
 	}
 
 	public static string GetString(IntPtr dictionary, CfStringRef key, bool throwIfNotFound = true) {
@@ -137,7 +136,7 @@ static class CoreFoundationInterop {
 	public static bool BooleanToBool(IntPtr boolean) {
 		if (boolean == IntPtr.Zero || (int)CoreFoundation.CFGetTypeID(boolean) != (int)CoreFoundation.CFBooleanGetTypeID())
 			return false;
-		return Marshal.ReadByte(boolean) != 0;
+		return CoreFoundation.CFBooleanGetValue(boolean);
 	}
 
 	public static string StringRefToString(IntPtr stringRef) {
