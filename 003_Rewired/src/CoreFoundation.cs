@@ -134,8 +134,8 @@ internal static class CoreFoundation
 	private static IntPtr defaultRunLoopMode = IntPtr.Zero;
 
 	/// <summary>
-	/// Address of the default run loop mode constant, cached after the first successful load and
-	/// passed as the mode to CFRunLoopRemoveSource.
+	/// The default run loop mode, the string the exported constant holds, cached after the first
+	/// successful load and passed as the mode to the schedule and unschedule calls.
 	/// </summary>
 	public static IntPtr DefaultRunLoopMode
 	{
