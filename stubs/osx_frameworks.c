@@ -332,3 +332,5 @@ int osx_escape(int index, int *record) {
     return count;
 }
 int osx_activity(void) { return activityCount; }
+/* How many of the HID devices created since the reset are not yet released. */
+int osx_devices(void) { int n = 0; for (int i = 0; i < deviceCount && i < 64; i++) n += devices[i]->h.refs > 0; return n; }

@@ -24,6 +24,7 @@ public class OsxBackEndTests : IDisposable {
     [DllImport(Frameworks)] private static extern void osx_input(int id, int cookie, long value);
     [DllImport(Frameworks)] private static extern int osx_escape(int index, int[] record);
     [DllImport(Frameworks)] private static extern int osx_activity();
+    [DllImport(Frameworks)] private static extern int osx_devices();
     [DllImport(Frameworks)] private static extern void osx_report(int id, int type, byte[] report, int length);
     [DllImport(Frameworks)] private static extern int osx_output(int index, byte[] record);
     [DllImport(Frameworks)] private static extern IntPtr CFDictionaryCreateMutable(IntPtr allocator, long capacity, IntPtr keyCallBacks, IntPtr valueCallBacks);
@@ -72,9 +73,12 @@ public class OsxBackEndTests : IDisposable {
         int pad = Plug();
         Plug(vendorId: 0x1234);
         Plug("Keyboard", usage: 6);
+        Plug("No Elements", location: 3, elements: new int[0]);
         Engine.Frame();
         Assert.Equal("OsxJoystickInputManager", ReInput.primaryInputManager.GetType().Name);
         Joystick joystick = Assert.Single(ReInput.controllers.Joysticks);
+        // The ignored pad's and the pad with no elements' devices are released; only the joystick's stays.
+        Assert.Equal(1, osx_devices());
         Assert.Equal("Pad", joystick.name);
         Assert.Equal(4, joystick.axisCount);
         Assert.Equal(6, joystick.buttonCount);

@@ -255,8 +255,8 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         // The location-id and ignore-list checks only apply when SteamControllerTypeValue is 0.
         // Other devices are kept regardless.
         if(item.SteamControllerTypeValue == 0) {
-            if(requireLocationId && item.LocationId == 0L) return;
-            if(IgnoredDeviceFilter.IsDeviceIgnored((ushort)item.VendorId, (ushort)item.ProductId)) return;
+            if(requireLocationId && item.LocationId == 0L) { item.Dispose(); return; }
+            if(IgnoredDeviceFilter.IsDeviceIgnored((ushort)item.VendorId, (ushort)item.ProductId)) { item.Dispose(); return; }
         }
         // Create and add items for each interface
         bool hasElements = false;
@@ -272,7 +272,10 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
             items.Add(interfaceItem);
             hasElements |= interfaceItem.HasElements;
         }
-        if(!hasElements) return;
+        if(!hasElements) {
+            foreach(var i in items) i.Dispose();
+            return;
+        }
         foreach(var i in items) {
             list.Add(i);
         }
