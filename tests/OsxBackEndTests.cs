@@ -48,6 +48,8 @@ public class OsxBackEndTests : IDisposable {
             ? NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "lib" + Frameworks + ".so")) : IntPtr.Zero;
         // Pads of vendor 0x1209 have a driver: reports of id 1 with two axes, three buttons and a hat; two motors.
         HIDDeviceDriver.Register(new ReportLayout { vendorId = 0x1209, productId = 0x028e, reportId = 1, axes = 2, buttons = 3, hats = 1, motors = 2 });
+        // Pads of vendor 0x120a have signed axes whose descriptor gives the bounds swapped.
+        HIDDeviceDriver.Register(new ReportLayout { vendorId = 0x120a, productId = 0x028e, reportId = 1, axes = 2, axisMin = 127, axisMax = -128 });
     }
 
     public OsxBackEndTests() {
@@ -131,6 +133,12 @@ public class OsxBackEndTests : IDisposable {
         byte[] record = new byte[32];
         Assert.Equal(2, osx_output(1, record));
         Assert.Equal(new byte[] { 1, 1, 1, 255, 127 }, record.Take(5));
+        // A signed axis whose range comes from its bit size reaches full deflection both ways.
+        int signed = Plug("Signed Pad", vendorId: 0x120a, location: 2);
+        Engine.Frame();
+        osx_report(signed, 0, new byte[] { 1, 127, 128 }, 3);
+        Engine.Frame();
+        Assert.Equal(new[] { 1f, -1f }, Enumerable.Range(0, 2).Select(ReInput.controllers.Joysticks[1].GetAxis));
     }
 
     [Fact]

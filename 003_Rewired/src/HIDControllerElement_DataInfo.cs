@@ -100,13 +100,13 @@ internal class HidAxisElement : HidElementBase {
             }
 
             if(bitSize > 1 && bitSize < 32) {
-                // For a bit size of 8: signed gives -256..255 with neutral 0, unsigned gives
+                // For a bit size of 8: signed gives -128..127 with neutral 0, unsigned gives
                 // 0..255 with neutral 128.
                 int datarange = (1 << bitSize);
                 if(IsSigned) {
                     NeutralInput = 0;
-                    LogicalMin = datarange * -1;
-                    LogicalMax = datarange - 1;
+                    LogicalMin = (datarange >> 1) * -1;
+                    LogicalMax = (datarange >> 1) - 1;
                 } else {
                     NeutralInput = datarange >> 1;
                     LogicalMin = 0;

@@ -137,11 +137,12 @@ namespace Rewired.HID.Drivers {
     }
 
     /// <summary>
-    /// A device's reports as the host registers them: the report id, a byte per axis, a bit per button, a nibble per hat
-    /// (0 centred, 1 up to 8 clockwise). An output report is the report id, then a byte per vibration motor.
+    /// A device's reports as the host registers them: the report id, a byte per axis (of the logical range axisMin..axisMax
+    /// its descriptor gives), a bit per button, a nibble per hat (0 centred, 1 up to 8 clockwise). An output report is the
+    /// report id, then a byte per vibration motor.
     /// </summary>
     public class ReportLayout {
-        public int vendorId, productId, axes, buttons, hats, motors;
+        public int vendorId, productId, axes, buttons, hats, motors, axisMin, axisMax = 255;
         public byte reportId;
     }
 
@@ -161,7 +162,7 @@ namespace Rewired.HID.Drivers {
             buttonIndex = 1 + axes.Length;
             int hatIndex = buttonIndex + (buttons.Length + 7) / 8;
             length = hatIndex + (hats.Length + 1) / 2;
-            for (int i = 0; i < axes.Length; i++) axes[i] = new HIDAxis { reportId = layout.reportId, hidInfo = Info(0x30 + i, 1 + i, 8, 0, 255) };
+            for (int i = 0; i < axes.Length; i++) axes[i] = new HIDAxis { reportId = layout.reportId, hidInfo = Info(0x30 + i, 1 + i, 8, layout.axisMin, layout.axisMax) };
             for (int i = 0; i < buttons.Length; i++) buttons[i] = new HIDButton();
             for (int i = 0; i < hats.Length; i++) hats[i] = new HIDHat { reportId = layout.reportId, hidInfo = Info(0x39, hatIndex + i / 2, 4, 1, 8) };
             output = new NativeBuffer(1 + layout.motors);
