@@ -64,13 +64,13 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
         }
     }
     public float GetAxisValue(int axisIndex) {
-        if(axisIndex < 0 || axisIndex >= axisCount) return 0.0f;
+        if(axisIndex < 0 || axisIndex >= axisCount || axisElements[axisIndex] == null) return 0.0f;
         lock(axisElements) {
             return NormalizeAxisValue(axisElements[axisIndex].Value);
         }
     }
     public float GetAxisRawValue(int axisIndex) {
-        if(axisIndex < 0 || axisIndex >= axisCount) return 0.0f;
+        if(axisIndex < 0 || axisIndex >= axisCount || axisElements[axisIndex] == null) return 0.0f;
         lock(axisElements) {
             return axisElements[axisIndex].Value;
         }
@@ -166,7 +166,7 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
         gyroscopeElements = hidDevice.Driver.gyroscopes;
         touchpadElements = hidDevice.Driver.touchpads;
 
-        // A null driver entry leaves a null slot rather than throwing.
+        // A null driver entry leaves a null slot rather than throwing; the readers skip it.
         for(int i = 0; i < axisCount; i++) axisElements[i] = CreateAxisElement(hidDevice.Driver.axes[i]);
         for(int i = 0; i < hatCount; i++) hatElements[i] = CreateHatElement(hidDevice.Driver.hats[i]);
     }
@@ -192,6 +192,7 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
         // axis half-updated.
         lock(hatValues) {
             for(int i = 0; i < hatCount; i++) {
+                if(hatElements[i] == null) continue;
                 hatElements[i].RawValue = (uint)hidDevice.Driver.hats[i].rawValue;
                 hatValues[i] = hatElements[i].HatAngle;
             }
@@ -202,6 +203,7 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
         if(axisCount == 0) return;
         lock(axisElements) {
             for(int i = 0; i < axisCount; i++) {
+                if(axisElements[i] == null) continue;
                 axisElements[i].RawValue = (uint)hidDevice.Driver.axes[i].rawValue;
             }
         }
