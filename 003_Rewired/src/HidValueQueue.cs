@@ -92,7 +92,7 @@ internal sealed class HidValueQueue : IDisposable {
         for(int i = 0; i < elements.Count; i++) {
             var o = elements[i];
             AddElement(o);
-            if(recursive) AddElements(o.Children);
+            if(recursive) AddElements(o.Children, true);
         }
     }
 
