@@ -201,7 +201,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             // Button events are routed through SetButtonValue with timed set to true, so the
             // timestamp of the native event reaches the button's loop set. Buttons belong to no
             // stick, so this comes before the stick index check.
-            if(kind == StickEventKind.HatValue) {
+            if(kind == StickEventKind.ButtonValue) {
                 this.SetButtonValue(elementIndex, value, timestamp);
                 return;
             }
@@ -223,7 +223,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
                 case StickEventKind.AxisValue:
                     stick.SetOtherAxis(elementIndex, value, timestamp);
                     return;
-                case StickEventKind.ButtonValue:
+                case StickEventKind.HatValue:
                     stick.SetHat(elementIndex, value, timestamp);
                     return;
                 default: throw new System.NotSupportedException();
@@ -1942,7 +1942,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         XAxisValue = 0,
         YAxisValue = 1,
         AxisValue = 2,
-        ButtonValue = 3,
-        HatValue = 4,
+        HatValue = 3,
+        ButtonValue = 4,
     }
 }
