@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Loader;
 using System.Threading;
@@ -23,8 +24,11 @@ public class OsxBackEndTests : IDisposable {
     [DllImport(Frameworks)] private static extern void osx_input(int id, int cookie, long value);
     [DllImport(Frameworks)] private static extern int osx_escape(int index, int[] record);
     [DllImport(Frameworks)] private static extern int osx_activity();
+    [DllImport(Frameworks)] private static extern int osx_devices();
     [DllImport(Frameworks)] private static extern void osx_report(int id, int type, byte[] report, int length);
     [DllImport(Frameworks)] private static extern int osx_output(int index, byte[] record);
+    [DllImport(Frameworks)] private static extern IntPtr CFDictionaryCreateMutable(IntPtr allocator, long capacity, IntPtr keyCallBacks, IntPtr valueCallBacks);
+    [DllImport(Frameworks)] private static extern void CFDictionarySetValue(IntPtr dictionary, IntPtr key, IntPtr value);
 
     // A game pad collection holding X, Y (0..255), a hat (0..7) and two buttons: cookies 1 to 6.
     private static readonly int[] Pad = {
@@ -44,6 +48,8 @@ public class OsxBackEndTests : IDisposable {
             ? NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "lib" + Frameworks + ".so")) : IntPtr.Zero;
         // Pads of vendor 0x1209 have a driver: reports of id 1 with two axes, three buttons and a hat; two motors.
         HIDDeviceDriver.Register(new ReportLayout { vendorId = 0x1209, productId = 0x028e, reportId = 1, axes = 2, buttons = 3, hats = 1, motors = 2 });
+        // Pads of vendor 0x120a have signed axes whose descriptor gives the bounds swapped.
+        HIDDeviceDriver.Register(new ReportLayout { vendorId = 0x120a, productId = 0x028e, reportId = 1, axes = 2, axisMin = 127, axisMax = -128 });
     }
 
     public OsxBackEndTests() {
@@ -69,9 +75,12 @@ public class OsxBackEndTests : IDisposable {
         int pad = Plug();
         Plug(vendorId: 0x1234);
         Plug("Keyboard", usage: 6);
+        Plug("No Elements", location: 3, elements: new int[0]);
         Engine.Frame();
         Assert.Equal("OsxJoystickInputManager", ReInput.primaryInputManager.GetType().Name);
         Joystick joystick = Assert.Single(ReInput.controllers.Joysticks);
+        // The ignored pad's and the pad with no elements' devices are released; only the joystick's stays.
+        Assert.Equal(1, osx_devices());
         Assert.Equal("Pad", joystick.name);
         Assert.Equal(4, joystick.axisCount);
         Assert.Equal(6, joystick.buttonCount);
@@ -124,6 +133,12 @@ public class OsxBackEndTests : IDisposable {
         byte[] record = new byte[32];
         Assert.Equal(2, osx_output(1, record));
         Assert.Equal(new byte[] { 1, 1, 1, 255, 127 }, record.Take(5));
+        // A signed axis whose range comes from its bit size reaches full deflection both ways.
+        int signed = Plug("Signed Pad", vendorId: 0x120a, location: 2);
+        Engine.Frame();
+        osx_report(signed, 0, new byte[] { 1, 127, 128 }, 3);
+        Engine.Frame();
+        Assert.Equal(new[] { 1f, -1f }, Enumerable.Range(0, 2).Select(ReInput.controllers.Joysticks[1].GetAxis));
     }
 
     [Fact]
@@ -187,5 +202,24 @@ public class OsxBackEndTests : IDisposable {
         tool.Update();
         Assert.Contains("Buttons  = 0, 2\n", text.text);
         tool.OnDestroy();
+    }
+
+    [Fact]
+    public void PropertyDictionariesGiveEveryEntryAndBooleansTheirValue() {
+        Assembly osx = Assembly.Load("Rewired_OSX");
+        IntPtr frameworks = NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "lib" + Frameworks + ".so"));
+        IntPtr yes = Marshal.ReadIntPtr(NativeLibrary.GetExport(frameworks, "kCFBooleanTrue")), no = Marshal.ReadIntPtr(NativeLibrary.GetExport(frameworks, "kCFBooleanFalse"));
+        object[] keys = { Activator.CreateInstance(osx.GetType("CfStringRef"), "Wired"), Activator.CreateInstance(osx.GetType("CfStringRef"), "Queued") };
+        IntPtr[] handles = keys.Select(key => (IntPtr)key.GetType().GetProperty("Handle").GetValue(key)).ToArray();
+        IntPtr dictionary = CFDictionaryCreateMutable(IntPtr.Zero, 0, IntPtr.Zero, IntPtr.Zero);
+        CFDictionarySetValue(dictionary, handles[0], yes);
+        CFDictionarySetValue(dictionary, handles[1], no);
+        IntPtr[] readKeys = new IntPtr[2], readValues = new IntPtr[2];
+        osx.GetType("CoreFoundation").GetMethod("CFDictionaryGetKeysAndValues").Invoke(null, new object[] { dictionary, readKeys, readValues });
+        Assert.Equal(handles, readKeys);
+        Assert.Equal(new[] { yes, no }, readValues);
+        Type interop = osx.GetType("CoreFoundationInterop");
+        Assert.Equal(new object[] { true, false }, keys.Select(key => interop.GetMethod("GetBoolean").Invoke(null, new[] { dictionary, key, true })));
+        Assert.False((bool)interop.GetMethod("BooleanToBool").Invoke(null, new object[] { no }));
     }
 }
