@@ -23,7 +23,7 @@
 #define UDEV(f) REAL("libudev.so.1", f)
 
 struct pad {
-	int present, joystick, axes, min, max, buttons, hats, rumble, queued, effect, strong, weak, plays;
+	int present, joystick, axes, rels, min, max, buttons, hats, rumble, queued, effect, strong, weak, plays;
 	char name[64], vid[8], pid[8], syspath[64], parentpath[64], sysname[16], parentname[16], sysnum[8], devnode[32];
 	unsigned char keys[KEY_MAX / 8 + 1];
 	int abs[ABS_CNT];
@@ -72,6 +72,9 @@ void pad_set(int i, const char *name, int vendor, int product, int joystick, int
 	S.parents[i] = (struct node){ i, 1, NULL };
 	S.events[i] = (struct node){ i, 0, NULL };
 }
+
+// Gives a pad relative axes, REL_X onwards, besides its absolute ones.
+void pad_rel(int i, int rels) { pads[i].rels = rels; }
 
 // Plugs a pad in or out; once the monitor exists, the change reaches it through its pipe.
 void pad_plug(int i, int present) {
@@ -200,7 +203,7 @@ static void set_bits(void *buf, int len, int from, int count) {
 	for (int b = from; b < from + count && b < len * 8; b++) ((unsigned char *)buf)[b / 8] |= 1 << b % 8;
 }
 
-// EVIOCGBIT for keys, absolute axes and force feedback, EVIOCGKEY, EVIOCGABS, EVIOCGEFFECTS and EVIOCSFF (rumble).
+// EVIOCGBIT for keys, absolute and relative axes and force feedback, EVIOCGKEY, EVIOCGABS, EVIOCGEFFECTS and EVIOCSFF (rumble).
 // Buttons are BTN_SOUTH onwards, axes ABS_X onwards, hats ABS_HAT0X/Y onwards (-1..1).
 int ioctl(int fd, unsigned long req, ...) {
 	va_list ap;
@@ -220,6 +223,7 @@ int ioctl(int fd, unsigned long req, ...) {
 		memset(arg, 0, len);
 		if (nr == 0x20 + EV_KEY) set_bits(arg, len, BTN_SOUTH, p->buttons);
 		if (nr == 0x20 + EV_ABS) { set_bits(arg, len, ABS_X, p->axes); set_bits(arg, len, ABS_HAT0X, 2 * p->hats); }
+		if (nr == 0x20 + EV_REL) set_bits(arg, len, REL_X, p->rels);
 		if (nr == 0x20 + EV_FF && p->rumble) set_bits(arg, len, FF_RUMBLE, 1);
 		return len;
 	}

@@ -15,7 +15,7 @@ using Rewired.Utils;
 /// </summary>
 internal static class LinuxPad {
     private const string Library = "linux_pad";
-    public const int EvKey = 1, EvAbs = 3, BtnSouth = 0x130, AbsX = 0, AbsY = 1, AbsHat0X = 16, AbsHat0Y = 17;
+    public const int EvKey = 1, EvRel = 2, EvAbs = 3, RelX = 0, BtnSouth = 0x130, AbsX = 0, AbsY = 1, AbsHat0X = 16, AbsHat0Y = 17;
     public const int IgnoredVendor = 0x1234, IgnoredProduct = 0x5678;
 
     [DllImport(Library, EntryPoint = "standin_switch")]
@@ -26,6 +26,9 @@ internal static class LinuxPad {
 
     [DllImport(Library, EntryPoint = "pad_set")]
     public static extern void Set(int slot, string name, int vendor, int product, int joystick, int axes, int min, int max, int buttons, int hats, int rumble);
+
+    [DllImport(Library, EntryPoint = "pad_rel")]
+    public static extern void Relative(int slot, int rels);
 
     [DllImport(Library, EntryPoint = "pad_plug")]
     public static extern void Plug(int slot, int present);

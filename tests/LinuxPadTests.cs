@@ -87,6 +87,19 @@ public class LinuxPadTests : IDisposable {
     }
 
     [Fact]
+    public void AnAbsoluteAndARelativeAxisOfOneCodeEachGetTheirOwnEvents() {
+        PlugPad(0, "Pad", 0x045e, 0x028e, 2, 3, 0, 0);
+        Relative(0, 1);
+        Start();
+        Joystick pad = Assert.Single(ReInput.controllers.Joysticks);
+        Assert.Equal(3, pad.hardwareInfo.hardwareAxisCount);
+        Event(0, EvAbs, AbsX, short.MaxValue);
+        Event(0, EvRel, RelX, 1);
+        ReInput.Update();
+        Assert.Equal(new[] { 1f, 0f, 1f }, Enumerable.Range(0, 3).Select(pad.GetAxis));
+    }
+
+    [Fact]
     public void WhenEventsWereDroppedTheStateIsReadBackFromThePad() {
         PlugPad(0, "Pad", 0x045e, 0x028e, 2, 3, 0, 0);
         Start();

@@ -29,7 +29,7 @@ internal partial class DeviceFilter {
                             else if (hatsByCode != null && hatsByCode.TryGetValue(code & ~1, out hat)) hat.SetAxisValue(value, code & 1, updateTime);
                             break;
                         case DeviceDescriptorLayouts.EvRel:
-                            if (axesByCode != null && axesByCode.TryGetValue(code, out axis)) axis.AddValue(value, updateTime);
+                            if (axesByCode != null && axesByCode.TryGetValue(~code, out axis)) axis.AddValue(value, updateTime);
                             break;
                         case DeviceDescriptorLayouts.EvSyn:
                             // Events were lost, so the whole state is read back from the device.

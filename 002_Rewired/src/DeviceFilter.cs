@@ -115,7 +115,9 @@ internal partial class DeviceFilter : DeviceMatcher,
         if (axisCount > 0) {
             axesByCode = new Dictionary<int, AnalogKeyState>();
             for (int i = 0; i < axisCount; i++) {
-                axesByCode.Add(axes[i].Code, axes[i]);
+                // Relative axes are keyed by the complement of their code, so an absolute and a
+                // relative axis of one code number each keep their own entry.
+                axesByCode.Add(axes[i].Info.IsAbsolute ? axes[i].Code : ~axes[i].Code, axes[i]);
             }
         }
         if (hatCount > 0) {
