@@ -103,6 +103,13 @@ int pad_rumble(int i, int *strong, int *weak) {
 	return pads[i].plays;
 }
 
+// How many of the pad's nodes are open.
+int pad_open(int i) {
+	int n = 0;
+	for (int fd = 0; fd < FDS; fd++) n += fdpad[fd] == i + 1;
+	return n;
+}
+
 /* libsteam_api */
 
 int SteamAPI_IsSteamRunning(void) { return steam; }

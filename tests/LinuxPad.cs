@@ -36,6 +36,9 @@ internal static class LinuxPad {
     [DllImport(Library, EntryPoint = "pad_event")]
     public static extern void Event(int slot, int type, int code, int value);
 
+    [DllImport(Library, EntryPoint = "pad_open")]
+    public static extern int OpenNodes(int slot);
+
     [DllImport(Library, EntryPoint = "pad_rumble")]
     public static extern int Rumble(int slot, out int strong, out int weak);
 

@@ -61,6 +61,7 @@ public class LinuxPadTests : IDisposable {
         FramesUntil(() => ReInput.controllers.joystickCount == 2);
         Plug(1, 0);
         FramesUntil(() => ReInput.controllers.joystickCount == 1);
+        Assert.Equal((1, 0), (OpenNodes(0), OpenNodes(1)));
         Plug(1, 1);
         FramesUntil(() => ReInput.controllers.joystickCount == 2);
         Assert.Equal(new[] { "+Pad A 0", "+Pad B 1", "-Pad B 1", "+Pad B 1" }, events);

@@ -228,7 +228,7 @@ internal class InputDeviceMonitor : IDisposable {
 	/// <summary>
 	/// Rebuilds the device list in enumeration order. A binding that an existing matcher accepts
 	/// keeps that matcher; otherwise a new filter is made and dropped, and disposed, if invalid.
-	/// Entries not matched again are removed from the list here without being disposed.
+	/// Entries not matched again are disposed and removed from the list.
 	/// </summary>
 	private void UpdateDevices(List<DeviceBinding> bindings) {
 		var list = new List<IDeviceUpdater>();
@@ -249,6 +249,11 @@ internal class InputDeviceMonitor : IDisposable {
 							filter.Dispose();
 						}
 					}
+				}
+			}
+			for (int i = 0; i < this.devices.Count; i++) {
+				if (!list.Contains(this.devices[i])) {
+					this.devices[i].Dispose();
 				}
 			}
 			// The list object is cleared and refilled rather than replaced, because it is also the
