@@ -68,6 +68,23 @@ public class LinuxPadTests : IDisposable {
     }
 
     [Fact]
+    public void TwoIdenticalPadsReturningOnNewNodesKeepTheirIdsInOrder() {
+        PlugPad(0, "Pad", 0x045e, 0x028e, 2, 3, 0, 0);
+        PlugPad(1, "Pad", 0x045e, 0x028e, 2, 3, 0, 0);
+        Start();
+        Set(2, "Pad", 0x045e, 0x028e, 1, 2, short.MinValue, short.MaxValue, 3, 0, 0);
+        Set(3, "Pad", 0x045e, 0x028e, 1, 2, short.MinValue, short.MaxValue, 3, 0, 0);
+        Event(2, EvKey, BtnSouth, 1);
+        Plug(0, 0);
+        Plug(1, 0);
+        Plug(2, 1);
+        Plug(3, 1);
+        FramesUntil(() => ReInput.controllers.Joysticks.Any(pad => pad.GetButton(0)));
+        Assert.Equal((true, false), (ReInput.controllers.GetJoystick(0).GetButton(0), ReInput.controllers.GetJoystick(1).GetButton(0)));
+        Assert.Equal(new[] { "+Pad 0", "+Pad 1", "-Pad 0", "-Pad 1", "+Pad 0", "+Pad 1" }, events);
+    }
+
+    [Fact]
     public void AxisButtonAndHatEventsReachTheCoreThroughTheMap() {
         PlugPad(0, "Pad", 0x045e, 0x028e, 2, 3, 1, 0);
         Start();

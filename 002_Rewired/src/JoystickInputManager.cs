@@ -381,6 +381,7 @@ internal class JoystickInputManager : PlatformInputManager
 
                 joystick.CopyStateFrom(previousJoystick);
                 _joystickRegistry.Register(joystick);
+                break;
             }
         }
     }
