@@ -217,6 +217,9 @@ internal class InputDeviceMonitor : IDisposable {
 				entry = UdevBackendRouter.GetDeviceSyspathNode(entry);
 			}
 		} catch {
+			// A failed enumeration keeps the device list as it is rather than replacing it with the
+			// devices read before the failure.
+			return;
 		} finally {
 			if (enumerator != IntPtr.Zero) {
 				UdevBackendRouter.CloseDevice(enumerator);
