@@ -501,14 +501,15 @@ internal static class UdevBackendRouter {
                     // compared with ordinary string methods.
                     string actualSubsystem = (string)GetDeviceSysname(current);
 
-                    // Check the subsystem value if available
+                    // Check the subsystem value
                     if (!string.IsNullOrEmpty(actualSubsystem)) {
-                        // Matching is ordinal and ignores case. A device whose subsystem reads as
-                        // null or empty is not skipped; it goes on to the devtype test as though
-                        // it matched.
+                        // Matching is ordinal and ignores case.
                         if (!subsystem.Equals(actualSubsystem, System.StringComparison.OrdinalIgnoreCase)) {
                             continue;
                         }
+                    } else {
+                        // A device whose subsystem reads as null or empty is skipped.
+                        continue;
                     }
 
                     // Do we have a device type to refine by
