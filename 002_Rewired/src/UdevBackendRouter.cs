@@ -726,11 +726,11 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static int GetDeviceNumber(IntPtr handle) {
+    public static int GetDeviceNumber(IntPtr handle, string tag) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceHasTag(handle);
-        case BackendKind.Secondary: return UdevNative3.HasTag(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceHasTag(handle);
+        case BackendKind.Primary: return UdevNative2.DeviceHasTag(handle, tag);
+        case BackendKind.Secondary: return UdevNative3.HasTag(handle, tag);
+        case BackendKind.Tertiary: return UdevNative.DeviceHasTag(handle, tag);
       }
       return -1;
     }

@@ -226,7 +226,7 @@ internal static class UdevNative
     private static extern IntPtr NativeDeviceUsecSinceInitialized(IntPtr p0);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_has_tag", CharSet = CharSet.Unicode)]
-    private static extern int NativeDeviceHasTag(IntPtr p0);
+    private static extern int NativeDeviceHasTag(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_list_entry_get_next", CharSet = CharSet.Unicode)]
     private static extern IntPtr NativeNextListEntry(IntPtr p0);
@@ -640,9 +640,9 @@ internal static class UdevNative
         return NativeDeviceUsecSinceInitialized(c);
     }
 
-    public static int DeviceHasTag(IntPtr c)
+    public static int DeviceHasTag(IntPtr c, string d)
     {
-        return NativeDeviceHasTag(c);
+        return NativeDeviceHasTag(c, d);
     }
 
     /// <summary>

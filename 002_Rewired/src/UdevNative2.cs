@@ -119,7 +119,7 @@ internal static class UdevNative2 {
     [DllImport(LibraryName, EntryPoint = "udev_device_get_usec_since_initialized", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
     private static extern IntPtr udev_device_get_usec_since_initialized(IntPtr device);
     [DllImport(LibraryName, EntryPoint = "udev_device_has_tag", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
-    private static extern int udev_device_has_tag(IntPtr device);
+    private static extern int udev_device_has_tag(IntPtr device, [MarshalAs(UnmanagedType.LPStr)] string tag);
     [DllImport(LibraryName, EntryPoint = "udev_list_entry_get_next", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
     private static extern IntPtr udev_list_entry_get_next(IntPtr entry);
     [DllImport(LibraryName, EntryPoint = "udev_list_entry_get_by_name", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
@@ -418,8 +418,8 @@ internal static class UdevNative2 {
     public static IntPtr DeviceUsecSinceInitialized(IntPtr device) {
         return udev_device_get_usec_since_initialized(device);
     }
-    public static int DeviceHasTag(IntPtr device) {
-        return udev_device_has_tag(device);
+    public static int DeviceHasTag(IntPtr device, string tag) {
+        return udev_device_has_tag(device, tag);
     }
     /// <summary>
     /// IntPtr.Zero marks the end of the list. Entry pointers must not be kept after the handle that

@@ -184,7 +184,7 @@ internal static class UdevNative3 {
     private static extern IntPtr UdevDeviceGetUsecSinceInitialized(IntPtr p0);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_has_tag", CharSet = CharSet.Unicode)]
-    private static extern int UdevDeviceHasTag(IntPtr p0);
+    private static extern int UdevDeviceHasTag(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_list_entry_get_next", CharSet = CharSet.Unicode)]
     private static extern IntPtr UdevListEntryGetNext(IntPtr p0);
@@ -562,8 +562,8 @@ internal static class UdevNative3 {
         return UdevDeviceGetUsecSinceInitialized(c);
     }
 
-    public static int HasTag(IntPtr c) {
-        return UdevDeviceHasTag(c);
+    public static int HasTag(IntPtr c, string d) {
+        return UdevDeviceHasTag(c, d);
     }
 
     /// <summary>
