@@ -34,12 +34,13 @@ internal class DeviceBinding {
         // The casts keep only the low 16 bits of each id, so 0x12345 becomes 0x2345.
         DeviceIds = new Rewired.PidVid((ushort)VendorId, (ushort)ProductId);
 
+        string hashSource = Identifier;
         if (!string.IsNullOrEmpty(Suffix))
-            string.Concat(Identifier, Suffix);
+            hashSource = string.Concat(Identifier, Suffix);
 
-        // The hash is built from Identifier alone, so equal identifiers always give the same
-        // HashId.
-        HashId = Rewired.Utils.MiscTools.CreateGuidHashSHA1(Identifier);
+        // The hash is built from Identifier and Suffix, so equal identifiers with different
+        // suffixes give different HashIds.
+        HashId = Rewired.Utils.MiscTools.CreateGuidHashSHA1(hashSource);
     }
 
     /// <summary>
