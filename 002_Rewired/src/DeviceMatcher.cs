@@ -252,8 +252,9 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		{
 			return false;
 		}
-		// One extra word covers the remainder of the division. With a word size of 32, 50/32 is 1,
-		// so 2 words and 64 bits are requested.
+		// NativeWordSize counts bytes, so bitCount is the buffer's length in bytes: 1 + 50/8 = 7
+		// words of 8 bytes (56 bytes) on 64-bit, 13 words of 4 (52 bytes) on 32-bit, which hold
+		// the force-feedback bits 80 to 97 tested below.
 		int wordCount = 1 + CapabilityBitCount / WordSizeInfo.NativeWordSize;
 		int bitCount = wordCount * WordSizeInfo.NativeWordSize;
 		NativeBuffer buffer = new NativeBuffer(wordCount * (Rewired.Utils.SystemInfo.is64Bit ? 8 : 4));
