@@ -186,10 +186,10 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     public void SetMotorLevels(float motor1, float motor2) {
         if (!HasExtendedInfo) return; // vibration not supported
-        // motor1 drives the field used by index 1 in SetVibration, and motor2 drives the field
-        // used by index 0.
-        vibrationRecord.TertiaryValue = (ushort)(MathTools.Clamp01(motor1) * 65535f);
-        vibrationRecord.SecondaryValue = (ushort)(MathTools.Clamp01(motor2) * 65535f);
+        // motor1 drives the field used by index 0 in SetVibration, and motor2 drives the field
+        // used by index 1.
+        vibrationRecord.SecondaryValue = (ushort)(MathTools.Clamp01(motor1) * 65535f);
+        vibrationRecord.TertiaryValue = (ushort)(MathTools.Clamp01(motor2) * 65535f);
         IsRunning = true; // flag an output update
     }
 
