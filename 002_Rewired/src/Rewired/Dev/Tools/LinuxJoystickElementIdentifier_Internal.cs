@@ -167,6 +167,10 @@ namespace Rewired.Dev.Tools {
 			if (currentJoystick != null) {
 				currentJoystick.Unacquire();
 			}
+			if (ready && ReInput.primaryInputManager != null) {
+				ReInput.primaryInputManager.SystemDeviceConnectedEvent -= SystemDeviceConnected;
+				ReInput.primaryInputManager.SystemDeviceDisconnectedEvent -= SystemDeviceDisconnected;
+			}
 		}
 
 		private void UpdateDeviceList() {
