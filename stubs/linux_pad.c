@@ -170,6 +170,7 @@ void *udev_monitor_new_from_netlink(void *u, const char *name) {
 	return hotplug[0] >= 0 || !pipe(hotplug) ? &S.monitor : NULL;
 }
 
+void *udev_monitor_unref(void *m) { return MINE(m) ? NULL : UDEV(udev_monitor_unref)(m); }
 int udev_monitor_filter_add_match_subsystem_devtype(void *m, const char *s, const char *t) { return MINE(m) ? 0 : UDEV(udev_monitor_filter_add_match_subsystem_devtype)(m, s, t); }
 int udev_monitor_enable_receiving(void *m) { return MINE(m) ? 0 : UDEV(udev_monitor_enable_receiving)(m); }
 int udev_monitor_get_fd(void *m) { return MINE(m) ? hotplug[0] : UDEV(udev_monitor_get_fd)(m); }

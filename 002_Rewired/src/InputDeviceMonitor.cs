@@ -435,8 +435,9 @@ internal class InputDeviceMonitor : IDisposable {
 	}
 
 	/// <summary>
-	/// Device entries are disposed only on the explicit Dispose path. The disposed flag makes
-	/// repeat calls no-ops.
+	/// Device entries and the native select buffers are disposed only on the explicit Dispose
+	/// path; the udev monitor and context are released on both. The disposed flag makes repeat
+	/// calls no-ops.
 	/// </summary>
 	protected virtual void Dispose2(Boolean disposing) {
 		if (this.disposed) {
@@ -452,6 +453,13 @@ internal class InputDeviceMonitor : IDisposable {
 		}
 		// Always passes true, so the finalizer path also waits for the poll thread to exit.
 		this.StopThread(true);
+		if (disposing && this.readFdSet != null) {
+			this.readFdSet.Dispose();
+			this.timeoutBuffer.Dispose();
+		}
+		if (this.udevMonitor != IntPtr.Zero) {
+			UdevBackendRouter.ReleaseMonitor(this.udevMonitor);
+		}
 		if (this.udevContext != IntPtr.Zero) {
 			UdevBackendRouter.ReleaseHandle(this.udevContext);
 		}
