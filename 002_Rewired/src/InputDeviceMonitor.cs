@@ -273,9 +273,11 @@ internal class InputDeviceMonitor : IDisposable {
 	private void RefreshDevices() {
 		this.EnumerateDevices(this.udevContext);
 		// The handler runs on the thread that called DispatchPendingEvents, after the device list
-		// is already replaced.
-		if (this.devicesChanged != null) {
-			this.devicesChanged();
+		// is already replaced. The handler is read once, so an unsubscribe on another thread
+		// cannot leave it null between the check and the call.
+		Action handler = this.devicesChanged;
+		if (handler != null) {
+			handler();
 		}
 	}
 
