@@ -61,9 +61,27 @@ public class LinuxPadTests : IDisposable {
         FramesUntil(() => ReInput.controllers.joystickCount == 2);
         Plug(1, 0);
         FramesUntil(() => ReInput.controllers.joystickCount == 1);
+        Assert.Equal((1, 0), (OpenNodes(0), OpenNodes(1)));
         Plug(1, 1);
         FramesUntil(() => ReInput.controllers.joystickCount == 2);
         Assert.Equal(new[] { "+Pad A 0", "+Pad B 1", "-Pad B 1", "+Pad B 1" }, events);
+    }
+
+    [Fact]
+    public void TwoIdenticalPadsReturningOnNewNodesKeepTheirIdsInOrder() {
+        PlugPad(0, "Pad", 0x045e, 0x028e, 2, 3, 0, 0);
+        PlugPad(1, "Pad", 0x045e, 0x028e, 2, 3, 0, 0);
+        Start();
+        Set(2, "Pad", 0x045e, 0x028e, 1, 2, short.MinValue, short.MaxValue, 3, 0, 0);
+        Set(3, "Pad", 0x045e, 0x028e, 1, 2, short.MinValue, short.MaxValue, 3, 0, 0);
+        Event(2, EvKey, BtnSouth, 1);
+        Plug(0, 0);
+        Plug(1, 0);
+        Plug(2, 1);
+        Plug(3, 1);
+        FramesUntil(() => ReInput.controllers.Joysticks.Any(pad => pad.GetButton(0)));
+        Assert.Equal((true, false), (ReInput.controllers.GetJoystick(0).GetButton(0), ReInput.controllers.GetJoystick(1).GetButton(0)));
+        Assert.Equal(new[] { "+Pad 0", "+Pad 1", "-Pad 0", "-Pad 1", "+Pad 0", "+Pad 1" }, events);
     }
 
     [Fact]
@@ -84,6 +102,19 @@ public class LinuxPadTests : IDisposable {
         // buttons 0-2, then the hat's up, right, down and left: up-right reads as both up and right
         Assert.Equal(new[] { false, true, false, true, true, false, false }, Enumerable.Range(0, 7).Select(pad.GetButton));
         Assert.True(pad.hasReceivedInput);
+    }
+
+    [Fact]
+    public void AnAbsoluteAndARelativeAxisOfOneCodeEachGetTheirOwnEvents() {
+        PlugPad(0, "Pad", 0x045e, 0x028e, 2, 3, 0, 0);
+        Relative(0, 1);
+        Start();
+        Joystick pad = Assert.Single(ReInput.controllers.Joysticks);
+        Assert.Equal(3, pad.hardwareInfo.hardwareAxisCount);
+        Event(0, EvAbs, AbsX, short.MaxValue);
+        Event(0, EvRel, RelX, 1);
+        ReInput.Update();
+        Assert.Equal(new[] { 1f, 0f, 1f }, Enumerable.Range(0, 3).Select(pad.GetAxis));
     }
 
     [Fact]

@@ -217,6 +217,9 @@ internal class InputDeviceMonitor : IDisposable {
 				entry = UdevBackendRouter.GetDeviceSyspathNode(entry);
 			}
 		} catch {
+			// A failed enumeration keeps the device list as it is rather than replacing it with the
+			// devices read before the failure.
+			return;
 		} finally {
 			if (enumerator != IntPtr.Zero) {
 				UdevBackendRouter.CloseDevice(enumerator);
@@ -228,7 +231,7 @@ internal class InputDeviceMonitor : IDisposable {
 	/// <summary>
 	/// Rebuilds the device list in enumeration order. A binding that an existing matcher accepts
 	/// keeps that matcher; otherwise a new filter is made and dropped, and disposed, if invalid.
-	/// Entries not matched again are removed from the list here without being disposed.
+	/// Entries not matched again are disposed and removed from the list.
 	/// </summary>
 	private void UpdateDevices(List<DeviceBinding> bindings) {
 		var list = new List<IDeviceUpdater>();
@@ -251,6 +254,11 @@ internal class InputDeviceMonitor : IDisposable {
 					}
 				}
 			}
+			for (int i = 0; i < this.devices.Count; i++) {
+				if (!list.Contains(this.devices[i])) {
+					this.devices[i].Dispose();
+				}
+			}
 			// The list object is cleared and refilled rather than replaced, because it is also the
 			// lock object used by the snapshot methods.
 			this.devices.Clear();
@@ -265,9 +273,11 @@ internal class InputDeviceMonitor : IDisposable {
 	private void RefreshDevices() {
 		this.EnumerateDevices(this.udevContext);
 		// The handler runs on the thread that called DispatchPendingEvents, after the device list
-		// is already replaced.
-		if (this.devicesChanged != null) {
-			this.devicesChanged();
+		// is already replaced. The handler is read once, so an unsubscribe on another thread
+		// cannot leave it null between the check and the call.
+		Action handler = this.devicesChanged;
+		if (handler != null) {
+			handler();
 		}
 	}
 
@@ -427,8 +437,9 @@ internal class InputDeviceMonitor : IDisposable {
 	}
 
 	/// <summary>
-	/// Device entries are disposed only on the explicit Dispose path. The disposed flag makes
-	/// repeat calls no-ops.
+	/// Device entries and the native select buffers are disposed only on the explicit Dispose
+	/// path; the udev monitor and context are released on both. The disposed flag makes repeat
+	/// calls no-ops.
 	/// </summary>
 	protected virtual void Dispose2(Boolean disposing) {
 		if (this.disposed) {
@@ -444,6 +455,13 @@ internal class InputDeviceMonitor : IDisposable {
 		}
 		// Always passes true, so the finalizer path also waits for the poll thread to exit.
 		this.StopThread(true);
+		if (disposing && this.readFdSet != null) {
+			this.readFdSet.Dispose();
+			this.timeoutBuffer.Dispose();
+		}
+		if (this.udevMonitor != IntPtr.Zero) {
+			UdevBackendRouter.ReleaseMonitor(this.udevMonitor);
+		}
 		if (this.udevContext != IntPtr.Zero) {
 			UdevBackendRouter.ReleaseHandle(this.udevContext);
 		}
