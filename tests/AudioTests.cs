@@ -88,18 +88,18 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
         e.get3DAttributes(out at);
         Assert.Equal((5000, 0.3f, 6f), (Position(e), Parameter(e, "Volume"), at.position.z));
 
-        // a fading stop only fades; playing again while playing does nothing
+        // a fading stop fades, then stops; playing again while playing does nothing
         player.Stop(false, 0.5f);
         Engine.Frame(0.25f);
-        Assert.Equal(0.5f, Parameter(e, "Volume"));
-        Engine.Frame(0.25f);
         player.PlayIfNotAlready(1f);
-        Assert.Equal((true, 0f, 5500), (Playing(e), Parameter(e, "Volume"), Position(e)));
-        player.Stop(true);
-        Assert.False(Playing(e));
+        Assert.Equal((true, 0.5f, 5250), (Playing(e), Parameter(e, "Volume"), Position(e)));
+        Engine.Frame(0.25f);
+        Assert.Equal((false, 0f), (Playing(e), Parameter(e, "Volume")));
         player.PlayIfNotAlready(1f);
         Engine.Frame(0.25f);
         Assert.Equal((true, 0.25f, 250), (Playing(e), Parameter(e, "Volume"), Position(e)));
+        player.Stop(true);
+        Assert.False(Playing(e));
 
         UnityEngine.Object.Destroy(player.gameObject);
         Engine.Frame();
@@ -265,6 +265,9 @@ public class AudioTests : IClassFixture<GameScene>, IDisposable {
 
     [Fact]
     public void MusicPlaysTheSavedShuffleFromTheSavedTimeGoesOnToTheNextTrackWrapsAndSavesItsTimeWhenDestroyed() {
+        // music its owner has not initialized yet waits quietly
+        Make(0f).AddComponent<AudioCycleMultiple>();
+        Assert.DoesNotContain(Exceptions(() => Engine.Frame()), e => e.Contains(nameof(AudioCycleMultiple)));
         var cycle = Music(3);
         var tracks = Get<List<EventInstance>>(cycle, "audioEventInstances");
         Assert.Equal(new[] { "event:/Music/B", "event:/Music/C", "event:/Music/A" }, Get<List<string>>(cycle, "audioEventPaths"));

@@ -52,6 +52,15 @@ public sealed class GameScene : IDisposable {
         for (float t = 0f; t < seconds - 0.001f; t += 0.1f) Engine.Frame(0.1f);
     }
 
+    /// <summary>The exceptions the engine reported while the action ran, each with its stack.</summary>
+    public static System.Collections.Generic.List<string> Exceptions(Action run) {
+        var reports = new System.Collections.Generic.List<string>();
+        Application.LogCallback listen = (text, stack, type) => { if (type == LogType.Exception) reports.Add(text + stack); };
+        Application.logMessageReceived += listen;
+        try { run(); } finally { Application.logMessageReceived -= listen; }
+        return reports;
+    }
+
     public static FMOD.Studio.EventInstance Instance(audio.AudioPlayer player) {
         return Get<FMOD.Studio.EventInstance>(player, "audioEventInstance");
     }

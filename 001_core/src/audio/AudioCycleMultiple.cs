@@ -193,6 +193,10 @@ namespace audio
 
         public void LateUpdate()
         {
+            if (!hasBeenInitialized) {
+                return;
+            }
+
             // Pitch follows the game time scale, so the music slows with the game, unless
             // ForceIgnoreTimeScale holds it at 1.
             audioEventInstances[playbackIndexCurrent].setPitch(ForceIgnoreTimeScale ? 1f : Time.timeScale);

@@ -13,6 +13,8 @@ namespace audio
         [SerializeField]
         [Tooltip("If true, this will not play on repeat collisions.")]
         private bool shouldIgnoreRepeats;
+        [SerializeField]
+        [Tooltip("If true, this will stop when a collision exits.")]
         private bool shouldStopOnExit;
         private List<GameObject> repeats = new List<GameObject>();
 

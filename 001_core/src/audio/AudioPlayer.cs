@@ -116,10 +116,10 @@ namespace audio
                 StopCoroutine(outstandingCoroutine);
             }
 
-            // This branch only fades Volume to 0. The event instance itself is not stopped here.
+            // This branch fades Volume to 0, then stops the event instance.
             if (!isImmediate && audioParamInstances.ContainsKey("Volume")) {
                 outstandingCoroutine = StartCoroutine(Coroutines.LerpArbitrary(f => { audioParamInstances["Volume"].setValue(f); }
-                    , 1f, 0f, !shouldIgnoreTimescale, fadeOutTime, CoroutineLerps.Linear));
+                    , 1f, 0f, !shouldIgnoreTimescale, fadeOutTime, CoroutineLerps.Linear, () => audioEventInstance.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT)));
             }
             else if (audioEventInstance != null) {
                 audioEventInstance.stop(isImmediate ? FMOD.Studio.STOP_MODE.IMMEDIATE : FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
