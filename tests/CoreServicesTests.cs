@@ -84,7 +84,11 @@ public class CoreServicesTests {
         time.Time.SetPaused(false);
         Assert.Equal(new[] { "a", "b", "b" }, log);
         float sum = 0f;
-        var withArgs = new CommandStack<float>(new ExecuteWithArgsPausable<float>(1, args => sum += args[0]));
+        // a command that removes itself as it runs still lets the next one run
+        CommandStack<float> withArgs = null;
+        ICommand<float> once = null;
+        once = new ExecuteWithArgsCommand<float>(1, args => withArgs.Remove(once));
+        withArgs = new CommandStack<float>(once, new ExecuteWithArgsPausable<float>(1, args => sum += args[0]));
         withArgs.Execute(2f);
         Assert.Equal(2f, sum);
         Assert.Throws<ArgumentException>(() => withArgs.Execute());
@@ -98,10 +102,10 @@ public class CoreServicesTests {
         TextByLanguage.ChangeLanguage((int)Language.English);
         Assert.Equal("Snoozy Smoothies", title.text);
         Assert.Equal("NoSuchKey", TextByLanguage.Get("NoSuchKey"));
-        string[] expected = { "Brillante Corona", "Glänzende Krone", "Couronne Brillante" };
-        string[] nouns = { "|fem|Corona", "|fem|Krone", "|fem|Couronne" };
-        Language[] languages = { Language.Spanish, Language.German, Language.French };
-        for (int i = 0; i < 3; i++) {
+        string[] expected = { "Shiny Crown", "Brillante Corona", "Glänzende Krone", "Glänzende Krone", "Couronne Brillante" };
+        string[] nouns = { "Crown", "|fem|Corona", "|fem|Krone", "|neu||fem|Krone", "|fem|Couronne" };
+        Language[] languages = { Language.English, Language.Spanish, Language.German, Language.German, Language.French };
+        for (int i = 0; i < 5; i++) {
             TextByLanguage.ChangeLanguage((int)languages[i]);
             TextByLanguage.ForceAddKey("LootCrown", nouns[i]);
             Assert.Equal(expected[i], TextByLanguage.CombineNounAndAdjective("LootCrown", "LootShiny"));
@@ -144,7 +148,7 @@ public class CoreServicesTests {
     }
 
     [Fact]
-    public void AMonsterRevertedToItsCloneGetsBackItsHappinessAndKeepsItsName() {
+    public void AMonsterRevertedToItsCloneGetsBackItsHappinessAndKeepsItsNameAndIcon() {
         core.Random.SetSeed(7);
         for (int i = 0; i < 10; i++) {
             var cow = new MonsterInstanceData(MonsterData.GetMonster("Avocowboy"));
@@ -153,6 +157,8 @@ public class CoreServicesTests {
             cow.DrainHappiness();
             cow.RevertToClone(clone);
             Assert.Equal((name, 5), (cow.Name, cow.CurrentHappiness));
+            var lion = new MonsterInstanceData(MonsterData.GetMonster("Violion"));
+            Assert.Equal(lion.IconResourcesPath(), lion.Clone().IconResourcesPath());
         }
     }
 

@@ -242,15 +242,16 @@ namespace core
                 gender = match.Value.Equals(genderTagFeminine_c) ? Gender.Feminine :
                     match.Value.Equals(genderTagMasculine_c) ? Gender.Masculine :
                     match.Value.Equals(genderTagNeuter_c) ? Gender.Neuter : Gender.None;
-                noun = noun.Remove(match.Index, match.Length);
+                noun = noun.Replace(match.Value, string.Empty);
             }
 
             // Different languages combine the noun and adjective differently.
             switch (currentLanguageIndex_s)
             {
-                // Spanish puts the adjective before the noun and returns before the [[|M/F|]]
-                // split, so Spanish adjectives are used whole.
+                // Spanish and English put the adjective before the noun and return before the
+                // [[|M/F|]] split, so their adjectives are used whole.
                 case (int)Language.Spanish:
+                case (int)Language.English:
                     return $"{adjective} {noun}";
                 case (int)Language.German:
                     // Masculine gets "er", Feminine gets "e", and Neuter or None gets "es". For
@@ -277,7 +278,7 @@ namespace core
                     adjective.Substring(match.Index + match.Length);
             }
 
-            // English and French should put the adjective first.
+            // French puts the adjective after the noun.
             return $"{noun} {adjective}";
         }
     }

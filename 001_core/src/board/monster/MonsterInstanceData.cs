@@ -98,6 +98,7 @@ namespace board.monster {
 			// instance.
 			MonsterInstanceData clone = new MonsterInstanceData(SharedData);
 			clone.Name = Name;
+			clone.IconResourcesSuffix = IconResourcesSuffix;
 			clone.CurrentHappiness = CurrentHappiness;
 			clone.GoalsMet.Clear();
 			for (int i = 0; i < GoalsMet.Count; i++) {

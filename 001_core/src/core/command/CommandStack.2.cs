@@ -37,12 +37,10 @@ namespace core.command
             }
         }
 
-        /// <summary>
-        /// Unlike CommandStack, this iterates the live list, so changes made during execution take
-        /// effect within this pass.
-        /// </summary>
         public void Execute(params T[] arguments)
         {
+            var commandsCopy = new List<ICommand<T>>(commands); // In case Execute() modifies the list.
+
             if (ShouldExecuteOnlyTop)
             {
                 // Last() throws on an empty list. Remove clears the flag when the stack empties.
@@ -50,9 +48,9 @@ namespace core.command
                 return;
             }
 
-            for (int i = 0; i < commands.Count; ++i)
+            for (int i = 0; i < commandsCopy.Count; ++i)
             {
-                commands[i].Execute(arguments);
+                commandsCopy[i].Execute(arguments);
             }
         }
 
