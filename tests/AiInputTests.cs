@@ -66,6 +66,10 @@ public class AiInputTests : IClassFixture<GameScene>, IDisposable {
         Engine.Frame(Dt);
         Assert.True(Input.IsBButtonReleased());
         machine.OnMinigameEnd();
+
+        // a machine whose last state finishes waits with an empty stack
+        Run(new PressButtonsOverTime(null, new Press(Dt, true, false)));
+        Assert.DoesNotContain(GameScene.Exceptions(() => { for (int i = 0; i < 3; i++) Engine.Frame(Dt); }), e => e.Contains(nameof(StateMachine)));
     }
 
     [Fact]
@@ -248,5 +252,16 @@ public class AiInputTests : IClassFixture<GameScene>, IDisposable {
         UnityEngine.Object.Destroy(bad);
         Engine.Frame();
         Assert.Null(raycaster.Evaluate(out seen)); // nothing hit at all
+
+        // a ray set off to one side turns with the object: 2 to its right, facing +x, is 2 towards -z
+        mover.rotation = Quaternion.AngleAxis(90f, Vector3.up);
+        good = new GameObject("good");
+        good.AddComponent<BoxCollider>();
+        good.transform.position = mover.position + new Vector3(4f, 0f, -2f);
+        Engine.Frame();
+        var side = new Raycaster(mover, g => g == good, null);
+        side.AddRay(new Vector3(2f, 0f, 0f), Vector3.forward, 10f);
+        Assert.True(side.Evaluate(out seen));
+        UnityEngine.Object.Destroy(good);
     }
 }

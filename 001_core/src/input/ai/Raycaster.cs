@@ -65,9 +65,7 @@ namespace input.ai
             for (int i = 0; i < directions.Count; i++)
             {
                 RaycastHit hit;
-                // Here the ray origin is added without rotation. The other Evaluate rotates the
-                // origin by containingObject.rotation.
-                if (Physics.Raycast(containingObject.position + rayOrigins[i], containingObject.rotation * directions[i], out hit, distances[i], includeRaycastMask_s))
+                if (Physics.Raycast(containingObject.position + containingObject.rotation * rayOrigins[i], containingObject.rotation * directions[i], out hit, distances[i], includeRaycastMask_s))
                 {
                     GameObject go = hit.collider.gameObject;
 

@@ -104,7 +104,8 @@ namespace input.ai
 
         protected virtual void OnUpdate(float dt)
         {
-            if (!canUpdate)
+            // An empty stack has nothing left to run.
+            if (!canUpdate || currentStates.Count == 0)
             {
                 return;
             }
