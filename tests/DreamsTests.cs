@@ -246,11 +246,22 @@ public class DreamsTests : IClassFixture<GameScene>, IDisposable {
         Assert.DoesNotContain(Presses(2), p => p.Item1 || p.Item2);
         multi.Undispose();
         Assert.Equal(new[] { (false, true), (false, false) }, Presses(2));
+        // a fruit destroyed in the box lets A go
+        fruit.transform.position = new Vector3(50f, 1f, 0f);
+        Presses(4);
+        UnityEngine.Object.Destroy(fruit);
+        Assert.Contains((false, true), Presses(3));
 
         // a nightmare 2 to the right: away to the left, by 1 / 2^1.2, give or take the hard AI's 0.1 wobble
         var nightmare = Make("Nightmare", new Vector3(52f, 0f, 50f), null, typeof(BoxCollider), typeof(Rigidbody), typeof(DreamsNightmare));
         Presses(2);
         Assert.InRange(multi.GetHorizontalInput(), -0.55f, -0.3f);
+        Assert.InRange(multi.GetVerticalInput(), -0.15f, 0.15f);
+        // a second one destroyed 2 ahead of it is fled no more
+        var gone = Make("Nightmare", new Vector3(50f, 0f, 52f), null, typeof(BoxCollider), typeof(Rigidbody), typeof(DreamsNightmare));
+        Presses(2);
+        UnityEngine.Object.Destroy(gone);
+        Presses(2);
         Assert.InRange(multi.GetVerticalInput(), -0.15f, 0.15f);
 
         // far right of the arena: back left at full input, until a wall there pushes it off

@@ -122,7 +122,8 @@ namespace minigame.Dreams
 
 		public void HandleCollisionExit(GameObject other, string args)
 		{
-			// A destroyed object gives null, which is never added, so Remove finds nothing.
+			// A destroyed object gives null, which is never added, so Remove finds nothing: the
+			// next decision drops destroyed nightmares instead.
 			var orb = other == null ? null : other.GetComponent<DreamsNightmare>();
 			this.detectedObjects.Remove(orb);
 		}
@@ -158,6 +159,7 @@ namespace minigame.Dreams
 
 				// The direction to go is the inverse sum of each of the positions
 				// of the nearby evil orbs.
+				this.detectedObjects.RemoveAll(orb => orb == null);
 				for (var i = 0; i < this.detectedObjects.Count; i++)
 				{
 					var newVector = this.transform.position - this.detectedObjects[i].transform.position;

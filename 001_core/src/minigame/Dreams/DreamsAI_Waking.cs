@@ -121,6 +121,8 @@ namespace minigame.Dreams
 			// Saved before the update so IsAButtonHit and IsAButtonReleased each report a
 			// one-frame edge.
 			this.isAButtonPrev = this.isAButtonHit;
+			// A fruit destroyed in the box never exits it.
+			this.detectedObjects.RemoveAll(fruit => fruit == null);
 
 			if (this.detectedObjects.Count == 0)
 			{
