@@ -206,6 +206,11 @@ namespace minigame.BobsledRunGame
 
 		public void OnDestroy()
 		{
+			if (!this.hasBeenInitialized)
+			{
+				return;
+			}
+
 			this.DisableInput();
 			this.penguinAnimatorTrackTurn.Dispose();
 		}

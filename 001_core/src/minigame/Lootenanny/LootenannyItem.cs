@@ -52,11 +52,11 @@ namespace minigame.Lootenanny
 		public bool isHeld { get; private set; }
 		/// <summary>
 		/// eulerAngles.z is in 0..360, so a value of 270 gives 3. CeilToInt absorbs float error
-		/// just under a whole angle: 89.99 gives 90, which is 1.
+		/// just under a whole angle: 89.99 gives 90, which is 1, and 359.99 gives 360, which wraps to 0.
 		/// </summary>
-		public int NumTimesRotated { get { return Mathf.CeilToInt(transform.rotation.eulerAngles.z) / 90; } }
+		public int NumTimesRotated { get { return Mathf.CeilToInt(transform.rotation.eulerAngles.z) / 90 % 4; } }
 		public int GoldValue { get { return goldValue; } }
-		public float ValuePerBlock { get { return goldValue / blocks.Count; } }
+		public float ValuePerBlock { get { return (float)goldValue / blocks.Count; } }
 		public LootenannyItemBlock FirstBlock { get { return blocks[0]; } }
 
 		private Vector3 pickedUpAtPosition;

@@ -1041,7 +1041,7 @@ namespace minigame.QueasyBake
                 return false;
             }
 
-            RaycastHit firstWall = wallHits.First();
+            RaycastHit firstWall = wallHits.OrderBy((RaycastHit r) => r.distance).First();
             distance = firstWall.distance;
             targetPosition = startPoint;
 
