@@ -108,8 +108,7 @@ static void *get(Dict *d, void *key) {
     return 0;
 }
 void *CFDictionaryGetValue(Dict *d, void *key) { return get(d, key); }
-long CFDictionaryGetCount(Dict *d) { return d->keys->count; }
-/* Fills the caller's arrays, each of CFDictionaryGetCount entries; either may be null. */
+/* Fills the caller's arrays, each of one entry per key; either may be null. */
 void CFDictionaryGetKeysAndValues(Dict *d, void **keys, void **values) {
     if (keys) memcpy(keys, d->keys->items, d->keys->count * sizeof(void *));
     if (values) memcpy(values, d->values->items, d->values->count * sizeof(void *));
