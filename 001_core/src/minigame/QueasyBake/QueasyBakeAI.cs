@@ -126,7 +126,7 @@ namespace minigame.QueasyBake
                         RemoveSectionIfInvalid(i, j);
                     }
                 }
-                Game.Instance.Updater.RegisterForUpdate(new Updater.UpdateHandler(UpdateAllCakeSectionsScores));
+                Game.Instance.Updater.RegisterForUpdate(UpdateAllCakeSectionsScores);
                 isRegisteredForUpdate = true;
             }
         }
@@ -162,7 +162,7 @@ namespace minigame.QueasyBake
             {
                 if (isRegisteredForUpdate)
                 {
-                    Game.Instance.Updater.UnregisterForUpdate(new Updater.UpdateHandler(UpdateAllCakeSectionsScores));
+                    Game.Instance.Updater.UnregisterForUpdate(UpdateAllCakeSectionsScores);
                     isRegisteredForUpdate = false;
                 }
                 hasBeenDisposed = true;
@@ -181,7 +181,7 @@ namespace minigame.QueasyBake
                     new Bool(() => { return true; }),
                     new OrderedStateful.GetActions(() => { UpdateStates(); return GetNextAiState(); }));
 
-            OrderedStateful.Heuristic candleTouchedHeurisitic = new OrderedStateful.Heuristic(
+            OrderedStateful.Heuristic candleTouchedHeuristic = new OrderedStateful.Heuristic(
                 new Bool(() =>
                 {
                     // Only checked between queued states. GetNextAiState clears the flag, and only
@@ -254,7 +254,7 @@ namespace minigame.QueasyBake
                 {
                     results.Add(unstuckHeuristic);
                 }
-                results.Add(candleTouchedHeurisitic);
+                results.Add(candleTouchedHeuristic);
                 results.Add(existingHeuristic); // Fallback
             }
 
@@ -371,7 +371,7 @@ namespace minigame.QueasyBake
                     }
                     else if (timeout <= 0)
                     {
-                        timeout = 6;
+                        timeout = timeout_c;
                         QuadrantIncrement();
                         return;
                     }
@@ -1158,8 +1158,8 @@ namespace minigame.QueasyBake
         private static Vector3 SectionIndexToPosition(int row, int col, Bounds myCakeBounds)
         {
             // NOTE: Needs to match up with the algorithm used in ClearAllCandlesInAreas
-            float x = myCakeBounds.center.x + (col - (cakeSectionScoresDim_c / 2f)) * (myCakeBounds.size.x + 1f) / (float)cakeSectionScoresDim_c;
-            float z = myCakeBounds.center.z + (row - (cakeSectionScoresDim_c / 2f)) * (myCakeBounds.size.z + 1f) / (float)cakeSectionScoresDim_c;
+            float x = myCakeBounds.center.x + (col - (cakeSectionScoresDim_c / 2f)) * (myCakeBounds.size.x + 1f) / cakeSectionScoresDim_c;
+            float z = myCakeBounds.center.z + (row - (cakeSectionScoresDim_c / 2f)) * (myCakeBounds.size.z + 1f) / cakeSectionScoresDim_c;
             return new Vector3(x, myCakeBounds.center.y, z);
         }
 
@@ -1200,7 +1200,7 @@ namespace minigame.QueasyBake
             Vector3 centerOfTile = SectionIndexToPosition(row, col, myCakeBounds);
             // The sample radius is one sixteenth of the half width, for example 0.25 for a cake 8
             // wide.
-            cakeSectionScores[row][col] = myCake.ApproximateScoreInArea(centerOfTile, myCakeBounds.extents.x / (float)cakeSectionScoresDim_c);
+            cakeSectionScores[row][col] = myCake.ApproximateScoreInArea(centerOfTile, myCakeBounds.extents.x / cakeSectionScoresDim_c);
         }
 
         /// <summary>
