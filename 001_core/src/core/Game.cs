@@ -348,7 +348,7 @@ namespace core
 
 					var firstMap = player.controllers.maps.GetFirstMapInCategory(
 						controller,
-						0);
+						RewiredConsts.Category.Default);
 
 					// If no saved map is available, the player keeps its current map.
 					var availableMap = savedRemapping.GetNextAvailable(firstMap);
@@ -442,11 +442,11 @@ namespace core
 				{
 					gameObject.GetComponent<SteamManager>().TryInitialize();
 
-					// The stored language is used first, then the Steam language, then 1. Only the
+					// The stored language is used first, then the Steam language, then English. Only the
 					// last fallback is saved.
 					int currentLanguage = PlayerPrefs.GetInt(
 						"CurrentLanguage",
-						0);
+						(int) Language.None);
 					if (currentLanguage <= 0)
 					{
 						currentLanguage =
@@ -455,9 +455,9 @@ namespace core
 
 					if (currentLanguage <= 0)
 					{
-						currentLanguage = 1;
+						currentLanguage = (int) Language.English;
 						PlayerPrefs.SetInt("CurrentLanguage",
-							1);
+							(int) Language.English);
 					}
 
 					TextByLanguage.Initialize("Language/AllText");
@@ -480,7 +480,7 @@ namespace core
 					// In test mode only text and messaging are set up, so MonsterScorer stays
 					// null.
 					TextByLanguage.Initialize("Language/AllText");
-					TextByLanguage.ChangeLanguage(1);
+					TextByLanguage.ChangeLanguage((int) Language.English);
 					messenger = new Messenger();
 				}
 			}
