@@ -96,8 +96,7 @@ namespace core
             textForAllLanguages_s = new List<KeyValuePair<string, List<string>>>();
             textForAllLanguagesDic_s = new Dictionary<string, List<string>>();
             var csvLoader = new CSVLoader();
-            List<CSVLoader.Entry> _entry = csvLoader.Load(languageCsvAssetPath);
-            foreach (var entry in _entry)
+            foreach (var entry in csvLoader.Load(languageCsvAssetPath))
             {
                 // Rows with an empty key cell are skipped. A duplicate key makes Dictionary.Add
                 // throw, so keys must be unique.
