@@ -78,10 +78,10 @@ namespace audio
             // after track 1, so playback resumes in track 1 at 40 s.
             for (playbackIndexCurrent = 0; playbackIndexCurrent < audioEventPaths.Count; ++playbackIndexCurrent) {
                 audioEventInstances.Add(FMODUnity.RuntimeManager.CreateInstance(audioEventPaths[playbackIndexCurrent]));
-                float track_d = GetMusicDuration(audioEventInstances[playbackIndexCurrent]);
+                float trackDuration = GetMusicDuration(audioEventInstances[playbackIndexCurrent]);
                 playbackTimeCurrent_track = tempTime;
-                currentAudioDuration = track_d;
-                tempTime -= track_d;
+                currentAudioDuration = trackDuration;
+                tempTime -= trackDuration;
                 if (tempTime < 0f) {
                     break;
                 }

@@ -211,14 +211,14 @@ namespace audio
 
             FMOD.Studio.USER_PROPERTY durationProperty = new FMOD.Studio.USER_PROPERTY();
             // SetPlaybackPosition reads this property as seconds.
-            FMOD.RESULT durationGetResult = eventDescription.getUserProperty("duration", ref durationProperty);
-            if (durationGetResult == FMOD.RESULT.OK) {
+            FMOD.RESULT result = eventDescription.getUserProperty("duration", ref durationProperty);
+            if (result == FMOD.RESULT.OK) {
                 AudioDuration = durationProperty.floatvalue;
             }
 
             FMOD.Studio.USER_PROPERTY audioTypeProperty = new FMOD.Studio.USER_PROPERTY();
-            durationGetResult = eventDescription.getUserProperty("audioType", ref audioTypeProperty);
-            if (durationGetResult == FMOD.RESULT.OK) {
+            result = eventDescription.getUserProperty("audioType", ref audioTypeProperty);
+            if (result == FMOD.RESULT.OK) {
                 // Enum.Parse is case-sensitive and throws on a name that is not in AudioType.
                 myAudioType = (CurrentAudioMaster.AudioType) System.Enum.Parse(typeof(CurrentAudioMaster.AudioType), audioTypeProperty.stringvalue);
             }
@@ -226,15 +226,15 @@ namespace audio
                 myAudioType = CurrentAudioMaster.AudioType.SFX;
             }
 
-            durationGetResult = eventDescription.is3D(ref is3D);
-            if (durationGetResult != FMOD.RESULT.OK) {
+            result = eventDescription.is3D(ref is3D);
+            if (result != FMOD.RESULT.OK) {
                 is3D = false;
             }
 
             // The isOneshot result is inverted into doesLoop. On failure doesLoop is false.
-            durationGetResult = eventDescription.isOneshot(ref doesLoop);
+            result = eventDescription.isOneshot(ref doesLoop);
             doesLoop = !doesLoop;
-            if (durationGetResult != FMOD.RESULT.OK) {
+            if (result != FMOD.RESULT.OK) {
                 doesLoop = false;
             }
 

@@ -89,12 +89,12 @@ namespace audio
 		{
 			CurrentAudioMaster.AudioConfig audioConfig = Game.Instance.Save.saveData.AudioConfig;
 			// Any type other than Music or Voice uses the SFX level.
-			double num = (newAudioType == CurrentAudioMaster.AudioType.Music) ? audioConfig.MasterVolume_Music : ((newAudioType == CurrentAudioMaster.AudioType.Voice) ? audioConfig.MasterVolume_Voice : audioConfig.MasterVolume_Sfx);
-			num = audioConfig.MasterVolume_All * num;
+			double volume = (newAudioType == CurrentAudioMaster.AudioType.Music) ? audioConfig.MasterVolume_Music : ((newAudioType == CurrentAudioMaster.AudioType.Voice) ? audioConfig.MasterVolume_Voice : audioConfig.MasterVolume_Sfx);
+			volume = audioConfig.MasterVolume_All * volume;
 			// Squaring the combined level gives a curve rather than a straight line: overall 0.5
 			// with music at 0.8 gives 0.4, which becomes 0.16.
-			num *= num;
-			newAudio.setVolume((float)num);
+			volume *= volume;
+			newAudio.setVolume((float)volume);
 		}
 	}
 }

@@ -32,14 +32,14 @@ namespace input.ai
 
             // This uses the game clock time.Time.deltaTime, not the dt argument.
             this.delayTime -= time.Time.deltaTime;
-            bool b = delayTime < 0f;
+            bool isDone = delayTime < 0f;
 
-            if (b && onFinish != null)
+            if (isDone && onFinish != null)
             {
                 onFinish();
             }
 
-            return b;
+            return isDone;
         }
     }
 }

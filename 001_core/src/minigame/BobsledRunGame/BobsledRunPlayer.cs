@@ -248,7 +248,7 @@ namespace minigame.BobsledRunGame
 						var oddZInterpolate = CoroutineLerps.SmoothStep(from.Key.z, to.Key.z, t);
 						// The midpoint orientation is the start rotation turned 90 degrees about X
 						// and then about Z, so the camera rolls through it.
-						var randomRot = from.Value * Quaternion.AngleAxis(90f, Vector3.right) * Quaternion.AngleAxis(90f, Vector3.forward);
+						var midpointRotation = from.Value * Quaternion.AngleAxis(90f, Vector3.right) * Quaternion.AngleAxis(90f, Vector3.forward);
 						// A logistic curve remaps t: 0 maps to about 0.007, 0.5 to 0.5 and 1 to
 						// about 0.993, easing both ends.
 						t = 1f / (1f + Mathf.Exp(-10f * t + 5f));
@@ -256,11 +256,11 @@ namespace minigame.BobsledRunGame
 						var rotation = new Quaternion();
 						if (t < 0.5f)
 						{
-							rotation = Quaternion.Lerp(from.Value, randomRot, t * 2f);
+							rotation = Quaternion.Lerp(from.Value, midpointRotation, t * 2f);
 						}
 						else
 						{
-							rotation = Quaternion.Lerp(randomRot, to.Value, (t - 0.5f) * 2f);
+							rotation = Quaternion.Lerp(midpointRotation, to.Value, (t - 0.5f) * 2f);
 						}
 						
 						return new KeyValuePair<Vector3, Quaternion>(new Vector3(from.Key.x, reboundHeight, oddZInterpolate), rotation);

@@ -28,9 +28,9 @@ namespace minigame.Lootenanny
 
 		public void OnTriggerExit(Collider other)
 		{
-			LootenannyItemBlock otherCollider = other.gameObject.GetComponent<LootenannyItemBlock>();
+			LootenannyItemBlock otherBlock = other.gameObject.GetComponent<LootenannyItemBlock>();
 
-			if (otherCollider != null)
+			if (otherBlock != null)
 			{
 				// The exiting block may not be held, but the cell still returns to its placed
 				// block's look, or blank white if empty.
@@ -40,7 +40,7 @@ namespace minigame.Lootenanny
 
 				// This clears the link even if the block has already entered a neighbouring cell,
 				// so that cell's Stay callback has to set it again.
-				otherCollider.CurrentlyOverSpace = null;
+				otherBlock.CurrentlyOverSpace = null;
 
 				spriteRenderer.color = currentPlacedBlock != null ? currentPlacedBlock.ItemColor : Color.white;
 			}
@@ -62,11 +62,11 @@ namespace minigame.Lootenanny
 		/// </summary>
 		private void UpdateForOverBlock(Collider other)
 		{
-			LootenannyItemBlock otherCollider = other.gameObject.GetComponent<LootenannyItemBlock>();
+			LootenannyItemBlock otherBlock = other.gameObject.GetComponent<LootenannyItemBlock>();
 
-			if (otherCollider != null && otherCollider.IsCurrentlyHeld()) 
+			if (otherBlock != null && otherBlock.IsCurrentlyHeld()) 
 			{
-				otherCollider.CurrentlyOverSpace = this;
+				otherBlock.CurrentlyOverSpace = this;
 
 				if (currentPlacedBlock == null) 
 				{
@@ -74,7 +74,7 @@ namespace minigame.Lootenanny
 
 					transform.rotation = other.transform.rotation;
 
-					spriteRenderer.color = otherCollider.ItemColorAlpha;
+					spriteRenderer.color = otherBlock.ItemColorAlpha;
                 }
 				else
 				{

@@ -899,13 +899,13 @@ namespace minigame.QueasyBake
                 borderOfLookedAtSections.Clear();
                 while (nextIterationChecks.Count > 0)
                 {
-                    Vector2 random = nextIterationChecks.Dequeue();
+                    Vector2 section = nextIterationChecks.Dequeue();
                     // The last chosen tile is never picked twice in a row. previousTarget starts
                     // at (0, 0), so tile (0, 0) is skipped until a first target is chosen.
-                    if (random == previousTarget) { continue; }
+                    if (section == previousTarget) { continue; }
 
-                    int row = (int)random.x;
-                    int col = (int)random.y;
+                    int row = (int)section.x;
+                    int col = (int)section.y;
                     lookedAtSections[row][col] = true;
 
                     // A tile qualifies when its band is at or below targetScoreThreshold, which
@@ -943,7 +943,7 @@ namespace minigame.QueasyBake
                             // A speed of -1 routes this leg to QueasyBakeGoToPosVarySpeed. Its
                             // time allowance is computed at 0.4 of move speed and scaled by 0.8.
                             targetPositions.Add(new Vector3AndSpeed(targetPosition, -1f, 0.8f, 0.3f));
-                            previousTarget = random;
+                            previousTarget = section;
 
                             if (!evaluatedCakeSections.ContainsKey(key))
                             {
@@ -1007,14 +1007,14 @@ namespace minigame.QueasyBake
             bool isAnimating = Vector3.Dot(modelDirection, Vector3.up) < 0.5f;
             // An upright candle's cast starts 0.9 lower, while a tilted one uses its position
             // unchanged.
-            Vector3 whichObject = targetCandle.transform.position - (isAnimating ? Vector3.zero : new Vector3(0f, 0.9f, 0f));
+            Vector3 castOrigin = targetCandle.transform.position - (isAnimating ? Vector3.zero : new Vector3(0f, 0.9f, 0f));
             for (float i = 0f; i < extentPlayer_c; i += 0.25f)
             {
-                if (IsCastClearBesidesTarget(targetCandle, whichObject, direction, i, out distance, out targetPosition))
+                if (IsCastClearBesidesTarget(targetCandle, castOrigin, direction, i, out distance, out targetPosition))
                 {
                     return true;
                 }
-                if (IsCastClearBesidesTarget(targetCandle, whichObject, direction, -i, out distance, out targetPosition))
+                if (IsCastClearBesidesTarget(targetCandle, castOrigin, direction, -i, out distance, out targetPosition))
                 {
                     return true;
                 }
