@@ -381,7 +381,7 @@ namespace minigame.BobsledRunGame
 		public void OnHitKillPlane()
 		{
 			this.DisableInput();
-			this.sfxCharacterVoice.SetParameter("Voice Index", 9f);
+			this.sfxCharacterVoice.SetParameter("Voice Index", (float)PlayerVoiceIndex.HurtMajor);
 			this.sfxCharacterVoice.Play(0f);
 			cameraDriftyTrack.OnPlayerHitKillPlane();
 		}
