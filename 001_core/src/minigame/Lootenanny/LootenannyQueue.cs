@@ -106,9 +106,8 @@ namespace minigame.Lootenanny
 			cloneObj.SetActive (true);
 			cloneObj.transform.position = spawnPosition;
 			LootenannyItem cloneItem = cloneObj.GetComponentOrThrow<LootenannyItem> ();
-			var itemObject = cloneObj.GetComponent<Int> ();
 			// The rarity index comes from the prefab's Int component.
-			int goldValueIndex = itemObject.Value;
+			int goldValueIndex = cloneObj.GetComponent<Int> ().Value;
 			cloneItem.Initialize (canvasForPlayerItemInfo, playerIndex, goldValueIndex, slotIndex, targetItemPositions [slotIndex], OnFormerlyQueuedItemPutDown);
 			currentlyQueuedItems [slotIndex] = cloneItem;
 		}
