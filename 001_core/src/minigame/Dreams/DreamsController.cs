@@ -75,7 +75,7 @@ namespace minigame.Dreams
                 players.Add(p);
             }
 
-			//can't start coroutines from Awake since this could gameAwake before Coroutines.instance has gameAwake.
+			//can't start coroutines from Awake since this could awake before Coroutines.instance has awoken.
 			StartCoroutine(Coroutines.DoIn(0.001f, DoIntro));
 
 			autolog = new minigame.common.AutoLog("Snoozy Smoothies");
