@@ -72,17 +72,17 @@ namespace audio
             // The total time is counted from the start of the first track in the shuffled list.
             playbackTimeCurrent_total = (float) Game.Instance.Save.TryGetFlag(playbackFlagTime).Value;
             playbackTimeCurrent_track = playbackTimeCurrent_total;
-            float tempTime = playbackTimeCurrent_track;
+            float timeLeft = playbackTimeCurrent_track;
             // Subtracts track durations until the saved time falls inside a track. Example:
             // durations 60, 90 and 120 with a saved time of 100 leave 40 after track 0 and -50
             // after track 1, so playback resumes in track 1 at 40 s.
             for (playbackIndexCurrent = 0; playbackIndexCurrent < audioEventPaths.Count; ++playbackIndexCurrent) {
                 audioEventInstances.Add(FMODUnity.RuntimeManager.CreateInstance(audioEventPaths[playbackIndexCurrent]));
                 float trackDuration = GetMusicDuration(audioEventInstances[playbackIndexCurrent]);
-                playbackTimeCurrent_track = tempTime;
+                playbackTimeCurrent_track = timeLeft;
                 currentAudioDuration = trackDuration;
-                tempTime -= trackDuration;
-                if (tempTime < 0f) {
+                timeLeft -= trackDuration;
+                if (timeLeft < 0f) {
                     break;
                 }
             }

@@ -78,9 +78,9 @@ namespace board.monster {
 					return false;
 				}
 
-				foreach (bool b in GoalsMet)
+				foreach (bool isMet in GoalsMet)
 				{
-					if (!b)
+					if (!isMet)
 						return false;
 				}
 				return true;

@@ -35,9 +35,9 @@ namespace core.command
 
         public bool Equals(ICommand<T> other)
         {
-            ExecuteWithArgsCommand<T> _other = other as ExecuteWithArgsCommand<T>;
+            ExecuteWithArgsCommand<T> otherCommand = other as ExecuteWithArgsCommand<T>;
             // Needs the same delegates in the same order and the same numArgs.
-            return _other != null && thingsToExecute.SequenceEqual(_other.thingsToExecute) && numArgs == _other.numArgs;
+            return otherCommand != null && thingsToExecute.SequenceEqual(otherCommand.thingsToExecute) && numArgs == otherCommand.numArgs;
         }
     }
 	

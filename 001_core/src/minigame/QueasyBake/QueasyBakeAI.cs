@@ -63,10 +63,10 @@ namespace minigame.QueasyBake
             public float speedNmlz; // needs to beMoveSpeed,Dash,VSlow,Slow,Normal from Movement2D
             public float timeoutMultiplier;
             public float tolerance;
-            public Vector3AndSpeed(Vector3 v, float sNmlz, float timeoutMultiplier, float tolerance)
+            public Vector3AndSpeed(Vector3 vector3, float speedNmlz, float timeoutMultiplier, float tolerance)
             {
-                vector3 = v;
-                speedNmlz = sNmlz;
+                this.vector3 = vector3;
+                this.speedNmlz = speedNmlz;
                 this.timeoutMultiplier = timeoutMultiplier;
                 this.tolerance = tolerance;
             }
@@ -177,7 +177,7 @@ namespace minigame.QueasyBake
         public List<OrderedStateful.Heuristic> GetHeuristics()
         {
             List<OrderedStateful.Heuristic> results = new List<OrderedStateful.Heuristic>();
-            OrderedStateful.Heuristic existingHeuristic = new OrderedStateful.Heuristic(
+            OrderedStateful.Heuristic fallbackHeuristic = new OrderedStateful.Heuristic(
                     new Bool(() => { return true; }),
                     new OrderedStateful.GetActions(() => { UpdateStates(); return GetNextAiState(); }));
 
@@ -246,7 +246,7 @@ namespace minigame.QueasyBake
             if (myPlayer.inputSourceType == PlayerProfile.PlayerType.AI_Hard)
             {
                 results.Add(unstuckHeuristic); // Gets stuck easily due to separation etc
-                results.Add(existingHeuristic); // Fallback
+                results.Add(fallbackHeuristic); // Fallback
             }
             else
             {
@@ -255,7 +255,7 @@ namespace minigame.QueasyBake
                     results.Add(unstuckHeuristic);
                 }
                 results.Add(candleTouchedHeuristic);
-                results.Add(existingHeuristic); // Fallback
+                results.Add(fallbackHeuristic); // Fallback
             }
 
             return results;
