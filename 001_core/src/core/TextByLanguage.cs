@@ -9,7 +9,7 @@ namespace core
     /*
      * Call TextByLanguage.Get(key) EVERYWHERE to get text that is specific to the language that the user has chosen.
      *  To add a new language:
-     *   - Add a column in textForAllLanguages.csv for that language, and make sure text for that language is added
+     *   - Add a column in Language/AllText.csv for that language, and make sure text for that language is added
      *     in each key's row. IF A LANGUAGE'S TEXT MATCHES ANOTHER LANGUAGE ALREADY IN THE FILE, ADD TEXT TO THAT LANGUAGE 
      *     ANYWAY (e.g. copy and paste the text that matches the other language). THIS WILL SIGNIFICANTLY REDUCE TECH
      *     DEBT IN THE FUTURE (I'll know exactly where to look to update the string for that specific language).
@@ -131,7 +131,7 @@ namespace core
         {
             if (textForAllLanguages_s == null || textForAllLanguages_s.Count == 0)
             { 	//shouldn't ever happen in final game...
-                throw new System.InvalidOperationException("TextForCurrentLanguage has not yet been Initialized.");
+                throw new System.InvalidOperationException("TextByLanguage has not yet been Initialized.");
             }
 
             if (inputText == null)

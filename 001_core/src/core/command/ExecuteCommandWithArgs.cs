@@ -23,7 +23,7 @@ namespace core.command
 			// Calling with no arguments gives length 0, so numArgs must be 0 for that to pass.
 			if (arguments.Length != numArgs)
 			{
-				throw new ArgumentException("Expected exactly " + numArgs + " argument(s) to ExecuteWithArgument.Execute.");
+				throw new ArgumentException("Expected exactly " + numArgs + " argument(s) to ExecuteWithArgsCommand.Execute.");
 			}
 			
 			for (int i = 0; i < thingsToExecute.Count; ++i)
