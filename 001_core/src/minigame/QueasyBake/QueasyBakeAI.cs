@@ -1171,10 +1171,10 @@ namespace minigame.QueasyBake
         /// </summary>
         private static void PositionToSectionIndex(Vector3 position, Bounds myCakeBounds, out int row, out int col)
         {
-            Vector3 position_c = position - myCakeBounds.center + ((myCakeBounds.size.x + 1f) / 2f) * Vector3.one;
-            position_c = position_c / (myCakeBounds.size.x + 1f);
-            row = (int)(position_c.z * cakeSectionScoresDim_c);
-            col = (int)(position_c.x * cakeSectionScoresDim_c);
+            Vector3 positionInGrid = position - myCakeBounds.center + ((myCakeBounds.size.x + 1f) / 2f) * Vector3.one;
+            positionInGrid = positionInGrid / (myCakeBounds.size.x + 1f);
+            row = (int)(positionInGrid.z * cakeSectionScoresDim_c);
+            col = (int)(positionInGrid.x * cakeSectionScoresDim_c);
         }
 
         /// <summary>
