@@ -27,12 +27,12 @@ namespace input.ai
         bool isDoneOnceTargeted;
         bool shouldContinueOnNull;
 
-        bool isSteerStar;
+        bool isSteering;
         bool isZ;
 
         float lifetime;
 
-        public StayAimedAt(GetNextState nextState, GetVector fromObject, GetVector target, Vector3 axisOfRotation, float angleTolerance, float angleDelta, bool isDoneOnceTargeted, bool shouldContinueOnNull, OnTargeted onTargeted, bool isSteerStar = true, bool isZ = false)
+        public StayAimedAt(GetNextState nextState, GetVector fromObject, GetVector target, Vector3 axisOfRotation, float angleTolerance, float angleDelta, bool isDoneOnceTargeted, bool shouldContinueOnNull, OnTargeted onTargeted, bool isSteering = true, bool isZ = false)
         {
             this.nextState = nextState;
             this.getFromMyObject = fromObject;
@@ -43,7 +43,7 @@ namespace input.ai
             this.isDoneOnceTargeted = isDoneOnceTargeted;
             this.shouldContinueOnNull = shouldContinueOnNull;
             this.onTargeted = onTargeted;
-            this.isSteerStar = isSteerStar;
+            this.isSteering = isSteering;
             this.isZ = isZ;
         }
 
@@ -93,7 +93,7 @@ namespace input.ai
 
                     if (angle > angleTolerance)
                     {
-                        if (isSteerStar)
+                        if (isSteering)
                         {
                             // Scales the input down when the remaining angle is less than one
                             // update's turn. With 90°/s at 0.02 s and a 0.9° error, the input is
