@@ -23,7 +23,7 @@ namespace core.command
 			// Calling with no arguments gives length 0, so numArgs must be 0 for that to pass.
 			if (arguments.Length != numArgs)
 			{
-				throw new ArgumentException("Expected exactly " + numArgs + " argument(s) to ExecuteWithArgument.Execute.");
+				throw new ArgumentException("Expected exactly " + numArgs + " argument(s) to ExecuteWithArgsCommand.Execute.");
 			}
 			
 			for (int i = 0; i < thingsToExecute.Count; ++i)
@@ -35,9 +35,9 @@ namespace core.command
 
         public bool Equals(ICommand<T> other)
         {
-            ExecuteWithArgsCommand<T> _other = other as ExecuteWithArgsCommand<T>;
+            ExecuteWithArgsCommand<T> otherCommand = other as ExecuteWithArgsCommand<T>;
             // Needs the same delegates in the same order and the same numArgs.
-            return _other != null && thingsToExecute.SequenceEqual(_other.thingsToExecute) && numArgs == _other.numArgs;
+            return otherCommand != null && thingsToExecute.SequenceEqual(otherCommand.thingsToExecute) && numArgs == otherCommand.numArgs;
         }
     }
 	

@@ -63,10 +63,10 @@ namespace minigame.QueasyBake
             public float speedNmlz; // needs to beMoveSpeed,Dash,VSlow,Slow,Normal from Movement2D
             public float timeoutMultiplier;
             public float tolerance;
-            public Vector3AndSpeed(Vector3 v, float sNmlz, float timeoutMultiplier, float tolerance)
+            public Vector3AndSpeed(Vector3 vector3, float speedNmlz, float timeoutMultiplier, float tolerance)
             {
-                vector3 = v;
-                speedNmlz = sNmlz;
+                this.vector3 = vector3;
+                this.speedNmlz = speedNmlz;
                 this.timeoutMultiplier = timeoutMultiplier;
                 this.tolerance = tolerance;
             }
@@ -126,7 +126,7 @@ namespace minigame.QueasyBake
                         RemoveSectionIfInvalid(i, j);
                     }
                 }
-                Game.Instance.Updater.RegisterForUpdate(new Updater.UpdateHandler(UpdateAllCakeSectionsScores));
+                Game.Instance.Updater.RegisterForUpdate(UpdateAllCakeSectionsScores);
                 isRegisteredForUpdate = true;
             }
         }
@@ -162,7 +162,7 @@ namespace minigame.QueasyBake
             {
                 if (isRegisteredForUpdate)
                 {
-                    Game.Instance.Updater.UnregisterForUpdate(new Updater.UpdateHandler(UpdateAllCakeSectionsScores));
+                    Game.Instance.Updater.UnregisterForUpdate(UpdateAllCakeSectionsScores);
                     isRegisteredForUpdate = false;
                 }
                 hasBeenDisposed = true;
@@ -177,11 +177,11 @@ namespace minigame.QueasyBake
         public List<OrderedStateful.Heuristic> GetHeuristics()
         {
             List<OrderedStateful.Heuristic> results = new List<OrderedStateful.Heuristic>();
-            OrderedStateful.Heuristic existingHeuristic = new OrderedStateful.Heuristic(
+            OrderedStateful.Heuristic fallbackHeuristic = new OrderedStateful.Heuristic(
                     new Bool(() => { return true; }),
                     new OrderedStateful.GetActions(() => { UpdateStates(); return GetNextAiState(); }));
 
-            OrderedStateful.Heuristic candleTouchedHeurisitic = new OrderedStateful.Heuristic(
+            OrderedStateful.Heuristic candleTouchedHeuristic = new OrderedStateful.Heuristic(
                 new Bool(() =>
                 {
                     // Only checked between queued states. GetNextAiState clears the flag, and only
@@ -246,7 +246,7 @@ namespace minigame.QueasyBake
             if (myPlayer.inputSourceType == PlayerProfile.PlayerType.AI_Hard)
             {
                 results.Add(unstuckHeuristic); // Gets stuck easily due to separation etc
-                results.Add(existingHeuristic); // Fallback
+                results.Add(fallbackHeuristic); // Fallback
             }
             else
             {
@@ -254,8 +254,8 @@ namespace minigame.QueasyBake
                 {
                     results.Add(unstuckHeuristic);
                 }
-                results.Add(candleTouchedHeurisitic);
-                results.Add(existingHeuristic); // Fallback
+                results.Add(candleTouchedHeuristic);
+                results.Add(fallbackHeuristic); // Fallback
             }
 
             return results;
@@ -371,7 +371,7 @@ namespace minigame.QueasyBake
                     }
                     else if (timeout <= 0)
                     {
-                        timeout = 6;
+                        timeout = timeout_c;
                         QuadrantIncrement();
                         return;
                     }
@@ -899,13 +899,13 @@ namespace minigame.QueasyBake
                 borderOfLookedAtSections.Clear();
                 while (nextIterationChecks.Count > 0)
                 {
-                    Vector2 random = nextIterationChecks.Dequeue();
+                    Vector2 section = nextIterationChecks.Dequeue();
                     // The last chosen tile is never picked twice in a row. previousTarget starts
                     // at (0, 0), so tile (0, 0) is skipped until a first target is chosen.
-                    if (random == previousTarget) { continue; }
+                    if (section == previousTarget) { continue; }
 
-                    int row = (int)random.x;
-                    int col = (int)random.y;
+                    int row = (int)section.x;
+                    int col = (int)section.y;
                     lookedAtSections[row][col] = true;
 
                     // A tile qualifies when its band is at or below targetScoreThreshold, which
@@ -943,7 +943,7 @@ namespace minigame.QueasyBake
                             // A speed of -1 routes this leg to QueasyBakeGoToPosVarySpeed. Its
                             // time allowance is computed at 0.4 of move speed and scaled by 0.8.
                             targetPositions.Add(new Vector3AndSpeed(targetPosition, -1f, 0.8f, 0.3f));
-                            previousTarget = random;
+                            previousTarget = section;
 
                             if (!evaluatedCakeSections.ContainsKey(key))
                             {
@@ -1007,14 +1007,14 @@ namespace minigame.QueasyBake
             bool isAnimating = Vector3.Dot(modelDirection, Vector3.up) < 0.5f;
             // An upright candle's cast starts 0.9 lower, while a tilted one uses its position
             // unchanged.
-            Vector3 whichObject = targetCandle.transform.position - (isAnimating ? Vector3.zero : new Vector3(0f, 0.9f, 0f));
+            Vector3 castOrigin = targetCandle.transform.position - (isAnimating ? Vector3.zero : new Vector3(0f, 0.9f, 0f));
             for (float i = 0f; i < extentPlayer_c; i += 0.25f)
             {
-                if (IsCastClearBesidesTarget(targetCandle, whichObject, direction, i, out distance, out targetPosition))
+                if (IsCastClearBesidesTarget(targetCandle, castOrigin, direction, i, out distance, out targetPosition))
                 {
                     return true;
                 }
-                if (IsCastClearBesidesTarget(targetCandle, whichObject, direction, -i, out distance, out targetPosition))
+                if (IsCastClearBesidesTarget(targetCandle, castOrigin, direction, -i, out distance, out targetPosition))
                 {
                     return true;
                 }
@@ -1158,8 +1158,8 @@ namespace minigame.QueasyBake
         private static Vector3 SectionIndexToPosition(int row, int col, Bounds myCakeBounds)
         {
             // NOTE: Needs to match up with the algorithm used in ClearAllCandlesInAreas
-            float x = myCakeBounds.center.x + (col - (cakeSectionScoresDim_c / 2f)) * (myCakeBounds.size.x + 1f) / (float)cakeSectionScoresDim_c;
-            float z = myCakeBounds.center.z + (row - (cakeSectionScoresDim_c / 2f)) * (myCakeBounds.size.z + 1f) / (float)cakeSectionScoresDim_c;
+            float x = myCakeBounds.center.x + (col - (cakeSectionScoresDim_c / 2f)) * (myCakeBounds.size.x + 1f) / cakeSectionScoresDim_c;
+            float z = myCakeBounds.center.z + (row - (cakeSectionScoresDim_c / 2f)) * (myCakeBounds.size.z + 1f) / cakeSectionScoresDim_c;
             return new Vector3(x, myCakeBounds.center.y, z);
         }
 
@@ -1171,10 +1171,10 @@ namespace minigame.QueasyBake
         /// </summary>
         private static void PositionToSectionIndex(Vector3 position, Bounds myCakeBounds, out int row, out int col)
         {
-            Vector3 position_c = position - myCakeBounds.center + ((myCakeBounds.size.x + 1f) / 2f) * Vector3.one;
-            position_c = position_c / (myCakeBounds.size.x + 1f);
-            row = (int)(position_c.z * cakeSectionScoresDim_c);
-            col = (int)(position_c.x * cakeSectionScoresDim_c);
+            Vector3 positionInGrid = position - myCakeBounds.center + ((myCakeBounds.size.x + 1f) / 2f) * Vector3.one;
+            positionInGrid = positionInGrid / (myCakeBounds.size.x + 1f);
+            row = (int)(positionInGrid.z * cakeSectionScoresDim_c);
+            col = (int)(positionInGrid.x * cakeSectionScoresDim_c);
         }
 
         /// <summary>
@@ -1200,7 +1200,7 @@ namespace minigame.QueasyBake
             Vector3 centerOfTile = SectionIndexToPosition(row, col, myCakeBounds);
             // The sample radius is one sixteenth of the half width, for example 0.25 for a cake 8
             // wide.
-            cakeSectionScores[row][col] = myCake.ApproximateScoreInArea(centerOfTile, myCakeBounds.extents.x / (float)cakeSectionScoresDim_c);
+            cakeSectionScores[row][col] = myCake.ApproximateScoreInArea(centerOfTile, myCakeBounds.extents.x / cakeSectionScoresDim_c);
         }
 
         /// <summary>
