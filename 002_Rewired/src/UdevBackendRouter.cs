@@ -4,9 +4,9 @@ using System.Runtime.InteropServices;
 internal static class UdevBackendRouter {
     private enum BackendKind {
         Unset,
-        Primary,
-        Secondary,
-        Tertiary
+        LibudevSo,
+        LibudevSo0,
+        LibudevSo1
     }
 
     /// <summary>
@@ -23,8 +23,8 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Probes the candidate bindings once, when the class is first touched. The first binding whose
     /// CreateContext call does not throw is picked, and every wrapper below dispatches on that
-    /// choice for the rest of the process. The probe order is UdevNative2, then UdevNative, then
-    /// UdevNative3. Changing that order changes which binding wins on a system where more than one
+    /// choice for the rest of the process. The probe order is LibudevSo, then LibudevSo1, then
+    /// LibudevSo0. Changing that order changes which binding wins on a system where more than one
     /// loads.
     /// </summary>
     static UdevBackendRouter() {
@@ -36,34 +36,31 @@ internal static class UdevBackendRouter {
         // Any exception from the call, such as a failed library load or a missing entry point,
         // drops to the next candidate. A context of IntPtr.Zero still counts as success, because
         // only a throw rejects a binding.
-        IntPtr context = UdevNative2.CreateContext();
+        IntPtr context = LibudevSo.CreateContext();
         if (context != IntPtr.Zero) {
           // The probe context is released straight away so that choosing a backend leaves no
           // handle behind.
-          UdevNative2.ReleaseContext(context);
+          LibudevSo.ReleaseContext(context);
         }
         // Assigned only after the native call returned without throwing. A binding that fails
         // part-way is therefore never selected.
-        activeBackend = BackendKind.Primary;
+        activeBackend = BackendKind.LibudevSo;
         return;
       } catch { }
       try {
-        IntPtr context = UdevNative.CreateContext();
+        IntPtr context = LibudevSo1.CreateContext();
         if (context != IntPtr.Zero) {
-            UdevNative.ReleaseContext(context);
+            LibudevSo1.ReleaseContext(context);
         }
-        // UdevNative is tried second but maps to Tertiary, while UdevNative3 maps to Secondary.
-        // The enum names do not follow probe order, so the switches below must keep this same
-        // class-to-kind mapping.
-        activeBackend = BackendKind.Tertiary;
+        activeBackend = BackendKind.LibudevSo1;
         return;
       } catch { }
       try {
-        IntPtr context = UdevNative3.CreateContext();
+        IntPtr context = LibudevSo0.CreateContext();
         if (context != IntPtr.Zero) {
-          UdevNative3.ReleaseContext(context);
+          LibudevSo0.ReleaseContext(context);
         }
-        activeBackend = BackendKind.Secondary;
+        activeBackend = BackendKind.LibudevSo0;
         return;
       } catch { }
       // Reached only when all three probes threw. The class still loads, and every call afterwards
@@ -77,9 +74,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetParentDevice(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RetainContext(handle);
-        case BackendKind.Secondary: return UdevNative3.RetainContext(handle);
-        case BackendKind.Tertiary: return UdevNative.RetainContext(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RetainContext(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RetainContext(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RetainContext(handle);
       }
       return IntPtr.Zero;
     }
@@ -90,14 +87,14 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static void ReleaseHandle(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary:
-          UdevNative2.ReleaseContext(handle);
+        case BackendKind.LibudevSo:
+          LibudevSo.ReleaseContext(handle);
           break;
-        case BackendKind.Secondary:
-          UdevNative3.ReleaseContext(handle);
+        case BackendKind.LibudevSo0:
+          LibudevSo0.ReleaseContext(handle);
           break;
-        case BackendKind.Tertiary:
-          UdevNative.ReleaseContext(handle);
+        case BackendKind.LibudevSo1:
+          LibudevSo1.ReleaseContext(handle);
           break;
       }
     }
@@ -108,9 +105,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr CreateContext() {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.CreateContext();
-        case BackendKind.Secondary: return UdevNative3.CreateContext();
-        case BackendKind.Tertiary: return UdevNative.CreateContext();
+        case BackendKind.LibudevSo: return LibudevSo.CreateContext();
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateContext();
+        case BackendKind.LibudevSo1: return LibudevSo1.CreateContext();
       }
       return IntPtr.Zero;
     }
@@ -120,9 +117,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetMonitorFd(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ContextLogPriority(handle);
-        case BackendKind.Secondary: return UdevNative3.GetLogPriority(handle);
-        case BackendKind.Tertiary: return UdevNative.ContextLogPriority(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ContextLogPriority(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetLogPriority(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ContextLogPriority(handle);
       }
       return -1;
     }
@@ -132,9 +129,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static void SetOption(IntPtr handle, int priority) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.SetContextLogPriority(handle, priority); break;
-        case BackendKind.Secondary: UdevNative3.SetLogPriority(handle, priority); break;
-        case BackendKind.Tertiary: UdevNative.SetContextLogPriority(handle, priority); break;
+        case BackendKind.LibudevSo: LibudevSo.SetContextLogPriority(handle, priority); break;
+        case BackendKind.LibudevSo0: LibudevSo0.SetLogPriority(handle, priority); break;
+        case BackendKind.LibudevSo1: LibudevSo1.SetContextLogPriority(handle, priority); break;
       }
     }
 
@@ -144,45 +141,45 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static NativeUtf8String GetDeviceInfo(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ReadSysPath(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSysPath(handle);
-        case BackendKind.Tertiary: return UdevNative.ReadSysPath(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ReadSysPath(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSysPath(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ReadSysPath(handle);
       }
       return default(NativeUtf8String);
     }
 
     public static NativeUtf8String GetDeviceDetails(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ReadDevPath(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevPath(handle);
-        case BackendKind.Tertiary: return UdevNative.ReadDevPath(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ReadDevPath(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevPath(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ReadDevPath(handle);
       }
       return default(NativeUtf8String);
     }
 
     public static NativeUtf8String GetDeviceHandle(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ReadRunPath(handle);
-        case BackendKind.Secondary: return UdevNative3.GetRunPath(handle);
-        case BackendKind.Tertiary: return UdevNative.ReadRunPath(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ReadRunPath(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetRunPath(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ReadRunPath(handle);
       }
       return default(NativeUtf8String);
     }
 
     public static IntPtr GetDevicePointer(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ReadUserData(handle);
-        case BackendKind.Secondary: return UdevNative3.GetUserData(handle);
-        case BackendKind.Tertiary: return UdevNative.ReadUserData(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ReadUserData(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetUserData(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ReadUserData(handle);
       }
       return IntPtr.Zero;
     }
 
     public static void AttachDevice(IntPtr handle, IntPtr other) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.WriteUserData(handle, other); break;
-        case BackendKind.Secondary: UdevNative3.SetUserData(handle, other); break;
-        case BackendKind.Tertiary: UdevNative.WriteUserData(handle, other); break;
+        case BackendKind.LibudevSo: LibudevSo.WriteUserData(handle, other); break;
+        case BackendKind.LibudevSo0: LibudevSo0.SetUserData(handle, other); break;
+        case BackendKind.LibudevSo1: LibudevSo1.WriteUserData(handle, other); break;
       }
     }
 
@@ -191,9 +188,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr OpenDevice(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RetainEnumerator(handle);
-        case BackendKind.Secondary: return UdevNative3.RetainEnumerator(handle);
-        case BackendKind.Tertiary: return UdevNative.RetainEnumerator(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RetainEnumerator(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RetainEnumerator(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RetainEnumerator(handle);
       }
       return IntPtr.Zero;
     }
@@ -203,17 +200,17 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static void CloseDevice(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.ReleaseEnumerator(handle); break;
-        case BackendKind.Secondary: UdevNative3.ReleaseEnumerator(handle); break;
-        case BackendKind.Tertiary: UdevNative.ReleaseEnumerator(handle); break;
+        case BackendKind.LibudevSo: LibudevSo.ReleaseEnumerator(handle); break;
+        case BackendKind.LibudevSo0: LibudevSo0.ReleaseEnumerator(handle); break;
+        case BackendKind.LibudevSo1: LibudevSo1.ReleaseEnumerator(handle); break;
       }
     }
 
     public static IntPtr GetSubsystemDevice(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.EnumeratorContext(handle);
-        case BackendKind.Secondary: return UdevNative3.GetEnumeratorContext(handle);
-        case BackendKind.Tertiary: return UdevNative.EnumeratorContext(handle);
+        case BackendKind.LibudevSo: return LibudevSo.EnumeratorContext(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetEnumeratorContext(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.EnumeratorContext(handle);
       }
       return IntPtr.Zero;
     }
@@ -223,9 +220,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetDeviceNode(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.CreateEnumerator(handle);
-        case BackendKind.Secondary: return UdevNative3.CreateEnumerator(handle);
-        case BackendKind.Tertiary: return UdevNative.CreateEnumerator(handle);
+        case BackendKind.LibudevSo: return LibudevSo.CreateEnumerator(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateEnumerator(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.CreateEnumerator(handle);
       }
       return IntPtr.Zero;
     }
@@ -236,9 +233,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int SetDeviceProperty(IntPtr handle, string subsystem) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddSubsystemMatch(handle, subsystem);
-        case BackendKind.Secondary: return UdevNative3.AddMatchSubsystem(handle, subsystem);
-        case BackendKind.Tertiary: return UdevNative.AddSubsystemMatch(handle, subsystem);
+        case BackendKind.LibudevSo: return LibudevSo.AddSubsystemMatch(handle, subsystem);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchSubsystem(handle, subsystem);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddSubsystemMatch(handle, subsystem);
       }
       return -1;
     }
@@ -248,18 +245,18 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetDeviceProperty(IntPtr handle, string subsystem) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddSubsystemExclusion(handle, subsystem);
-        case BackendKind.Secondary: return UdevNative3.AddNoMatchSubsystem(handle, subsystem);
-        case BackendKind.Tertiary: return UdevNative.AddSubsystemExclusion(handle, subsystem);
+        case BackendKind.LibudevSo: return LibudevSo.AddSubsystemExclusion(handle, subsystem);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddNoMatchSubsystem(handle, subsystem);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddSubsystemExclusion(handle, subsystem);
       }
       return -1;
     }
 
     public static int SetDeviceAttribute(IntPtr handle, string name, string value) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddAttributeMatch(handle, name, value);
-        case BackendKind.Secondary: return UdevNative3.AddMatchSysattr(handle, name, value);
-        case BackendKind.Tertiary: return UdevNative.AddAttributeMatch(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.AddAttributeMatch(handle, name, value);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchSysattr(handle, name, value);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddAttributeMatch(handle, name, value);
       }
       return -1;
     }
@@ -269,9 +266,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetDeviceAttribute(IntPtr handle, string name, string value) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddAttributeExclusion(handle, name, value);
-        case BackendKind.Secondary: return UdevNative3.AddNoMatchSysattr(handle, name, value);
-        case BackendKind.Tertiary: return UdevNative.AddAttributeExclusion(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.AddAttributeExclusion(handle, name, value);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddNoMatchSysattr(handle, name, value);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddAttributeExclusion(handle, name, value);
       }
       return -1;
     }
@@ -281,18 +278,18 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int SetTagFilter(IntPtr handle, string name, string value) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddPropertyMatch(handle, name, value);
-        case BackendKind.Secondary: return UdevNative3.AddMatchProperty(handle, name, value);
-        case BackendKind.Tertiary: return UdevNative.AddPropertyMatch(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.AddPropertyMatch(handle, name, value);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchProperty(handle, name, value);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddPropertyMatch(handle, name, value);
       }
       return -1;
     }
 
     public static int AddMatchTag(IntPtr handle, string value) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddTagMatch(handle, value);
-        case BackendKind.Secondary: return UdevNative3.AddMatchTag(handle, value);
-        case BackendKind.Tertiary: return UdevNative.AddTagMatch(handle, value);
+        case BackendKind.LibudevSo: return LibudevSo.AddTagMatch(handle, value);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchTag(handle, value);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddTagMatch(handle, value);
       }
       return -1;
     }
@@ -302,9 +299,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int CompareDevices(IntPtr handle, IntPtr other) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddParentMatch(handle, other);
-        case BackendKind.Secondary: return UdevNative3.AddMatchParent(handle, other);
-        case BackendKind.Tertiary: return UdevNative.AddParentMatch(handle, other);
+        case BackendKind.LibudevSo: return LibudevSo.AddParentMatch(handle, other);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchParent(handle, other);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddParentMatch(handle, other);
       }
       return -1;
     }
@@ -315,27 +312,27 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetDeviceCount(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsInitializedMatch(handle);
-        case BackendKind.Secondary: return UdevNative3.IsEnumeratorInitialized(handle);
-        case BackendKind.Tertiary: return UdevNative.IsInitializedMatch(handle);
+        case BackendKind.LibudevSo: return LibudevSo.IsInitializedMatch(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsEnumeratorInitialized(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsInitializedMatch(handle);
       }
       return -1;
     }
 
     public static int GetPropertyValue(IntPtr handle, string name) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddSysnameMatch(handle, name);
-        case BackendKind.Secondary: return UdevNative3.AddMatchSysname(handle, name);
-        case BackendKind.Tertiary: return UdevNative.AddSysnameMatch(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddSysnameMatch(handle, name);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchSysname(handle, name);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddSysnameMatch(handle, name);
       }
       return -1;
     }
 
     public static int GetPropertyIndex(IntPtr handle, string name) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddSyspathMatch(handle, name);
-        case BackendKind.Secondary: return UdevNative3.AddSyspath(handle, name);
-        case BackendKind.Tertiary: return UdevNative.AddSyspathMatch(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddSyspathMatch(handle, name);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddSyspath(handle, name);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddSyspathMatch(handle, name);
       }
       return -1;
     }
@@ -345,9 +342,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetDevNum(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ScanDevices(handle);
-        case BackendKind.Secondary: return UdevNative3.ScanDevices(handle);
-        case BackendKind.Tertiary: return UdevNative.ScanDevices(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ScanDevices(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.ScanDevices(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ScanDevices(handle);
       }
       return -1;
     }
@@ -357,9 +354,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetMonitorFlags(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ScanSubsystems(handle);
-        case BackendKind.Secondary: return UdevNative3.ScanSubsystems(handle);
-        case BackendKind.Tertiary: return UdevNative.ScanSubsystems(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ScanSubsystems(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.ScanSubsystems(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ScanSubsystems(handle);
       }
       return -1;
     }
@@ -370,9 +367,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetNextListEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.EnumerateListEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetEnumeratedEntries(handle);
-        case BackendKind.Tertiary: return UdevNative.EnumerateListEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.EnumerateListEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetEnumeratedEntries(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.EnumerateListEntry(handle);
       }
       return IntPtr.Zero;
     }
@@ -382,9 +379,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetFirstListEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RetainDevice(handle);
-        case BackendKind.Secondary: return UdevNative3.RetainDevice(handle);
-        case BackendKind.Tertiary: return UdevNative.RetainDevice(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RetainDevice(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RetainDevice(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RetainDevice(handle);
       }
       return IntPtr.Zero;
     }
@@ -394,17 +391,17 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static void ReferenceDevice(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.ReleaseDevice(handle); break;
-        case BackendKind.Secondary: UdevNative3.ReleaseDevice(handle); break;
-        case BackendKind.Tertiary: UdevNative.ReleaseDevice(handle); break;
+        case BackendKind.LibudevSo: LibudevSo.ReleaseDevice(handle); break;
+        case BackendKind.LibudevSo0: LibudevSo0.ReleaseDevice(handle); break;
+        case BackendKind.LibudevSo1: LibudevSo1.ReleaseDevice(handle); break;
       }
     }
 
     public static IntPtr GetDeviceParentRef(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceContext(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDeviceContext(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceContext(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceContext(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDeviceContext(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceContext(handle);
       }
       return IntPtr.Zero;
     }
@@ -414,9 +411,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr OpenDeviceByName(IntPtr handle, string name) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceFromSyspath(handle, name);
-        case BackendKind.Secondary: return UdevNative3.CreateDeviceFromSyspath(handle, name);
-        case BackendKind.Tertiary: return UdevNative.DeviceFromSyspath(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceFromSyspath(handle, name);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromSyspath(handle, name);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromSyspath(handle, name);
       }
       return IntPtr.Zero;
     }
@@ -426,9 +423,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr AddDeviceFilter(IntPtr handle, char name, IntPtr value) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceFromDevnum(handle, name, value);
-        case BackendKind.Secondary: return UdevNative3.CreateDeviceFromDevnum(handle, name, value);
-        case BackendKind.Tertiary: return UdevNative.DeviceFromDevnum(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceFromDevnum(handle, name, value);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromDevnum(handle, name, value);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromDevnum(handle, name, value);
       }
       return IntPtr.Zero;
     }
@@ -438,9 +435,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr CreateMonitor(IntPtr handle, string name, string value) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceFromSubsystemSysname(handle, name, value);
-        case BackendKind.Secondary: return UdevNative3.CreateDeviceFromSubsystemSysname(handle, name, value);
-        case BackendKind.Tertiary: return UdevNative.DeviceFromSubsystemSysname(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceFromSubsystemSysname(handle, name, value);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromSubsystemSysname(handle, name, value);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromSubsystemSysname(handle, name, value);
       }
       return IntPtr.Zero;
     }
@@ -450,9 +447,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetMonitorSocket(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceFromEnvironment(handle);
-        case BackendKind.Secondary: return UdevNative3.CreateDeviceFromEnvironment(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceFromEnvironment(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceFromEnvironment(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromEnvironment(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromEnvironment(handle);
       }
       return IntPtr.Zero;
     }
@@ -462,9 +459,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetNextDevice(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ParentDevice(handle);
-        case BackendKind.Secondary: return UdevNative3.GetParentDevice(handle);
-        case BackendKind.Tertiary: return UdevNative.ParentDevice(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ParentDevice(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetParentDevice(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ParentDevice(handle);
       }
       return IntPtr.Zero;
     }
@@ -541,9 +538,9 @@ internal static class UdevBackendRouter {
 
     public static NativeUtf8String GetDeviceDevnode(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DevicePath(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevPathString(handle);
-        case BackendKind.Tertiary: return UdevNative.DevicePath(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DevicePath(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevPathString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DevicePath(handle);
       }
       return default(NativeUtf8String);
     }
@@ -553,9 +550,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static NativeUtf8String GetDeviceSysname(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSubsystem(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSubsystemString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSubsystem(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSubsystem(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSubsystemString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSubsystem(handle);
       }
       return default(NativeUtf8String);
     }
@@ -566,45 +563,45 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static NativeUtf8String GetDeviceValue(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceType(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevTypeString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceType(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceType(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevTypeString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceType(handle);
       }
       return default(NativeUtf8String);
     }
 
     public static NativeUtf8String GetDeviceSysattrs(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSysPath(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSyspathString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSysPath(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSysPath(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSyspathString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSysPath(handle);
       }
       return default(NativeUtf8String);
     }
 
     public static NativeUtf8String GetDeviceDriver(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSysName(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSysnameString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSysName(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSysName(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSysnameString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSysName(handle);
       }
       return default(NativeUtf8String);
     }
 
     public static NativeUtf8String GetDeviceAction(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSysNum(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSysnumString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSysNum(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSysNum(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSysnumString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSysNum(handle);
       }
       return default(NativeUtf8String);
     }
 
     public static NativeUtf8String GetDeviceSeq(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceNode(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevnodeString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceNode(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceNode(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevnodeString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceNode(handle);
       }
       return default(NativeUtf8String);
     }
@@ -614,36 +611,36 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetDeviceIndex(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsDeviceInitialized(handle);
-        case BackendKind.Secondary: return UdevNative3.IsDeviceInitialized(handle);
-        case BackendKind.Tertiary: return UdevNative.IsDeviceInitialized(handle);
+        case BackendKind.LibudevSo: return LibudevSo.IsDeviceInitialized(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsDeviceInitialized(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsDeviceInitialized(handle);
       }
       return -1;
     }
 
     public static IntPtr GetDeviceUser(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceLinksEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevlinksEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceLinksEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceLinksEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevlinksEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceLinksEntry(handle);
       }
       return IntPtr.Zero;
     }
 
     public static IntPtr GetDeviceTags(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DevicePropertiesEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetPropertiesEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.DevicePropertiesEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DevicePropertiesEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetPropertiesEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DevicePropertiesEntry(handle);
       }
       return IntPtr.Zero;
     }
 
     public static IntPtr GetDeviceDevtype(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceTagsEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetTagsEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceTagsEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceTagsEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetTagsEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceTagsEntry(handle);
       }
       return IntPtr.Zero;
     }
@@ -653,36 +650,36 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static NativeUtf8String GetDeviceSysattrValue(IntPtr handle, string key) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DevicePropertyValue(handle, key);
-        case BackendKind.Secondary: return UdevNative3.GetPropertyValue(handle, key);
-        case BackendKind.Tertiary: return UdevNative.DevicePropertyValue(handle, key);
+        case BackendKind.LibudevSo: return LibudevSo.DevicePropertyValue(handle, key);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetPropertyValue(handle, key);
+        case BackendKind.LibudevSo1: return LibudevSo1.DevicePropertyValue(handle, key);
       }
       return default(NativeUtf8String);
     }
 
     public static NativeUtf8String GetDeviceLinks(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceDriver(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDriverString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceDriver(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceDriver(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDriverString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceDriver(handle);
       }
       return default(NativeUtf8String);
     }
 
     public static IntPtr GetDeviceMajor(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceNumber(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevnum(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceNumber(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceNumber(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevnum(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceNumber(handle);
       }
       return IntPtr.Zero;
     }
 
     public static NativeUtf8String GetDeviceMinor(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceAction(handle);
-        case BackendKind.Secondary: return UdevNative3.GetActionString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceAction(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceAction(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetActionString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceAction(handle);
       }
       return default(NativeUtf8String);
     }
@@ -692,45 +689,45 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static NativeUtf8String GetDeviceSysattrEntry(IntPtr handle, string key) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSysattrValue(handle, key);
-        case BackendKind.Secondary: return UdevNative3.GetSysattrValue(handle, key);
-        case BackendKind.Tertiary: return UdevNative.DeviceSysattrValue(handle, key);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSysattrValue(handle, key);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSysattrValue(handle, key);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSysattrValue(handle, key);
       }
       return default(NativeUtf8String);
     }
 
     public static IntPtr GetDeviceParentNode(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSysattrEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSysattrEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSysattrEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSysattrEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSysattrEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSysattrEntry(handle);
       }
       return IntPtr.Zero;
     }
 
     public static IntPtr GetDeviceSubsystemNode(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSequenceNumber(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSeqnum(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSequenceNumber(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSequenceNumber(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSeqnum(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSequenceNumber(handle);
       }
       return IntPtr.Zero;
     }
 
     public static IntPtr GetDeviceNodeList(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceUsecSinceInitialized(handle);
-        case BackendKind.Secondary: return UdevNative3.GetUsecSinceInitialized(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceUsecSinceInitialized(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceUsecSinceInitialized(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetUsecSinceInitialized(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceUsecSinceInitialized(handle);
       }
       return IntPtr.Zero;
     }
 
     public static int GetDeviceNumber(IntPtr handle, string tag) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceHasTag(handle, tag);
-        case BackendKind.Secondary: return UdevNative3.HasTag(handle, tag);
-        case BackendKind.Tertiary: return UdevNative.DeviceHasTag(handle, tag);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceHasTag(handle, tag);
+        case BackendKind.LibudevSo0: return LibudevSo0.HasTag(handle, tag);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceHasTag(handle, tag);
       }
       return -1;
     }
@@ -741,9 +738,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetDeviceSyspathNode(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.NextListEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetNextListEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.NextListEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.NextListEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetNextListEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.NextListEntry(handle);
       }
       return IntPtr.Zero;
     }
@@ -753,27 +750,27 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetDeviceByPath(IntPtr handle, string name) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ListEntryByName(handle, name);
-        case BackendKind.Secondary: return UdevNative3.GetListEntryByName(handle, name);
-        case BackendKind.Tertiary: return UdevNative.ListEntryByName(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.ListEntryByName(handle, name);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetListEntryByName(handle, name);
+        case BackendKind.LibudevSo1: return LibudevSo1.ListEntryByName(handle, name);
       }
       return IntPtr.Zero;
     }
 
     public static NativeUtf8String GetDeviceTagsEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ListEntryName(handle);
-        case BackendKind.Secondary: return UdevNative3.GetEntryName(handle);
-        case BackendKind.Tertiary: return UdevNative.ListEntryName(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ListEntryName(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetEntryName(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ListEntryName(handle);
       }
       return default(NativeUtf8String);
     }
 
     public static NativeUtf8String GetDeviceSeqnumEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ListEntryValue(handle);
-        case BackendKind.Secondary: return UdevNative3.GetEntryValue(handle);
-        case BackendKind.Tertiary: return UdevNative.ListEntryValue(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ListEntryValue(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetEntryValue(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ListEntryValue(handle);
       }
       return default(NativeUtf8String);
     }
@@ -783,26 +780,26 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetDeviceFlagsNode(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RetainMonitor(handle);
-        case BackendKind.Secondary: return UdevNative3.RetainMonitor(handle);
-        case BackendKind.Tertiary: return UdevNative.RetainMonitor(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RetainMonitor(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RetainMonitor(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RetainMonitor(handle);
       }
       return IntPtr.Zero;
     }
 
     public static void ReleaseMonitor(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.ReleaseMonitor(handle); break;
-        case BackendKind.Secondary: UdevNative3.ReleaseMonitor(handle); break;
-        case BackendKind.Tertiary: UdevNative.ReleaseMonitor(handle); break;
+        case BackendKind.LibudevSo: LibudevSo.ReleaseMonitor(handle); break;
+        case BackendKind.LibudevSo0: LibudevSo0.ReleaseMonitor(handle); break;
+        case BackendKind.LibudevSo1: LibudevSo1.ReleaseMonitor(handle); break;
       }
     }
 
     public static IntPtr GetDeviceDriverNode(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.MonitorContext(handle);
-        case BackendKind.Secondary: return UdevNative3.GetMonitorContext(handle);
-        case BackendKind.Tertiary: return UdevNative.MonitorContext(handle);
+        case BackendKind.LibudevSo: return LibudevSo.MonitorContext(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetMonitorContext(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.MonitorContext(handle);
       }
       return IntPtr.Zero;
     }
@@ -812,18 +809,18 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetDeviceAttributeValue(IntPtr handle, string name) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.CreateNetlinkMonitor(handle, name);
-        case BackendKind.Secondary: return UdevNative3.CreateMonitorFromNetlink(handle, name);
-        case BackendKind.Tertiary: return UdevNative.CreateNetlinkMonitor(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.CreateNetlinkMonitor(handle, name);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateMonitorFromNetlink(handle, name);
+        case BackendKind.LibudevSo1: return LibudevSo1.CreateNetlinkMonitor(handle, name);
       }
       return IntPtr.Zero;
     }
 
     public static IntPtr GetDeviceCurrentTag(IntPtr handle, string subsystem) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.CreateSocketMonitor(handle, subsystem);
-        case BackendKind.Secondary: return UdevNative3.CreateMonitorFromSocket(handle, subsystem);
-        case BackendKind.Tertiary: return UdevNative.CreateSocketMonitor(handle, subsystem);
+        case BackendKind.LibudevSo: return LibudevSo.CreateSocketMonitor(handle, subsystem);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateMonitorFromSocket(handle, subsystem);
+        case BackendKind.LibudevSo1: return LibudevSo1.CreateSocketMonitor(handle, subsystem);
       }
       return IntPtr.Zero;
     }
@@ -834,9 +831,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetDeviceTagCount(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.EnableMonitorReceiving(handle);
-        case BackendKind.Secondary: return UdevNative3.EnableReceiving(handle);
-        case BackendKind.Tertiary: return UdevNative.EnableMonitorReceiving(handle);
+        case BackendKind.LibudevSo: return LibudevSo.EnableMonitorReceiving(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.EnableReceiving(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.EnableMonitorReceiving(handle);
       }
       return -1;
     }
@@ -846,9 +843,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int SetDeviceFlag(IntPtr handle, int size) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.SetMonitorBufferSize(handle, size);
-        case BackendKind.Secondary: return UdevNative3.SetReceiveBufferSize(handle, size);
-        case BackendKind.Tertiary: return UdevNative.SetMonitorBufferSize(handle, size);
+        case BackendKind.LibudevSo: return LibudevSo.SetMonitorBufferSize(handle, size);
+        case BackendKind.LibudevSo0: return LibudevSo0.SetReceiveBufferSize(handle, size);
+        case BackendKind.LibudevSo1: return LibudevSo1.SetMonitorBufferSize(handle, size);
       }
       return -1;
     }
@@ -859,9 +856,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetDeviceFd(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.MonitorFileDescriptor(handle);
-        case BackendKind.Secondary: return UdevNative3.GetMonitorFd(handle);
-        case BackendKind.Tertiary: return UdevNative.MonitorFileDescriptor(handle);
+        case BackendKind.LibudevSo: return LibudevSo.MonitorFileDescriptor(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetMonitorFd(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.MonitorFileDescriptor(handle);
       }
       return -1;
     }
@@ -872,9 +869,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetDeviceSyspathParent(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ReceiveDevice(handle);
-        case BackendKind.Secondary: return UdevNative3.ReceiveDevice(handle);
-        case BackendKind.Tertiary: return UdevNative.ReceiveDevice(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ReceiveDevice(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.ReceiveDevice(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ReceiveDevice(handle);
       }
       return IntPtr.Zero;
     }
@@ -884,18 +881,18 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int SetDeviceSysattrValue(IntPtr handle, string subsystem, string name) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddMonitorSubsystemFilter(handle, subsystem, name);
-        case BackendKind.Secondary: return UdevNative3.AddFilterSubsystemDevtype(handle, subsystem, name);
-        case BackendKind.Tertiary: return UdevNative.AddMonitorSubsystemFilter(handle, subsystem, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddMonitorSubsystemFilter(handle, subsystem, name);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddFilterSubsystemDevtype(handle, subsystem, name);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddMonitorSubsystemFilter(handle, subsystem, name);
       }
       return -1;
     }
 
     public static int EnableMonitorFilter(IntPtr handle, string name) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddMonitorTagFilter(handle, name);
-        case BackendKind.Secondary: return UdevNative3.AddFilterTag(handle, name);
-        case BackendKind.Tertiary: return UdevNative.AddMonitorTagFilter(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddMonitorTagFilter(handle, name);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddFilterTag(handle, name);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddMonitorTagFilter(handle, name);
       }
       return -1;
     }
@@ -905,9 +902,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetDeviceMonitorFd(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.UpdateMonitorFilter(handle);
-        case BackendKind.Secondary: return UdevNative3.UpdateFilter(handle);
-        case BackendKind.Tertiary: return UdevNative.UpdateMonitorFilter(handle);
+        case BackendKind.LibudevSo: return LibudevSo.UpdateMonitorFilter(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.UpdateFilter(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.UpdateMonitorFilter(handle);
       }
       return -1;
     }
@@ -917,9 +914,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetDeviceBusnum(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RemoveMonitorFilter(handle);
-        case BackendKind.Secondary: return UdevNative3.RemoveFilter(handle);
-        case BackendKind.Tertiary: return UdevNative.RemoveMonitorFilter(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RemoveMonitorFilter(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RemoveFilter(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RemoveMonitorFilter(handle);
       }
       return -1;
     }
@@ -929,44 +926,44 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr GetDeviceSubsystemList(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RetainQueue(handle);
-        case BackendKind.Secondary: return UdevNative3.RetainQueue(handle);
-        case BackendKind.Tertiary: return UdevNative.RetainQueue(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RetainQueue(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RetainQueue(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RetainQueue(handle);
       }
       return IntPtr.Zero;
     }
 
     public static void ReleaseDeviceList(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.ReleaseQueue(handle); break;
-        case BackendKind.Secondary: UdevNative3.ReleaseQueue(handle); break;
-        case BackendKind.Tertiary: UdevNative.ReleaseQueue(handle); break;
+        case BackendKind.LibudevSo: LibudevSo.ReleaseQueue(handle); break;
+        case BackendKind.LibudevSo0: LibudevSo0.ReleaseQueue(handle); break;
+        case BackendKind.LibudevSo1: LibudevSo1.ReleaseQueue(handle); break;
       }
     }
 
     public static IntPtr GetDeviceNext(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.QueueContext(handle);
-        case BackendKind.Secondary: return UdevNative3.GetQueueContext(handle);
-        case BackendKind.Tertiary: return UdevNative.QueueContext(handle);
+        case BackendKind.LibudevSo: return LibudevSo.QueueContext(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetQueueContext(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.QueueContext(handle);
       }
       return IntPtr.Zero;
     }
 
     public static IntPtr GetDeviceRef(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.QueueContextCopy(handle);
-        case BackendKind.Secondary: return UdevNative3.GetQueueContextAlt(handle);
-        case BackendKind.Tertiary: return UdevNative.QueueContextCopy(handle);
+        case BackendKind.LibudevSo: return LibudevSo.QueueContextCopy(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetQueueContextAlt(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.QueueContextCopy(handle);
       }
       return IntPtr.Zero;
     }
 
     public static int GetDeviceUsec(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsQueueUdevActive(handle);
-        case BackendKind.Secondary: return UdevNative3.IsQueueUdevActive(handle);
-        case BackendKind.Tertiary: return UdevNative.IsQueueUdevActive(handle);
+        case BackendKind.LibudevSo: return LibudevSo.IsQueueUdevActive(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsQueueUdevActive(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsQueueUdevActive(handle);
       }
       return -1;
     }
@@ -976,9 +973,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int GetDeviceSeqnumInt(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsQueueEmpty(handle);
-        case BackendKind.Secondary: return UdevNative3.IsQueueEmpty(handle);
-        case BackendKind.Tertiary: return UdevNative.IsQueueEmpty(handle);
+        case BackendKind.LibudevSo: return LibudevSo.IsQueueEmpty(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsQueueEmpty(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsQueueEmpty(handle);
       }
       return -1;
     }
@@ -988,9 +985,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int CompareDeviceRefs(IntPtr handle, IntPtr other) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsSeqnumFinished(handle, other);
-        case BackendKind.Secondary: return UdevNative3.IsSeqnumFinished(handle, other);
-        case BackendKind.Tertiary: return UdevNative.IsSeqnumFinished(handle, other);
+        case BackendKind.LibudevSo: return LibudevSo.IsSeqnumFinished(handle, other);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsSeqnumFinished(handle, other);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsSeqnumFinished(handle, other);
       }
       return -1;
     }
@@ -1000,36 +997,36 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int EnumerateDevices(IntPtr handle, IntPtr other, IntPtr third) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsSeqnumSequenceFinished(handle, other, third);
-        case BackendKind.Secondary: return UdevNative3.IsSeqnumSequenceFinished(handle, other, third);
-        case BackendKind.Tertiary: return UdevNative.IsSeqnumSequenceFinished(handle, other, third);
+        case BackendKind.LibudevSo: return LibudevSo.IsSeqnumSequenceFinished(handle, other, third);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsSeqnumSequenceFinished(handle, other, third);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsSeqnumSequenceFinished(handle, other, third);
       }
       return -1;
     }
 
     public static IntPtr GetDeviceEnumerator(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.QueuedListEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetQueuedEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.QueuedListEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.QueuedListEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetQueuedEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.QueuedListEntry(handle);
       }
       return IntPtr.Zero;
     }
 
     public static IntPtr GetDeviceListEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.KernelSeqnum(handle);
-        case BackendKind.Secondary: return UdevNative3.GetKernelSeqnum(handle);
-        case BackendKind.Tertiary: return UdevNative.KernelSeqnum(handle);
+        case BackendKind.LibudevSo: return LibudevSo.KernelSeqnum(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetKernelSeqnum(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.KernelSeqnum(handle);
       }
       return IntPtr.Zero;
     }
 
     public static IntPtr GetDeviceSyspathRef(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.UdevSeqnum(handle);
-        case BackendKind.Secondary: return UdevNative3.GetUdevSeqnum(handle);
-        case BackendKind.Tertiary: return UdevNative.UdevSeqnum(handle);
+        case BackendKind.LibudevSo: return LibudevSo.UdevSeqnum(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetUdevSeqnum(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.UdevSeqnum(handle);
       }
       return IntPtr.Zero;
     }
@@ -1040,9 +1037,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static int SetupMonitorFilter(string key, IntPtr other, IntPtr length) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.EncodeString(key, other, length);
-        case BackendKind.Secondary: return UdevNative3.EncodeString(key, other, length);
-        case BackendKind.Tertiary: return UdevNative.EncodeString(key, other, length);
+        case BackendKind.LibudevSo: return LibudevSo.EncodeString(key, other, length);
+        case BackendKind.LibudevSo0: return LibudevSo0.EncodeString(key, other, length);
+        case BackendKind.LibudevSo1: return LibudevSo1.EncodeString(key, other, length);
       }
       return -1;
     }

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 /// or from UdevMonitorReceiveDevice, must be balanced by one matching Unref. List entries and
 /// parents obtained from a handle are owned by that handle and carry no reference of their own.
 /// </summary>
-internal static class UdevNative2 {
+internal static class LibudevSo {
     public const string LibraryName = "libudev.so";
     [DllImport(LibraryName, EntryPoint = "udev_ref", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
     private static extern IntPtr udev_ref(IntPtr udev);

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 /// point and returns the result unchanged, without null checks or error translation. Every IntPtr
 /// handle is a raw libudev object pointer, and the caller owns its lifetime.
 /// </summary>
-internal static class UdevNative
+internal static class LibudevSo1
 {
     /// <summary>
     /// Not used by the DllImport attributes below, which repeat the literal because attribute

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 /// here counts references or frees memory, so each Create or Retain call must be paired with the
 /// matching Release call by the caller, or the native object leaks.
 /// </summary>
-internal static class UdevNative3 {
+internal static class LibudevSo0 {
     /// <summary>
     /// The DllImport attributes repeat the literal instead of using this constant, so changing the
     /// library name here alone does not change which library is loaded.
