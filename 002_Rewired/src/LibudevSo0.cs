@@ -14,97 +14,97 @@ internal static class LibudevSo0 {
     public const string LibraryName = "libudev.so.0";
 
     [DllImport("libudev.so.0", EntryPoint = "udev_ref", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevRef(IntPtr p0);
+    private static extern IntPtr UdevRef(IntPtr udev);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_unref", CharSet = CharSet.Unicode)]
-    private static extern void UdevUnref(IntPtr p0);
+    private static extern void UdevUnref(IntPtr udev);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_new", CharSet = CharSet.Unicode)]
     private static extern IntPtr UdevNew();
 
     [DllImport("libudev.so.0", EntryPoint = "udev_get_log_priority", CharSet = CharSet.Unicode)]
-    private static extern int UdevGetLogPriority(IntPtr p0);
+    private static extern int UdevGetLogPriority(IntPtr udev);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_set_log_priority", CharSet = CharSet.Unicode)]
-    private static extern void UdevSetLogPriority(IntPtr p0, int p1);
+    private static extern void UdevSetLogPriority(IntPtr udev, int priority);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_get_sys_path", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevGetSysPath(IntPtr p0);
+    private static unsafe extern void* UdevGetSysPath(IntPtr udev);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_get_dev_path", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevGetDevPath(IntPtr p0);
+    private static unsafe extern void* UdevGetDevPath(IntPtr udev);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_get_run_path", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevGetRunPath(IntPtr p0);
+    private static unsafe extern void* UdevGetRunPath(IntPtr udev);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_get_userdata", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevGetUserData(IntPtr p0);
+    private static extern IntPtr UdevGetUserData(IntPtr udev);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_set_userdata", CharSet = CharSet.Unicode)]
-    private static extern void UdevSetUserData(IntPtr p0, IntPtr p1);
+    private static extern void UdevSetUserData(IntPtr udev, IntPtr userdata);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_ref", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevEnumerateRef(IntPtr p0);
+    private static extern IntPtr UdevEnumerateRef(IntPtr enumerate);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_unref", CharSet = CharSet.Unicode)]
-    private static extern void UdevEnumerateUnref(IntPtr p0);
+    private static extern void UdevEnumerateUnref(IntPtr enumerate);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_get_udev", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevEnumerateGetUdev(IntPtr p0);
+    private static extern IntPtr UdevEnumerateGetUdev(IntPtr enumerate);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_new", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevEnumerateNew(IntPtr p0);
+    private static extern IntPtr UdevEnumerateNew(IntPtr udev);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_add_match_subsystem", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateAddMatchSubsystem(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int UdevEnumerateAddMatchSubsystem(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string subsystem);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_add_nomatch_subsystem", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateAddNomatchSubsystem(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int UdevEnumerateAddNomatchSubsystem(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string subsystem);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_add_match_sysattr", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateAddMatchSysattr(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern int UdevEnumerateAddMatchSysattr(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string sysattr, [MarshalAs(UnmanagedType.LPStr)] string value);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_add_nomatch_sysattr", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateAddNomatchSysattr(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern int UdevEnumerateAddNomatchSysattr(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string sysattr, [MarshalAs(UnmanagedType.LPStr)] string value);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_add_match_property", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateAddMatchProperty(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern int UdevEnumerateAddMatchProperty(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string property, [MarshalAs(UnmanagedType.LPStr)] string value);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_add_match_tag", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateAddMatchTag(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int UdevEnumerateAddMatchTag(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string tag);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_add_match_parent", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateAddMatchParent(IntPtr p0, IntPtr p1);
+    private static extern int UdevEnumerateAddMatchParent(IntPtr enumerate, IntPtr parent);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_add_match_is_initialized", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateAddMatchIsInitialized(IntPtr p0);
+    private static extern int UdevEnumerateAddMatchIsInitialized(IntPtr enumerate);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_add_match_sysname", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateAddMatchSysname(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int UdevEnumerateAddMatchSysname(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string sysname);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_add_syspath", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateAddSyspath(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int UdevEnumerateAddSyspath(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string syspath);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_scan_devices", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateScanDevices(IntPtr p0);
+    private static extern int UdevEnumerateScanDevices(IntPtr enumerate);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_scan_subsystems", CharSet = CharSet.Unicode)]
-    private static extern int UdevEnumerateScanSubsystems(IntPtr p0);
+    private static extern int UdevEnumerateScanSubsystems(IntPtr enumerate);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_enumerate_get_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevEnumerateGetListEntry(IntPtr p0);
+    private static extern IntPtr UdevEnumerateGetListEntry(IntPtr enumerate);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_ref", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceRef(IntPtr p0);
+    private static extern IntPtr UdevDeviceRef(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_unref", CharSet = CharSet.Unicode)]
-    private static extern void UdevDeviceUnref(IntPtr p0);
+    private static extern void UdevDeviceUnref(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_udev", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceGetUdev(IntPtr p0);
+    private static extern IntPtr UdevDeviceGetUdev(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_new_from_syspath", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceNewFromSyspath(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern IntPtr UdevDeviceNewFromSyspath(IntPtr udev, [MarshalAs(UnmanagedType.LPStr)] string syspath);
 
     /// <summary>
     /// The marshalled char is the single-letter device type that libudev expects, such as 'c' for a
@@ -112,170 +112,170 @@ internal static class LibudevSo0 {
     /// pointer size.
     /// </summary>
     [DllImport("libudev.so.0", EntryPoint = "udev_device_new_from_devnum", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceNewFromDevnum(IntPtr p0, char p1, IntPtr p2);
+    private static extern IntPtr UdevDeviceNewFromDevnum(IntPtr udev, char type, IntPtr devnum);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_new_from_subsystem_sysname", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceNewFromSubsystemSysname(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern IntPtr UdevDeviceNewFromSubsystemSysname(IntPtr udev, [MarshalAs(UnmanagedType.LPStr)] string subsystem, [MarshalAs(UnmanagedType.LPStr)] string sysname);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_new_from_environment", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceNewFromEnvironment(IntPtr p0);
+    private static extern IntPtr UdevDeviceNewFromEnvironment(IntPtr udev);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_parent", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceGetParent(IntPtr p0);
+    private static extern IntPtr UdevDeviceGetParent(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_parent_with_subsystem_devtype", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceGetParentWithSubsystemDevtype(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern IntPtr UdevDeviceGetParentWithSubsystemDevtype(IntPtr device, [MarshalAs(UnmanagedType.LPStr)] string subsystem, [MarshalAs(UnmanagedType.LPStr)] string devtype);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_devpath", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevDeviceGetDevpath(IntPtr p0);
+    private static unsafe extern void* UdevDeviceGetDevpath(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_subsystem", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevDeviceGetSubsystem(IntPtr p0);
+    private static unsafe extern void* UdevDeviceGetSubsystem(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_devtype", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevDeviceGetDevtype(IntPtr p0);
+    private static unsafe extern void* UdevDeviceGetDevtype(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_syspath", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevDeviceGetSyspath(IntPtr p0);
+    private static unsafe extern void* UdevDeviceGetSyspath(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_sysname", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevDeviceGetSysname(IntPtr p0);
+    private static unsafe extern void* UdevDeviceGetSysname(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_sysnum", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevDeviceGetSysnum(IntPtr p0);
+    private static unsafe extern void* UdevDeviceGetSysnum(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_devnode", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevDeviceGetDevnode(IntPtr p0);
+    private static unsafe extern void* UdevDeviceGetDevnode(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_is_initialized", CharSet = CharSet.Unicode)]
-    private static extern int UdevDeviceGetIsInitialized(IntPtr p0);
+    private static extern int UdevDeviceGetIsInitialized(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_devlinks_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceGetDevlinksListEntry(IntPtr p0);
+    private static extern IntPtr UdevDeviceGetDevlinksListEntry(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_properties_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceGetPropertiesListEntry(IntPtr p0);
+    private static extern IntPtr UdevDeviceGetPropertiesListEntry(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_tags_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceGetTagsListEntry(IntPtr p0);
+    private static extern IntPtr UdevDeviceGetTagsListEntry(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_property_value", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevDeviceGetPropertyValue(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static unsafe extern void* UdevDeviceGetPropertyValue(IntPtr device, [MarshalAs(UnmanagedType.LPStr)] string key);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_driver", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevDeviceGetDriver(IntPtr p0);
+    private static unsafe extern void* UdevDeviceGetDriver(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_devnum", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceGetDevnum(IntPtr p0);
+    private static extern IntPtr UdevDeviceGetDevnum(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_action", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevDeviceGetAction(IntPtr p0);
+    private static unsafe extern void* UdevDeviceGetAction(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_sysattr_value", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevDeviceGetSysattrValue(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static unsafe extern void* UdevDeviceGetSysattrValue(IntPtr device, [MarshalAs(UnmanagedType.LPStr)] string sysattr);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_sysattr_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceGetSysattrListEntry(IntPtr p0);
+    private static extern IntPtr UdevDeviceGetSysattrListEntry(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_seqnum", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceGetSeqnum(IntPtr p0);
+    private static extern IntPtr UdevDeviceGetSeqnum(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_get_usec_since_initialized", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevDeviceGetUsecSinceInitialized(IntPtr p0);
+    private static extern IntPtr UdevDeviceGetUsecSinceInitialized(IntPtr device);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_device_has_tag", CharSet = CharSet.Unicode)]
-    private static extern int UdevDeviceHasTag(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int UdevDeviceHasTag(IntPtr device, [MarshalAs(UnmanagedType.LPStr)] string tag);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_list_entry_get_next", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevListEntryGetNext(IntPtr p0);
+    private static extern IntPtr UdevListEntryGetNext(IntPtr entry);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_list_entry_get_by_name", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevListEntryGetByName(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern IntPtr UdevListEntryGetByName(IntPtr entry, [MarshalAs(UnmanagedType.LPStr)] string name);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_list_entry_get_name", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevListEntryGetName(IntPtr p0);
+    private static unsafe extern void* UdevListEntryGetName(IntPtr entry);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_list_entry_get_value", CharSet = CharSet.Unicode)]
-    private static unsafe extern void* UdevListEntryGetValue(IntPtr p0);
+    private static unsafe extern void* UdevListEntryGetValue(IntPtr entry);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_ref", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevMonitorRef(IntPtr p0);
+    private static extern IntPtr UdevMonitorRef(IntPtr monitor);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_unref", CharSet = CharSet.Unicode)]
-    private static extern void UdevMonitorUnref(IntPtr p0);
+    private static extern void UdevMonitorUnref(IntPtr monitor);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_get_udev", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevMonitorGetUdev(IntPtr p0);
+    private static extern IntPtr UdevMonitorGetUdev(IntPtr monitor);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_new_from_netlink", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevMonitorNewFromNetlink(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern IntPtr UdevMonitorNewFromNetlink(IntPtr udev, [MarshalAs(UnmanagedType.LPStr)] string name);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_new_from_socket", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevMonitorNewFromSocket(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern IntPtr UdevMonitorNewFromSocket(IntPtr udev, [MarshalAs(UnmanagedType.LPStr)] string socketPath);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_enable_receiving", CharSet = CharSet.Unicode)]
-    private static extern int UdevMonitorEnableReceiving(IntPtr p0);
+    private static extern int UdevMonitorEnableReceiving(IntPtr monitor);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_set_receive_buffer_size", CharSet = CharSet.Unicode)]
-    private static extern int UdevMonitorSetReceiveBufferSize(IntPtr p0, int p1);
+    private static extern int UdevMonitorSetReceiveBufferSize(IntPtr monitor, int size);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_get_fd", CharSet = CharSet.Unicode)]
-    private static extern int UdevMonitorGetFd(IntPtr p0);
+    private static extern int UdevMonitorGetFd(IntPtr monitor);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_receive_device", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevMonitorReceiveDevice(IntPtr p0);
+    private static extern IntPtr UdevMonitorReceiveDevice(IntPtr monitor);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_filter_add_match_subsystem_devtype", CharSet = CharSet.Unicode)]
-    private static extern int UdevMonitorFilterAddMatchSubsystemDevtype(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern int UdevMonitorFilterAddMatchSubsystemDevtype(IntPtr monitor, [MarshalAs(UnmanagedType.LPStr)] string subsystem, [MarshalAs(UnmanagedType.LPStr)] string devtype);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_filter_add_match_tag", CharSet = CharSet.Unicode)]
-    private static extern int UdevMonitorFilterAddMatchTag(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int UdevMonitorFilterAddMatchTag(IntPtr monitor, [MarshalAs(UnmanagedType.LPStr)] string tag);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_filter_update", CharSet = CharSet.Unicode)]
-    private static extern int UdevMonitorFilterUpdate(IntPtr p0);
+    private static extern int UdevMonitorFilterUpdate(IntPtr monitor);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_monitor_filter_remove", CharSet = CharSet.Unicode)]
-    private static extern int UdevMonitorFilterRemove(IntPtr p0);
+    private static extern int UdevMonitorFilterRemove(IntPtr monitor);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_queue_ref", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevQueueRef(IntPtr p0);
+    private static extern IntPtr UdevQueueRef(IntPtr queue);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_queue_unref", CharSet = CharSet.Unicode)]
-    private static extern void UdevQueueUnref(IntPtr p0);
+    private static extern void UdevQueueUnref(IntPtr queue);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_queue_get_udev", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevQueueGetUdev(IntPtr p0);
+    private static extern IntPtr UdevQueueGetUdev(IntPtr queue);
 
     /// <summary>
     /// This binds the same native entry point as the declaration above under a second managed name,
     /// so both wrappers behave identically.
     /// </summary>
     [DllImport("libudev.so.0", EntryPoint = "udev_queue_get_udev", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevQueueGetUdevAlt(IntPtr p0);
+    private static extern IntPtr UdevQueueGetUdevAlt(IntPtr queue);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_queue_get_udev_is_active", CharSet = CharSet.Unicode)]
-    private static extern int UdevQueueGetUdevIsActive(IntPtr p0);
+    private static extern int UdevQueueGetUdevIsActive(IntPtr queue);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_queue_get_queue_is_empty", CharSet = CharSet.Unicode)]
-    private static extern int UdevQueueGetQueueIsEmpty(IntPtr p0);
+    private static extern int UdevQueueGetQueueIsEmpty(IntPtr queue);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_queue_get_seqnum_is_finished", CharSet = CharSet.Unicode)]
-    private static extern int UdevQueueGetSeqnumIsFinished(IntPtr p0, IntPtr p1);
+    private static extern int UdevQueueGetSeqnumIsFinished(IntPtr queue, IntPtr seqnum);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_queue_get_seqnum_sequence_is_finished", CharSet = CharSet.Unicode)]
-    private static extern int UdevQueueGetSeqnumSequenceIsFinished(IntPtr p0, IntPtr p1, IntPtr p2);
+    private static extern int UdevQueueGetSeqnumSequenceIsFinished(IntPtr queue, IntPtr start, IntPtr end);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_queue_get_queued_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevQueueGetQueuedListEntry(IntPtr p0);
+    private static extern IntPtr UdevQueueGetQueuedListEntry(IntPtr queue);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_queue_get_kernel_seqnum", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevQueueGetKernelSeqnum(IntPtr p0);
+    private static extern IntPtr UdevQueueGetKernelSeqnum(IntPtr queue);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_queue_get_udev_seqnum", CharSet = CharSet.Unicode)]
-    private static extern IntPtr UdevQueueGetUdevSeqnum(IntPtr p0);
+    private static extern IntPtr UdevQueueGetUdevSeqnum(IntPtr queue);
 
     [DllImport("libudev.so.0", EntryPoint = "udev_util_encode_string", CharSet = CharSet.Unicode)]
-    private static extern int UdevUtilEncodeString([MarshalAs(UnmanagedType.LPStr)] string p0, IntPtr p1, IntPtr p2);
+    private static extern int UdevUtilEncodeString([MarshalAs(UnmanagedType.LPStr)] string str, IntPtr buffer, IntPtr length);
 
     /// <summary>
     /// Adds a reference to the context and returns the same handle. Every Retain needs a matching

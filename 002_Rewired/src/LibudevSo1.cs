@@ -16,10 +16,10 @@ internal static class LibudevSo1
     public const string LibraryName = "libudev.so.1";
 
     [DllImport("libudev.so.1", EntryPoint = "udev_ref", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeRetainContext(IntPtr p0);
+    private static extern IntPtr NativeRetainContext(IntPtr udev);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_unref", CharSet = CharSet.Unicode)]
-    private static extern void NativeReleaseContext(IntPtr p0);
+    private static extern void NativeReleaseContext(IntPtr udev);
 
     /// <summary>
     /// Returns IntPtr.Zero if the context cannot be created. Every enumerator, device, monitor and
@@ -29,85 +29,85 @@ internal static class LibudevSo1
     private static extern IntPtr NativeCreateContext();
 
     [DllImport("libudev.so.1", EntryPoint = "udev_get_log_priority", CharSet = CharSet.Unicode)]
-    private static extern int NativeContextLogPriority(IntPtr p0);
+    private static extern int NativeContextLogPriority(IntPtr udev);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_set_log_priority", CharSet = CharSet.Unicode)]
-    private static extern void NativeSetContextLogPriority(IntPtr p0, int p1);
+    private static extern void NativeSetContextLogPriority(IntPtr udev, int priority);
 
     /// <summary>
     /// String getters are declared as void* rather than string so the marshaller does not try to
     /// free or copy the native buffer. The buffer belongs to the libudev object it came from.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_get_sys_path", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeReadSysPath(IntPtr p0);
+    private static extern unsafe void* NativeReadSysPath(IntPtr udev);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_get_dev_path", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeReadDevPath(IntPtr p0);
+    private static extern unsafe void* NativeReadDevPath(IntPtr udev);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_get_run_path", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeReadRunPath(IntPtr p0);
+    private static extern unsafe void* NativeReadRunPath(IntPtr udev);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_get_userdata", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeReadUserData(IntPtr p0);
+    private static extern IntPtr NativeReadUserData(IntPtr udev);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_set_userdata", CharSet = CharSet.Unicode)]
-    private static extern void NativeWriteUserData(IntPtr p0, IntPtr p1);
+    private static extern void NativeWriteUserData(IntPtr udev, IntPtr userdata);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_ref", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeRetainEnumerator(IntPtr p0);
+    private static extern IntPtr NativeRetainEnumerator(IntPtr enumerate);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_unref", CharSet = CharSet.Unicode)]
-    private static extern void NativeReleaseEnumerator(IntPtr p0);
+    private static extern void NativeReleaseEnumerator(IntPtr enumerate);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_get_udev", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeEnumeratorContext(IntPtr p0);
+    private static extern IntPtr NativeEnumeratorContext(IntPtr enumerate);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_new", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeCreateEnumerator(IntPtr p0);
+    private static extern IntPtr NativeCreateEnumerator(IntPtr udev);
 
     /// <summary>
     /// The string parameters are marshalled as LPStr, which overrides CharSet.Unicode for them.
     /// They reach libudev as narrow, null-terminated strings.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_match_subsystem", CharSet = CharSet.Unicode)]
-    private static extern int NativeAddSubsystemMatch(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int NativeAddSubsystemMatch(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string subsystem);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_nomatch_subsystem", CharSet = CharSet.Unicode)]
-    private static extern int NativeAddSubsystemExclusion(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int NativeAddSubsystemExclusion(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string subsystem);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_match_sysattr", CharSet = CharSet.Unicode)]
-    private static extern int NativeAddAttributeMatch(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern int NativeAddAttributeMatch(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string sysattr, [MarshalAs(UnmanagedType.LPStr)] string value);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_nomatch_sysattr", CharSet = CharSet.Unicode)]
-    private static extern int NativeAddAttributeExclusion(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern int NativeAddAttributeExclusion(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string sysattr, [MarshalAs(UnmanagedType.LPStr)] string value);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_match_property", CharSet = CharSet.Unicode)]
-    private static extern int NativeAddPropertyMatch(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern int NativeAddPropertyMatch(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string property, [MarshalAs(UnmanagedType.LPStr)] string value);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_match_tag", CharSet = CharSet.Unicode)]
-    private static extern int NativeAddTagMatch(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int NativeAddTagMatch(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string tag);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_match_parent", CharSet = CharSet.Unicode)]
-    private static extern int NativeAddParentMatch(IntPtr p0, IntPtr p1);
+    private static extern int NativeAddParentMatch(IntPtr enumerate, IntPtr parent);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_match_is_initialized", CharSet = CharSet.Unicode)]
-    private static extern int NativeIsInitializedMatch(IntPtr p0);
+    private static extern int NativeIsInitializedMatch(IntPtr enumerate);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_match_sysname", CharSet = CharSet.Unicode)]
-    private static extern int NativeAddSysnameMatch(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int NativeAddSysnameMatch(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string sysname);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_syspath", CharSet = CharSet.Unicode)]
-    private static extern int NativeAddSyspathMatch(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int NativeAddSyspathMatch(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string syspath);
 
     /// <summary>
     /// Fills the enumerator's list according to the filters added so far. The list is then read
     /// from NativeEnumerateListEntry.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_scan_devices", CharSet = CharSet.Unicode)]
-    private static extern int NativeScanDevices(IntPtr p0);
+    private static extern int NativeScanDevices(IntPtr enumerate);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_scan_subsystems", CharSet = CharSet.Unicode)]
-    private static extern int NativeScanSubsystems(IntPtr p0);
+    private static extern int NativeScanSubsystems(IntPtr enumerate);
 
     /// <summary>
     /// Returns the first entry, or IntPtr.Zero when the scan found nothing. Walk the list with
@@ -115,32 +115,32 @@ internal static class LibudevSo1
     /// must not be released individually.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_get_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeEnumerateListEntry(IntPtr p0);
+    private static extern IntPtr NativeEnumerateListEntry(IntPtr enumerate);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_ref", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeRetainDevice(IntPtr p0);
+    private static extern IntPtr NativeRetainDevice(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_unref", CharSet = CharSet.Unicode)]
-    private static extern void NativeReleaseDevice(IntPtr p0);
+    private static extern void NativeReleaseDevice(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_udev", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDeviceContext(IntPtr p0);
+    private static extern IntPtr NativeDeviceContext(IntPtr device);
 
     /// <summary>
     /// The DeviceFrom* constructors return a new device reference, or IntPtr.Zero if no such device
     /// exists. Every non-zero result needs a NativeReleaseDevice.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_device_new_from_syspath", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDeviceFromSyspath(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern IntPtr NativeDeviceFromSyspath(IntPtr udev, [MarshalAs(UnmanagedType.LPStr)] string syspath);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_new_from_devnum", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDeviceFromDevnum(IntPtr p0, char p1, IntPtr p2);
+    private static extern IntPtr NativeDeviceFromDevnum(IntPtr udev, char type, IntPtr devnum);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_new_from_subsystem_sysname", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDeviceFromSubsystemSysname(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern IntPtr NativeDeviceFromSubsystemSysname(IntPtr udev, [MarshalAs(UnmanagedType.LPStr)] string subsystem, [MarshalAs(UnmanagedType.LPStr)] string sysname);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_new_from_environment", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDeviceFromEnvironment(IntPtr p0);
+    private static extern IntPtr NativeDeviceFromEnvironment(IntPtr udev);
 
     /// <summary>
     /// The parent is not a new reference: it stays attached to the child and is freed with it.
@@ -148,188 +148,188 @@ internal static class LibudevSo1
     /// child is released.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_parent", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeParentDevice(IntPtr p0);
+    private static extern IntPtr NativeParentDevice(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_parent_with_subsystem_devtype", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeParentDeviceBySubsystem(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern IntPtr NativeParentDeviceBySubsystem(IntPtr device, [MarshalAs(UnmanagedType.LPStr)] string subsystem, [MarshalAs(UnmanagedType.LPStr)] string devtype);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_devpath", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeDevicePath(IntPtr p0);
+    private static extern unsafe void* NativeDevicePath(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_subsystem", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeDeviceSubsystem(IntPtr p0);
+    private static extern unsafe void* NativeDeviceSubsystem(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_devtype", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeDeviceType(IntPtr p0);
+    private static extern unsafe void* NativeDeviceType(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_syspath", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeDeviceSysPath(IntPtr p0);
+    private static extern unsafe void* NativeDeviceSysPath(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_sysname", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeDeviceSysName(IntPtr p0);
+    private static extern unsafe void* NativeDeviceSysName(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_sysnum", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeDeviceSysNum(IntPtr p0);
+    private static extern unsafe void* NativeDeviceSysNum(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_devnode", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeDeviceNode(IntPtr p0);
+    private static extern unsafe void* NativeDeviceNode(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_is_initialized", CharSet = CharSet.Unicode)]
-    private static extern int NativeIsDeviceInitialized(IntPtr p0);
+    private static extern int NativeIsDeviceInitialized(IntPtr device);
 
     /// <summary>
     /// The links, properties, tags and sysattr lists belong to the device. Their entries and the
     /// strings read from them stay valid only while the device handle is alive.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_devlinks_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDeviceLinksEntry(IntPtr p0);
+    private static extern IntPtr NativeDeviceLinksEntry(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_properties_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDevicePropertiesEntry(IntPtr p0);
+    private static extern IntPtr NativeDevicePropertiesEntry(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_tags_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDeviceTagsEntry(IntPtr p0);
+    private static extern IntPtr NativeDeviceTagsEntry(IntPtr device);
 
     /// <summary>
     /// Returns a null pointer when the property is not set. The NativeUtf8String built from it must
     /// handle that case.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_property_value", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeDevicePropertyValue(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern unsafe void* NativeDevicePropertyValue(IntPtr device, [MarshalAs(UnmanagedType.LPStr)] string key);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_driver", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeDeviceDriver(IntPtr p0);
+    private static extern unsafe void* NativeDeviceDriver(IntPtr device);
 
     /// <summary>
     /// dev_t, seqnum and microsecond counts are carried in IntPtr, so their width follows the
     /// process pointer size.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_devnum", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDeviceNumber(IntPtr p0);
+    private static extern IntPtr NativeDeviceNumber(IntPtr device);
 
     /// <summary>
     /// Set only on devices received from a monitor; enumerated devices have no action.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_action", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeDeviceAction(IntPtr p0);
+    private static extern unsafe void* NativeDeviceAction(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_sysattr_value", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeDeviceSysattrValue(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern unsafe void* NativeDeviceSysattrValue(IntPtr device, [MarshalAs(UnmanagedType.LPStr)] string sysattr);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_sysattr_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDeviceSysattrEntry(IntPtr p0);
+    private static extern IntPtr NativeDeviceSysattrEntry(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_seqnum", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDeviceSequenceNumber(IntPtr p0);
+    private static extern IntPtr NativeDeviceSequenceNumber(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_get_usec_since_initialized", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeDeviceUsecSinceInitialized(IntPtr p0);
+    private static extern IntPtr NativeDeviceUsecSinceInitialized(IntPtr device);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_device_has_tag", CharSet = CharSet.Unicode)]
-    private static extern int NativeDeviceHasTag(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int NativeDeviceHasTag(IntPtr device, [MarshalAs(UnmanagedType.LPStr)] string tag);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_list_entry_get_next", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeNextListEntry(IntPtr p0);
+    private static extern IntPtr NativeNextListEntry(IntPtr entry);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_list_entry_get_by_name", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeListEntryByName(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern IntPtr NativeListEntryByName(IntPtr entry, [MarshalAs(UnmanagedType.LPStr)] string name);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_list_entry_get_name", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeListEntryName(IntPtr p0);
+    private static extern unsafe void* NativeListEntryName(IntPtr entry);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_list_entry_get_value", CharSet = CharSet.Unicode)]
-    private static extern unsafe void* NativeListEntryValue(IntPtr p0);
+    private static extern unsafe void* NativeListEntryValue(IntPtr entry);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_ref", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeRetainMonitor(IntPtr p0);
+    private static extern IntPtr NativeRetainMonitor(IntPtr monitor);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_unref", CharSet = CharSet.Unicode)]
-    private static extern void NativeReleaseMonitor(IntPtr p0);
+    private static extern void NativeReleaseMonitor(IntPtr monitor);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_get_udev", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeMonitorContext(IntPtr p0);
+    private static extern IntPtr NativeMonitorContext(IntPtr monitor);
 
     /// <summary>
     /// The second argument names the netlink event source, usually "udev" for events after rule
     /// processing or "kernel" for raw kernel events.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_new_from_netlink", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeCreateNetlinkMonitor(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern IntPtr NativeCreateNetlinkMonitor(IntPtr udev, [MarshalAs(UnmanagedType.LPStr)] string name);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_new_from_socket", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeCreateSocketMonitor(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern IntPtr NativeCreateSocketMonitor(IntPtr udev, [MarshalAs(UnmanagedType.LPStr)] string socketPath);
 
     /// <summary>
     /// Monitor filters should be added before this call. Filters added afterwards take effect only
     /// after NativeUpdateMonitorFilter.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_enable_receiving", CharSet = CharSet.Unicode)]
-    private static extern int NativeEnableMonitorReceiving(IntPtr p0);
+    private static extern int NativeEnableMonitorReceiving(IntPtr monitor);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_set_receive_buffer_size", CharSet = CharSet.Unicode)]
-    private static extern int NativeSetMonitorBufferSize(IntPtr p0, int p1);
+    private static extern int NativeSetMonitorBufferSize(IntPtr monitor, int size);
 
     /// <summary>
     /// The descriptor belongs to the monitor. Use it for polling so that NativeReceiveDevice is
     /// called only when an event is pending. Closing it directly would break the monitor.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_get_fd", CharSet = CharSet.Unicode)]
-    private static extern int NativeMonitorFileDescriptor(IntPtr p0);
+    private static extern int NativeMonitorFileDescriptor(IntPtr monitor);
 
     /// <summary>
     /// Returns a new device reference that the caller must release, or IntPtr.Zero when no event
     /// could be read.
     /// </summary>
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_receive_device", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeReceiveDevice(IntPtr p0);
+    private static extern IntPtr NativeReceiveDevice(IntPtr monitor);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_filter_add_match_subsystem_devtype", CharSet = CharSet.Unicode)]
-    private static extern int NativeAddMonitorSubsystemFilter(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1, [MarshalAs(UnmanagedType.LPStr)] string p2);
+    private static extern int NativeAddMonitorSubsystemFilter(IntPtr monitor, [MarshalAs(UnmanagedType.LPStr)] string subsystem, [MarshalAs(UnmanagedType.LPStr)] string devtype);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_filter_add_match_tag", CharSet = CharSet.Unicode)]
-    private static extern int NativeAddMonitorTagFilter(IntPtr p0, [MarshalAs(UnmanagedType.LPStr)] string p1);
+    private static extern int NativeAddMonitorTagFilter(IntPtr monitor, [MarshalAs(UnmanagedType.LPStr)] string tag);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_filter_update", CharSet = CharSet.Unicode)]
-    private static extern int NativeUpdateMonitorFilter(IntPtr p0);
+    private static extern int NativeUpdateMonitorFilter(IntPtr monitor);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_monitor_filter_remove", CharSet = CharSet.Unicode)]
-    private static extern int NativeRemoveMonitorFilter(IntPtr p0);
+    private static extern int NativeRemoveMonitorFilter(IntPtr monitor);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_queue_ref", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeRetainQueue(IntPtr p0);
+    private static extern IntPtr NativeRetainQueue(IntPtr queue);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_queue_unref", CharSet = CharSet.Unicode)]
-    private static extern void NativeReleaseQueue(IntPtr p0);
+    private static extern void NativeReleaseQueue(IntPtr queue);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_queue_get_udev", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeQueueContext(IntPtr p0);
+    private static extern IntPtr NativeQueueContext(IntPtr queue);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_queue_get_udev", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeQueueContextCopy(IntPtr p0);
+    private static extern IntPtr NativeQueueContextCopy(IntPtr queue);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_queue_get_udev_is_active", CharSet = CharSet.Unicode)]
-    private static extern int NativeIsQueueUdevActive(IntPtr p0);
+    private static extern int NativeIsQueueUdevActive(IntPtr queue);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_queue_get_queue_is_empty", CharSet = CharSet.Unicode)]
-    private static extern int NativeIsQueueEmpty(IntPtr p0);
+    private static extern int NativeIsQueueEmpty(IntPtr queue);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_queue_get_seqnum_is_finished", CharSet = CharSet.Unicode)]
-    private static extern int NativeIsSeqnumFinished(IntPtr p0, IntPtr p1);
+    private static extern int NativeIsSeqnumFinished(IntPtr queue, IntPtr seqnum);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_queue_get_seqnum_sequence_is_finished", CharSet = CharSet.Unicode)]
-    private static extern int NativeIsSeqnumSequenceFinished(IntPtr p0, IntPtr p1, IntPtr p2);
+    private static extern int NativeIsSeqnumSequenceFinished(IntPtr queue, IntPtr start, IntPtr end);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_queue_get_queued_list_entry", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeQueuedListEntry(IntPtr p0);
+    private static extern IntPtr NativeQueuedListEntry(IntPtr queue);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_queue_get_kernel_seqnum", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeKernelSeqnum(IntPtr p0);
+    private static extern IntPtr NativeKernelSeqnum(IntPtr queue);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_queue_get_udev_seqnum", CharSet = CharSet.Unicode)]
-    private static extern IntPtr NativeUdevSeqnum(IntPtr p0);
+    private static extern IntPtr NativeUdevSeqnum(IntPtr queue);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_util_encode_string", CharSet = CharSet.Unicode)]
-    private static extern int NativeEncodeString([MarshalAs(UnmanagedType.LPStr)] string p0, IntPtr p1, IntPtr p2);
+    private static extern int NativeEncodeString([MarshalAs(UnmanagedType.LPStr)] string str, IntPtr buffer, IntPtr length);
 
     /// <summary>
     /// Returns the same context pointer with its reference count raised.
