@@ -130,10 +130,10 @@ internal class InputDeviceMonitor : IDisposable {
 	private void InitializeMonitor(IntPtr context) {
 		this.readFdSet = NativeBitArray.CreateBitBuffer();
 		this.timeoutBuffer = new NativeBuffer(NativeStructs.NativePair.PairSize);
-		this.udevMonitor = UdevBackendRouter.GetDeviceAttributeValue(context, "udev");
-		UdevBackendRouter.SetDeviceSysattrValue(this.udevMonitor, "input", null);
-		UdevBackendRouter.GetDeviceTagCount(this.udevMonitor);
-		this.monitorFd = UdevBackendRouter.GetDeviceFd(this.udevMonitor);
+		this.udevMonitor = UdevBackendRouter.CreateNetlinkMonitor(context, "udev");
+		UdevBackendRouter.AddMonitorSubsystemFilter(this.udevMonitor, "input", null);
+		UdevBackendRouter.EnableMonitorReceiving(this.udevMonitor);
+		this.monitorFd = UdevBackendRouter.MonitorFileDescriptor(this.udevMonitor);
 	}
 
 	private void EnumerateDevices(IntPtr context) {
@@ -141,80 +141,80 @@ internal class InputDeviceMonitor : IDisposable {
 		IntPtr enumerator = IntPtr.Zero;
 		var list = new List<DeviceBinding>();
 		try {
-			enumerator = UdevBackendRouter.GetDeviceNode(context);
-			UdevBackendRouter.SetDeviceProperty(enumerator, "input");
-			UdevBackendRouter.GetPropertyValue(enumerator, "event*");
-			UdevBackendRouter.GetDevNum(enumerator);
-			IntPtr entry = UdevBackendRouter.GetNextListEntry(enumerator);
+			enumerator = UdevBackendRouter.CreateEnumerator(context);
+			UdevBackendRouter.AddSubsystemMatch(enumerator, "input");
+			UdevBackendRouter.AddSysnameMatch(enumerator, "event*");
+			UdevBackendRouter.ScanDevices(enumerator);
+			IntPtr entry = UdevBackendRouter.EnumerateListEntry(enumerator);
 			while (entry != IntPtr.Zero) {
-				var sysPath = (string)UdevBackendRouter.GetDeviceTagsEntry(entry);
-				IntPtr device = UdevBackendRouter.OpenDeviceByName(context, sysPath);
+				var sysPath = (string)UdevBackendRouter.ListEntryName(entry);
+				IntPtr device = UdevBackendRouter.DeviceFromSyspath(context, sysPath);
 				// Only devices whose parent driver text starts with "input" and that pass
 				// IsJoystick become bindings.
 				if (device != IntPtr.Zero) {
-					IntPtr parent = UdevBackendRouter.GetNextDevice(device);
-					if (parent != IntPtr.Zero && UdevBackendRouter.GetDeviceDriver(parent).ToString().StartsWith("input") && IsJoystick(parent)) {
+					IntPtr parent = UdevBackendRouter.ParentDevice(device);
+					if (parent != IntPtr.Zero && UdevBackendRouter.DeviceSysName(parent).ToString().StartsWith("input") && IsJoystick(parent)) {
 						var binding = new DeviceBinding();
 						IntPtr bluetoothDevice = UdevBackendRouter.FindDeviceBySubsystem(device, "bluetooth", "link");
 						// A bluetooth link ancestor marks the device hidden; its address is read
 						// later instead of USB strings.
 						binding.IsHidden = (bluetoothDevice != IntPtr.Zero);
-						binding.Description = (string)UdevBackendRouter.GetDeviceSysattrs(parent);
-						binding.Name = StringTools.SanitizeDeviceString((string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "name"));
+						binding.Description = (string)UdevBackendRouter.DeviceSysPath(parent);
+						binding.Name = StringTools.SanitizeDeviceString((string)UdevBackendRouter.DeviceSysattrValue(parent, "name"));
 						// A missing or non-hex id leaves the field at its default; the failure is
 						// swallowed so one bad device does not stop enumeration.
 						try {
-							binding.ProductId = Convert.ToInt32((string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "id/vendor"), 16);
+							binding.ProductId = Convert.ToInt32((string)UdevBackendRouter.DeviceSysattrValue(parent, "id/vendor"), 16);
 						} catch {
 						}
 						try {
-							binding.VendorId = Convert.ToInt32((string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "id/product"), 16);
+							binding.VendorId = Convert.ToInt32((string)UdevBackendRouter.DeviceSysattrValue(parent, "id/product"), 16);
 						} catch {
 						}
 						// Both ids are truncated to 16 bits for the ignore-list check, for example
 						// 0x1054C becomes 0x054C.
 						if (!ControllerIgnoreList.IsDeviceIgnored((ushort)binding.ProductId, (ushort)binding.VendorId)) {
 							list.Add(binding);
-							binding.Group = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "id/bustype");
-							binding.Tooltip = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "id/version");
+							binding.Group = (string)UdevBackendRouter.DeviceSysattrValue(parent, "id/bustype");
+							binding.Tooltip = (string)UdevBackendRouter.DeviceSysattrValue(parent, "id/version");
 							if (!binding.IsHidden) {
 								IntPtr usbDevice = UdevBackendRouter.FindDeviceBySubsystem(device, "usb", "usb_device");
 								if (usbDevice != IntPtr.Zero) {
-									binding.Notes = StringTools.SanitizeDeviceString((string)UdevBackendRouter.GetDeviceSysattrEntry(usbDevice, "manufacturer"));
-									binding.Variant = StringTools.SanitizeDeviceString((string)UdevBackendRouter.GetDeviceSysattrEntry(usbDevice, "product"));
-									binding.Subtitle = StringTools.SanitizeDeviceString((string)UdevBackendRouter.GetDeviceSysattrEntry(usbDevice, "serial"));
+									binding.Notes = StringTools.SanitizeDeviceString((string)UdevBackendRouter.DeviceSysattrValue(usbDevice, "manufacturer"));
+									binding.Variant = StringTools.SanitizeDeviceString((string)UdevBackendRouter.DeviceSysattrValue(usbDevice, "product"));
+									binding.Subtitle = StringTools.SanitizeDeviceString((string)UdevBackendRouter.DeviceSysattrValue(usbDevice, "serial"));
 								} else {
 									// Without a USB ancestor the sanitized device name stands in
 									// for the product string.
 									binding.Variant = binding.Name;
 								}
 							} else {
-								binding.Caption = (string)UdevBackendRouter.GetDeviceSysattrEntry(bluetoothDevice, "address");
+								binding.Caption = (string)UdevBackendRouter.DeviceSysattrValue(bluetoothDevice, "address");
 								binding.Variant = binding.Name;
 							}
-							binding.Labels.Abs = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/abs");
-							binding.Labels.Ev = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/ev");
-							binding.Labels.Ff = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/ff");
-							binding.Labels.Key = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/key");
-							binding.Labels.Led = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/led");
-							binding.Labels.Msc = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/msc");
-							binding.Labels.Rel = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/rel");
-							binding.Labels.Snd = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/snd");
-							binding.Labels.Sw = (string)UdevBackendRouter.GetDeviceSysattrEntry(parent, "capabilities/sw");
-							binding.Category = (string)UdevBackendRouter.GetDeviceSysattrs(device);
-							binding.Suffix = (string)UdevBackendRouter.GetDeviceDriver(device);
-							binding.Alias = (string)UdevBackendRouter.GetDeviceAction(device);
-							binding.Tag = (string)UdevBackendRouter.GetDeviceSeq(device);
-							binding.Identifier = (string)UdevBackendRouter.GetDeviceSeq(device);
-							binding.Path = (string)UdevBackendRouter.GetDeviceValue(device);
-							binding.IsEnabled = (UdevBackendRouter.GetDeviceIndex(device) == 1);
+							binding.Labels.Abs = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/abs");
+							binding.Labels.Ev = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/ev");
+							binding.Labels.Ff = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/ff");
+							binding.Labels.Key = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/key");
+							binding.Labels.Led = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/led");
+							binding.Labels.Msc = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/msc");
+							binding.Labels.Rel = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/rel");
+							binding.Labels.Snd = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/snd");
+							binding.Labels.Sw = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/sw");
+							binding.Category = (string)UdevBackendRouter.DeviceSysPath(device);
+							binding.Suffix = (string)UdevBackendRouter.DeviceSysName(device);
+							binding.Alias = (string)UdevBackendRouter.DeviceSysNum(device);
+							binding.Tag = (string)UdevBackendRouter.DeviceNode(device);
+							binding.Identifier = (string)UdevBackendRouter.DeviceNode(device);
+							binding.Path = (string)UdevBackendRouter.DeviceType(device);
+							binding.IsEnabled = (UdevBackendRouter.IsDeviceInitialized(device) == 1);
 							binding.ComputeHashId();
 						}
 					}
 					// Called for every opened device, whether or not it produced a binding.
-					UdevBackendRouter.ReferenceDevice(device);
+					UdevBackendRouter.ReleaseDevice(device);
 				}
-				entry = UdevBackendRouter.GetDeviceSyspathNode(entry);
+				entry = UdevBackendRouter.NextListEntry(entry);
 			}
 		} catch {
 			// A failed enumeration keeps the device list as it is rather than replacing it with the
@@ -222,7 +222,7 @@ internal class InputDeviceMonitor : IDisposable {
 			return;
 		} finally {
 			if (enumerator != IntPtr.Zero) {
-				UdevBackendRouter.CloseDevice(enumerator);
+				UdevBackendRouter.ReleaseEnumerator(enumerator);
 			}
 		}
 		this.UpdateDevices(list);
@@ -303,15 +303,15 @@ internal class InputDeviceMonitor : IDisposable {
 		}
 		int num = 0;
 		while (num < 32) {
-			var text = (string)UdevBackendRouter.GetDeviceSysattrEntry(device, "js" + num + "/dev");
+			var text = (string)UdevBackendRouter.DeviceSysattrValue(device, "js" + num + "/dev");
 			if (!string.IsNullOrEmpty(text)) {
 				return true;
 			}
 			num++;
 		}
 		try {
-			var vendorId = (ushort)Convert.ToInt32((string)UdevBackendRouter.GetDeviceSysattrEntry(device, "id/vendor"), 16);
-			var productId = (ushort)Convert.ToInt32((string)UdevBackendRouter.GetDeviceSysattrEntry(device, "id/product"), 16);
+			var vendorId = (ushort)Convert.ToInt32((string)UdevBackendRouter.DeviceSysattrValue(device, "id/vendor"), 16);
+			var productId = (ushort)Convert.ToInt32((string)UdevBackendRouter.DeviceSysattrValue(device, "id/product"), 16);
 			if (DeviceFilter.IsSupportedSpecialDevice(vendorId, productId)) {
 				return true;
 			}
@@ -326,7 +326,7 @@ internal class InputDeviceMonitor : IDisposable {
 	/// or non-numeric text gives false.
 	/// </summary>
 	private static bool HasJoystickProperty(IntPtr device) {
-		var text = (string)UdevBackendRouter.GetDeviceSysattrValue(device, InputDeviceMonitor.JoystickPropertyName);
+		var text = (string)UdevBackendRouter.DevicePropertyValue(device, InputDeviceMonitor.JoystickPropertyName);
 		if (!string.IsNullOrEmpty(text)) {
 			int num;
 			if (int.TryParse(text, out num)) {
@@ -337,39 +337,39 @@ internal class InputDeviceMonitor : IDisposable {
 	}
 
 	private static void LogProperties(IntPtr device) {
-		IntPtr intPtr = UdevBackendRouter.GetDeviceTags(device);
+		IntPtr intPtr = UdevBackendRouter.DevicePropertiesEntry(device);
 		while (intPtr != IntPtr.Zero) {
-			var text = (string)UdevBackendRouter.GetDeviceTagsEntry(intPtr);
-			var text2 = (string)UdevBackendRouter.GetDeviceSeqnumEntry(intPtr);
+			var text = (string)UdevBackendRouter.ListEntryName(intPtr);
+			var text2 = (string)UdevBackendRouter.ListEntryValue(intPtr);
 			Logger.Log("Property Name = " + text + " Value = " + text2);
-			intPtr = UdevBackendRouter.GetDeviceSyspathNode(intPtr);
+			intPtr = UdevBackendRouter.NextListEntry(intPtr);
 		}
 	}
 
 	private static void LogTags(IntPtr device) {
-		IntPtr intPtr = UdevBackendRouter.GetDeviceDevtype(device);
+		IntPtr intPtr = UdevBackendRouter.DeviceTagsEntry(device);
 		while (intPtr != IntPtr.Zero) {
-			var text = (string)UdevBackendRouter.GetDeviceTagsEntry(intPtr);
+			var text = (string)UdevBackendRouter.ListEntryName(intPtr);
 			Logger.Log("Tag Name = " + text);
-			intPtr = UdevBackendRouter.GetDeviceSyspathNode(intPtr);
+			intPtr = UdevBackendRouter.NextListEntry(intPtr);
 		}
 	}
 
 	private static void LogSysattrs(IntPtr device) {
-		IntPtr intPtr = UdevBackendRouter.GetDeviceParentNode(device);
+		IntPtr intPtr = UdevBackendRouter.DeviceSysattrEntry(device);
 		while (intPtr != IntPtr.Zero) {
-			var text = (string)UdevBackendRouter.GetDeviceTagsEntry(intPtr);
+			var text = (string)UdevBackendRouter.ListEntryName(intPtr);
 			Logger.Log("Sysattr = " + text);
-			intPtr = UdevBackendRouter.GetDeviceSyspathNode(intPtr);
+			intPtr = UdevBackendRouter.NextListEntry(intPtr);
 		}
 	}
 
 	private static void LogDevlinks(IntPtr device) {
-		IntPtr intPtr = UdevBackendRouter.GetDeviceUser(device);
+		IntPtr intPtr = UdevBackendRouter.DeviceLinksEntry(device);
 		while (intPtr != IntPtr.Zero) {
-			var text = (string)UdevBackendRouter.GetDeviceTagsEntry(intPtr);
+			var text = (string)UdevBackendRouter.ListEntryName(intPtr);
 			Logger.Log("Devlink = " + text);
-			intPtr = UdevBackendRouter.GetDeviceSyspathNode(intPtr);
+			intPtr = UdevBackendRouter.NextListEntry(intPtr);
 		}
 	}
 
@@ -400,13 +400,13 @@ internal class InputDeviceMonitor : IDisposable {
 				if (!NativeBitArray.GetBit(fd, this.readFdSet)) {
 					break;
 				}
-				IntPtr intPtr = UdevBackendRouter.GetDeviceSyspathParent(monitor);
+				IntPtr intPtr = UdevBackendRouter.ReceiveDevice(monitor);
 				if (intPtr == IntPtr.Zero) {
 					break;
 				}
-				var address = new DeviceAddress((string)UdevBackendRouter.GetDeviceSeq(intPtr), (string)UdevBackendRouter.GetDeviceSysname(intPtr), (string)UdevBackendRouter.GetDeviceValue(intPtr), (string)UdevBackendRouter.GetDeviceMinor(intPtr));
+				var address = new DeviceAddress((string)UdevBackendRouter.DeviceNode(intPtr), (string)UdevBackendRouter.DeviceSubsystem(intPtr), (string)UdevBackendRouter.DeviceType(intPtr), (string)UdevBackendRouter.DeviceAction(intPtr));
 				this.incomingEvents.Enqueue(address);
-				UdevBackendRouter.ReferenceDevice(intPtr);
+				UdevBackendRouter.ReleaseDevice(intPtr);
 			}
 		} finally {
 			Monitor.Exit(queue);
@@ -463,7 +463,7 @@ internal class InputDeviceMonitor : IDisposable {
 			UdevBackendRouter.ReleaseMonitor(this.udevMonitor);
 		}
 		if (this.udevContext != IntPtr.Zero) {
-			UdevBackendRouter.ReleaseHandle(this.udevContext);
+			UdevBackendRouter.ReleaseContext(this.udevContext);
 		}
 		this.disposed = true;
 	}

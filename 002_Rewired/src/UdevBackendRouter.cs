@@ -72,7 +72,7 @@ internal static class UdevBackendRouter {
     /// Returns whatever RetainContext of the active binding returns for handle, or IntPtr.Zero when
     /// no backend loaded.
     /// </summary>
-    public static IntPtr GetParentDevice(IntPtr handle) {
+    public static IntPtr RetainContext(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.RetainContext(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.RetainContext(handle);
@@ -83,9 +83,9 @@ internal static class UdevBackendRouter {
 
     /// <summary>
     /// Hands handle to ReleaseContext of the active binding. Pair it with a context obtained from
-    /// CreateContext or GetParentDevice.
+    /// CreateContext or RetainContext.
     /// </summary>
-    public static void ReleaseHandle(IntPtr handle) {
+    public static void ReleaseContext(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo:
           LibudevSo.ReleaseContext(handle);
@@ -115,7 +115,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Returns the context log priority from the active binding. With no backend, the result is -1.
     /// </summary>
-    public static int GetMonitorFd(IntPtr handle) {
+    public static int ContextLogPriority(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ContextLogPriority(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetLogPriority(handle);
@@ -127,7 +127,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Sets the context log priority. With no backend, this does nothing.
     /// </summary>
-    public static void SetOption(IntPtr handle, int priority) {
+    public static void SetContextLogPriority(IntPtr handle, int priority) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: LibudevSo.SetContextLogPriority(handle, priority); break;
         case BackendKind.LibudevSo0: LibudevSo0.SetLogPriority(handle, priority); break;
@@ -139,7 +139,7 @@ internal static class UdevBackendRouter {
     /// Each string getter returns default(NativeUtf8String) when no backend loaded. Callers
     /// converting the result must allow for that value.
     /// </summary>
-    public static NativeUtf8String GetDeviceInfo(IntPtr handle) {
+    public static NativeUtf8String ReadSysPath(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ReadSysPath(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetSysPath(handle);
@@ -148,7 +148,7 @@ internal static class UdevBackendRouter {
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceDetails(IntPtr handle) {
+    public static NativeUtf8String ReadDevPath(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ReadDevPath(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetDevPath(handle);
@@ -157,7 +157,7 @@ internal static class UdevBackendRouter {
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceHandle(IntPtr handle) {
+    public static NativeUtf8String ReadRunPath(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ReadRunPath(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetRunPath(handle);
@@ -166,7 +166,7 @@ internal static class UdevBackendRouter {
       return default(NativeUtf8String);
     }
 
-    public static IntPtr GetDevicePointer(IntPtr handle) {
+    public static IntPtr ReadUserData(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ReadUserData(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetUserData(handle);
@@ -175,18 +175,18 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static void AttachDevice(IntPtr handle, IntPtr other) {
+    public static void WriteUserData(IntPtr handle, IntPtr userdata) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: LibudevSo.WriteUserData(handle, other); break;
-        case BackendKind.LibudevSo0: LibudevSo0.SetUserData(handle, other); break;
-        case BackendKind.LibudevSo1: LibudevSo1.WriteUserData(handle, other); break;
+        case BackendKind.LibudevSo: LibudevSo.WriteUserData(handle, userdata); break;
+        case BackendKind.LibudevSo0: LibudevSo0.SetUserData(handle, userdata); break;
+        case BackendKind.LibudevSo1: LibudevSo1.WriteUserData(handle, userdata); break;
       }
     }
 
     /// <summary>
-    /// Retains an enumerator handle through the active binding. Release it with CloseDevice.
+    /// Retains an enumerator handle through the active binding. Release it with ReleaseEnumerator.
     /// </summary>
-    public static IntPtr OpenDevice(IntPtr handle) {
+    public static IntPtr RetainEnumerator(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.RetainEnumerator(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.RetainEnumerator(handle);
@@ -196,9 +196,9 @@ internal static class UdevBackendRouter {
     }
 
     /// <summary>
-    /// Releases an enumerator handle that was obtained from GetDeviceNode or OpenDevice.
+    /// Releases an enumerator handle that was obtained from CreateEnumerator or RetainEnumerator.
     /// </summary>
-    public static void CloseDevice(IntPtr handle) {
+    public static void ReleaseEnumerator(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: LibudevSo.ReleaseEnumerator(handle); break;
         case BackendKind.LibudevSo0: LibudevSo0.ReleaseEnumerator(handle); break;
@@ -206,7 +206,7 @@ internal static class UdevBackendRouter {
       }
     }
 
-    public static IntPtr GetSubsystemDevice(IntPtr handle) {
+    public static IntPtr EnumeratorContext(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.EnumeratorContext(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetEnumeratorContext(handle);
@@ -218,7 +218,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates an enumerator for the given context. It returns IntPtr.Zero when no backend loaded.
     /// </summary>
-    public static IntPtr GetDeviceNode(IntPtr handle) {
+    public static IntPtr CreateEnumerator(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.CreateEnumerator(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.CreateEnumerator(handle);
@@ -231,7 +231,7 @@ internal static class UdevBackendRouter {
     /// The integer filter and scan wrappers return -1 when no backend loaded. Otherwise they pass
     /// through the binding's own result code unchanged.
     /// </summary>
-    public static int SetDeviceProperty(IntPtr handle, string subsystem) {
+    public static int AddSubsystemMatch(IntPtr handle, string subsystem) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.AddSubsystemMatch(handle, subsystem);
         case BackendKind.LibudevSo0: return LibudevSo0.AddMatchSubsystem(handle, subsystem);
@@ -243,7 +243,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Adds a subsystem exclusion to the enumerator, not a match.
     /// </summary>
-    public static int GetDeviceProperty(IntPtr handle, string subsystem) {
+    public static int AddSubsystemExclusion(IntPtr handle, string subsystem) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.AddSubsystemExclusion(handle, subsystem);
         case BackendKind.LibudevSo0: return LibudevSo0.AddNoMatchSubsystem(handle, subsystem);
@@ -252,7 +252,7 @@ internal static class UdevBackendRouter {
       return -1;
     }
 
-    public static int SetDeviceAttribute(IntPtr handle, string name, string value) {
+    public static int AddAttributeMatch(IntPtr handle, string name, string value) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.AddAttributeMatch(handle, name, value);
         case BackendKind.LibudevSo0: return LibudevSo0.AddMatchSysattr(handle, name, value);
@@ -264,7 +264,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Adds a sysattr exclusion with the given name and value.
     /// </summary>
-    public static int GetDeviceAttribute(IntPtr handle, string name, string value) {
+    public static int AddAttributeExclusion(IntPtr handle, string name, string value) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.AddAttributeExclusion(handle, name, value);
         case BackendKind.LibudevSo0: return LibudevSo0.AddNoMatchSysattr(handle, name, value);
@@ -276,7 +276,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Adds a property match with the given name and value.
     /// </summary>
-    public static int SetTagFilter(IntPtr handle, string name, string value) {
+    public static int AddPropertyMatch(IntPtr handle, string name, string value) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.AddPropertyMatch(handle, name, value);
         case BackendKind.LibudevSo0: return LibudevSo0.AddMatchProperty(handle, name, value);
@@ -285,23 +285,23 @@ internal static class UdevBackendRouter {
       return -1;
     }
 
-    public static int AddMatchTag(IntPtr handle, string value) {
+    public static int AddTagMatch(IntPtr handle, string tag) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.AddTagMatch(handle, value);
-        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchTag(handle, value);
-        case BackendKind.LibudevSo1: return LibudevSo1.AddTagMatch(handle, value);
+        case BackendKind.LibudevSo: return LibudevSo.AddTagMatch(handle, tag);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchTag(handle, tag);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddTagMatch(handle, tag);
       }
       return -1;
     }
 
     /// <summary>
-    /// Restricts the enumerator to children of other.
+    /// Restricts the enumerator to children of parent.
     /// </summary>
-    public static int CompareDevices(IntPtr handle, IntPtr other) {
+    public static int AddParentMatch(IntPtr handle, IntPtr parent) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.AddParentMatch(handle, other);
-        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchParent(handle, other);
-        case BackendKind.LibudevSo1: return LibudevSo1.AddParentMatch(handle, other);
+        case BackendKind.LibudevSo: return LibudevSo.AddParentMatch(handle, parent);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchParent(handle, parent);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddParentMatch(handle, parent);
       }
       return -1;
     }
@@ -310,7 +310,7 @@ internal static class UdevBackendRouter {
     /// Restricts the enumerator to initialised devices. It returns the binding's result code, not a
     /// count.
     /// </summary>
-    public static int GetDeviceCount(IntPtr handle) {
+    public static int IsInitializedMatch(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.IsInitializedMatch(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.IsEnumeratorInitialized(handle);
@@ -319,20 +319,20 @@ internal static class UdevBackendRouter {
       return -1;
     }
 
-    public static int GetPropertyValue(IntPtr handle, string name) {
+    public static int AddSysnameMatch(IntPtr handle, string sysname) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.AddSysnameMatch(handle, name);
-        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchSysname(handle, name);
-        case BackendKind.LibudevSo1: return LibudevSo1.AddSysnameMatch(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddSysnameMatch(handle, sysname);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchSysname(handle, sysname);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddSysnameMatch(handle, sysname);
       }
       return -1;
     }
 
-    public static int GetPropertyIndex(IntPtr handle, string name) {
+    public static int AddSyspathMatch(IntPtr handle, string syspath) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.AddSyspathMatch(handle, name);
-        case BackendKind.LibudevSo0: return LibudevSo0.AddSyspath(handle, name);
-        case BackendKind.LibudevSo1: return LibudevSo1.AddSyspathMatch(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddSyspathMatch(handle, syspath);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddSyspath(handle, syspath);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddSyspathMatch(handle, syspath);
       }
       return -1;
     }
@@ -340,7 +340,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Runs the device scan on the enumerator and returns the binding's status code.
     /// </summary>
-    public static int GetDevNum(IntPtr handle) {
+    public static int ScanDevices(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ScanDevices(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.ScanDevices(handle);
@@ -352,7 +352,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Runs the subsystem scan on the enumerator.
     /// </summary>
-    public static int GetMonitorFlags(IntPtr handle) {
+    public static int ScanSubsystems(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ScanSubsystems(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.ScanSubsystems(handle);
@@ -363,9 +363,9 @@ internal static class UdevBackendRouter {
 
     /// <summary>
     /// Returns the first entry of the enumerator's result list. Step through it with
-    /// GetDeviceSyspathNode.
+    /// NextListEntry.
     /// </summary>
-    public static IntPtr GetNextListEntry(IntPtr handle) {
+    public static IntPtr EnumerateListEntry(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.EnumerateListEntry(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetEnumeratedEntries(handle);
@@ -375,9 +375,9 @@ internal static class UdevBackendRouter {
     }
 
     /// <summary>
-    /// Retains a device handle. Each retain needs a matching ReferenceDevice call.
+    /// Retains a device handle. Each retain needs a matching ReleaseDevice call.
     /// </summary>
-    public static IntPtr GetFirstListEntry(IntPtr handle) {
+    public static IntPtr RetainDevice(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.RetainDevice(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.RetainDevice(handle);
@@ -389,7 +389,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Releases a device handle through the active binding.
     /// </summary>
-    public static void ReferenceDevice(IntPtr handle) {
+    public static void ReleaseDevice(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: LibudevSo.ReleaseDevice(handle); break;
         case BackendKind.LibudevSo0: LibudevSo0.ReleaseDevice(handle); break;
@@ -397,7 +397,7 @@ internal static class UdevBackendRouter {
       }
     }
 
-    public static IntPtr GetDeviceParentRef(IntPtr handle) {
+    public static IntPtr DeviceContext(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceContext(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetDeviceContext(handle);
@@ -409,11 +409,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates a device from a syspath within the given context.
     /// </summary>
-    public static IntPtr OpenDeviceByName(IntPtr handle, string name) {
+    public static IntPtr DeviceFromSyspath(IntPtr handle, string syspath) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.DeviceFromSyspath(handle, name);
-        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromSyspath(handle, name);
-        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromSyspath(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceFromSyspath(handle, syspath);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromSyspath(handle, syspath);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromSyspath(handle, syspath);
       }
       return IntPtr.Zero;
     }
@@ -421,11 +421,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates a device from a type character and a device number.
     /// </summary>
-    public static IntPtr AddDeviceFilter(IntPtr handle, char name, IntPtr value) {
+    public static IntPtr DeviceFromDevnum(IntPtr handle, char type, IntPtr devnum) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.DeviceFromDevnum(handle, name, value);
-        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromDevnum(handle, name, value);
-        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromDevnum(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceFromDevnum(handle, type, devnum);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromDevnum(handle, type, devnum);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromDevnum(handle, type, devnum);
       }
       return IntPtr.Zero;
     }
@@ -433,11 +433,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates a device from a subsystem and a sysname.
     /// </summary>
-    public static IntPtr CreateMonitor(IntPtr handle, string name, string value) {
+    public static IntPtr DeviceFromSubsystemSysname(IntPtr handle, string subsystem, string sysname) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.DeviceFromSubsystemSysname(handle, name, value);
-        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromSubsystemSysname(handle, name, value);
-        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromSubsystemSysname(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceFromSubsystemSysname(handle, subsystem, sysname);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromSubsystemSysname(handle, subsystem, sysname);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromSubsystemSysname(handle, subsystem, sysname);
       }
       return IntPtr.Zero;
     }
@@ -445,7 +445,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates a device from the environment for the given context.
     /// </summary>
-    public static IntPtr GetMonitorSocket(IntPtr handle) {
+    public static IntPtr DeviceFromEnvironment(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceFromEnvironment(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromEnvironment(handle);
@@ -457,7 +457,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Returns the parent device of handle. This is the step that FindParentWithSubsystem repeats.
     /// </summary>
-    public static IntPtr GetNextDevice(IntPtr handle) {
+    public static IntPtr ParentDevice(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ParentDevice(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetParentDevice(handle);
@@ -492,11 +492,11 @@ internal static class UdevBackendRouter {
             IntPtr current = handle;
             // Each step replaces current with the parent of the previous device. The loop ends
             // once the chain returns IntPtr.Zero, and in that case IntPtr.Zero is returned.
-            while ((current = GetNextDevice(current)) != IntPtr.Zero) {
+            while ((current = ParentDevice(current)) != IntPtr.Zero) {
                 try {
                     // The NativeUtf8String is converted to a managed string here so that it can be
                     // compared with ordinary string methods.
-                    string actualSubsystem = (string)GetDeviceSysname(current);
+                    string actualSubsystem = (string)DeviceSubsystem(current);
 
                     // Check the subsystem value
                     if (!string.IsNullOrEmpty(actualSubsystem)) {
@@ -512,7 +512,7 @@ internal static class UdevBackendRouter {
                     // Do we have a device type to refine by
                     if (!string.IsNullOrEmpty(devtype)) {
                         // Check the device type value
-                        string actualDevtype = (string)GetDeviceValue(current);
+                        string actualDevtype = (string)DeviceType(current);
                         // When devtype is given, a device with a matching subsystem but a
                         // different devtype does not end the walk. The loop keeps climbing to
                         // later parents.
@@ -536,7 +536,7 @@ internal static class UdevBackendRouter {
         return IntPtr.Zero;
     }
 
-    public static NativeUtf8String GetDeviceDevnode(IntPtr handle) {
+    public static NativeUtf8String DevicePath(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DevicePath(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetDevPathString(handle);
@@ -548,7 +548,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Returns the device subsystem. FindParentWithSubsystem compares against this value.
     /// </summary>
-    public static NativeUtf8String GetDeviceSysname(IntPtr handle) {
+    public static NativeUtf8String DeviceSubsystem(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceSubsystem(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetSubsystemString(handle);
@@ -561,7 +561,7 @@ internal static class UdevBackendRouter {
     /// Returns the device type. FindParentWithSubsystem compares against this value when devtype is
     /// given.
     /// </summary>
-    public static NativeUtf8String GetDeviceValue(IntPtr handle) {
+    public static NativeUtf8String DeviceType(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceType(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetDevTypeString(handle);
@@ -570,7 +570,7 @@ internal static class UdevBackendRouter {
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceSysattrs(IntPtr handle) {
+    public static NativeUtf8String DeviceSysPath(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceSysPath(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetSyspathString(handle);
@@ -579,7 +579,7 @@ internal static class UdevBackendRouter {
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceDriver(IntPtr handle) {
+    public static NativeUtf8String DeviceSysName(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceSysName(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetSysnameString(handle);
@@ -588,7 +588,7 @@ internal static class UdevBackendRouter {
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceAction(IntPtr handle) {
+    public static NativeUtf8String DeviceSysNum(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceSysNum(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetSysnumString(handle);
@@ -597,7 +597,7 @@ internal static class UdevBackendRouter {
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceSeq(IntPtr handle) {
+    public static NativeUtf8String DeviceNode(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceNode(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetDevnodeString(handle);
@@ -609,7 +609,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Returns the binding's initialised flag for the device.
     /// </summary>
-    public static int GetDeviceIndex(IntPtr handle) {
+    public static int IsDeviceInitialized(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.IsDeviceInitialized(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.IsDeviceInitialized(handle);
@@ -618,7 +618,7 @@ internal static class UdevBackendRouter {
       return -1;
     }
 
-    public static IntPtr GetDeviceUser(IntPtr handle) {
+    public static IntPtr DeviceLinksEntry(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceLinksEntry(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetDevlinksEntry(handle);
@@ -627,7 +627,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceTags(IntPtr handle) {
+    public static IntPtr DevicePropertiesEntry(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DevicePropertiesEntry(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetPropertiesEntry(handle);
@@ -636,7 +636,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceDevtype(IntPtr handle) {
+    public static IntPtr DeviceTagsEntry(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceTagsEntry(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetTagsEntry(handle);
@@ -648,7 +648,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Looks up a device property by key.
     /// </summary>
-    public static NativeUtf8String GetDeviceSysattrValue(IntPtr handle, string key) {
+    public static NativeUtf8String DevicePropertyValue(IntPtr handle, string key) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DevicePropertyValue(handle, key);
         case BackendKind.LibudevSo0: return LibudevSo0.GetPropertyValue(handle, key);
@@ -657,7 +657,7 @@ internal static class UdevBackendRouter {
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceLinks(IntPtr handle) {
+    public static NativeUtf8String DeviceDriver(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceDriver(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetDriverString(handle);
@@ -666,7 +666,7 @@ internal static class UdevBackendRouter {
       return default(NativeUtf8String);
     }
 
-    public static IntPtr GetDeviceMajor(IntPtr handle) {
+    public static IntPtr DeviceNumber(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceNumber(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetDevnum(handle);
@@ -675,7 +675,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static NativeUtf8String GetDeviceMinor(IntPtr handle) {
+    public static NativeUtf8String DeviceAction(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceAction(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetActionString(handle);
@@ -687,7 +687,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Looks up a sysattr value by key.
     /// </summary>
-    public static NativeUtf8String GetDeviceSysattrEntry(IntPtr handle, string key) {
+    public static NativeUtf8String DeviceSysattrValue(IntPtr handle, string key) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceSysattrValue(handle, key);
         case BackendKind.LibudevSo0: return LibudevSo0.GetSysattrValue(handle, key);
@@ -696,7 +696,7 @@ internal static class UdevBackendRouter {
       return default(NativeUtf8String);
     }
 
-    public static IntPtr GetDeviceParentNode(IntPtr handle) {
+    public static IntPtr DeviceSysattrEntry(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceSysattrEntry(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetSysattrEntry(handle);
@@ -705,7 +705,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceSubsystemNode(IntPtr handle) {
+    public static IntPtr DeviceSequenceNumber(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceSequenceNumber(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetSeqnum(handle);
@@ -714,7 +714,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceNodeList(IntPtr handle) {
+    public static IntPtr DeviceUsecSinceInitialized(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceUsecSinceInitialized(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetUsecSinceInitialized(handle);
@@ -723,7 +723,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static int GetDeviceNumber(IntPtr handle, string tag) {
+    public static int DeviceHasTag(IntPtr handle, string tag) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.DeviceHasTag(handle, tag);
         case BackendKind.LibudevSo0: return LibudevSo0.HasTag(handle, tag);
@@ -736,7 +736,7 @@ internal static class UdevBackendRouter {
     /// Advances a list entry and returns IntPtr.Zero after the last one, or always when no backend
     /// loaded.
     /// </summary>
-    public static IntPtr GetDeviceSyspathNode(IntPtr handle) {
+    public static IntPtr NextListEntry(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.NextListEntry(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetNextListEntry(handle);
@@ -748,7 +748,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Finds a list entry by name, starting from handle.
     /// </summary>
-    public static IntPtr GetDeviceByPath(IntPtr handle, string name) {
+    public static IntPtr ListEntryByName(IntPtr handle, string name) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ListEntryByName(handle, name);
         case BackendKind.LibudevSo0: return LibudevSo0.GetListEntryByName(handle, name);
@@ -757,7 +757,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static NativeUtf8String GetDeviceTagsEntry(IntPtr handle) {
+    public static NativeUtf8String ListEntryName(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ListEntryName(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetEntryName(handle);
@@ -766,7 +766,7 @@ internal static class UdevBackendRouter {
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceSeqnumEntry(IntPtr handle) {
+    public static NativeUtf8String ListEntryValue(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ListEntryValue(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetEntryValue(handle);
@@ -778,7 +778,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Retains a monitor handle. Pair it with ReleaseMonitor.
     /// </summary>
-    public static IntPtr GetDeviceFlagsNode(IntPtr handle) {
+    public static IntPtr RetainMonitor(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.RetainMonitor(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.RetainMonitor(handle);
@@ -795,7 +795,7 @@ internal static class UdevBackendRouter {
       }
     }
 
-    public static IntPtr GetDeviceDriverNode(IntPtr handle) {
+    public static IntPtr MonitorContext(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.MonitorContext(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetMonitorContext(handle);
@@ -807,7 +807,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates a netlink monitor for the given context and name.
     /// </summary>
-    public static IntPtr GetDeviceAttributeValue(IntPtr handle, string name) {
+    public static IntPtr CreateNetlinkMonitor(IntPtr handle, string name) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.CreateNetlinkMonitor(handle, name);
         case BackendKind.LibudevSo0: return LibudevSo0.CreateMonitorFromNetlink(handle, name);
@@ -816,11 +816,11 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceCurrentTag(IntPtr handle, string subsystem) {
+    public static IntPtr CreateSocketMonitor(IntPtr handle, string socketPath) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.CreateSocketMonitor(handle, subsystem);
-        case BackendKind.LibudevSo0: return LibudevSo0.CreateMonitorFromSocket(handle, subsystem);
-        case BackendKind.LibudevSo1: return LibudevSo1.CreateSocketMonitor(handle, subsystem);
+        case BackendKind.LibudevSo: return LibudevSo.CreateSocketMonitor(handle, socketPath);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateMonitorFromSocket(handle, socketPath);
+        case BackendKind.LibudevSo1: return LibudevSo1.CreateSocketMonitor(handle, socketPath);
       }
       return IntPtr.Zero;
     }
@@ -829,7 +829,7 @@ internal static class UdevBackendRouter {
     /// Turns on receiving for the monitor. Set filters first, so that they apply to what is
     /// received.
     /// </summary>
-    public static int GetDeviceTagCount(IntPtr handle) {
+    public static int EnableMonitorReceiving(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.EnableMonitorReceiving(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.EnableReceiving(handle);
@@ -841,7 +841,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Sets the monitor receive buffer size to size.
     /// </summary>
-    public static int SetDeviceFlag(IntPtr handle, int size) {
+    public static int SetMonitorBufferSize(IntPtr handle, int size) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.SetMonitorBufferSize(handle, size);
         case BackendKind.LibudevSo0: return LibudevSo0.SetReceiveBufferSize(handle, size);
@@ -854,7 +854,7 @@ internal static class UdevBackendRouter {
     /// Returns the monitor file descriptor, or -1 when no backend loaded. Callers can treat -1 as
     /// "nothing to poll".
     /// </summary>
-    public static int GetDeviceFd(IntPtr handle) {
+    public static int MonitorFileDescriptor(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.MonitorFileDescriptor(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetMonitorFd(handle);
@@ -867,7 +867,7 @@ internal static class UdevBackendRouter {
     /// Receives the next device from the monitor, or IntPtr.Zero when there is none or no backend
     /// loaded.
     /// </summary>
-    public static IntPtr GetDeviceSyspathParent(IntPtr handle) {
+    public static IntPtr ReceiveDevice(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.ReceiveDevice(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.ReceiveDevice(handle);
@@ -879,20 +879,20 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Adds a subsystem and devtype filter to the monitor.
     /// </summary>
-    public static int SetDeviceSysattrValue(IntPtr handle, string subsystem, string name) {
+    public static int AddMonitorSubsystemFilter(IntPtr handle, string subsystem, string devtype) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.AddMonitorSubsystemFilter(handle, subsystem, name);
-        case BackendKind.LibudevSo0: return LibudevSo0.AddFilterSubsystemDevtype(handle, subsystem, name);
-        case BackendKind.LibudevSo1: return LibudevSo1.AddMonitorSubsystemFilter(handle, subsystem, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddMonitorSubsystemFilter(handle, subsystem, devtype);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddFilterSubsystemDevtype(handle, subsystem, devtype);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddMonitorSubsystemFilter(handle, subsystem, devtype);
       }
       return -1;
     }
 
-    public static int EnableMonitorFilter(IntPtr handle, string name) {
+    public static int AddMonitorTagFilter(IntPtr handle, string tag) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.AddMonitorTagFilter(handle, name);
-        case BackendKind.LibudevSo0: return LibudevSo0.AddFilterTag(handle, name);
-        case BackendKind.LibudevSo1: return LibudevSo1.AddMonitorTagFilter(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddMonitorTagFilter(handle, tag);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddFilterTag(handle, tag);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddMonitorTagFilter(handle, tag);
       }
       return -1;
     }
@@ -900,7 +900,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Applies the monitor filters that have been added.
     /// </summary>
-    public static int GetDeviceMonitorFd(IntPtr handle) {
+    public static int UpdateMonitorFilter(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.UpdateMonitorFilter(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.UpdateFilter(handle);
@@ -912,7 +912,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Removes the monitor filters.
     /// </summary>
-    public static int GetDeviceBusnum(IntPtr handle) {
+    public static int RemoveMonitorFilter(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.RemoveMonitorFilter(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.RemoveFilter(handle);
@@ -922,9 +922,9 @@ internal static class UdevBackendRouter {
     }
 
     /// <summary>
-    /// Retains a queue handle. Pair it with ReleaseDeviceList.
+    /// Retains a queue handle. Pair it with ReleaseQueue.
     /// </summary>
-    public static IntPtr GetDeviceSubsystemList(IntPtr handle) {
+    public static IntPtr RetainQueue(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.RetainQueue(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.RetainQueue(handle);
@@ -933,7 +933,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static void ReleaseDeviceList(IntPtr handle) {
+    public static void ReleaseQueue(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: LibudevSo.ReleaseQueue(handle); break;
         case BackendKind.LibudevSo0: LibudevSo0.ReleaseQueue(handle); break;
@@ -941,7 +941,7 @@ internal static class UdevBackendRouter {
       }
     }
 
-    public static IntPtr GetDeviceNext(IntPtr handle) {
+    public static IntPtr QueueContext(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.QueueContext(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetQueueContext(handle);
@@ -950,7 +950,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceRef(IntPtr handle) {
+    public static IntPtr QueueContextCopy(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.QueueContextCopy(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetQueueContextAlt(handle);
@@ -959,7 +959,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static int GetDeviceUsec(IntPtr handle) {
+    public static int IsQueueUdevActive(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.IsQueueUdevActive(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.IsQueueUdevActive(handle);
@@ -971,7 +971,7 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Returns the binding's queue-empty flag.
     /// </summary>
-    public static int GetDeviceSeqnumInt(IntPtr handle) {
+    public static int IsQueueEmpty(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.IsQueueEmpty(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.IsQueueEmpty(handle);
@@ -981,30 +981,30 @@ internal static class UdevBackendRouter {
     }
 
     /// <summary>
-    /// Asks whether the sequence number other has finished.
+    /// Asks whether the sequence number seqnum has finished.
     /// </summary>
-    public static int CompareDeviceRefs(IntPtr handle, IntPtr other) {
+    public static int IsSeqnumFinished(IntPtr handle, IntPtr seqnum) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.IsSeqnumFinished(handle, other);
-        case BackendKind.LibudevSo0: return LibudevSo0.IsSeqnumFinished(handle, other);
-        case BackendKind.LibudevSo1: return LibudevSo1.IsSeqnumFinished(handle, other);
+        case BackendKind.LibudevSo: return LibudevSo.IsSeqnumFinished(handle, seqnum);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsSeqnumFinished(handle, seqnum);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsSeqnumFinished(handle, seqnum);
       }
       return -1;
     }
 
     /// <summary>
-    /// Asks whether the range from other to third has finished.
+    /// Asks whether the range from start to end has finished.
     /// </summary>
-    public static int EnumerateDevices(IntPtr handle, IntPtr other, IntPtr third) {
+    public static int IsSeqnumSequenceFinished(IntPtr handle, IntPtr start, IntPtr end) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.IsSeqnumSequenceFinished(handle, other, third);
-        case BackendKind.LibudevSo0: return LibudevSo0.IsSeqnumSequenceFinished(handle, other, third);
-        case BackendKind.LibudevSo1: return LibudevSo1.IsSeqnumSequenceFinished(handle, other, third);
+        case BackendKind.LibudevSo: return LibudevSo.IsSeqnumSequenceFinished(handle, start, end);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsSeqnumSequenceFinished(handle, start, end);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsSeqnumSequenceFinished(handle, start, end);
       }
       return -1;
     }
 
-    public static IntPtr GetDeviceEnumerator(IntPtr handle) {
+    public static IntPtr QueuedListEntry(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.QueuedListEntry(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetQueuedEntry(handle);
@@ -1013,7 +1013,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceListEntry(IntPtr handle) {
+    public static IntPtr KernelSeqnum(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.KernelSeqnum(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetKernelSeqnum(handle);
@@ -1022,7 +1022,7 @@ internal static class UdevBackendRouter {
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceSyspathRef(IntPtr handle) {
+    public static IntPtr UdevSeqnum(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.UdevSeqnum(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.GetUdevSeqnum(handle);
@@ -1032,14 +1032,14 @@ internal static class UdevBackendRouter {
     }
 
     /// <summary>
-    /// Encodes key into the buffer at other, limited to length. It returns the binding's result
+    /// Encodes str into buffer, limited to length. It returns the binding's result
     /// code, or -1 when no backend loaded.
     /// </summary>
-    public static int SetupMonitorFilter(string key, IntPtr other, IntPtr length) {
+    public static int EncodeString(string str, IntPtr buffer, IntPtr length) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.EncodeString(key, other, length);
-        case BackendKind.LibudevSo0: return LibudevSo0.EncodeString(key, other, length);
-        case BackendKind.LibudevSo1: return LibudevSo1.EncodeString(key, other, length);
+        case BackendKind.LibudevSo: return LibudevSo.EncodeString(str, buffer, length);
+        case BackendKind.LibudevSo0: return LibudevSo0.EncodeString(str, buffer, length);
+        case BackendKind.LibudevSo1: return LibudevSo1.EncodeString(str, buffer, length);
       }
       return -1;
     }
