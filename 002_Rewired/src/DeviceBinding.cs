@@ -9,7 +9,7 @@ using Rewired.Utils;
 internal class DeviceBinding {
     public string Description;
     public readonly BindingLabels Labels;
-    public readonly InputFlags Metadata;
+    public readonly ForceFeedbackFlags ForceFeedback;
     public string Category, Suffix,
         Alias, Tag,
         Identifier, Path, Name;
@@ -27,7 +27,7 @@ internal class DeviceBinding {
 
     public DeviceBinding() {
         Labels = new BindingLabels();
-        Metadata = new InputFlags();
+        ForceFeedback = new ForceFeedbackFlags();
     }
 
     public void ComputeHashId() {

@@ -130,7 +130,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 
 	public bool HasExtendedInfo
 	{
-		get { return _deviceInfo.Metadata.Flag15; }
+		get { return _deviceInfo.ForceFeedback.Rumble; }
 	}
 
 	public int ExtendedCapability
@@ -237,7 +237,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		{
 			return;
 		}
-		if (ReadCapabilities(_deviceInfo.Metadata) && !TryOpenHandle(HandleState.Ready))
+		if (ReadCapabilities(_deviceInfo.ForceFeedback) && !TryOpenHandle(HandleState.Ready))
 		{
 			TryOpenHandle(HandleState.Closed);
 		}
@@ -246,7 +246,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		Initialize();
 	}
 
-	private bool ReadCapabilities(InputFlags flags)
+	private bool ReadCapabilities(ForceFeedbackFlags flags)
 	{
 		if (!IsHandleOpen)
 		{
@@ -262,24 +262,24 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		{
 			return false;
 		}
-		flags.Flag01 = WordSizeInfo.IsBitSet(90, (IntPtr)buffer);
-		flags.Flag02 = WordSizeInfo.IsBitSet(82, (IntPtr)buffer);
-		flags.Flag03 = WordSizeInfo.IsBitSet(88, (IntPtr)buffer);
-		flags.Flag04 = WordSizeInfo.IsBitSet(89, (IntPtr)buffer);
-		flags.Flag05 = WordSizeInfo.IsBitSet(91, (IntPtr)buffer);
-		flags.Flag06 = WordSizeInfo.IsBitSet(92, (IntPtr)buffer);
-		flags.Flag07 = WordSizeInfo.IsBitSet(87, (IntPtr)buffer);
-		flags.Flag08 = WordSizeInfo.IsBitSet(83, (IntPtr)buffer);
-		flags.Flag09 = WordSizeInfo.IsBitSet(84, (IntPtr)buffer);
-		flags.Flag10 = WordSizeInfo.IsBitSet(85, (IntPtr)buffer);
-		flags.Flag11 = WordSizeInfo.IsBitSet(86, (IntPtr)buffer);
-		flags.Flag12 = WordSizeInfo.IsBitSet(93, (IntPtr)buffer);
-		flags.Flag13 = WordSizeInfo.IsBitSet(96, (IntPtr)buffer);
-		flags.Flag14 = WordSizeInfo.IsBitSet(97, (IntPtr)buffer);
-		flags.Flag15 = WordSizeInfo.IsBitSet(80, (IntPtr)buffer);
-		long index;
-		IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadStatusWord132(), out index);
-		flags.Index = (int)index;
+		flags.Sine = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfSine, (IntPtr)buffer);
+		flags.Constant = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfConstant, (IntPtr)buffer);
+		flags.Square = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfSquare, (IntPtr)buffer);
+		flags.Triangle = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfTriangle, (IntPtr)buffer);
+		flags.SawUp = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfSawUp, (IntPtr)buffer);
+		flags.SawDown = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfSawDown, (IntPtr)buffer);
+		flags.Ramp = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfRamp, (IntPtr)buffer);
+		flags.Spring = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfSpring, (IntPtr)buffer);
+		flags.Friction = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfFriction, (IntPtr)buffer);
+		flags.Damper = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfDamper, (IntPtr)buffer);
+		flags.Inertia = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfInertia, (IntPtr)buffer);
+		flags.Custom = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfCustom, (IntPtr)buffer);
+		flags.Gain = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfGain, (IntPtr)buffer);
+		flags.Autocenter = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfAutocenter, (IntPtr)buffer);
+		flags.Rumble = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfRumble, (IntPtr)buffer);
+		long effectCount;
+		IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadStatusWord132(), out effectCount);
+		flags.EffectCount = (int)effectCount;
 		return true;
 	}
 
