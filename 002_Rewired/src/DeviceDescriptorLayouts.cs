@@ -42,7 +42,7 @@ internal static class DeviceDescriptorLayouts
     public const ushort EvFfStatus = 23;
     public const ushort EvMax = 31;
     /// <summary>
-    /// A type bitmask read with ReadRegisterOffset(0, n) covers these 32 types. Bit n set means the
+    /// A type bitmask read with GetBitRequest(0, n) covers these 32 types. Bit n set means the
     /// device reports event type n.
     /// </summary>
     public const ushort EvCount = 32;
@@ -669,7 +669,7 @@ internal static class DeviceDescriptorLayouts
     public const ushort AbsMax = 63;
     /// <summary>
     /// The absolute bitmask is 64 bits (8 bytes). Per-axis ranges are read one at a time with
-    /// ReadLowBankEntry(axis), where axis is 0 to 63.
+    /// GetAbsRequest(axis), where axis is 0 to 63.
     /// </summary>
     public const ushort AbsCount = 64;
 
@@ -1049,12 +1049,12 @@ internal static class DeviceDescriptorLayouts
     /// encoding (direction &lt;&lt; 30 | size &lt;&lt; 16 | type &lt;&lt; 8 | number), this read of
     /// 4 bytes is 0x80044501.
     /// </summary>
-    public static long ReadRevision()
+    public static long GetVersionRequest()
     {
         return IoctlNative.EncodeRead(69, 1, 4);
     }
 
-    public static long ReadHeaderRecord()
+    public static long GetIdRequest()
     {
         return IoctlNative.EncodeRead(69, 2, Marshal.SizeOf(typeof(QuadWordRecord)));
     }
@@ -1063,12 +1063,12 @@ internal static class DeviceDescriptorLayouts
     /// Number 3 with 8 bytes is the pair of ints holding the autorepeat delay and period. The write
     /// form sets them.
     /// </summary>
-    public static long ReadCounter()
+    public static long GetRepeatRequest()
     {
         return IoctlNative.EncodeRead(69, 3, 8);
     }
 
-    public static long WriteCounter()
+    public static long SetRepeatRequest()
     {
         return IoctlNative.EncodeWrite(69, 3, 8);
     }
@@ -1078,112 +1078,112 @@ internal static class DeviceDescriptorLayouts
     /// the 8-byte form and the 40-byte keymap-entry form are separate requests and must not be
     /// swapped.
     /// </summary>
-    public static long ReadTimestamp()
+    public static long GetKeycodeRequest()
     {
         return IoctlNative.EncodeRead(69, 4, 8);
     }
 
-    public static long ReadSecureBlob()
+    public static long GetKeycodeEntryRequest()
     {
         return IoctlNative.EncodeRead(69, 4, Marshal.SizeOf(typeof(MarshaledBlobRecord)));
     }
 
-    public static long WriteTimestamp()
+    public static long SetKeycodeRequest()
     {
         return IoctlNative.EncodeWrite(69, 4, 8);
     }
 
-    public static long WriteSecureBlob()
+    public static long SetKeycodeEntryRequest()
     {
         return IoctlNative.EncodeWrite(69, 4, Marshal.SizeOf(typeof(MarshaledBlobRecord)));
     }
 
     /// <summary>
-    /// Numbers 6, 7 and 8 return strings (name, physical path, unique id). c is the caller's buffer
-    /// length, and the kernel writes at most that many bytes.
+    /// Numbers 6, 7 and 8 return strings (name, physical path, unique id). length is the caller's
+    /// buffer length, and the kernel writes at most that many bytes.
     /// </summary>
-    public static long ReadRegister6(int c)
+    public static long GetNameRequest(int length)
     {
-        return IoctlNative.EncodeIoctl(2u, 69, 6, c);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirRead, 69, 6, length);
     }
 
-    public static long ReadRegister7(int c)
+    public static long GetPhysRequest(int length)
     {
-        return IoctlNative.EncodeIoctl(2u, 69, 7, c);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirRead, 69, 7, length);
     }
 
-    public static long ReadRegister8(int c)
+    public static long GetUniqRequest(int length)
     {
-        return IoctlNative.EncodeIoctl(2u, 69, 8, c);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirRead, 69, 8, length);
     }
 
     /// <summary>
     /// Number 9 reads the property bitmask. Size it from PropCount: 4 bytes.
     /// </summary>
-    public static long ReadRegister9(int c)
+    public static long GetPropRequest(int length)
     {
-        return IoctlNative.EncodeIoctl(2u, 69, 9, c);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirRead, 69, 9, length);
     }
 
     /// <summary>
-    /// Number 10 reads multi-touch slot values. The buffer starts with the requested code, and c
-    /// must cover that code plus one int per slot.
+    /// Number 10 reads multi-touch slot values. The buffer starts with the requested code, and
+    /// length must cover that code plus one int per slot.
     /// </summary>
-    public static long ReadRegister10(int c)
+    public static long GetMtSlotsRequest(int length)
     {
-        return IoctlNative.EncodeIoctl(2u, 69, 10, c);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirRead, 69, 10, length);
     }
 
     /// <summary>
-    /// Numbers 24 to 27 read the current key, LED, sound and switch state bitmasks. For keys, c
-    /// should be at least 96 bytes.
+    /// Numbers 24 to 27 read the current key, LED, sound and switch state bitmasks. For keys,
+    /// length should be at least 96 bytes.
     /// </summary>
-    public static long ReadRegister24(int c)
+    public static long GetKeyStateRequest(int length)
     {
-        return IoctlNative.EncodeIoctl(2u, 69, 24, c);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirRead, 69, 24, length);
     }
 
-    public static long ReadRegister25(int c)
+    public static long GetLedStateRequest(int length)
     {
-        return IoctlNative.EncodeIoctl(2u, 69, 25, c);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirRead, 69, 25, length);
     }
 
-    public static long ReadRegister26(int c)
+    public static long GetSoundStateRequest(int length)
     {
-        return IoctlNative.EncodeIoctl(2u, 69, 26, c);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirRead, 69, 26, length);
     }
 
-    public static long ReadRegister27(int c)
+    public static long GetSwitchStateRequest(int length)
     {
-        return IoctlNative.EncodeIoctl(2u, 69, 27, c);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirRead, 69, 27, length);
     }
 
     /// <summary>
-    /// c is an event type, and the bitmask for type c is read at number 32 + c. c = 0 returns the
-    /// supported types, and c = EvAbs gives number 35. Size d from the matching Count, for example
+    /// eventType is an event type, and its bitmask is read at number 32 + eventType. 0 returns the
+    /// supported types, and EvAbs gives number 35. Size length from the matching Count, for example
     /// (AbsCount + 7) / 8 = 8 bytes.
     /// </summary>
-    public static long ReadRegisterOffset(int c, int d)
+    public static long GetBitRequest(int eventType, int length)
     {
-        return IoctlNative.EncodeIoctl(2u, 69, 32 + c, d);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirRead, 69, 32 + eventType, length);
     }
 
     /// <summary>
-    /// c is an absolute axis code from 0 to 63, giving numbers 64 to 127. Larger values would
+    /// axis is an absolute axis code from 0 to 63, giving numbers 64 to 127. Larger values would
     /// overlap the numbers used by other requests.
     /// </summary>
-    public static long ReadLowBankEntry(int c)
+    public static long GetAbsRequest(int axis)
     {
-        return IoctlNative.EncodeRead(69, 64 + c, Marshal.SizeOf(typeof(IntGridRecord)));
+        return IoctlNative.EncodeRead(69, 64 + axis, Marshal.SizeOf(typeof(IntGridRecord)));
     }
 
     /// <summary>
-    /// This encodes the write-direction request at 192 + c, which sets the range of axis c from an
+    /// This encodes the write-direction request at 192 + axis, which sets the range of axis from an
     /// IntGridRecord.
     /// </summary>
-    public static long ReadHighBankEntry(int c)
+    public static long SetAbsRequest(int axis)
     {
-        return IoctlNative.EncodeWrite(69, 192 + c, Marshal.SizeOf(typeof(IntGridRecord)));
+        return IoctlNative.EncodeWrite(69, 192 + axis, Marshal.SizeOf(typeof(IntGridRecord)));
     }
 
     /// <summary>
@@ -1191,15 +1191,15 @@ internal static class DeviceDescriptorLayouts
     /// kernel, so the Id must be -1 to upload a new effect or an existing id to update that effect
     /// in place.
     /// </summary>
-    public static long ReadConfigBlock()
+    public static long UploadEffectRequest()
     {
-        return IoctlNative.EncodeIoctl(1u, 69, 128, DeviceInfoHeader.PointerSizeOffset);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirWrite, 69, 128, DeviceInfoHeader.PointerSizeOffset);
     }
 
     /// <summary>
     /// Number 129 takes an effect id as a 4-byte int and releases that effect.
     /// </summary>
-    public static long ReadStatusWord129()
+    public static long RemoveEffectRequest()
     {
         return IoctlNative.EncodeWrite(69, 129, 4);
     }
@@ -1207,7 +1207,7 @@ internal static class DeviceDescriptorLayouts
     /// <summary>
     /// Number 132 reads how many effects the device can hold at once.
     /// </summary>
-    public static long ReadStatusWord132()
+    public static long GetEffectsRequest()
     {
         return IoctlNative.EncodeRead(69, 132, 4);
     }
@@ -1215,7 +1215,7 @@ internal static class DeviceDescriptorLayouts
     /// <summary>
     /// Number 144 takes an int: nonzero grabs the device exclusively, and zero releases the grab.
     /// </summary>
-    public static long ReadStatusWord144()
+    public static long GrabRequest()
     {
         return IoctlNative.EncodeWrite(69, 144, 4);
     }
@@ -1224,7 +1224,7 @@ internal static class DeviceDescriptorLayouts
     /// Number 145 is written with an int and revokes access through this file descriptor. Later
     /// requests on the descriptor fail.
     /// </summary>
-    public static long ReadStatusWord145()
+    public static long RevokeRequest()
     {
         return IoctlNative.EncodeWrite(69, 145, 4);
     }
@@ -1232,7 +1232,7 @@ internal static class DeviceDescriptorLayouts
     /// <summary>
     /// Number 160 sets the clock that timestamps events in ContextRecord.Time.
     /// </summary>
-    public static long ReadStatusWord160()
+    public static long SetClockIdRequest()
     {
         return IoctlNative.EncodeWrite(69, 160, 4);
     }

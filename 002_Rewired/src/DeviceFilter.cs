@@ -206,7 +206,7 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     private void UploadEffect(NativeRecordBuffer record) {
         if (record == null) return;
-        IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadConfigBlock(), (IntPtr)(NativeBuffer)record);
+        IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.UploadEffectRequest(), (IntPtr)(NativeBuffer)record);
     }
 
     private void PlayEffect(NativeRecordBuffer record) {
@@ -318,9 +318,9 @@ internal partial class DeviceFilter : DeviceMatcher,
         try {
             // All three reads must succeed or initialized stays false, the element lists stay
             // empty and IsReady reports false.
-            if (IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadRegisterOffset(1, bytesLength), rawReportDataUsagesBuf) >= 0 &&
-                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadRegisterOffset(3, bytesIndexMin), rawReportDataUsageMinValuesBuf) >= 0 &&
-                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadRegisterOffset(2, bytesIndexMax), rawReportDataUsageMaxValuesBuf) >= 0) {
+            if (IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvKey, bytesLength), rawReportDataUsagesBuf) >= 0 &&
+                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvAbs, bytesIndexMin), rawReportDataUsageMinValuesBuf) >= 0 &&
+                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvRel, bytesIndexMax), rawReportDataUsageMaxValuesBuf) >= 0) {
                 // Buttons
                 for (int code = 288; code <= 767; code++) {
                     if (WordSizeInfo.IsBitSet(code, rawReportDataUsagesBuf)) {
@@ -426,7 +426,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     private bool ReadAbsInfo(int code, NativeAxis info) {
-        int result = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadLowBankEntry(code), (IntPtr)info);
+        int result = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetAbsRequest(code), (IntPtr)info);
         // The info is pushed even when the read fails. Only a non-negative result counts as
         // success.
         info.PushToNative();
@@ -434,7 +434,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     private bool ReadKeyState(NativeBuffer buffer) {
-        int bytesRead = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadRegister24(buffer.Length), (IntPtr)buffer);
+        int bytesRead = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetKeyStateRequest(buffer.Length), (IntPtr)buffer);
         if (bytesRead < 0) return false; // error
         return true;
     }

@@ -258,7 +258,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		int wordCount = 1 + CapabilityBitCount / WordSizeInfo.NativeWordSize;
 		int bitCount = wordCount * WordSizeInfo.NativeWordSize;
 		NativeBuffer buffer = new NativeBuffer(wordCount * (Rewired.Utils.SystemInfo.is64Bit ? 8 : 4));
-		if (IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadRegisterOffset(21, bitCount), (IntPtr)buffer) < 0)
+		if (IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvFf, bitCount), (IntPtr)buffer) < 0)
 		{
 			return false;
 		}
@@ -278,7 +278,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		flags.Autocenter = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfAutocenter, (IntPtr)buffer);
 		flags.Rumble = WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.FfRumble, (IntPtr)buffer);
 		long effectCount;
-		IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadStatusWord132(), out effectCount);
+		IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetEffectsRequest(), out effectCount);
 		flags.EffectCount = (int)effectCount;
 		return true;
 	}
