@@ -17,8 +17,8 @@ internal class DeviceBinding {
     public string Group;
     public string Caption;
     public string Tooltip;
-    public int ProductId;
     public int VendorId;
+    public int ProductId;
     public string Notes;
     public string Variant;
     public string Subtitle;
@@ -32,7 +32,7 @@ internal class DeviceBinding {
 
     public void ComputeHashId() {
         // The casts keep only the low 16 bits of each id, so 0x12345 becomes 0x2345.
-        DeviceIds = new Rewired.PidVid((ushort)VendorId, (ushort)ProductId);
+        DeviceIds = new Rewired.PidVid((ushort)ProductId, (ushort)VendorId);
 
         string hashSource = Identifier;
         if (!string.IsNullOrEmpty(Suffix))
@@ -49,9 +49,9 @@ internal class DeviceBinding {
     public bool MatchesBinding(DeviceBinding other) {
         if (other == null)
             return false;
-        if (ProductId != other.ProductId)
-            return false;
         if (VendorId != other.VendorId)
+            return false;
+        if (ProductId != other.ProductId)
             return false;
         if (Variant != other.Variant)
             return false;

@@ -95,12 +95,12 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 
 	public int VendorId
 	{
-		get { return _deviceInfo.ProductId; }
+		get { return _deviceInfo.VendorId; }
 	}
 
 	public int ProductId
 	{
-		get { return _deviceInfo.VendorId; }
+		get { return _deviceInfo.ProductId; }
 	}
 
 	public PidVid VendorProductId

@@ -164,16 +164,16 @@ internal class InputDeviceMonitor : IDisposable {
 						// A missing or non-hex id leaves the field at its default; the failure is
 						// swallowed so one bad device does not stop enumeration.
 						try {
-							binding.ProductId = Convert.ToInt32((string)UdevBackendRouter.DeviceSysattrValue(parent, "id/vendor"), 16);
+							binding.VendorId = Convert.ToInt32((string)UdevBackendRouter.DeviceSysattrValue(parent, "id/vendor"), 16);
 						} catch {
 						}
 						try {
-							binding.VendorId = Convert.ToInt32((string)UdevBackendRouter.DeviceSysattrValue(parent, "id/product"), 16);
+							binding.ProductId = Convert.ToInt32((string)UdevBackendRouter.DeviceSysattrValue(parent, "id/product"), 16);
 						} catch {
 						}
 						// Both ids are truncated to 16 bits for the ignore-list check, for example
 						// 0x1054C becomes 0x054C.
-						if (!ControllerIgnoreList.IsDeviceIgnored((ushort)binding.ProductId, (ushort)binding.VendorId)) {
+						if (!ControllerIgnoreList.IsDeviceIgnored((ushort)binding.VendorId, (ushort)binding.ProductId)) {
 							list.Add(binding);
 							binding.Group = (string)UdevBackendRouter.DeviceSysattrValue(parent, "id/bustype");
 							binding.Tooltip = (string)UdevBackendRouter.DeviceSysattrValue(parent, "id/version");
