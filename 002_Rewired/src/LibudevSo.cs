@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Thin P/Invoke layer over libudev. Every handle (udev, enumerate, device, monitor, queue) is
 /// reference counted by the library. Each handle returned from a *_new, *_new_from_* or *_ref call,
-/// or from UdevMonitorReceiveDevice, must be balanced by one matching Unref. List entries and
+/// or from ReceiveDevice, must be balanced by one matching Unref. List entries and
 /// parents obtained from a handle are owned by that handle and carry no reference of their own.
 /// </summary>
 internal static class LibudevSo {
@@ -182,8 +182,8 @@ internal static class LibudevSo {
         return udev_ref(udev);
     }
     /// <summary>
-    /// Releasing the last reference frees the context. Any strings taken from UdevGetSysPath,
-    /// UdevGetDevPath or UdevGetRunPath become invalid at that point.
+    /// Releasing the last reference frees the context. Any strings taken from ReadSysPath,
+    /// ReadDevPath or ReadRunPath become invalid at that point.
     /// </summary>
     public static void ReleaseContext(IntPtr udev) {
         udev_unref(udev);
@@ -234,7 +234,7 @@ internal static class LibudevSo {
         return udev_enumerate_get_udev(enumerate);
     }
     /// <summary>
-    /// Returns IntPtr.Zero on failure. A non-zero result must be released with UdevEnumerateUnref
+    /// Returns IntPtr.Zero on failure. A non-zero result must be released with ReleaseEnumerator
     /// after its list entries have been read.
     /// </summary>
     public static IntPtr CreateEnumerator(IntPtr udev) {
@@ -294,7 +294,7 @@ internal static class LibudevSo {
     }
     /// <summary>
     /// Returns the first entry of the scan results, or IntPtr.Zero when nothing matched. Advance
-    /// with UdevListEntryGetNext until it returns IntPtr.Zero. The entries belong to the enumerate
+    /// with NextListEntry until it returns IntPtr.Zero. The entries belong to the enumerate
     /// handle and become invalid once it is unreffed, so read every syspath before releasing it.
     /// </summary>
     public static IntPtr EnumerateListEntry(IntPtr enumerate) {
@@ -327,7 +327,7 @@ internal static class LibudevSo {
     }
     /// <summary>
     /// The parent is owned by the child device and is released together with it. Calling
-    /// UdevDeviceUnref on the result without first taking a UdevDeviceRef drops a reference the
+    /// ReleaseDevice on the result without first taking a RetainDevice drops a reference the
     /// caller never held.
     /// </summary>
     public static IntPtr ParentDevice(IntPtr device) {
@@ -335,14 +335,14 @@ internal static class LibudevSo {
     }
     /// <summary>
     /// A null subsystem or devtype is passed through as a null C pointer. No matching ancestor
-    /// gives IntPtr.Zero, and the result is owned by the child just like UdevDeviceGetParent.
+    /// gives IntPtr.Zero, and the result is owned by the child just like ParentDevice.
     /// </summary>
     public static IntPtr ParentDeviceBySubsystem(IntPtr device, string subsystem, string devtype) {
         return udev_device_get_parent_with_subsystem_devtype(device, subsystem, devtype);
     }
     /// <summary>
     /// Every device string getter returns a pointer owned by the device handle. Read or copy it
-    /// before UdevDeviceUnref, because the memory is released with the device. A null pointer means
+    /// before ReleaseDevice, because the memory is released with the device. A null pointer means
     /// the value is absent for this device, so callers must expect an empty wrapper.
     /// </summary>
     public static unsafe NativeUtf8String DevicePath(IntPtr device) {
@@ -468,8 +468,8 @@ internal static class LibudevSo {
         return udev_monitor_new_from_socket(udev, socketPath);
     }
     /// <summary>
-    /// Must be called before polling the descriptor from UdevMonitorGetFd or calling
-    /// UdevMonitorReceiveDevice. Returns zero on success or a negative error number.
+    /// Must be called before polling the descriptor from MonitorFileDescriptor or calling
+    /// ReceiveDevice. Returns zero on success or a negative error number.
     /// </summary>
     public static int EnableMonitorReceiving(IntPtr monitor) {
         return udev_monitor_enable_receiving(monitor);
@@ -489,14 +489,14 @@ internal static class LibudevSo {
     }
     /// <summary>
     /// Returns IntPtr.Zero when no event is pending or on error. A non-zero result is a new device
-    /// reference the caller must release with UdevDeviceUnref.
+    /// reference the caller must release with ReleaseDevice.
     /// </summary>
     public static IntPtr ReceiveDevice(IntPtr monitor) {
         return udev_monitor_receive_device(monitor);
     }
     /// <summary>
-    /// Filters take effect for events received after UdevMonitorEnableReceiving. After receiving
-    /// has started, UdevMonitorFilterUpdate must be called for a changed filter to apply.
+    /// Filters take effect for events received after EnableMonitorReceiving. After receiving
+    /// has started, UpdateMonitorFilter must be called for a changed filter to apply.
     /// </summary>
     public static int AddMonitorSubsystemFilter(IntPtr monitor, string subsystem, string devtype) {
         return udev_monitor_filter_add_match_subsystem_devtype(monitor, subsystem, devtype);
@@ -520,7 +520,7 @@ internal static class LibudevSo {
         return udev_queue_get_udev(queue);
     }
     /// <summary>
-    /// Returns IntPtr.Zero on failure. A non-zero result must be released with UdevQueueUnref.
+    /// Returns IntPtr.Zero on failure. A non-zero result must be released with ReleaseQueue.
     /// </summary>
     public static IntPtr QueueContextCopy(IntPtr udev) {
         return udev_queue_new(udev);

@@ -386,11 +386,10 @@ internal static class LibudevSo0 {
     }
 
     /// <summary>
-    /// Despite the name, this adds an "initialized only" match rule to the enumerator; it does not
-    /// query whether anything is initialized. Like the other Add calls, it returns the native
-    /// status code.
+    /// Adds an "initialized only" match rule to the enumerator. Like the other Add calls, it
+    /// returns the native status code.
     /// </summary>
-    public static int IsEnumeratorInitialized(IntPtr c) {
+    public static int AddMatchIsInitialized(IntPtr c) {
         return UdevEnumerateAddMatchIsInitialized(c);
     }
 

@@ -313,7 +313,7 @@ internal static class UdevBackendRouter {
     public static int IsInitializedMatch(IntPtr handle) {
       switch (activeBackend) {
         case BackendKind.LibudevSo: return LibudevSo.IsInitializedMatch(handle);
-        case BackendKind.LibudevSo0: return LibudevSo0.IsEnumeratorInitialized(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchIsInitialized(handle);
         case BackendKind.LibudevSo1: return LibudevSo1.IsInitializedMatch(handle);
       }
       return -1;
