@@ -31,7 +31,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     private int contextRecordsSize;
     private int contextRecordSize;
     private NativeBuffer outputBuffer;
-    private ExtendedRecordBuffer vibrationRecord;
+    private RumbleEffectBuffer vibrationRecord;
     private static int nextJoystickId;
     private bool disposed;
 
@@ -129,7 +129,7 @@ internal partial class DeviceFilter : DeviceMatcher,
 
         // Create vibration data buffer if supported
         if (HasExtendedInfo) {
-            vibrationRecord = new ExtendedRecordBuffer();
+            vibrationRecord = new RumbleEffectBuffer();
             outputBuffer = new NativeBuffer(Marshal.SizeOf(typeof(DeviceDescriptorLayouts.ContextRecord)));
         }
     }
@@ -163,8 +163,8 @@ internal partial class DeviceFilter : DeviceMatcher,
 
         // Both motors are zeroed first, so only the motor set below stays on.
         if (isImmediate) {
-            vibrationRecord.TertiaryValue = 0;
-            vibrationRecord.SecondaryValue = 0;
+            vibrationRecord.WeakMagnitude = 0;
+            vibrationRecord.StrongMagnitude = 0;
         }
 
         // Clamped to 0..1 and scaled with truncation: 0.5 gives 32767, and 1.5 gives 65535.
@@ -173,11 +173,11 @@ internal partial class DeviceFilter : DeviceMatcher,
         // an update.
         switch (motorIndex) {
             case 0: {
-                    vibrationRecord.SecondaryValue = rumble;
+                    vibrationRecord.StrongMagnitude = rumble;
                     break;
                 }
             case 1: {
-                    vibrationRecord.TertiaryValue = rumble;
+                    vibrationRecord.WeakMagnitude = rumble;
                     break;
                 }
         }
@@ -188,8 +188,8 @@ internal partial class DeviceFilter : DeviceMatcher,
         if (!HasExtendedInfo) return; // vibration not supported
         // motor1 drives the field used by index 0 in SetVibration, and motor2 drives the field
         // used by index 1.
-        vibrationRecord.SecondaryValue = (ushort)(MathTools.Clamp01(motor1) * 65535f);
-        vibrationRecord.TertiaryValue = (ushort)(MathTools.Clamp01(motor2) * 65535f);
+        vibrationRecord.StrongMagnitude = (ushort)(MathTools.Clamp01(motor1) * 65535f);
+        vibrationRecord.WeakMagnitude = (ushort)(MathTools.Clamp01(motor2) * 65535f);
         IsRunning = true; // flag an output update
     }
 
@@ -199,23 +199,23 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     private void SendVibration() {
         if (!IsConnected) return;
-        // The effect is uploaded before the play write that refers to its channel.
+        // The effect is uploaded before the play write that refers to its id.
         UploadEffect(vibrationRecord);
         PlayEffect(vibrationRecord);
     }
 
-    private void UploadEffect(NativeRecordBuffer record) {
+    private void UploadEffect(EffectBuffer record) {
         if (record == null) return;
         IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.UploadEffectRequest(), (IntPtr)(NativeBuffer)record);
     }
 
-    private void PlayEffect(NativeRecordBuffer record) {
+    private void PlayEffect(EffectBuffer record) {
         // The fields are written after the leading pair. The pair bytes are left as they are.
         int offset = NativeStructs.NativePair.PairSize;
-        outputBuffer.Write((ushort)21, offset);
+        outputBuffer.Write(DeviceDescriptorLayouts.EvFf, offset);
         offset += sizeof(ushort);
 
-        outputBuffer.Write((ushort)record.Channel, offset);
+        outputBuffer.Write((ushort)record.Id, offset);
         offset += sizeof(ushort);
 
         outputBuffer.Write(1, offset);
