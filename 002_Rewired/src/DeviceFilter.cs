@@ -297,16 +297,16 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     private void InitializeElements() {
         // Get elements data for parsing
-        int length = WordSizeInfo.WordCountFor(767);
-        int indexMin = WordSizeInfo.WordCountFor(63);
-        int indexMax = WordSizeInfo.WordCountFor(15);
-        int bytesLength = length * WordSizeInfo.NativeWordSize;
-        int bytesIndexMin = indexMin * WordSizeInfo.NativeWordSize;
-        int bytesIndexMax = indexMax * WordSizeInfo.NativeWordSize;
+        int keyWordCount = WordSizeInfo.WordCountFor(DeviceDescriptorLayouts.KeyMax);
+        int absWordCount = WordSizeInfo.WordCountFor(DeviceDescriptorLayouts.AbsMax);
+        int relWordCount = WordSizeInfo.WordCountFor(DeviceDescriptorLayouts.RelMax);
+        int keyBitsSize = keyWordCount * WordSizeInfo.NativeWordSize;
+        int absBitsSize = absWordCount * WordSizeInfo.NativeWordSize;
+        int relBitsSize = relWordCount * WordSizeInfo.NativeWordSize;
         // These buffers are freed in the finally block below, whether the reads succeed or throw.
-        IntPtr rawReportDataUsagesBuf = Marshal.AllocHGlobal(bytesLength);
-        IntPtr rawReportDataUsageMinValuesBuf = Marshal.AllocHGlobal(bytesIndexMin);
-        IntPtr rawReportDataUsageMaxValuesBuf = Marshal.AllocHGlobal(bytesIndexMax);
+        IntPtr keyBitsBuf = Marshal.AllocHGlobal(keyBitsSize);
+        IntPtr absBitsBuf = Marshal.AllocHGlobal(absBitsSize);
+        IntPtr relBitsBuf = Marshal.AllocHGlobal(relBitsSize);
 
         // Create elements data lists
         List<AnalogKeyState> axisList = new List<AnalogKeyState>();
@@ -318,22 +318,22 @@ internal partial class DeviceFilter : DeviceMatcher,
         try {
             // All three reads must succeed or initialized stays false, the element lists stay
             // empty and IsReady reports false.
-            if (IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvKey, bytesLength), rawReportDataUsagesBuf) >= 0 &&
-                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvAbs, bytesIndexMin), rawReportDataUsageMinValuesBuf) >= 0 &&
-                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvRel, bytesIndexMax), rawReportDataUsageMaxValuesBuf) >= 0) {
+            if (IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvKey, keyBitsSize), keyBitsBuf) >= 0 &&
+                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvAbs, absBitsSize), absBitsBuf) >= 0 &&
+                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvRel, relBitsSize), relBitsBuf) >= 0) {
                 // Buttons
-                for (int code = 288; code <= 767; code++) {
-                    if (WordSizeInfo.IsBitSet(code, rawReportDataUsagesBuf)) {
+                for (int code = DeviceDescriptorLayouts.BtnJoystick; code <= DeviceDescriptorLayouts.KeyMax; code++) {
+                    if (WordSizeInfo.IsBitSet(code, keyBitsBuf)) {
                         buttonList.Add(new ButtonInput(code, GetBit(code, keyStateBuffer)));
                     }
                 }
-                for (int code = 256; code < 288; code++) {
-                    if (WordSizeInfo.IsBitSet(code, rawReportDataUsagesBuf)) {
+                for (int code = DeviceDescriptorLayouts.BtnMisc; code < DeviceDescriptorLayouts.BtnJoystick; code++) {
+                    if (WordSizeInfo.IsBitSet(code, keyBitsBuf)) {
                         buttonList.Add(new ButtonInput(code, GetBit(code, keyStateBuffer)));
                     }
                 }
                 for (int code = 0; code < 256; code++) {
-                    if (WordSizeInfo.IsBitSet(code, rawReportDataUsagesBuf)) {
+                    if (WordSizeInfo.IsBitSet(code, keyBitsBuf)) {
                         buttonList.Add(new ButtonInput(code, GetBit(code, keyStateBuffer)));
                     }
                 }
@@ -343,13 +343,13 @@ internal partial class DeviceFilter : DeviceMatcher,
                     // Codes 16 to 23 are read below as hat pairs (16,17), (18,19), (20,21),
                     // (22,23), so they must never also become axes.
                     if (code >= 16 && code <= 23) continue;
-                    if (!WordSizeInfo.IsBitSet(code, rawReportDataUsageMinValuesBuf) || !ReadAbsInfo(code, absInfo)) continue;
+                    if (!WordSizeInfo.IsBitSet(code, absBitsBuf) || !ReadAbsInfo(code, absInfo)) continue;
                     axisList.Add(AnalogKeyState.CreateFromInfo(code, (AxisData)absInfo));
                 }
 
                 // Relative axes
-                for (int code = 0; code <= 15; code++) {
-                    if (WordSizeInfo.IsBitSet(code, rawReportDataUsageMaxValuesBuf)) {
+                for (int code = 0; code <= DeviceDescriptorLayouts.RelMax; code++) {
+                    if (WordSizeInfo.IsBitSet(code, relBitsBuf)) {
                         axisList.Add(CreateAxis(code));
                     }
                 }
@@ -357,8 +357,8 @@ internal partial class DeviceFilter : DeviceMatcher,
                 // Hat switches
                 for (int code = 16; code <= 23; code += 2) {
                     // A hat is kept if either axis bit is set, but both axis reads must succeed.
-                    if (!WordSizeInfo.IsBitSet(code, rawReportDataUsageMinValuesBuf) &&
-                        !WordSizeInfo.IsBitSet(code + 1, rawReportDataUsageMinValuesBuf)) continue;
+                    if (!WordSizeInfo.IsBitSet(code, absBitsBuf) &&
+                        !WordSizeInfo.IsBitSet(code + 1, absBitsBuf)) continue;
                     if (!ReadAbsInfo(code, absInfo)) continue;
                     // The X data is taken from absInfo before the next read overwrites that shared
                     // object, so the hat gets separate X and Y ranges.
@@ -369,8 +369,8 @@ internal partial class DeviceFilter : DeviceMatcher,
 
                 // Bit 0 or 1 of the relative set creates feedback, which also makes connectionKind
                 // 1.
-                if (WordSizeInfo.IsBitSet(0, rawReportDataUsageMaxValuesBuf) ||
-                    WordSizeInfo.IsBitSet(1, rawReportDataUsageMaxValuesBuf)) {
+                if (WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.RelX, relBitsBuf) ||
+                    WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.RelY, relBitsBuf)) {
                     feedback = new UnboundInput();
                 }
 
@@ -378,9 +378,9 @@ internal partial class DeviceFilter : DeviceMatcher,
             }
         } finally {
             // Free my data
-            if (rawReportDataUsagesBuf != IntPtr.Zero) Marshal.FreeHGlobal(rawReportDataUsagesBuf);
-            if (rawReportDataUsageMinValuesBuf != IntPtr.Zero) Marshal.FreeHGlobal(rawReportDataUsageMinValuesBuf);
-            if (rawReportDataUsageMaxValuesBuf != IntPtr.Zero) Marshal.FreeHGlobal(rawReportDataUsageMaxValuesBuf);
+            if (keyBitsBuf != IntPtr.Zero) Marshal.FreeHGlobal(keyBitsBuf);
+            if (absBitsBuf != IntPtr.Zero) Marshal.FreeHGlobal(absBitsBuf);
+            if (relBitsBuf != IntPtr.Zero) Marshal.FreeHGlobal(relBitsBuf);
         }
 
         // Convert lists to static arrays
