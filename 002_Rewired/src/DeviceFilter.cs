@@ -24,7 +24,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     private Dictionary<int, AnalogKeyState> axesByCode;
     private Dictionary<int, ButtonInput> buttonsByCode;
     private Dictionary<int, StickInput> hatsByCode;
-    private bool isVirtual;
+    private bool hasReceivedInput;
     private NativeAxis absInfo;
     private NativeBuffer keyStateBuffer;
     private DeviceDescriptorLayouts.ContextRecord[] contextRecords;
@@ -242,25 +242,25 @@ internal partial class DeviceFilter : DeviceMatcher,
         get { return (InputSource)7; }
     }
 
-    public bool IsVirtual {
+    public bool HasReceivedInput {
         get {
             // A true result is cached. A false result rescans every element on each call.
-            if (isVirtual) return true;
+            if (hasReceivedInput) return true;
             for (int i = 0; i < buttonCount; i++) {
-                if (buttons[i].IsNonStandard) { // non-standard
-                    isVirtual = true;
+                if (buttons[i].HasReceivedInput) {
+                    hasReceivedInput = true;
                     return true;
                 }
             }
             for (int i = 0; i < axisCount; i++) {
-                if (axes[i].IsNonStandard) { // non-standard
-                    isVirtual = true;
+                if (axes[i].HasReceivedInput) {
+                    hasReceivedInput = true;
                     return true;
                 }
             }
             for (int i = 0; i < hatCount; i++) {
-                if (hats[i].IsNonStandard) { // non-standard
-                    isVirtual = true;
+                if (hats[i].HasReceivedInput) {
+                    hasReceivedInput = true;
                     return true;
                 }
             }

@@ -113,7 +113,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		get { return _deviceInfo.HashId; }
 	}
 
-	public bool IsVirtual2
+	public bool IsBluetooth
 	{
 		get { return _deviceInfo.IsHidden; }
 	}
@@ -151,7 +151,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 	public string Manufacturer => ProductString;
 	public string Identifier => _deviceInfo.Identifier;
 	public PidVid PidVid => VendorProductId;
-	public bool IsBluetoothDevice => IsVirtual2;
+	public bool IsBluetoothDevice => IsBluetooth;
 	public bool SupportsVibration => HasExtendedInfo;
 	public int VibrationMotorCount => ExtendedCapability;
 	public InputKind DeviceKind => LoopMode;

@@ -18,7 +18,7 @@ internal interface IJoystick : IDisposable, IDeviceUpdater {
 
 	InputSource SourceType { get; }
 
-	bool IsVirtual { get; }
+	bool HasReceivedInput { get; }
 
 	void SetJoystickId(int joystickId);
 

@@ -537,7 +537,7 @@ internal class JoystickInputManager : PlatformInputManager
         private HardwareJoystickMap_InputManager _hardwareMap;
         private Func<BridgedControllerHWInfo, HardwareJoystickMap_InputManager> _getHardwareJoystickMap_InputManager;
         private bool _isUnknownController;
-        private bool _isVirtual;
+        private bool _hasReceivedInput;
         private Rewired.Controller.Extension _extension;
 
         [CustomObfuscation(rename=false)]
@@ -651,7 +651,7 @@ internal class JoystickInputManager : PlatformInputManager
                 this._axisValues[i] = joystick._axisValues[i];
             }
 
-            _isVirtual = joystick._isVirtual;
+            _hasReceivedInput = joystick._hasReceivedInput;
         }
 
         [CustomObfuscation(rename=false)]
@@ -661,9 +661,9 @@ internal class JoystickInputManager : PlatformInputManager
 
             UpdateButtons();
 
-            // Once a device reports itself virtual, the flag stays set for the wrapper's lifetime
+            // Once a device has received input, the flag stays set for the wrapper's lifetime
             // and is carried over by CopyStateFrom.
-            if (!_isVirtual && Joystick.IsVirtual) _isVirtual = true;
+            if (!_hasReceivedInput && Joystick.HasReceivedInput) _hasReceivedInput = true;
         }
 
         [CustomObfuscation(rename=false)]
@@ -680,8 +680,8 @@ internal class JoystickInputManager : PlatformInputManager
                 dataUpdater.buttonValues[i] = _buttonValues[i];
             }
 
-            // Virtual devices are flagged as having received input even when no element changed.
-            if (_isVirtual && !dataUpdater.hasReceivedInput) dataUpdater.hasReceivedInput = true;
+            // Once set, the flag is passed on even when no element changed this frame.
+            if (_hasReceivedInput && !dataUpdater.hasReceivedInput) dataUpdater.hasReceivedInput = true;
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ internal abstract class KeyState {
 
     public int Code { get { return KeyCode; } }
 
-    public bool IsNonStandard { get { return WasSet; } }
+    public bool HasReceivedInput { get { return WasSet; } }
 
     public KeyState(int keyCode) {
         KeyCode = keyCode;
