@@ -128,16 +128,16 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		get { return null; }
 	}
 
-	public bool HasExtendedInfo
+	public bool HasRumble
 	{
 		get { return _deviceInfo.ForceFeedback.Rumble; }
 	}
 
-	public int ExtendedCapability
+	public int RumbleMotorCount
 	{
 		get
 		{
-			if (!HasExtendedInfo)
+			if (!HasRumble)
 			{
 				return 0;
 			}
@@ -152,8 +152,8 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 	public string Identifier => _deviceInfo.Identifier;
 	public PidVid PidVid => VendorProductId;
 	public bool IsBluetoothDevice => IsBluetooth;
-	public bool SupportsVibration => HasExtendedInfo;
-	public int VibrationMotorCount => ExtendedCapability;
+	public bool SupportsVibration => HasRumble;
+	public int VibrationMotorCount => RumbleMotorCount;
 	public InputKind DeviceKind => LoopMode;
 	// Tooltip holds the hex sysfs id/version. It is empty when that attribute is missing, and
 	// Convert.ToInt32 throws on an empty string, so that case reads as 0.

@@ -6,7 +6,7 @@ using Rewired;
 /// minus 1.
 /// </summary>
 internal interface IJoystick : IDisposable, IDeviceUpdater {
-	int BallCount { get; }
+	int JoystickId { get; }
 
 	int ButtonCount { get; }
 

@@ -237,7 +237,7 @@ internal class JoystickInputManager : PlatformInputManager
             wrapper.ProductId = device.ProductId;
             wrapper.DeviceVersion = device.DeviceVersion;
             wrapper.HardwareKind = device.DeviceKind;
-            wrapper.SortKey = joystick.BallCount;
+            wrapper.SortKey = joystick.JoystickId;
             wrapper.HardwareAxisCount = joystick.AxisCount;
             wrapper.HardwareButtonCount = joystick.ButtonCount;
             wrapper.HardwareHatCount = joystick.HatCount;
