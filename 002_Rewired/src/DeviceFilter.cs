@@ -24,14 +24,14 @@ internal partial class DeviceFilter : DeviceMatcher,
     private Dictionary<int, AnalogKeyState> axesByCode;
     private Dictionary<int, ButtonInput> buttonsByCode;
     private Dictionary<int, StickInput> hatsByCode;
-    private bool isVirtual;
+    private bool hasReceivedInput;
     private NativeAxis absInfo;
     private NativeBuffer keyStateBuffer;
     private DeviceDescriptorLayouts.ContextRecord[] contextRecords;
     private int contextRecordsSize;
     private int contextRecordSize;
     private NativeBuffer outputBuffer;
-    private ExtendedRecordBuffer vibrationRecord;
+    private RumbleEffectBuffer vibrationRecord;
     private static int nextJoystickId;
     private bool disposed;
 
@@ -128,8 +128,8 @@ internal partial class DeviceFilter : DeviceMatcher,
         }
 
         // Create vibration data buffer if supported
-        if (HasExtendedInfo) {
-            vibrationRecord = new ExtendedRecordBuffer();
+        if (HasRumble) {
+            vibrationRecord = new RumbleEffectBuffer();
             outputBuffer = new NativeBuffer(Marshal.SizeOf(typeof(DeviceDescriptorLayouts.ContextRecord)));
         }
     }
@@ -157,14 +157,14 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     public override void SetVibration(int motorIndex, float motorLevel, bool isImmediate) {
         if (motorIndex < 0) return;
-        // Valid motor indices run from 0 to ExtendedCapability minus 1.
-        if (motorIndex >= ExtendedCapability) return;
-        if (!HasExtendedInfo) return; // vibration not supported
+        // Valid motor indices run from 0 to RumbleMotorCount minus 1.
+        if (motorIndex >= RumbleMotorCount) return;
+        if (!HasRumble) return; // vibration not supported
 
         // Both motors are zeroed first, so only the motor set below stays on.
         if (isImmediate) {
-            vibrationRecord.TertiaryValue = 0;
-            vibrationRecord.SecondaryValue = 0;
+            vibrationRecord.WeakMagnitude = 0;
+            vibrationRecord.StrongMagnitude = 0;
         }
 
         // Clamped to 0..1 and scaled with truncation: 0.5 gives 32767, and 1.5 gives 65535.
@@ -173,11 +173,11 @@ internal partial class DeviceFilter : DeviceMatcher,
         // an update.
         switch (motorIndex) {
             case 0: {
-                    vibrationRecord.SecondaryValue = rumble;
+                    vibrationRecord.StrongMagnitude = rumble;
                     break;
                 }
             case 1: {
-                    vibrationRecord.TertiaryValue = rumble;
+                    vibrationRecord.WeakMagnitude = rumble;
                     break;
                 }
         }
@@ -185,11 +185,11 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     public void SetMotorLevels(float motor1, float motor2) {
-        if (!HasExtendedInfo) return; // vibration not supported
+        if (!HasRumble) return; // vibration not supported
         // motor1 drives the field used by index 0 in SetVibration, and motor2 drives the field
         // used by index 1.
-        vibrationRecord.SecondaryValue = (ushort)(MathTools.Clamp01(motor1) * 65535f);
-        vibrationRecord.TertiaryValue = (ushort)(MathTools.Clamp01(motor2) * 65535f);
+        vibrationRecord.StrongMagnitude = (ushort)(MathTools.Clamp01(motor1) * 65535f);
+        vibrationRecord.WeakMagnitude = (ushort)(MathTools.Clamp01(motor2) * 65535f);
         IsRunning = true; // flag an output update
     }
 
@@ -199,23 +199,23 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     private void SendVibration() {
         if (!IsConnected) return;
-        // The effect is uploaded before the play write that refers to its channel.
+        // The effect is uploaded before the play write that refers to its id.
         UploadEffect(vibrationRecord);
         PlayEffect(vibrationRecord);
     }
 
-    private void UploadEffect(NativeRecordBuffer record) {
+    private void UploadEffect(EffectBuffer record) {
         if (record == null) return;
-        IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadConfigBlock(), (IntPtr)(NativeBuffer)record);
+        IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.UploadEffectRequest(), (IntPtr)(NativeBuffer)record);
     }
 
-    private void PlayEffect(NativeRecordBuffer record) {
+    private void PlayEffect(EffectBuffer record) {
         // The fields are written after the leading pair. The pair bytes are left as they are.
         int offset = NativeStructs.NativePair.PairSize;
-        outputBuffer.Write((ushort)21, offset);
+        outputBuffer.Write(DeviceDescriptorLayouts.EvFf, offset);
         offset += sizeof(ushort);
 
-        outputBuffer.Write((ushort)record.Channel, offset);
+        outputBuffer.Write((ushort)record.Id, offset);
         offset += sizeof(ushort);
 
         outputBuffer.Write(1, offset);
@@ -223,7 +223,7 @@ internal partial class DeviceFilter : DeviceMatcher,
         PosixIo.Write(Handle, (IntPtr)outputBuffer, outputBuffer.Length);
     }
 
-    public int BallCount {
+    public int JoystickId {
         get { return joystickId; }
     }
 
@@ -242,25 +242,25 @@ internal partial class DeviceFilter : DeviceMatcher,
         get { return (InputSource)7; }
     }
 
-    public bool IsVirtual {
+    public bool HasReceivedInput {
         get {
             // A true result is cached. A false result rescans every element on each call.
-            if (isVirtual) return true;
+            if (hasReceivedInput) return true;
             for (int i = 0; i < buttonCount; i++) {
-                if (buttons[i].IsNonStandard) { // non-standard
-                    isVirtual = true;
+                if (buttons[i].HasReceivedInput) {
+                    hasReceivedInput = true;
                     return true;
                 }
             }
             for (int i = 0; i < axisCount; i++) {
-                if (axes[i].IsNonStandard) { // non-standard
-                    isVirtual = true;
+                if (axes[i].HasReceivedInput) {
+                    hasReceivedInput = true;
                     return true;
                 }
             }
             for (int i = 0; i < hatCount; i++) {
-                if (hats[i].IsNonStandard) { // non-standard
-                    isVirtual = true;
+                if (hats[i].HasReceivedInput) {
+                    hasReceivedInput = true;
                     return true;
                 }
             }
@@ -297,16 +297,16 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     private void InitializeElements() {
         // Get elements data for parsing
-        int length = WordSizeInfo.WordCountFor(767);
-        int indexMin = WordSizeInfo.WordCountFor(63);
-        int indexMax = WordSizeInfo.WordCountFor(15);
-        int bytesLength = length * WordSizeInfo.NativeWordSize;
-        int bytesIndexMin = indexMin * WordSizeInfo.NativeWordSize;
-        int bytesIndexMax = indexMax * WordSizeInfo.NativeWordSize;
+        int keyWordCount = WordSizeInfo.WordCountFor(DeviceDescriptorLayouts.KeyMax);
+        int absWordCount = WordSizeInfo.WordCountFor(DeviceDescriptorLayouts.AbsMax);
+        int relWordCount = WordSizeInfo.WordCountFor(DeviceDescriptorLayouts.RelMax);
+        int keyBitsSize = keyWordCount * WordSizeInfo.NativeWordSize;
+        int absBitsSize = absWordCount * WordSizeInfo.NativeWordSize;
+        int relBitsSize = relWordCount * WordSizeInfo.NativeWordSize;
         // These buffers are freed in the finally block below, whether the reads succeed or throw.
-        IntPtr rawReportDataUsagesBuf = Marshal.AllocHGlobal(bytesLength);
-        IntPtr rawReportDataUsageMinValuesBuf = Marshal.AllocHGlobal(bytesIndexMin);
-        IntPtr rawReportDataUsageMaxValuesBuf = Marshal.AllocHGlobal(bytesIndexMax);
+        IntPtr keyBitsBuf = Marshal.AllocHGlobal(keyBitsSize);
+        IntPtr absBitsBuf = Marshal.AllocHGlobal(absBitsSize);
+        IntPtr relBitsBuf = Marshal.AllocHGlobal(relBitsSize);
 
         // Create elements data lists
         List<AnalogKeyState> axisList = new List<AnalogKeyState>();
@@ -318,22 +318,22 @@ internal partial class DeviceFilter : DeviceMatcher,
         try {
             // All three reads must succeed or initialized stays false, the element lists stay
             // empty and IsReady reports false.
-            if (IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadRegisterOffset(1, bytesLength), rawReportDataUsagesBuf) >= 0 &&
-                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadRegisterOffset(3, bytesIndexMin), rawReportDataUsageMinValuesBuf) >= 0 &&
-                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadRegisterOffset(2, bytesIndexMax), rawReportDataUsageMaxValuesBuf) >= 0) {
+            if (IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvKey, keyBitsSize), keyBitsBuf) >= 0 &&
+                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvAbs, absBitsSize), absBitsBuf) >= 0 &&
+                IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetBitRequest(DeviceDescriptorLayouts.EvRel, relBitsSize), relBitsBuf) >= 0) {
                 // Buttons
-                for (int code = 288; code <= 767; code++) {
-                    if (WordSizeInfo.IsBitSet(code, rawReportDataUsagesBuf)) {
+                for (int code = DeviceDescriptorLayouts.BtnJoystick; code <= DeviceDescriptorLayouts.KeyMax; code++) {
+                    if (WordSizeInfo.IsBitSet(code, keyBitsBuf)) {
                         buttonList.Add(new ButtonInput(code, GetBit(code, keyStateBuffer)));
                     }
                 }
-                for (int code = 256; code < 288; code++) {
-                    if (WordSizeInfo.IsBitSet(code, rawReportDataUsagesBuf)) {
+                for (int code = DeviceDescriptorLayouts.BtnMisc; code < DeviceDescriptorLayouts.BtnJoystick; code++) {
+                    if (WordSizeInfo.IsBitSet(code, keyBitsBuf)) {
                         buttonList.Add(new ButtonInput(code, GetBit(code, keyStateBuffer)));
                     }
                 }
                 for (int code = 0; code < 256; code++) {
-                    if (WordSizeInfo.IsBitSet(code, rawReportDataUsagesBuf)) {
+                    if (WordSizeInfo.IsBitSet(code, keyBitsBuf)) {
                         buttonList.Add(new ButtonInput(code, GetBit(code, keyStateBuffer)));
                     }
                 }
@@ -343,13 +343,13 @@ internal partial class DeviceFilter : DeviceMatcher,
                     // Codes 16 to 23 are read below as hat pairs (16,17), (18,19), (20,21),
                     // (22,23), so they must never also become axes.
                     if (code >= 16 && code <= 23) continue;
-                    if (!WordSizeInfo.IsBitSet(code, rawReportDataUsageMinValuesBuf) || !ReadAbsInfo(code, absInfo)) continue;
+                    if (!WordSizeInfo.IsBitSet(code, absBitsBuf) || !ReadAbsInfo(code, absInfo)) continue;
                     axisList.Add(AnalogKeyState.CreateFromInfo(code, (AxisData)absInfo));
                 }
 
                 // Relative axes
-                for (int code = 0; code <= 15; code++) {
-                    if (WordSizeInfo.IsBitSet(code, rawReportDataUsageMaxValuesBuf)) {
+                for (int code = 0; code <= DeviceDescriptorLayouts.RelMax; code++) {
+                    if (WordSizeInfo.IsBitSet(code, relBitsBuf)) {
                         axisList.Add(CreateAxis(code));
                     }
                 }
@@ -357,8 +357,8 @@ internal partial class DeviceFilter : DeviceMatcher,
                 // Hat switches
                 for (int code = 16; code <= 23; code += 2) {
                     // A hat is kept if either axis bit is set, but both axis reads must succeed.
-                    if (!WordSizeInfo.IsBitSet(code, rawReportDataUsageMinValuesBuf) &&
-                        !WordSizeInfo.IsBitSet(code + 1, rawReportDataUsageMinValuesBuf)) continue;
+                    if (!WordSizeInfo.IsBitSet(code, absBitsBuf) &&
+                        !WordSizeInfo.IsBitSet(code + 1, absBitsBuf)) continue;
                     if (!ReadAbsInfo(code, absInfo)) continue;
                     // The X data is taken from absInfo before the next read overwrites that shared
                     // object, so the hat gets separate X and Y ranges.
@@ -369,8 +369,8 @@ internal partial class DeviceFilter : DeviceMatcher,
 
                 // Bit 0 or 1 of the relative set creates feedback, which also makes connectionKind
                 // 1.
-                if (WordSizeInfo.IsBitSet(0, rawReportDataUsageMaxValuesBuf) ||
-                    WordSizeInfo.IsBitSet(1, rawReportDataUsageMaxValuesBuf)) {
+                if (WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.RelX, relBitsBuf) ||
+                    WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.RelY, relBitsBuf)) {
                     feedback = new UnboundInput();
                 }
 
@@ -378,9 +378,9 @@ internal partial class DeviceFilter : DeviceMatcher,
             }
         } finally {
             // Free my data
-            if (rawReportDataUsagesBuf != IntPtr.Zero) Marshal.FreeHGlobal(rawReportDataUsagesBuf);
-            if (rawReportDataUsageMinValuesBuf != IntPtr.Zero) Marshal.FreeHGlobal(rawReportDataUsageMinValuesBuf);
-            if (rawReportDataUsageMaxValuesBuf != IntPtr.Zero) Marshal.FreeHGlobal(rawReportDataUsageMaxValuesBuf);
+            if (keyBitsBuf != IntPtr.Zero) Marshal.FreeHGlobal(keyBitsBuf);
+            if (absBitsBuf != IntPtr.Zero) Marshal.FreeHGlobal(absBitsBuf);
+            if (relBitsBuf != IntPtr.Zero) Marshal.FreeHGlobal(relBitsBuf);
         }
 
         // Convert lists to static arrays
@@ -426,7 +426,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     private bool ReadAbsInfo(int code, NativeAxis info) {
-        int result = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadLowBankEntry(code), (IntPtr)info);
+        int result = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetAbsRequest(code), (IntPtr)info);
         // The info is pushed even when the read fails. Only a non-negative result counts as
         // success.
         info.PushToNative();
@@ -434,7 +434,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     private bool ReadKeyState(NativeBuffer buffer) {
-        int bytesRead = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.ReadRegister24(buffer.Length), (IntPtr)buffer);
+        int bytesRead = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetKeyStateRequest(buffer.Length), (IntPtr)buffer);
         if (bytesRead < 0) return false; // error
         return true;
     }

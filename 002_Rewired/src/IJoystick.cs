@@ -6,7 +6,7 @@ using Rewired;
 /// minus 1.
 /// </summary>
 internal interface IJoystick : IDisposable, IDeviceUpdater {
-	int BallCount { get; }
+	int JoystickId { get; }
 
 	int ButtonCount { get; }
 
@@ -18,7 +18,7 @@ internal interface IJoystick : IDisposable, IDeviceUpdater {
 
 	InputSource SourceType { get; }
 
-	bool IsVirtual { get; }
+	bool HasReceivedInput { get; }
 
 	void SetJoystickId(int joystickId);
 

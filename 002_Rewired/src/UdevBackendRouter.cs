@@ -4,9 +4,9 @@ using System.Runtime.InteropServices;
 internal static class UdevBackendRouter {
     private enum BackendKind {
         Unset,
-        Primary,
-        Secondary,
-        Tertiary
+        LibudevSo,
+        LibudevSo0,
+        LibudevSo1
     }
 
     /// <summary>
@@ -23,8 +23,8 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Probes the candidate bindings once, when the class is first touched. The first binding whose
     /// CreateContext call does not throw is picked, and every wrapper below dispatches on that
-    /// choice for the rest of the process. The probe order is UdevNative2, then UdevNative, then
-    /// UdevNative3. Changing that order changes which binding wins on a system where more than one
+    /// choice for the rest of the process. The probe order is LibudevSo, then LibudevSo1, then
+    /// LibudevSo0. Changing that order changes which binding wins on a system where more than one
     /// loads.
     /// </summary>
     static UdevBackendRouter() {
@@ -36,34 +36,31 @@ internal static class UdevBackendRouter {
         // Any exception from the call, such as a failed library load or a missing entry point,
         // drops to the next candidate. A context of IntPtr.Zero still counts as success, because
         // only a throw rejects a binding.
-        IntPtr context = UdevNative2.CreateContext();
+        IntPtr context = LibudevSo.CreateContext();
         if (context != IntPtr.Zero) {
           // The probe context is released straight away so that choosing a backend leaves no
           // handle behind.
-          UdevNative2.ReleaseContext(context);
+          LibudevSo.ReleaseContext(context);
         }
         // Assigned only after the native call returned without throwing. A binding that fails
         // part-way is therefore never selected.
-        activeBackend = BackendKind.Primary;
+        activeBackend = BackendKind.LibudevSo;
         return;
       } catch { }
       try {
-        IntPtr context = UdevNative.CreateContext();
+        IntPtr context = LibudevSo1.CreateContext();
         if (context != IntPtr.Zero) {
-            UdevNative.ReleaseContext(context);
+            LibudevSo1.ReleaseContext(context);
         }
-        // UdevNative is tried second but maps to Tertiary, while UdevNative3 maps to Secondary.
-        // The enum names do not follow probe order, so the switches below must keep this same
-        // class-to-kind mapping.
-        activeBackend = BackendKind.Tertiary;
+        activeBackend = BackendKind.LibudevSo1;
         return;
       } catch { }
       try {
-        IntPtr context = UdevNative3.CreateContext();
+        IntPtr context = LibudevSo0.CreateContext();
         if (context != IntPtr.Zero) {
-          UdevNative3.ReleaseContext(context);
+          LibudevSo0.ReleaseContext(context);
         }
-        activeBackend = BackendKind.Secondary;
+        activeBackend = BackendKind.LibudevSo0;
         return;
       } catch { }
       // Reached only when all three probes threw. The class still loads, and every call afterwards
@@ -75,29 +72,29 @@ internal static class UdevBackendRouter {
     /// Returns whatever RetainContext of the active binding returns for handle, or IntPtr.Zero when
     /// no backend loaded.
     /// </summary>
-    public static IntPtr GetParentDevice(IntPtr handle) {
+    public static IntPtr RetainContext(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RetainContext(handle);
-        case BackendKind.Secondary: return UdevNative3.RetainContext(handle);
-        case BackendKind.Tertiary: return UdevNative.RetainContext(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RetainContext(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RetainContext(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RetainContext(handle);
       }
       return IntPtr.Zero;
     }
 
     /// <summary>
     /// Hands handle to ReleaseContext of the active binding. Pair it with a context obtained from
-    /// CreateContext or GetParentDevice.
+    /// CreateContext or RetainContext.
     /// </summary>
-    public static void ReleaseHandle(IntPtr handle) {
+    public static void ReleaseContext(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary:
-          UdevNative2.ReleaseContext(handle);
+        case BackendKind.LibudevSo:
+          LibudevSo.ReleaseContext(handle);
           break;
-        case BackendKind.Secondary:
-          UdevNative3.ReleaseContext(handle);
+        case BackendKind.LibudevSo0:
+          LibudevSo0.ReleaseContext(handle);
           break;
-        case BackendKind.Tertiary:
-          UdevNative.ReleaseContext(handle);
+        case BackendKind.LibudevSo1:
+          LibudevSo1.ReleaseContext(handle);
           break;
       }
     }
@@ -108,9 +105,9 @@ internal static class UdevBackendRouter {
     /// </summary>
     public static IntPtr CreateContext() {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.CreateContext();
-        case BackendKind.Secondary: return UdevNative3.CreateContext();
-        case BackendKind.Tertiary: return UdevNative.CreateContext();
+        case BackendKind.LibudevSo: return LibudevSo.CreateContext();
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateContext();
+        case BackendKind.LibudevSo1: return LibudevSo1.CreateContext();
       }
       return IntPtr.Zero;
     }
@@ -118,11 +115,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Returns the context log priority from the active binding. With no backend, the result is -1.
     /// </summary>
-    public static int GetMonitorFd(IntPtr handle) {
+    public static int ContextLogPriority(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ContextLogPriority(handle);
-        case BackendKind.Secondary: return UdevNative3.GetLogPriority(handle);
-        case BackendKind.Tertiary: return UdevNative.ContextLogPriority(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ContextLogPriority(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetLogPriority(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ContextLogPriority(handle);
       }
       return -1;
     }
@@ -130,11 +127,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Sets the context log priority. With no backend, this does nothing.
     /// </summary>
-    public static void SetOption(IntPtr handle, int priority) {
+    public static void SetContextLogPriority(IntPtr handle, int priority) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.SetContextLogPriority(handle, priority); break;
-        case BackendKind.Secondary: UdevNative3.SetLogPriority(handle, priority); break;
-        case BackendKind.Tertiary: UdevNative.SetContextLogPriority(handle, priority); break;
+        case BackendKind.LibudevSo: LibudevSo.SetContextLogPriority(handle, priority); break;
+        case BackendKind.LibudevSo0: LibudevSo0.SetLogPriority(handle, priority); break;
+        case BackendKind.LibudevSo1: LibudevSo1.SetContextLogPriority(handle, priority); break;
       }
     }
 
@@ -142,78 +139,78 @@ internal static class UdevBackendRouter {
     /// Each string getter returns default(NativeUtf8String) when no backend loaded. Callers
     /// converting the result must allow for that value.
     /// </summary>
-    public static NativeUtf8String GetDeviceInfo(IntPtr handle) {
+    public static NativeUtf8String ReadSysPath(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ReadSysPath(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSysPath(handle);
-        case BackendKind.Tertiary: return UdevNative.ReadSysPath(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ReadSysPath(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSysPath(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ReadSysPath(handle);
       }
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceDetails(IntPtr handle) {
+    public static NativeUtf8String ReadDevPath(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ReadDevPath(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevPath(handle);
-        case BackendKind.Tertiary: return UdevNative.ReadDevPath(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ReadDevPath(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevPath(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ReadDevPath(handle);
       }
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceHandle(IntPtr handle) {
+    public static NativeUtf8String ReadRunPath(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ReadRunPath(handle);
-        case BackendKind.Secondary: return UdevNative3.GetRunPath(handle);
-        case BackendKind.Tertiary: return UdevNative.ReadRunPath(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ReadRunPath(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetRunPath(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ReadRunPath(handle);
       }
       return default(NativeUtf8String);
     }
 
-    public static IntPtr GetDevicePointer(IntPtr handle) {
+    public static IntPtr ReadUserData(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ReadUserData(handle);
-        case BackendKind.Secondary: return UdevNative3.GetUserData(handle);
-        case BackendKind.Tertiary: return UdevNative.ReadUserData(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ReadUserData(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetUserData(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ReadUserData(handle);
       }
       return IntPtr.Zero;
     }
 
-    public static void AttachDevice(IntPtr handle, IntPtr other) {
+    public static void WriteUserData(IntPtr handle, IntPtr userdata) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.WriteUserData(handle, other); break;
-        case BackendKind.Secondary: UdevNative3.SetUserData(handle, other); break;
-        case BackendKind.Tertiary: UdevNative.WriteUserData(handle, other); break;
+        case BackendKind.LibudevSo: LibudevSo.WriteUserData(handle, userdata); break;
+        case BackendKind.LibudevSo0: LibudevSo0.SetUserData(handle, userdata); break;
+        case BackendKind.LibudevSo1: LibudevSo1.WriteUserData(handle, userdata); break;
       }
     }
 
     /// <summary>
-    /// Retains an enumerator handle through the active binding. Release it with CloseDevice.
+    /// Retains an enumerator handle through the active binding. Release it with ReleaseEnumerator.
     /// </summary>
-    public static IntPtr OpenDevice(IntPtr handle) {
+    public static IntPtr RetainEnumerator(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RetainEnumerator(handle);
-        case BackendKind.Secondary: return UdevNative3.RetainEnumerator(handle);
-        case BackendKind.Tertiary: return UdevNative.RetainEnumerator(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RetainEnumerator(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RetainEnumerator(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RetainEnumerator(handle);
       }
       return IntPtr.Zero;
     }
 
     /// <summary>
-    /// Releases an enumerator handle that was obtained from GetDeviceNode or OpenDevice.
+    /// Releases an enumerator handle that was obtained from CreateEnumerator or RetainEnumerator.
     /// </summary>
-    public static void CloseDevice(IntPtr handle) {
+    public static void ReleaseEnumerator(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.ReleaseEnumerator(handle); break;
-        case BackendKind.Secondary: UdevNative3.ReleaseEnumerator(handle); break;
-        case BackendKind.Tertiary: UdevNative.ReleaseEnumerator(handle); break;
+        case BackendKind.LibudevSo: LibudevSo.ReleaseEnumerator(handle); break;
+        case BackendKind.LibudevSo0: LibudevSo0.ReleaseEnumerator(handle); break;
+        case BackendKind.LibudevSo1: LibudevSo1.ReleaseEnumerator(handle); break;
       }
     }
 
-    public static IntPtr GetSubsystemDevice(IntPtr handle) {
+    public static IntPtr EnumeratorContext(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.EnumeratorContext(handle);
-        case BackendKind.Secondary: return UdevNative3.GetEnumeratorContext(handle);
-        case BackendKind.Tertiary: return UdevNative.EnumeratorContext(handle);
+        case BackendKind.LibudevSo: return LibudevSo.EnumeratorContext(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetEnumeratorContext(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.EnumeratorContext(handle);
       }
       return IntPtr.Zero;
     }
@@ -221,11 +218,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates an enumerator for the given context. It returns IntPtr.Zero when no backend loaded.
     /// </summary>
-    public static IntPtr GetDeviceNode(IntPtr handle) {
+    public static IntPtr CreateEnumerator(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.CreateEnumerator(handle);
-        case BackendKind.Secondary: return UdevNative3.CreateEnumerator(handle);
-        case BackendKind.Tertiary: return UdevNative.CreateEnumerator(handle);
+        case BackendKind.LibudevSo: return LibudevSo.CreateEnumerator(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateEnumerator(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.CreateEnumerator(handle);
       }
       return IntPtr.Zero;
     }
@@ -234,11 +231,11 @@ internal static class UdevBackendRouter {
     /// The integer filter and scan wrappers return -1 when no backend loaded. Otherwise they pass
     /// through the binding's own result code unchanged.
     /// </summary>
-    public static int SetDeviceProperty(IntPtr handle, string subsystem) {
+    public static int AddSubsystemMatch(IntPtr handle, string subsystem) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddSubsystemMatch(handle, subsystem);
-        case BackendKind.Secondary: return UdevNative3.AddMatchSubsystem(handle, subsystem);
-        case BackendKind.Tertiary: return UdevNative.AddSubsystemMatch(handle, subsystem);
+        case BackendKind.LibudevSo: return LibudevSo.AddSubsystemMatch(handle, subsystem);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchSubsystem(handle, subsystem);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddSubsystemMatch(handle, subsystem);
       }
       return -1;
     }
@@ -246,20 +243,20 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Adds a subsystem exclusion to the enumerator, not a match.
     /// </summary>
-    public static int GetDeviceProperty(IntPtr handle, string subsystem) {
+    public static int AddSubsystemExclusion(IntPtr handle, string subsystem) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddSubsystemExclusion(handle, subsystem);
-        case BackendKind.Secondary: return UdevNative3.AddNoMatchSubsystem(handle, subsystem);
-        case BackendKind.Tertiary: return UdevNative.AddSubsystemExclusion(handle, subsystem);
+        case BackendKind.LibudevSo: return LibudevSo.AddSubsystemExclusion(handle, subsystem);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddNoMatchSubsystem(handle, subsystem);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddSubsystemExclusion(handle, subsystem);
       }
       return -1;
     }
 
-    public static int SetDeviceAttribute(IntPtr handle, string name, string value) {
+    public static int AddAttributeMatch(IntPtr handle, string name, string value) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddAttributeMatch(handle, name, value);
-        case BackendKind.Secondary: return UdevNative3.AddMatchSysattr(handle, name, value);
-        case BackendKind.Tertiary: return UdevNative.AddAttributeMatch(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.AddAttributeMatch(handle, name, value);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchSysattr(handle, name, value);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddAttributeMatch(handle, name, value);
       }
       return -1;
     }
@@ -267,11 +264,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Adds a sysattr exclusion with the given name and value.
     /// </summary>
-    public static int GetDeviceAttribute(IntPtr handle, string name, string value) {
+    public static int AddAttributeExclusion(IntPtr handle, string name, string value) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddAttributeExclusion(handle, name, value);
-        case BackendKind.Secondary: return UdevNative3.AddNoMatchSysattr(handle, name, value);
-        case BackendKind.Tertiary: return UdevNative.AddAttributeExclusion(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.AddAttributeExclusion(handle, name, value);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddNoMatchSysattr(handle, name, value);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddAttributeExclusion(handle, name, value);
       }
       return -1;
     }
@@ -279,32 +276,32 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Adds a property match with the given name and value.
     /// </summary>
-    public static int SetTagFilter(IntPtr handle, string name, string value) {
+    public static int AddPropertyMatch(IntPtr handle, string name, string value) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddPropertyMatch(handle, name, value);
-        case BackendKind.Secondary: return UdevNative3.AddMatchProperty(handle, name, value);
-        case BackendKind.Tertiary: return UdevNative.AddPropertyMatch(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.AddPropertyMatch(handle, name, value);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchProperty(handle, name, value);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddPropertyMatch(handle, name, value);
       }
       return -1;
     }
 
-    public static int AddMatchTag(IntPtr handle, string value) {
+    public static int AddTagMatch(IntPtr handle, string tag) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddTagMatch(handle, value);
-        case BackendKind.Secondary: return UdevNative3.AddMatchTag(handle, value);
-        case BackendKind.Tertiary: return UdevNative.AddTagMatch(handle, value);
+        case BackendKind.LibudevSo: return LibudevSo.AddTagMatch(handle, tag);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchTag(handle, tag);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddTagMatch(handle, tag);
       }
       return -1;
     }
 
     /// <summary>
-    /// Restricts the enumerator to children of other.
+    /// Restricts the enumerator to children of parent.
     /// </summary>
-    public static int CompareDevices(IntPtr handle, IntPtr other) {
+    public static int AddParentMatch(IntPtr handle, IntPtr parent) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddParentMatch(handle, other);
-        case BackendKind.Secondary: return UdevNative3.AddMatchParent(handle, other);
-        case BackendKind.Tertiary: return UdevNative.AddParentMatch(handle, other);
+        case BackendKind.LibudevSo: return LibudevSo.AddParentMatch(handle, parent);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchParent(handle, parent);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddParentMatch(handle, parent);
       }
       return -1;
     }
@@ -313,29 +310,29 @@ internal static class UdevBackendRouter {
     /// Restricts the enumerator to initialised devices. It returns the binding's result code, not a
     /// count.
     /// </summary>
-    public static int GetDeviceCount(IntPtr handle) {
+    public static int IsInitializedMatch(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsInitializedMatch(handle);
-        case BackendKind.Secondary: return UdevNative3.IsEnumeratorInitialized(handle);
-        case BackendKind.Tertiary: return UdevNative.IsInitializedMatch(handle);
+        case BackendKind.LibudevSo: return LibudevSo.IsInitializedMatch(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchIsInitialized(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsInitializedMatch(handle);
       }
       return -1;
     }
 
-    public static int GetPropertyValue(IntPtr handle, string name) {
+    public static int AddSysnameMatch(IntPtr handle, string sysname) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddSysnameMatch(handle, name);
-        case BackendKind.Secondary: return UdevNative3.AddMatchSysname(handle, name);
-        case BackendKind.Tertiary: return UdevNative.AddSysnameMatch(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddSysnameMatch(handle, sysname);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddMatchSysname(handle, sysname);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddSysnameMatch(handle, sysname);
       }
       return -1;
     }
 
-    public static int GetPropertyIndex(IntPtr handle, string name) {
+    public static int AddSyspathMatch(IntPtr handle, string syspath) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddSyspathMatch(handle, name);
-        case BackendKind.Secondary: return UdevNative3.AddSyspath(handle, name);
-        case BackendKind.Tertiary: return UdevNative.AddSyspathMatch(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddSyspathMatch(handle, syspath);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddSyspath(handle, syspath);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddSyspathMatch(handle, syspath);
       }
       return -1;
     }
@@ -343,11 +340,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Runs the device scan on the enumerator and returns the binding's status code.
     /// </summary>
-    public static int GetDevNum(IntPtr handle) {
+    public static int ScanDevices(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ScanDevices(handle);
-        case BackendKind.Secondary: return UdevNative3.ScanDevices(handle);
-        case BackendKind.Tertiary: return UdevNative.ScanDevices(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ScanDevices(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.ScanDevices(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ScanDevices(handle);
       }
       return -1;
     }
@@ -355,36 +352,36 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Runs the subsystem scan on the enumerator.
     /// </summary>
-    public static int GetMonitorFlags(IntPtr handle) {
+    public static int ScanSubsystems(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ScanSubsystems(handle);
-        case BackendKind.Secondary: return UdevNative3.ScanSubsystems(handle);
-        case BackendKind.Tertiary: return UdevNative.ScanSubsystems(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ScanSubsystems(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.ScanSubsystems(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ScanSubsystems(handle);
       }
       return -1;
     }
 
     /// <summary>
     /// Returns the first entry of the enumerator's result list. Step through it with
-    /// GetDeviceSyspathNode.
+    /// NextListEntry.
     /// </summary>
-    public static IntPtr GetNextListEntry(IntPtr handle) {
+    public static IntPtr EnumerateListEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.EnumerateListEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetEnumeratedEntries(handle);
-        case BackendKind.Tertiary: return UdevNative.EnumerateListEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.EnumerateListEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetEnumeratedEntries(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.EnumerateListEntry(handle);
       }
       return IntPtr.Zero;
     }
 
     /// <summary>
-    /// Retains a device handle. Each retain needs a matching ReferenceDevice call.
+    /// Retains a device handle. Each retain needs a matching ReleaseDevice call.
     /// </summary>
-    public static IntPtr GetFirstListEntry(IntPtr handle) {
+    public static IntPtr RetainDevice(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RetainDevice(handle);
-        case BackendKind.Secondary: return UdevNative3.RetainDevice(handle);
-        case BackendKind.Tertiary: return UdevNative.RetainDevice(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RetainDevice(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RetainDevice(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RetainDevice(handle);
       }
       return IntPtr.Zero;
     }
@@ -392,19 +389,19 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Releases a device handle through the active binding.
     /// </summary>
-    public static void ReferenceDevice(IntPtr handle) {
+    public static void ReleaseDevice(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.ReleaseDevice(handle); break;
-        case BackendKind.Secondary: UdevNative3.ReleaseDevice(handle); break;
-        case BackendKind.Tertiary: UdevNative.ReleaseDevice(handle); break;
+        case BackendKind.LibudevSo: LibudevSo.ReleaseDevice(handle); break;
+        case BackendKind.LibudevSo0: LibudevSo0.ReleaseDevice(handle); break;
+        case BackendKind.LibudevSo1: LibudevSo1.ReleaseDevice(handle); break;
       }
     }
 
-    public static IntPtr GetDeviceParentRef(IntPtr handle) {
+    public static IntPtr DeviceContext(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceContext(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDeviceContext(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceContext(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceContext(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDeviceContext(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceContext(handle);
       }
       return IntPtr.Zero;
     }
@@ -412,11 +409,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates a device from a syspath within the given context.
     /// </summary>
-    public static IntPtr OpenDeviceByName(IntPtr handle, string name) {
+    public static IntPtr DeviceFromSyspath(IntPtr handle, string syspath) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceFromSyspath(handle, name);
-        case BackendKind.Secondary: return UdevNative3.CreateDeviceFromSyspath(handle, name);
-        case BackendKind.Tertiary: return UdevNative.DeviceFromSyspath(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceFromSyspath(handle, syspath);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromSyspath(handle, syspath);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromSyspath(handle, syspath);
       }
       return IntPtr.Zero;
     }
@@ -424,11 +421,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates a device from a type character and a device number.
     /// </summary>
-    public static IntPtr AddDeviceFilter(IntPtr handle, char name, IntPtr value) {
+    public static IntPtr DeviceFromDevnum(IntPtr handle, char type, IntPtr devnum) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceFromDevnum(handle, name, value);
-        case BackendKind.Secondary: return UdevNative3.CreateDeviceFromDevnum(handle, name, value);
-        case BackendKind.Tertiary: return UdevNative.DeviceFromDevnum(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceFromDevnum(handle, type, devnum);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromDevnum(handle, type, devnum);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromDevnum(handle, type, devnum);
       }
       return IntPtr.Zero;
     }
@@ -436,11 +433,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates a device from a subsystem and a sysname.
     /// </summary>
-    public static IntPtr CreateMonitor(IntPtr handle, string name, string value) {
+    public static IntPtr DeviceFromSubsystemSysname(IntPtr handle, string subsystem, string sysname) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceFromSubsystemSysname(handle, name, value);
-        case BackendKind.Secondary: return UdevNative3.CreateDeviceFromSubsystemSysname(handle, name, value);
-        case BackendKind.Tertiary: return UdevNative.DeviceFromSubsystemSysname(handle, name, value);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceFromSubsystemSysname(handle, subsystem, sysname);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromSubsystemSysname(handle, subsystem, sysname);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromSubsystemSysname(handle, subsystem, sysname);
       }
       return IntPtr.Zero;
     }
@@ -448,11 +445,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates a device from the environment for the given context.
     /// </summary>
-    public static IntPtr GetMonitorSocket(IntPtr handle) {
+    public static IntPtr DeviceFromEnvironment(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceFromEnvironment(handle);
-        case BackendKind.Secondary: return UdevNative3.CreateDeviceFromEnvironment(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceFromEnvironment(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceFromEnvironment(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateDeviceFromEnvironment(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceFromEnvironment(handle);
       }
       return IntPtr.Zero;
     }
@@ -460,11 +457,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Returns the parent device of handle. This is the step that FindParentWithSubsystem repeats.
     /// </summary>
-    public static IntPtr GetNextDevice(IntPtr handle) {
+    public static IntPtr ParentDevice(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ParentDevice(handle);
-        case BackendKind.Secondary: return UdevNative3.GetParentDevice(handle);
-        case BackendKind.Tertiary: return UdevNative.ParentDevice(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ParentDevice(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetParentDevice(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ParentDevice(handle);
       }
       return IntPtr.Zero;
     }
@@ -495,11 +492,11 @@ internal static class UdevBackendRouter {
             IntPtr current = handle;
             // Each step replaces current with the parent of the previous device. The loop ends
             // once the chain returns IntPtr.Zero, and in that case IntPtr.Zero is returned.
-            while ((current = GetNextDevice(current)) != IntPtr.Zero) {
+            while ((current = ParentDevice(current)) != IntPtr.Zero) {
                 try {
                     // The NativeUtf8String is converted to a managed string here so that it can be
                     // compared with ordinary string methods.
-                    string actualSubsystem = (string)GetDeviceSysname(current);
+                    string actualSubsystem = (string)DeviceSubsystem(current);
 
                     // Check the subsystem value
                     if (!string.IsNullOrEmpty(actualSubsystem)) {
@@ -515,7 +512,7 @@ internal static class UdevBackendRouter {
                     // Do we have a device type to refine by
                     if (!string.IsNullOrEmpty(devtype)) {
                         // Check the device type value
-                        string actualDevtype = (string)GetDeviceValue(current);
+                        string actualDevtype = (string)DeviceType(current);
                         // When devtype is given, a device with a matching subsystem but a
                         // different devtype does not end the walk. The loop keeps climbing to
                         // later parents.
@@ -539,11 +536,11 @@ internal static class UdevBackendRouter {
         return IntPtr.Zero;
     }
 
-    public static NativeUtf8String GetDeviceDevnode(IntPtr handle) {
+    public static NativeUtf8String DevicePath(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DevicePath(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevPathString(handle);
-        case BackendKind.Tertiary: return UdevNative.DevicePath(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DevicePath(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevPathString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DevicePath(handle);
       }
       return default(NativeUtf8String);
     }
@@ -551,11 +548,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Returns the device subsystem. FindParentWithSubsystem compares against this value.
     /// </summary>
-    public static NativeUtf8String GetDeviceSysname(IntPtr handle) {
+    public static NativeUtf8String DeviceSubsystem(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSubsystem(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSubsystemString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSubsystem(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSubsystem(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSubsystemString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSubsystem(handle);
       }
       return default(NativeUtf8String);
     }
@@ -564,47 +561,47 @@ internal static class UdevBackendRouter {
     /// Returns the device type. FindParentWithSubsystem compares against this value when devtype is
     /// given.
     /// </summary>
-    public static NativeUtf8String GetDeviceValue(IntPtr handle) {
+    public static NativeUtf8String DeviceType(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceType(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevTypeString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceType(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceType(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevTypeString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceType(handle);
       }
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceSysattrs(IntPtr handle) {
+    public static NativeUtf8String DeviceSysPath(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSysPath(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSyspathString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSysPath(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSysPath(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSyspathString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSysPath(handle);
       }
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceDriver(IntPtr handle) {
+    public static NativeUtf8String DeviceSysName(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSysName(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSysnameString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSysName(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSysName(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSysnameString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSysName(handle);
       }
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceAction(IntPtr handle) {
+    public static NativeUtf8String DeviceSysNum(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSysNum(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSysnumString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSysNum(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSysNum(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSysnumString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSysNum(handle);
       }
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceSeq(IntPtr handle) {
+    public static NativeUtf8String DeviceNode(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceNode(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevnodeString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceNode(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceNode(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevnodeString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceNode(handle);
       }
       return default(NativeUtf8String);
     }
@@ -612,38 +609,38 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Returns the binding's initialised flag for the device.
     /// </summary>
-    public static int GetDeviceIndex(IntPtr handle) {
+    public static int IsDeviceInitialized(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsDeviceInitialized(handle);
-        case BackendKind.Secondary: return UdevNative3.IsDeviceInitialized(handle);
-        case BackendKind.Tertiary: return UdevNative.IsDeviceInitialized(handle);
+        case BackendKind.LibudevSo: return LibudevSo.IsDeviceInitialized(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsDeviceInitialized(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsDeviceInitialized(handle);
       }
       return -1;
     }
 
-    public static IntPtr GetDeviceUser(IntPtr handle) {
+    public static IntPtr DeviceLinksEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceLinksEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevlinksEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceLinksEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceLinksEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevlinksEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceLinksEntry(handle);
       }
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceTags(IntPtr handle) {
+    public static IntPtr DevicePropertiesEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DevicePropertiesEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetPropertiesEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.DevicePropertiesEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DevicePropertiesEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetPropertiesEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DevicePropertiesEntry(handle);
       }
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceDevtype(IntPtr handle) {
+    public static IntPtr DeviceTagsEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceTagsEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetTagsEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceTagsEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceTagsEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetTagsEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceTagsEntry(handle);
       }
       return IntPtr.Zero;
     }
@@ -651,38 +648,38 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Looks up a device property by key.
     /// </summary>
-    public static NativeUtf8String GetDeviceSysattrValue(IntPtr handle, string key) {
+    public static NativeUtf8String DevicePropertyValue(IntPtr handle, string key) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DevicePropertyValue(handle, key);
-        case BackendKind.Secondary: return UdevNative3.GetPropertyValue(handle, key);
-        case BackendKind.Tertiary: return UdevNative.DevicePropertyValue(handle, key);
+        case BackendKind.LibudevSo: return LibudevSo.DevicePropertyValue(handle, key);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetPropertyValue(handle, key);
+        case BackendKind.LibudevSo1: return LibudevSo1.DevicePropertyValue(handle, key);
       }
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceLinks(IntPtr handle) {
+    public static NativeUtf8String DeviceDriver(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceDriver(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDriverString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceDriver(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceDriver(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDriverString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceDriver(handle);
       }
       return default(NativeUtf8String);
     }
 
-    public static IntPtr GetDeviceMajor(IntPtr handle) {
+    public static IntPtr DeviceNumber(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceNumber(handle);
-        case BackendKind.Secondary: return UdevNative3.GetDevnum(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceNumber(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceNumber(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetDevnum(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceNumber(handle);
       }
       return IntPtr.Zero;
     }
 
-    public static NativeUtf8String GetDeviceMinor(IntPtr handle) {
+    public static NativeUtf8String DeviceAction(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceAction(handle);
-        case BackendKind.Secondary: return UdevNative3.GetActionString(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceAction(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceAction(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetActionString(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceAction(handle);
       }
       return default(NativeUtf8String);
     }
@@ -690,47 +687,47 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Looks up a sysattr value by key.
     /// </summary>
-    public static NativeUtf8String GetDeviceSysattrEntry(IntPtr handle, string key) {
+    public static NativeUtf8String DeviceSysattrValue(IntPtr handle, string key) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSysattrValue(handle, key);
-        case BackendKind.Secondary: return UdevNative3.GetSysattrValue(handle, key);
-        case BackendKind.Tertiary: return UdevNative.DeviceSysattrValue(handle, key);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSysattrValue(handle, key);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSysattrValue(handle, key);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSysattrValue(handle, key);
       }
       return default(NativeUtf8String);
     }
 
-    public static IntPtr GetDeviceParentNode(IntPtr handle) {
+    public static IntPtr DeviceSysattrEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSysattrEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSysattrEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSysattrEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSysattrEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSysattrEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSysattrEntry(handle);
       }
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceSubsystemNode(IntPtr handle) {
+    public static IntPtr DeviceSequenceNumber(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceSequenceNumber(handle);
-        case BackendKind.Secondary: return UdevNative3.GetSeqnum(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceSequenceNumber(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceSequenceNumber(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetSeqnum(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceSequenceNumber(handle);
       }
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceNodeList(IntPtr handle) {
+    public static IntPtr DeviceUsecSinceInitialized(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceUsecSinceInitialized(handle);
-        case BackendKind.Secondary: return UdevNative3.GetUsecSinceInitialized(handle);
-        case BackendKind.Tertiary: return UdevNative.DeviceUsecSinceInitialized(handle);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceUsecSinceInitialized(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetUsecSinceInitialized(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceUsecSinceInitialized(handle);
       }
       return IntPtr.Zero;
     }
 
-    public static int GetDeviceNumber(IntPtr handle, string tag) {
+    public static int DeviceHasTag(IntPtr handle, string tag) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.DeviceHasTag(handle, tag);
-        case BackendKind.Secondary: return UdevNative3.HasTag(handle, tag);
-        case BackendKind.Tertiary: return UdevNative.DeviceHasTag(handle, tag);
+        case BackendKind.LibudevSo: return LibudevSo.DeviceHasTag(handle, tag);
+        case BackendKind.LibudevSo0: return LibudevSo0.HasTag(handle, tag);
+        case BackendKind.LibudevSo1: return LibudevSo1.DeviceHasTag(handle, tag);
       }
       return -1;
     }
@@ -739,11 +736,11 @@ internal static class UdevBackendRouter {
     /// Advances a list entry and returns IntPtr.Zero after the last one, or always when no backend
     /// loaded.
     /// </summary>
-    public static IntPtr GetDeviceSyspathNode(IntPtr handle) {
+    public static IntPtr NextListEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.NextListEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetNextListEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.NextListEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.NextListEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetNextListEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.NextListEntry(handle);
       }
       return IntPtr.Zero;
     }
@@ -751,29 +748,29 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Finds a list entry by name, starting from handle.
     /// </summary>
-    public static IntPtr GetDeviceByPath(IntPtr handle, string name) {
+    public static IntPtr ListEntryByName(IntPtr handle, string name) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ListEntryByName(handle, name);
-        case BackendKind.Secondary: return UdevNative3.GetListEntryByName(handle, name);
-        case BackendKind.Tertiary: return UdevNative.ListEntryByName(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.ListEntryByName(handle, name);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetListEntryByName(handle, name);
+        case BackendKind.LibudevSo1: return LibudevSo1.ListEntryByName(handle, name);
       }
       return IntPtr.Zero;
     }
 
-    public static NativeUtf8String GetDeviceTagsEntry(IntPtr handle) {
+    public static NativeUtf8String ListEntryName(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ListEntryName(handle);
-        case BackendKind.Secondary: return UdevNative3.GetEntryName(handle);
-        case BackendKind.Tertiary: return UdevNative.ListEntryName(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ListEntryName(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetEntryName(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ListEntryName(handle);
       }
       return default(NativeUtf8String);
     }
 
-    public static NativeUtf8String GetDeviceSeqnumEntry(IntPtr handle) {
+    public static NativeUtf8String ListEntryValue(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ListEntryValue(handle);
-        case BackendKind.Secondary: return UdevNative3.GetEntryValue(handle);
-        case BackendKind.Tertiary: return UdevNative.ListEntryValue(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ListEntryValue(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetEntryValue(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ListEntryValue(handle);
       }
       return default(NativeUtf8String);
     }
@@ -781,28 +778,28 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Retains a monitor handle. Pair it with ReleaseMonitor.
     /// </summary>
-    public static IntPtr GetDeviceFlagsNode(IntPtr handle) {
+    public static IntPtr RetainMonitor(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RetainMonitor(handle);
-        case BackendKind.Secondary: return UdevNative3.RetainMonitor(handle);
-        case BackendKind.Tertiary: return UdevNative.RetainMonitor(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RetainMonitor(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RetainMonitor(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RetainMonitor(handle);
       }
       return IntPtr.Zero;
     }
 
     public static void ReleaseMonitor(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.ReleaseMonitor(handle); break;
-        case BackendKind.Secondary: UdevNative3.ReleaseMonitor(handle); break;
-        case BackendKind.Tertiary: UdevNative.ReleaseMonitor(handle); break;
+        case BackendKind.LibudevSo: LibudevSo.ReleaseMonitor(handle); break;
+        case BackendKind.LibudevSo0: LibudevSo0.ReleaseMonitor(handle); break;
+        case BackendKind.LibudevSo1: LibudevSo1.ReleaseMonitor(handle); break;
       }
     }
 
-    public static IntPtr GetDeviceDriverNode(IntPtr handle) {
+    public static IntPtr MonitorContext(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.MonitorContext(handle);
-        case BackendKind.Secondary: return UdevNative3.GetMonitorContext(handle);
-        case BackendKind.Tertiary: return UdevNative.MonitorContext(handle);
+        case BackendKind.LibudevSo: return LibudevSo.MonitorContext(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetMonitorContext(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.MonitorContext(handle);
       }
       return IntPtr.Zero;
     }
@@ -810,20 +807,20 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Creates a netlink monitor for the given context and name.
     /// </summary>
-    public static IntPtr GetDeviceAttributeValue(IntPtr handle, string name) {
+    public static IntPtr CreateNetlinkMonitor(IntPtr handle, string name) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.CreateNetlinkMonitor(handle, name);
-        case BackendKind.Secondary: return UdevNative3.CreateMonitorFromNetlink(handle, name);
-        case BackendKind.Tertiary: return UdevNative.CreateNetlinkMonitor(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.CreateNetlinkMonitor(handle, name);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateMonitorFromNetlink(handle, name);
+        case BackendKind.LibudevSo1: return LibudevSo1.CreateNetlinkMonitor(handle, name);
       }
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceCurrentTag(IntPtr handle, string subsystem) {
+    public static IntPtr CreateSocketMonitor(IntPtr handle, string socketPath) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.CreateSocketMonitor(handle, subsystem);
-        case BackendKind.Secondary: return UdevNative3.CreateMonitorFromSocket(handle, subsystem);
-        case BackendKind.Tertiary: return UdevNative.CreateSocketMonitor(handle, subsystem);
+        case BackendKind.LibudevSo: return LibudevSo.CreateSocketMonitor(handle, socketPath);
+        case BackendKind.LibudevSo0: return LibudevSo0.CreateMonitorFromSocket(handle, socketPath);
+        case BackendKind.LibudevSo1: return LibudevSo1.CreateSocketMonitor(handle, socketPath);
       }
       return IntPtr.Zero;
     }
@@ -832,11 +829,11 @@ internal static class UdevBackendRouter {
     /// Turns on receiving for the monitor. Set filters first, so that they apply to what is
     /// received.
     /// </summary>
-    public static int GetDeviceTagCount(IntPtr handle) {
+    public static int EnableMonitorReceiving(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.EnableMonitorReceiving(handle);
-        case BackendKind.Secondary: return UdevNative3.EnableReceiving(handle);
-        case BackendKind.Tertiary: return UdevNative.EnableMonitorReceiving(handle);
+        case BackendKind.LibudevSo: return LibudevSo.EnableMonitorReceiving(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.EnableReceiving(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.EnableMonitorReceiving(handle);
       }
       return -1;
     }
@@ -844,11 +841,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Sets the monitor receive buffer size to size.
     /// </summary>
-    public static int SetDeviceFlag(IntPtr handle, int size) {
+    public static int SetMonitorBufferSize(IntPtr handle, int size) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.SetMonitorBufferSize(handle, size);
-        case BackendKind.Secondary: return UdevNative3.SetReceiveBufferSize(handle, size);
-        case BackendKind.Tertiary: return UdevNative.SetMonitorBufferSize(handle, size);
+        case BackendKind.LibudevSo: return LibudevSo.SetMonitorBufferSize(handle, size);
+        case BackendKind.LibudevSo0: return LibudevSo0.SetReceiveBufferSize(handle, size);
+        case BackendKind.LibudevSo1: return LibudevSo1.SetMonitorBufferSize(handle, size);
       }
       return -1;
     }
@@ -857,11 +854,11 @@ internal static class UdevBackendRouter {
     /// Returns the monitor file descriptor, or -1 when no backend loaded. Callers can treat -1 as
     /// "nothing to poll".
     /// </summary>
-    public static int GetDeviceFd(IntPtr handle) {
+    public static int MonitorFileDescriptor(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.MonitorFileDescriptor(handle);
-        case BackendKind.Secondary: return UdevNative3.GetMonitorFd(handle);
-        case BackendKind.Tertiary: return UdevNative.MonitorFileDescriptor(handle);
+        case BackendKind.LibudevSo: return LibudevSo.MonitorFileDescriptor(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetMonitorFd(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.MonitorFileDescriptor(handle);
       }
       return -1;
     }
@@ -870,11 +867,11 @@ internal static class UdevBackendRouter {
     /// Receives the next device from the monitor, or IntPtr.Zero when there is none or no backend
     /// loaded.
     /// </summary>
-    public static IntPtr GetDeviceSyspathParent(IntPtr handle) {
+    public static IntPtr ReceiveDevice(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.ReceiveDevice(handle);
-        case BackendKind.Secondary: return UdevNative3.ReceiveDevice(handle);
-        case BackendKind.Tertiary: return UdevNative.ReceiveDevice(handle);
+        case BackendKind.LibudevSo: return LibudevSo.ReceiveDevice(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.ReceiveDevice(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.ReceiveDevice(handle);
       }
       return IntPtr.Zero;
     }
@@ -882,20 +879,20 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Adds a subsystem and devtype filter to the monitor.
     /// </summary>
-    public static int SetDeviceSysattrValue(IntPtr handle, string subsystem, string name) {
+    public static int AddMonitorSubsystemFilter(IntPtr handle, string subsystem, string devtype) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddMonitorSubsystemFilter(handle, subsystem, name);
-        case BackendKind.Secondary: return UdevNative3.AddFilterSubsystemDevtype(handle, subsystem, name);
-        case BackendKind.Tertiary: return UdevNative.AddMonitorSubsystemFilter(handle, subsystem, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddMonitorSubsystemFilter(handle, subsystem, devtype);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddFilterSubsystemDevtype(handle, subsystem, devtype);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddMonitorSubsystemFilter(handle, subsystem, devtype);
       }
       return -1;
     }
 
-    public static int EnableMonitorFilter(IntPtr handle, string name) {
+    public static int AddMonitorTagFilter(IntPtr handle, string tag) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.AddMonitorTagFilter(handle, name);
-        case BackendKind.Secondary: return UdevNative3.AddFilterTag(handle, name);
-        case BackendKind.Tertiary: return UdevNative.AddMonitorTagFilter(handle, name);
+        case BackendKind.LibudevSo: return LibudevSo.AddMonitorTagFilter(handle, tag);
+        case BackendKind.LibudevSo0: return LibudevSo0.AddFilterTag(handle, tag);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddMonitorTagFilter(handle, tag);
       }
       return -1;
     }
@@ -903,11 +900,11 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Applies the monitor filters that have been added.
     /// </summary>
-    public static int GetDeviceMonitorFd(IntPtr handle) {
+    public static int UpdateMonitorFilter(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.UpdateMonitorFilter(handle);
-        case BackendKind.Secondary: return UdevNative3.UpdateFilter(handle);
-        case BackendKind.Tertiary: return UdevNative.UpdateMonitorFilter(handle);
+        case BackendKind.LibudevSo: return LibudevSo.UpdateMonitorFilter(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.UpdateFilter(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.UpdateMonitorFilter(handle);
       }
       return -1;
     }
@@ -915,58 +912,58 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Removes the monitor filters.
     /// </summary>
-    public static int GetDeviceBusnum(IntPtr handle) {
+    public static int RemoveMonitorFilter(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RemoveMonitorFilter(handle);
-        case BackendKind.Secondary: return UdevNative3.RemoveFilter(handle);
-        case BackendKind.Tertiary: return UdevNative.RemoveMonitorFilter(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RemoveMonitorFilter(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RemoveFilter(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RemoveMonitorFilter(handle);
       }
       return -1;
     }
 
     /// <summary>
-    /// Retains a queue handle. Pair it with ReleaseDeviceList.
+    /// Retains a queue handle. Pair it with ReleaseQueue.
     /// </summary>
-    public static IntPtr GetDeviceSubsystemList(IntPtr handle) {
+    public static IntPtr RetainQueue(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.RetainQueue(handle);
-        case BackendKind.Secondary: return UdevNative3.RetainQueue(handle);
-        case BackendKind.Tertiary: return UdevNative.RetainQueue(handle);
+        case BackendKind.LibudevSo: return LibudevSo.RetainQueue(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.RetainQueue(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.RetainQueue(handle);
       }
       return IntPtr.Zero;
     }
 
-    public static void ReleaseDeviceList(IntPtr handle) {
+    public static void ReleaseQueue(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: UdevNative2.ReleaseQueue(handle); break;
-        case BackendKind.Secondary: UdevNative3.ReleaseQueue(handle); break;
-        case BackendKind.Tertiary: UdevNative.ReleaseQueue(handle); break;
+        case BackendKind.LibudevSo: LibudevSo.ReleaseQueue(handle); break;
+        case BackendKind.LibudevSo0: LibudevSo0.ReleaseQueue(handle); break;
+        case BackendKind.LibudevSo1: LibudevSo1.ReleaseQueue(handle); break;
       }
     }
 
-    public static IntPtr GetDeviceNext(IntPtr handle) {
+    public static IntPtr QueueContext(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.QueueContext(handle);
-        case BackendKind.Secondary: return UdevNative3.GetQueueContext(handle);
-        case BackendKind.Tertiary: return UdevNative.QueueContext(handle);
-      }
-      return IntPtr.Zero;
-    }
-
-    public static IntPtr GetDeviceRef(IntPtr handle) {
-      switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.QueueContextCopy(handle);
-        case BackendKind.Secondary: return UdevNative3.GetQueueContextAlt(handle);
-        case BackendKind.Tertiary: return UdevNative.QueueContextCopy(handle);
+        case BackendKind.LibudevSo: return LibudevSo.QueueContext(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetQueueContext(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.QueueContext(handle);
       }
       return IntPtr.Zero;
     }
 
-    public static int GetDeviceUsec(IntPtr handle) {
+    public static IntPtr QueueContextCopy(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsQueueUdevActive(handle);
-        case BackendKind.Secondary: return UdevNative3.IsQueueUdevActive(handle);
-        case BackendKind.Tertiary: return UdevNative.IsQueueUdevActive(handle);
+        case BackendKind.LibudevSo: return LibudevSo.QueueContextCopy(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetQueueContextAlt(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.QueueContextCopy(handle);
+      }
+      return IntPtr.Zero;
+    }
+
+    public static int IsQueueUdevActive(IntPtr handle) {
+      switch (activeBackend) {
+        case BackendKind.LibudevSo: return LibudevSo.IsQueueUdevActive(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsQueueUdevActive(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsQueueUdevActive(handle);
       }
       return -1;
     }
@@ -974,75 +971,75 @@ internal static class UdevBackendRouter {
     /// <summary>
     /// Returns the binding's queue-empty flag.
     /// </summary>
-    public static int GetDeviceSeqnumInt(IntPtr handle) {
+    public static int IsQueueEmpty(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsQueueEmpty(handle);
-        case BackendKind.Secondary: return UdevNative3.IsQueueEmpty(handle);
-        case BackendKind.Tertiary: return UdevNative.IsQueueEmpty(handle);
+        case BackendKind.LibudevSo: return LibudevSo.IsQueueEmpty(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsQueueEmpty(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsQueueEmpty(handle);
       }
       return -1;
     }
 
     /// <summary>
-    /// Asks whether the sequence number other has finished.
+    /// Asks whether the sequence number seqnum has finished.
     /// </summary>
-    public static int CompareDeviceRefs(IntPtr handle, IntPtr other) {
+    public static int IsSeqnumFinished(IntPtr handle, IntPtr seqnum) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsSeqnumFinished(handle, other);
-        case BackendKind.Secondary: return UdevNative3.IsSeqnumFinished(handle, other);
-        case BackendKind.Tertiary: return UdevNative.IsSeqnumFinished(handle, other);
+        case BackendKind.LibudevSo: return LibudevSo.IsSeqnumFinished(handle, seqnum);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsSeqnumFinished(handle, seqnum);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsSeqnumFinished(handle, seqnum);
       }
       return -1;
     }
 
     /// <summary>
-    /// Asks whether the range from other to third has finished.
+    /// Asks whether the range from start to end has finished.
     /// </summary>
-    public static int EnumerateDevices(IntPtr handle, IntPtr other, IntPtr third) {
+    public static int IsSeqnumSequenceFinished(IntPtr handle, IntPtr start, IntPtr end) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.IsSeqnumSequenceFinished(handle, other, third);
-        case BackendKind.Secondary: return UdevNative3.IsSeqnumSequenceFinished(handle, other, third);
-        case BackendKind.Tertiary: return UdevNative.IsSeqnumSequenceFinished(handle, other, third);
+        case BackendKind.LibudevSo: return LibudevSo.IsSeqnumSequenceFinished(handle, start, end);
+        case BackendKind.LibudevSo0: return LibudevSo0.IsSeqnumSequenceFinished(handle, start, end);
+        case BackendKind.LibudevSo1: return LibudevSo1.IsSeqnumSequenceFinished(handle, start, end);
       }
       return -1;
     }
 
-    public static IntPtr GetDeviceEnumerator(IntPtr handle) {
+    public static IntPtr QueuedListEntry(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.QueuedListEntry(handle);
-        case BackendKind.Secondary: return UdevNative3.GetQueuedEntry(handle);
-        case BackendKind.Tertiary: return UdevNative.QueuedListEntry(handle);
+        case BackendKind.LibudevSo: return LibudevSo.QueuedListEntry(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetQueuedEntry(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.QueuedListEntry(handle);
       }
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceListEntry(IntPtr handle) {
+    public static IntPtr KernelSeqnum(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.KernelSeqnum(handle);
-        case BackendKind.Secondary: return UdevNative3.GetKernelSeqnum(handle);
-        case BackendKind.Tertiary: return UdevNative.KernelSeqnum(handle);
+        case BackendKind.LibudevSo: return LibudevSo.KernelSeqnum(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetKernelSeqnum(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.KernelSeqnum(handle);
       }
       return IntPtr.Zero;
     }
 
-    public static IntPtr GetDeviceSyspathRef(IntPtr handle) {
+    public static IntPtr UdevSeqnum(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.UdevSeqnum(handle);
-        case BackendKind.Secondary: return UdevNative3.GetUdevSeqnum(handle);
-        case BackendKind.Tertiary: return UdevNative.UdevSeqnum(handle);
+        case BackendKind.LibudevSo: return LibudevSo.UdevSeqnum(handle);
+        case BackendKind.LibudevSo0: return LibudevSo0.GetUdevSeqnum(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.UdevSeqnum(handle);
       }
       return IntPtr.Zero;
     }
 
     /// <summary>
-    /// Encodes key into the buffer at other, limited to length. It returns the binding's result
+    /// Encodes str into buffer, limited to length. It returns the binding's result
     /// code, or -1 when no backend loaded.
     /// </summary>
-    public static int SetupMonitorFilter(string key, IntPtr other, IntPtr length) {
+    public static int EncodeString(string str, IntPtr buffer, IntPtr length) {
       switch (activeBackend) {
-        case BackendKind.Primary: return UdevNative2.EncodeString(key, other, length);
-        case BackendKind.Secondary: return UdevNative3.EncodeString(key, other, length);
-        case BackendKind.Tertiary: return UdevNative.EncodeString(key, other, length);
+        case BackendKind.LibudevSo: return LibudevSo.EncodeString(str, buffer, length);
+        case BackendKind.LibudevSo0: return LibudevSo0.EncodeString(str, buffer, length);
+        case BackendKind.LibudevSo1: return LibudevSo1.EncodeString(str, buffer, length);
       }
       return -1;
     }
