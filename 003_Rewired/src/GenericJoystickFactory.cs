@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// buttons go into one flat list sorted by usage. Incoming input reports are translated into
 /// element-changed callbacks.
 /// </summary>
-internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, IHidDevice, IControllerDevice {
+internal sealed class GenericJoystickFactory : HidJoystick, System.IDisposable, IHidDevice, IControllerDevice {
     private List<HidDeviceElementSet> sticks;
     private List<HidElement> buttons;
     private List<List<HidElement>> collections;
@@ -368,9 +368,9 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         }
     }
 
-    public override bool Matches(HidDevice2 other, bool careAboutHardwareIdentifier) {
+    public override bool Matches(HidJoystick other, bool strict) {
         // Call base first or anything that can't be matched will match!
-        if(!base.Matches(other, careAboutHardwareIdentifier)) return false;
+        if(!base.Matches(other, strict)) return false;
         GenericJoystickFactory o = other as GenericJoystickFactory;
         if(o == null) return false;
         // Devices with the same base identity but a different number of sticks are treated as

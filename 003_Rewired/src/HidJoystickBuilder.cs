@@ -4,7 +4,7 @@ using Rewired.HID.Drivers;
 using Rewired.Utils;
 using System;
 
-internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, IControllerDevice {
+internal sealed class HidJoystickBuilder : HidJoystick, IDisposable, IHidDevice, IControllerDevice {
 
     private ElementChangedCallback inputArrivedDelegate;
     private ButtonLoopSet currentPolledDataSet;
@@ -84,8 +84,8 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
 
     public override bool IsConnected { get { return base.IsConnected && !disposed; } }
 
-    public override bool Matches(HidDevice2 other, bool optionalMatchCriteria) {
-        if(!base.Matches(other, optionalMatchCriteria)) return false;
+    public override bool Matches(HidJoystick other, bool strict) {
+        if(!base.Matches(other, strict)) return false;
         // Only another builder of this type that also passes the base criteria counts as a match.
         HidJoystickBuilder other_ = other as HidJoystickBuilder;
         if(other_ == null) return false; // different type

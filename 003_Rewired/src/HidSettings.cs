@@ -97,10 +97,10 @@ internal sealed class HidSettings : IDisposable
         return this.joystickManager.JoystickCount;
     }
 
-    public HidDevice2[] GetDevices()
+    public HidJoystick[] GetDevices()
     {
         // An empty array is returned rather than null, so callers can iterate the result directly.
-        return this.joystickManager.Joysticks ?? new HidDevice2[0];
+        return this.joystickManager.Joysticks ?? new HidJoystick[0];
     }
 
     public void UpdateSynchronously()

@@ -109,7 +109,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 		
 		public int lastButtonIndex;
 		public int lastAxisIndex;
-		public readonly HidDevice2 Joystick;
+		public readonly HidJoystick Joystick;
 		public readonly int stickCount;
 		public int axisCount;
 		public int hatCount;
@@ -121,7 +121,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 		public readonly JoystickInfoTool.JoystickEntry.ButtonState[] buttons;
 		public readonly JoystickInfoTool.JoystickEntry.StickState[] sticks;
 		
-		public JoystickEntry(HidDevice2 joy) {
+		public JoystickEntry(HidJoystick joy) {
 			this.Joystick = joy;
 			// Only generic devices expose sticks. Every other element kind gets a stick count of 0
 			// and a null sticks array.
@@ -386,7 +386,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 		this.RefreshDevices(this.GetDeviceList());
 	}
 	
-	private void RefreshDevices(List<HidDevice2> devices) {
+	private void RefreshDevices(List<HidJoystick> devices) {
 		this.joysticks = new List<JoystickEntry>();
 		for (int i = 0; i < devices.Count; i++) {
 			this.joysticks.Add(new JoystickEntry(devices[i]));
@@ -397,10 +397,10 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 		}
 	}
 	
-	private List<HidDevice2> GetDeviceList() {
+	private List<HidJoystick> GetDeviceList() {
 		// The device list is refreshed before it is read, and the result is copied into a new
 		// list.
 		this.hidSettings.RefreshAndGetCount();
-		return new List<HidDevice2>(this.hidSettings.GetDevices());
+		return new List<HidJoystick>(this.hidSettings.GetDevices());
 	}
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 internal sealed partial class JoystickManager : System.IDisposable, ElementChangedCallback
 {
-    private HidDevice2[] joysticks;
+    private HidJoystick[] joysticks;
     private int joystickCount;
     private readonly bool useCustomDrivers;
     private ElementChangedHandler joystickElementChangedCallback;
@@ -11,7 +11,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
     private DeviceDetachedHandler joystickDetachedCallback;
     private bool disposed;
 
-    public HidDevice2[] Joysticks
+    public HidJoystick[] Joysticks
     {
         get
         {
@@ -38,12 +38,12 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
     public void RefreshJoysticks()
     {
         try {
-            List<HidDevice2> usedJoysticks = ConvertToUsedJoysticks();
-            HidDevice2[] originalJoysticks = this.joysticks;
+            List<HidJoystick> usedJoysticks = ConvertToUsedJoysticks();
+            HidJoystick[] originalJoysticks = this.joysticks;
             if(originalJoysticks == null) {
-                originalJoysticks = new HidDevice2[0];
+                originalJoysticks = new HidJoystick[0];
             }
-            var newJoysticks = new List<HidDevice2>();
+            var newJoysticks = new List<HidJoystick>();
             // Start listening to joysticks that were not in the original array
             foreach(var joystick in usedJoysticks) {
                 newJoysticks.Add(joystick);
@@ -79,7 +79,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
                 instance.Dispose();
             }
             // Sort the joysticks by id so Joystick slot retention is based on Joystick id
-            newJoysticks.Sort(HidDevice2.CompareById);
+            newJoysticks.Sort(HidJoystick.CompareById);
             ResizeJoysticks(newJoysticks.ToArray());
         } catch(Exception) {
             Rewired.Logger.LogError("Encountered an exception during joystick refresh!");
@@ -135,10 +135,10 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         if(joystickElementChangedCallback != null) joystickElementChangedCallback(joystick, 4, 0, buttonIndex, value);
     }
 
-    private List<HidDevice2> ConvertToUsedJoysticks()
+    private List<HidJoystick> ConvertToUsedJoysticks()
     {
         var devices = GetAllDevices();
-        var usedInstances = new List<HidDevice2>();
+        var usedInstances = new List<HidJoystick>();
         // Walks backwards so RemoveAt(i) never shifts an entry not yet visited. A device whose
         // InstanceGuid matches a current joystick keeps that joystick object and only the freshly
         // copied HidDevice is disposed.
@@ -162,7 +162,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         }
         // Both new and reused instances end up ordered by id, so RefreshJoysticks sees a stable
         // order whatever the device order was.
-        usedInstances.Sort(HidDevice2.CompareById);
+        usedInstances.Sort(HidJoystick.CompareById);
         return usedInstances;
     }
 
@@ -281,7 +281,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         }
     }
 
-    private HidDevice2 CreateJoystick(HidDevice device)
+    private HidJoystick CreateJoystick(HidDevice device)
     {
         if(device == null) return null;
         // Only Generic Desktop (page 1) joystick usages count as joysticks. Any other device is
@@ -325,7 +325,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         return GenericJoystickFactory.Create(device);
     }
 
-    private void ResizeJoysticks(HidDevice2[] joysticks)
+    private void ResizeJoysticks(HidJoystick[] joysticks)
     {
         // Returns early when given the same array, so the count is never recomputed for it.
         if(this.joysticks == joysticks) return;
@@ -342,7 +342,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         return -1;
     }
 
-    private int IndexOfJoystick(HidDevice2[] joysticks, Guid deviceUniqueIdentifier)
+    private int IndexOfJoystick(HidJoystick[] joysticks, Guid deviceUniqueIdentifier)
     {
         if(joysticks == null) return -1;
         for(int i = 0; i < joysticks.Length; i++) {

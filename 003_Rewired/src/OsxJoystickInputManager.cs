@@ -15,7 +15,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         public readonly int hardwareIndex;
         public Guid controllerGuid;
         public string controllerName;
-        public readonly HidDevice2 hardwareJoystick;
+        public readonly HidJoystick hardwareJoystick;
         public readonly int hardwareStickCount;
         public int axisCount;
         public int buttonCount;
@@ -122,7 +122,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         /// per-element arrays below are sized from the hardware counts, and the mapped arrays from
         /// the map's counts.
         /// </summary>
-        public OsxJoystick(HidDevice2 joystick, int hardwareIndex, Func<Rewired.BridgedControllerHWInfo, Rewired.HardwareJoystickMap_InputManager> getHardwareJoystickMap_InputManager, Action wakeSystemDelegate) {
+        public OsxJoystick(HidJoystick joystick, int hardwareIndex, Func<Rewired.BridgedControllerHWInfo, Rewired.HardwareJoystickMap_InputManager> getHardwareJoystickMap_InputManager, Action wakeSystemDelegate) {
             // Set values
             this.hardwareJoystick = joystick;
             this.getHardwareMap = getHardwareJoystickMap_InputManager;
@@ -1390,7 +1390,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     /// the previous list or the registry, and then disconnect events are raised before connect
     /// events.
     /// </summary>
-    private void RefreshJoysticks(System.Collections.Generic.List<HidDevice2> devices) {
+    private void RefreshJoysticks(System.Collections.Generic.List<HidJoystick> devices) {
         // The old list is kept as previous so ids and live state can be copied from it. A new list
         // object replaces it instead of being edited in place.
         System.Collections.Generic.List<OsxJoystick> previous = this.joysticks;
@@ -1491,9 +1491,9 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         }
     }
 
-    private System.Collections.Generic.List<HidDevice2> GetCurrentDevices() {
+    private System.Collections.Generic.List<HidJoystick> GetCurrentDevices() {
         this.hidSettings.RefreshAndGetCount();
-        return new System.Collections.Generic.List<HidDevice2>(this.hidSettings.GetDevices());
+        return new System.Collections.Generic.List<HidJoystick>(this.hidSettings.GetDevices());
     }
 
     /// <summary>
@@ -1654,7 +1654,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     /// unchanged. A spurious attach or detach notification costs one enumeration and nothing more.
     /// </summary>
     private void CheckDeviceChanges() {
-        System.Collections.Generic.List<HidDevice2> devices = this.GetCurrentDevices();
+        System.Collections.Generic.List<HidJoystick> devices = this.GetCurrentDevices();
         if(this.HaveDevicesChanged(devices)) {
             this.RefreshJoysticks(devices);
         }
@@ -1667,7 +1667,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     /// has no strict match among the joysticks, or any joystick has no strict match among the
     /// devices. Equal counts alone do not count as unchanged.
     /// </summary>
-    private bool HaveDevicesChanged(System.Collections.Generic.List<HidDevice2> devices) {
+    private bool HaveDevicesChanged(System.Collections.Generic.List<HidJoystick> devices) {
         for(int i = 0; i < this.joystickCount; i++) {
             if(this.joysticks[i] != null && !this.joysticks[i].IsActive) return true;
         }

@@ -11,14 +11,14 @@ using Rewired;
 /// Abstract base that wraps one HidDevice and gives each constructed instance its own index, used
 /// by DeviceIndex.
 /// </summary>
-internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice {
+internal abstract class HidJoystick : IDisposable, IHidDevice,  IControllerDevice {
     protected readonly int instanceId;
     protected readonly HidDevice hidDevice;
     private bool disposed = false;
 
-    public abstract void SetElementChangedDelegate(ElementChangedCallback p0);
+    public abstract void SetElementChangedDelegate(ElementChangedCallback callback);
     public abstract void UpdateValueOfAllElements();
-    public abstract bool IsButtonPressureSensitive(int p0);
+    public abstract bool IsButtonPressureSensitive(int buttonIndex);
 
     public abstract ElementInfo Elements { get; }
     public abstract InputSource Source { get; }
@@ -28,10 +28,10 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
     public abstract bool SupportsVibration { get; }
     public abstract int ElementCount { get; }
 
-    public abstract void SetVibration(int p0, float p1, bool p2);
+    public abstract void SetVibration(int motorIndex, float motorLevel, bool stopOtherMotors);
     public abstract void StopVibration();
 
-    protected HidDevice2(HidDevice hidDevice) {
+    protected HidJoystick(HidDevice hidDevice) {
         this.hidDevice = hidDevice;
 
         try {
@@ -59,26 +59,26 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
         }
     }
     /// <summary>
-    /// Returns false for null. It requires equal counts, ids and names. When b is true,
+    /// Returns false for null. It requires equal counts, ids and names. When strict is true,
     /// LocationId must match as well.
     /// </summary>
-    public virtual bool Matches(HidDevice2 a, bool b) {
-        if(a == null) return false;
-        if(ButtonCount != a.ButtonCount) return false;
-        if(AxisCount != a.AxisCount) return false;
-        if(HatCount != a.HatCount) return false;
+    public virtual bool Matches(HidJoystick other, bool strict) {
+        if(other == null) return false;
+        if(ButtonCount != other.ButtonCount) return false;
+        if(AxisCount != other.AxisCount) return false;
+        if(HatCount != other.HatCount) return false;
 
-        if(hidDevice.VendorId != a.hidDevice.VendorId) return false;
-        if(hidDevice.ProductId != a.hidDevice.ProductId) return false;
-        if(!string.Equals(VersionNumber, a.VersionNumber)) return false;
-        if(!string.Equals(SerialNumber, a.SerialNumber)) return false;
-        if(!string.Equals(ProductName, a.ProductName)) return false;
+        if(hidDevice.VendorId != other.hidDevice.VendorId) return false;
+        if(hidDevice.ProductId != other.hidDevice.ProductId) return false;
+        if(!string.Equals(VersionNumber, other.VersionNumber)) return false;
+        if(!string.Equals(SerialNumber, other.SerialNumber)) return false;
+        if(!string.Equals(ProductName, other.ProductName)) return false;
 
-        if(!string.Equals(ManufacturerName, a.ManufacturerName)) return false;
+        if(!string.Equals(ManufacturerName, other.ManufacturerName)) return false;
 
-        if (b)
+        if (strict)
         {
-            if(!string.Equals(LocationId, a.LocationId)) return false;
+            if(!string.Equals(LocationId, other.LocationId)) return false;
         }
 
         return true;
@@ -171,8 +171,8 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
         Update(ReInput.currentUpdateLoop);
     }
 
-    public virtual void Update(UpdateLoopType a) {
-        hidDevice.Update(a);
+    public virtual void Update(UpdateLoopType updateLoop) {
+        hidDevice.Update(updateLoop);
     }
 
     public virtual void UpdateFinished() {
@@ -187,7 +187,7 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
         hidDevice.StopListening();
     }
 
-    ~HidDevice2() {
+    ~HidJoystick() {
         Dispose(false);
     }
 
@@ -200,11 +200,11 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
     /// The wrapped device is disposed only on an explicit Dispose() call, never from the finalizer.
     /// The flag makes repeated calls do nothing.
     /// </summary>
-    protected virtual void Dispose(bool a) {
+    protected virtual void Dispose(bool disposing) {
 
         if(disposed) return;
 
-        if(a) {
+        if(disposing) {
             if(hidDevice != null) hidDevice.Dispose();
         }
 
@@ -232,7 +232,7 @@ internal abstract class HidDevice2 : IDisposable, IHidDevice,  IControllerDevice
     /// Sorts in ascending LocationId order. Using comparisons rather than subtracting the two
     /// longs avoids overflow. Both arguments must be non-null.
     /// </summary>
-    public static int CompareById(HidDevice2 a, HidDevice2 b) {
+    public static int CompareById(HidJoystick a, HidJoystick b) {
         if(a.LocationId > b.LocationId) return 1;
         if(a.LocationId < b.LocationId) return -1;
         return 0;
