@@ -60,9 +60,9 @@ internal static class CoreFoundation
 		// The buffer is freed only on the normal path, so an exception from the native read would
 		// leak these 4 bytes.
 		IntPtr buffer = Marshal.AllocHGlobal(4);
-		// Type 9 is the native int number type, so the value is read as a signed 32-bit int and
+		// IntType is the native int number type, so the value is read as a signed 32-bit int and
 		// reinterpreted as uint; a negative stored value such as -1 comes back as 4294967295.
-		CFNumberGetValue(number, 0x9, buffer);
+		CFNumberGetValue(number, CFNumberType.IntType, buffer);
 		uintValue = (uint)Marshal.ReadInt32(buffer);
 		Marshal.FreeHGlobal(buffer);
 		return uintValue;
@@ -73,7 +73,7 @@ internal static class CoreFoundation
 		IntPtr buffer = Marshal.AllocHGlobal(4);
 		// The boolean result is ignored; if the conversion fails the buffer was never written and
 		// the returned int is whatever the fresh allocation contained.
-		CFNumberGetValue(number, 0x9, buffer);
+		CFNumberGetValue(number, CFNumberType.IntType, buffer);
 		int i32Value = Marshal.ReadInt32(buffer);
 		Marshal.FreeHGlobal(buffer);
 		return i32Value;
@@ -82,10 +82,10 @@ internal static class CoreFoundation
 	public static long CFNumberToInt64(IntPtr number)
 	{
 		IntPtr buffer = Marshal.AllocHGlobal(8);
-		// Type 11 is the native long long number type, so an 8-byte buffer matches it; the success
+		// LongLongType is the native long long number type, so an 8-byte buffer matches it; the success
 		// flag is ignored, so a lossy or failed conversion still returns whatever the buffer
 		// holds.
-		CFNumberGetValue(number, 0xb, buffer);
+		CFNumberGetValue(number, CFNumberType.LongLongType, buffer);
 		long i64Value = Marshal.ReadInt64(buffer);
 		Marshal.FreeHGlobal(buffer);
 		return i64Value;
@@ -167,10 +167,10 @@ internal static class CoreFoundation
 	public static extern CFIndex CFNumberGetTypeID();
 
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFNumberCreate"), Rewired.CustomObfuscation(rename = false)]
-	public static extern IntPtr CFNumberCreate(IntPtr allocator, int theType, IntPtr valuePtr);
+	public static extern IntPtr CFNumberCreate(IntPtr allocator, CFNumberType theType, IntPtr valuePtr);
 
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFNumberGetValue"), Rewired.CustomObfuscation(rename = false)]
-	public static extern bool CFNumberGetValue(IntPtr number, int theType, IntPtr valuePtr);
+	public static extern bool CFNumberGetValue(IntPtr number, CFNumberType theType, IntPtr valuePtr);
 
 	[DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", CallingConvention = CallingConvention.Cdecl, EntryPoint = "CFNumberGetByteSize"), Rewired.CustomObfuscation(rename = false)]
 	public static extern CFIndex CFNumberGetByteSize(IntPtr number);

@@ -262,9 +262,9 @@ internal sealed class HidSettings : IDisposable
         }
         else if (usagePage > 0U)
         {
-            // Number type 9 is used for both numbers; the pinned uint values supply the memory it
+            // IntType is used for both numbers; the pinned uint values supply the memory it
             // reads from.
-            nint usagePageNumber = CoreFoundation.CFNumberCreate(CoreFoundation.NullPointer, 9, usagePagePointer);
+            nint usagePageNumber = CoreFoundation.CFNumberCreate(CoreFoundation.NullPointer, CoreFoundation.CFNumberType.IntType, usagePagePointer);
             if (usagePageNumber != IntPtr.Zero)
             {
                 CoreFoundation.CFDictionarySetValue(inDictionary, DeviceKeys.DeviceUsagePageKey, usagePageNumber);
@@ -274,7 +274,7 @@ internal sealed class HidSettings : IDisposable
 
                 if (usage > 0U)
                 {
-                    nint usageNumber = CoreFoundation.CFNumberCreate(CoreFoundation.NullPointer, 9, usagePointer);
+                    nint usageNumber = CoreFoundation.CFNumberCreate(CoreFoundation.NullPointer, CoreFoundation.CFNumberType.IntType, usagePointer);
                     if (usageNumber != IntPtr.Zero)
                     {
                         CoreFoundation.CFDictionarySetValue(inDictionary, DeviceKeys.DeviceUsageKey, usageNumber);

@@ -489,7 +489,7 @@ internal static class IOHidNative {
                 // value has been copied out.
                 IntPtr scratch = Marshal.AllocHGlobal(4);
 
-                retVal = CoreFoundation.CFNumberGetValue(cfValue, 3, scratch); // kCFNumberSInt32Type
+                retVal = CoreFoundation.CFNumberGetValue(cfValue, CoreFoundation.CFNumberType.SignedInt32, scratch);
                 value = (uint)Marshal.ReadInt32(scratch);
 
                 Marshal.FreeHGlobal(scratch);
@@ -515,7 +515,7 @@ internal static class IOHidNative {
             if ( (cfValue != IntPtr.Zero) && ((int)CoreFoundation.CFNumberGetTypeID() == (int)CoreFoundation.CFGetTypeID(cfValue))) {
                 IntPtr scratch = Marshal.AllocHGlobal(8);
 
-                retVal = CoreFoundation.CFNumberGetValue(cfValue, 4, scratch); // kCFNumberSInt64Type
+                retVal = CoreFoundation.CFNumberGetValue(cfValue, CoreFoundation.CFNumberType.SignedInt64, scratch);
                 value = Marshal.ReadInt64(scratch);
                 Marshal.FreeHGlobal(scratch);
             }
@@ -535,7 +535,7 @@ internal static class IOHidNative {
         // side uses to read an SInt32 from the buffer.
         Marshal.Copy(BitConverter.GetBytes(value), 0, scratch, 4);
 
-        IntPtr cfValue = CoreFoundation.CFNumberCreate(CoreFoundation.NullPointer, 3, scratch); // kCFNumberSInt32Type
+        IntPtr cfValue = CoreFoundation.CFNumberCreate(CoreFoundation.NullPointer, CoreFoundation.CFNumberType.SignedInt32, scratch);
         // CFNumberCreate copies the value, so the scratch buffer can be freed before the number is
         // used.
         Marshal.FreeHGlobal(scratch);
@@ -555,7 +555,7 @@ internal static class IOHidNative {
         IntPtr scratch = Marshal.AllocHGlobal(8);
         Marshal.Copy(BitConverter.GetBytes(value), 0, scratch, 8);
 
-        IntPtr cfValue = CoreFoundation.CFNumberCreate(CoreFoundation.NullPointer, 4, scratch); // kCFNumberSInt64Type
+        IntPtr cfValue = CoreFoundation.CFNumberCreate(CoreFoundation.NullPointer, CoreFoundation.CFNumberType.SignedInt64, scratch);
         Marshal.FreeHGlobal(scratch);
 
         if (cfValue != IntPtr.Zero) {

@@ -18,7 +18,7 @@ internal sealed partial class JoystickManager
 
     private static unsafe void SetNumberValue(IntPtr dictionary, IntPtr key, uint value)
     {
-        IntPtr number = CoreFoundation.CFNumberCreate(CoreFoundation.NullPointer, 9, (IntPtr)(&value));
+        IntPtr number = CoreFoundation.CFNumberCreate(CoreFoundation.NullPointer, CoreFoundation.CFNumberType.IntType, (IntPtr)(&value));
         if(number == IntPtr.Zero) return;
         CoreFoundation.CFDictionarySetValue(dictionary, key, number);
         CoreFoundation.CFRelease(number);
