@@ -30,7 +30,7 @@ internal sealed class HidSettings : IDisposable
     private DeviceMatchedCallback deviceMatchedCallback;
     private DeviceRemovedCallback deviceRemovedCallback;
 
-    public HidSettings(bool updateAsync, bool useCustomDrivers, ElementChangedHandler elementChangedCallback, ElementChangedHandler2 attachedCallback, DeviceDetachedHandler detachedCallback)
+    public HidSettings(bool updateAsync, bool useCustomDrivers, ElementChangedHandler elementChangedCallback, DeviceAttachedHandler attachedCallback, DeviceDetachedHandler detachedCallback)
     {
         this.instanceId = ObjectInstanceTracker.Default.Register(this);
 

@@ -31,4 +31,4 @@ internal interface IControllerDevice : IHidDevice
 }
 
 
-internal delegate void ElementChangedHandler2();
+internal delegate void DeviceAttachedHandler();

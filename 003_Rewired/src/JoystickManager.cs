@@ -7,7 +7,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
     private int joystickCount;
     private readonly bool useCustomDrivers;
     private ElementChangedHandler joystickElementChangedCallback;
-    private ElementChangedHandler2 joystickAttachedCallback;
+    private DeviceAttachedHandler joystickAttachedCallback;
     private DeviceDetachedHandler joystickDetachedCallback;
     private bool disposed;
 
@@ -27,7 +27,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         }
     }
 
-    public JoystickManager(bool useCustomDrivers, ElementChangedHandler joystickElementChangedCallback, ElementChangedHandler2 joystickAttachedCallback, DeviceDetachedHandler joystickDetachedCallback)
+    public JoystickManager(bool useCustomDrivers, ElementChangedHandler joystickElementChangedCallback, DeviceAttachedHandler joystickAttachedCallback, DeviceDetachedHandler joystickDetachedCallback)
     {
         this.useCustomDrivers = useCustomDrivers;
         this.joystickElementChangedCallback = joystickElementChangedCallback;

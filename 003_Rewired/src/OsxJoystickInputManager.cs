@@ -1005,11 +1005,11 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         }
 
         ~OsxJoystick() {
-            this.Dispose4(false);
+            this.Dispose(false);
         }
 
         public void Dispose() {
-            this.Dispose4(true);
+            this.Dispose(true);
             System.GC.SuppressFinalize(this);
         }
 
@@ -1017,7 +1017,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         /// Disposal releases nothing beyond setting the flag. Repeated calls, including from the
         /// finalizer, do nothing.
         /// </summary>
-        protected virtual void Dispose4(bool disposing) {
+        protected virtual void Dispose(bool disposing) {
             if(this.disposed) return;
 
             this.disposed = true;
@@ -1279,7 +1279,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     public override void Initialize() {
         this.registry = new JoystickRegistry();
         this.pendingEvents = new System.Collections.Generic.Queue<PendingEvent>(24);
-        this.hidSettings = new HidSettings(true, this.configVars.osxStandalone_useEnhancedDeviceSupport, new ElementChangedHandler(this.OnElementChanged), new ElementChangedHandler2(this.OnDeviceAttached), new DeviceDetachedHandler(this.OnDeviceDetached));
+        this.hidSettings = new HidSettings(true, this.configVars.osxStandalone_useEnhancedDeviceSupport, new ElementChangedHandler(this.OnElementChanged), new DeviceAttachedHandler(this.OnDeviceAttached), new DeviceDetachedHandler(this.OnDeviceDetached));
     }
 
     /// <summary>
