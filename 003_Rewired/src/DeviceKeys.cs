@@ -813,27 +813,27 @@ internal static class DeviceKeys {
 
     /// <summary>
     /// The values are not contiguous: 1 to 4, then 129, 257 and 513. Do not treat them as indexes
-    /// or bit flags; for example, Option3 is 3, which equals Option1 | Option2. Compare them only
+    /// or bit flags; for example, InputAxis is 3, which equals InputMisc | InputButton. Compare them only
     /// for equality.
     /// </summary>
-    public enum ReportOptions {
-        Option1 = 1,
-        Option2 = 2,
-        Option3 = 3,
-        Option4 = 4,
-        Option129 = 129,
-        Option257 = 257,
-        Option513 = 513
+    public enum IOHIDElementType {
+        InputMisc = 1,
+        InputButton = 2,
+        InputAxis = 3,
+        InputScanCodes = 4,
+        Output = 129,
+        Feature = 257,
+        Collection = 513
     }
 
     /// <summary>
-    /// Ordered levels from 0 to 3. Because the values are ascending, numeric comparison gives their
-    /// order, for example Level2 &gt; Level1.
+    /// Ordered values from 0 to 3. Because the values are ascending, numeric comparison gives their
+    /// order, for example Feature &gt; Output.
     /// </summary>
-    public enum PowerLevel {
-        Level0 = 0,
-        Level1 = 1,
-        Level2 = 2,
-        Level3 = 3
+    public enum IOHIDReportType {
+        Input = 0,
+        Output = 1,
+        Feature = 2,
+        Count = 3
     }
 }

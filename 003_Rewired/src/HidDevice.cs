@@ -677,7 +677,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
         if(!this.opened) return false;
         try {
             int result;
-            result = IOHidNative.IOHIDDeviceSetReport(deviceRef, DeviceKeys.PowerLevel.Level1, (CFIndex) report.reportId, report.buffer, (CFIndex) report.reportLength);
+            result = IOHidNative.IOHIDDeviceSetReport(deviceRef, DeviceKeys.IOHIDReportType.Output, report.reportId, report.buffer, report.reportLength);
             return result == 0;
         } catch {
             return false;

@@ -79,7 +79,7 @@ internal static class HidDeviceInfo
 
             // Only collection-type elements are expanded; the recursion nests children under
             // "Elements", one level per collection depth.
-            if (IOHidNative.IOHIDElementGetType(element) == DeviceKeys.ReportOptions.Option513)
+            if (IOHidNative.IOHIDElementGetType(element) == DeviceKeys.IOHIDElementType.Collection)
             {
                 IntPtr[] children = CoreFoundationInterop.ArrayToIntPtrArray(IOHidNative.IOHIDElementGetChildren(element));
                 if (children != null)

@@ -215,7 +215,7 @@ internal sealed class HidInputListener : IDisposable {
     /// Called by the runloop when an input report is received.
     /// </summary>
     [MonoPInvokeCallback(typeof(IOHidNative.InputReportCallback))]
-    static private void OnInputReport(IntPtr context, int result, IntPtr device, DeviceKeys.PowerLevel reportType, uint reportId, IntPtr report, CFIndex reportLength) {
+    static private void OnInputReport(IntPtr context, int result, IntPtr device, DeviceKeys.IOHIDReportType reportType, uint reportId, IntPtr report, CFIndex reportLength) {
         if(result != 0) return;
         if((int)reportLength <= 0) return;
         if(report == IntPtr.Zero) return;

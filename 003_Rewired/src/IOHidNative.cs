@@ -167,19 +167,19 @@ internal static class IOHidNative {
 
     [CustomObfuscation(rename = false)]
     [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
-    public static extern int IOHIDDeviceSetReport(IntPtr device, DeviceKeys.PowerLevel reportType, CFIndex reportID, IntPtr report, CFIndex reportLength);
+    public static extern int IOHIDDeviceSetReport(IntPtr device, DeviceKeys.IOHIDReportType reportType, CFIndex reportID, IntPtr report, CFIndex reportLength);
 
     [CustomObfuscation(rename = false)]
     [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
-    public static extern int IOHIDDeviceSetReportWithCallback(IntPtr device, DeviceKeys.PowerLevel reportType, CFIndex reportID, IntPtr report, CFIndex reportLength, double timeout, InputReportCallback callback, IntPtr context);
+    public static extern int IOHIDDeviceSetReportWithCallback(IntPtr device, DeviceKeys.IOHIDReportType reportType, CFIndex reportID, IntPtr report, CFIndex reportLength, double timeout, InputReportCallback callback, IntPtr context);
 
     [CustomObfuscation(rename = false)]
     [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
-    public static extern int IOHIDDeviceGetReport(IntPtr device, DeviceKeys.PowerLevel reportType, CFIndex reportID, IntPtr report, out CFIndex pReportLength);
+    public static extern int IOHIDDeviceGetReport(IntPtr device, DeviceKeys.IOHIDReportType reportType, CFIndex reportID, IntPtr report, out CFIndex pReportLength);
 
     [CustomObfuscation(rename = false)]
     [DllImport(IOKitLibrary, CallingConvention = CallingConvention.Cdecl)]
-    public static extern int IOHIDDeviceGetReportWithCallback(IntPtr device, DeviceKeys.PowerLevel reportType, CFIndex reportID, IntPtr report, out CFIndex pReportLength, double timeout, InputReportCallback callback, IntPtr context);
+    public static extern int IOHIDDeviceGetReportWithCallback(IntPtr device, DeviceKeys.IOHIDReportType reportType, CFIndex reportID, IntPtr report, out CFIndex pReportLength, double timeout, InputReportCallback callback, IntPtr context);
 
     #endregion
 
@@ -224,14 +224,14 @@ internal static class IOHidNative {
     // The same native entry point is bound with two return types; CreateElementCookie
     // picks one of them by the bitness of the process.
     [DllImport (IOKitLibrary, EntryPoint = "IOHIDElementGetCookie", CallingConvention = CallingConvention.Cdecl)]
-    private static extern IntPtr IOHIDElementGetCookiePointer (IntPtr p0);
+    private static extern IntPtr IOHIDElementGetCookiePointer (IntPtr element);
     
     [DllImport (IOKitLibrary, EntryPoint = "IOHIDElementGetCookie", CallingConvention = CallingConvention.Cdecl)]    
-    private static extern uint IOHIDElementGetCookieUInt32(IntPtr p0);
+    private static extern uint IOHIDElementGetCookieUInt32(IntPtr element);
 
     [CustomObfuscation(rename = false)]
     [DllImport (IOKitLibrary, CallingConvention = CallingConvention.Cdecl)] 
-    public static extern DeviceKeys.ReportOptions IOHIDElementGetType(IntPtr element);
+    public static extern DeviceKeys.IOHIDElementType IOHIDElementGetType(IntPtr element);
 
     [CustomObfuscation(rename = false)]
     [DllImport (IOKitLibrary, CallingConvention = CallingConvention.Cdecl)] 
@@ -569,15 +569,15 @@ internal static class IOHidNative {
     /// process and an SInt32 in a 32-bit one. GetDeviceIntProperty reads it back with the same key
     /// and the same width rule, so the two must change together.
     /// </summary>
-    public static void SetNamedIntProperty(IntPtr device, IntPtr mapping) {
+    public static void SetNamedIntProperty(IntPtr device, IntPtr queue) {
         // The key string is released when the using block ends, after the property has been set.
-        using (var deviceRefKey = new CfStringRef(DeviceQueueKey)) { // kIOHIDDeviceQueueRefKey
+        using (var deviceQueueKey = new CfStringRef(DeviceQueueKey)) { // kIOHIDDeviceQueueRefKey
             if (HidSettings.Is64BitProcess) {
-                SetInt64Property(device, deviceRefKey.Handle, (long)mapping);
+                SetInt64Property(device, deviceQueueKey.Handle, (long)queue);
             } else {
                 // Casting through int keeps all 32 bits, e.g. a handle of 0x80000000 is stored as
                 // SInt32 -2147483648 and read back as 2147483648u.
-                SetUInt32Property(device, deviceRefKey.Handle, (uint)(int)mapping);
+                SetUInt32Property(device, deviceQueueKey.Handle, (uint)(int)queue);
             }
         }
     }
@@ -593,13 +593,13 @@ internal static class IOHidNative {
     //
     // IOHIDDeviceRef
 
-    public static ElementCookie CreateElementCookie(IntPtr device) {
+    public static ElementCookie CreateElementCookie(IntPtr element) {
         // The native cookie is a 32-bit integer in a 64-bit process and a pointer-sized value in a
         // 32-bit one, so each branch calls the binding whose return type matches that width.
         if (HidSettings.Is64BitProcess) {
-            return new ElementCookie(IOHIDElementGetCookieUInt32(device));
+            return new ElementCookie(IOHIDElementGetCookieUInt32(element));
         } else {
-            return new ElementCookie(IOHIDElementGetCookiePointer(device));
+            return new ElementCookie(IOHIDElementGetCookiePointer(element));
         }
     }
 
@@ -608,15 +608,15 @@ internal static class IOHidNative {
     /// CFNumber, because the Try readers leave their output at 0 in those cases. Their bool result
     /// is ignored here, so a stored zero and a missing property look the same to the caller.
     /// </summary>
-    public static IntPtr GetDeviceIntProperty(IntPtr element) {
-        using (var elementCookieKey = new CfStringRef(DeviceQueueKey)) { // kIOHIDDeviceQueueRefKey
+    public static IntPtr GetDeviceIntProperty(IntPtr device) {
+        using (var deviceQueueKey = new CfStringRef(DeviceQueueKey)) { // kIOHIDDeviceQueueRefKey
             if (HidSettings.Is64BitProcess) {
                 long retVal;
-                TryReadInt64Property(element, elementCookieKey.Handle, out retVal);
+                TryReadInt64Property(device, deviceQueueKey.Handle, out retVal);
                 return new IntPtr(retVal);
             } else {
                 uint retVal;
-                TryReadUInt32Property(element, elementCookieKey.Handle, out retVal);
+                TryReadUInt32Property(device, deviceQueueKey.Handle, out retVal);
                 return (IntPtr)retVal;
             }
         }
@@ -640,7 +640,7 @@ internal static class IOHidNative {
     public delegate void InputValueCallback(IntPtr context, int result, IntPtr sender, IntPtr value);
 
     [UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
-    public delegate void InputReportCallback(IntPtr context, int result, IntPtr sender, DeviceKeys.PowerLevel type, UInt32 reportID, IntPtr report, CFIndex reportLength);
+    public delegate void InputReportCallback(IntPtr context, int result, IntPtr sender, DeviceKeys.IOHIDReportType type, UInt32 reportID, IntPtr report, CFIndex reportLength);
 
     [UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
     public delegate void DeviceMatchingCallback(IntPtr context, int result, IntPtr sender, IntPtr device);
