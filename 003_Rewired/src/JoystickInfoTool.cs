@@ -13,8 +13,8 @@ using Rewired.Internal;
 internal sealed class JoystickInfoTool : IElementIdentifierTool {
 	
 	private enum StickElementKind : int {
-		None,
 		XAxis,
+		YAxis,
 		OtherAxis,
 		Hat,
 		Button
@@ -125,7 +125,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 			this.Joystick = joy;
 			// Only generic devices expose sticks. Every other element kind gets a stick count of 0
 			// and a null sticks array.
-			this.stickCount = ((joy.Elements == ElementInfo.Generic) ? ((GenericJoystickFactory)joy).StickCount : 0);
+			this.stickCount = ((joy.Elements == ElementInfo.Generic) ? ((GenericHidJoystick)joy).StickCount : 0);
 			this.axisCount = joy.AxisCount;
 			this.hatCount = joy.HatCount;
 			this.buttonCount = joy.ButtonCount;
@@ -142,7 +142,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 			if (this.stickCount > 0 && joy.Elements == ElementInfo.Generic) {
 				this.sticks = new StickState[this.stickCount];
 				for (int i = 0; i < this.stickCount; ++i) {
-					this.sticks[i] = new StickState(((GenericJoystickFactory)joy).GetStick(i));
+					this.sticks[i] = new StickState(((GenericHidJoystick)joy).GetStick(i));
 				}
 			}
 			// With zero buttons, buttons stays null. Readers loop on buttonCount, so they never
@@ -165,9 +165,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 			if (stickIndex >= this.stickCount) throw new ArgumentOutOfRangeException("stickIndex");
 			StickState stick = this.sticks[stickIndex];
 			switch (type) {
-				// The kind tag is offset by one here: None carries the X axis value and XAxis
-				// carries the Y axis value. Callers must send values in this mapping.
-				case StickElementKind.None: {
+				case StickElementKind.XAxis: {
 					if (stick.hasXAxis) {
 						stick.xAxisValue = value;
 						return;
@@ -175,7 +173,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 						throw new Exception("Stick " + stickIndex + " has no X-Axis but a value was assigned to it!");
 					}
 				}
-				case StickElementKind.XAxis: {
+				case StickElementKind.YAxis: {
 					if (stick.hasYAxis) {
 						stick.yAxisValue = value;
 						return;
@@ -275,7 +273,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 		this.AddValue("Serial Number", current.Joystick.SerialNumber);
 		this.output += "\n";
 		if (current.Joystick.Elements == ElementInfo.Generic) {
-			this.AddValue("Stick Count", ((GenericJoystickFactory)current.Joystick).StickCount);
+			this.AddValue("Stick Count", ((GenericHidJoystick)current.Joystick).StickCount);
 		}
 		this.AddValue("Axis Count", current.Joystick.AxisCount);
 		this.AddValue("Button Count", current.Joystick.ButtonCount);
@@ -283,7 +281,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 		this.output += "\n";
 
 		if (current.Joystick.Elements == ElementInfo.Generic) {
-			var stickCount = ((GenericJoystickFactory)current.Joystick).StickCount;
+			var stickCount = ((GenericHidJoystick)current.Joystick).StickCount;
 			for (int s = 0; s < stickCount; s++) {
 				var stick = current.sticks[s];
 				string stickName = "Stick " + s;
@@ -302,10 +300,10 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 			for (int e = 0; e < current.Joystick.AxisCount; e++) {
 				// HID devices are read directly each frame, showing each axis as its value
 				// followed by its raw value in parentheses.
-				this.AddValue(" Axis " + e + ":", ((HidJoystickBuilder)current.Joystick).GetAxisValue(e) + " (" +  ((HidJoystickBuilder)current.Joystick).GetAxisRawValue(e) + ")");
+				this.AddValue(" Axis " + e + ":", ((CustomHidJoystick)current.Joystick).GetAxisValue(e) + " (" +  ((CustomHidJoystick)current.Joystick).GetAxisRawValue(e) + ")");
 			}
 			for (int h = 0; h < current.Joystick.HatCount; h++) {
-				this.AddValue(" Hat " + h + ":", ((HidJoystickBuilder)current.Joystick).GetHatValue(h));
+				this.AddValue(" Hat " + h + ":", ((CustomHidJoystick)current.Joystick).GetHatValue(h));
 			}
 		}
 

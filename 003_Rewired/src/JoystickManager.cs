@@ -309,9 +309,9 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
                         new Action<Rewired.HID.OutputReport>(newWriteReportHandler.WriteReport)
                     ));
                     if(driver != null) {
-                        var instance = HidJoystickBuilder.Create(device, driver, newWriteReportHandler);
+                        var instance = CustomHidJoystick.Create(device, driver, newWriteReportHandler);
                         // Throwing here lands in the empty catch, so a failed build falls through
-                        // to the generic factory.
+                        // to the generic joystick.
                         if(instance == null) throw new Exception(); // create failed
                         return instance;
                     }
@@ -322,7 +322,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         }
         if(device.Mode != 0) device.Mode = HidDevice.DeviceMode.Input; // device handled by native driver
         // Create a new joystick instance
-        return GenericJoystickFactory.Create(device);
+        return GenericHidJoystick.Create(device);
     }
 
     private void ResizeJoysticks(HidJoystick[] joysticks)

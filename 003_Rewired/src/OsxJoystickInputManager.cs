@@ -127,7 +127,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             this.hardwareJoystick = joystick;
             this.getHardwareMap = getHardwareJoystickMap_InputManager;
             this.wakeSystem = wakeSystemDelegate;
-            this.hardwareStickCount = joystick.Elements == ElementInfo.Generic ? ((object)joystick as GenericJoystickFactory).StickCount : 0;
+            this.hardwareStickCount = joystick.Elements == ElementInfo.Generic ? ((object)joystick as GenericHidJoystick).StickCount : 0;
             this.axisCount = joystick.AxisCount;
             this.buttonCount = joystick.ButtonCount;
             this.hardwareAxisCount = this.axisCount;
@@ -154,7 +154,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             switch(joystick.Elements) {
                 case ElementInfo.Generic:
                     for(int i = 0; i < this.hardwareStickCount; i++) {
-                        this.sticks[i] = new AxisState(((object)joystick as GenericJoystickFactory).GetStick(i));
+                        this.sticks[i] = new AxisState(((object)joystick as GenericHidJoystick).GetStick(i));
                     }
                     this.axisRawValues = new float[0];
                     this.hatValues = new int[0];
@@ -814,7 +814,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
 
         // Reads the current button, axis and hat values directly from the device
         private void PollDevice() {
-            HidJoystickBuilder device = this.hardwareJoystick as HidJoystickBuilder;
+            CustomHidJoystick device = this.hardwareJoystick as CustomHidJoystick;
             if(device == null) return;
             for(int i = 0; i < this.hardwareButtonCount; i++) {
                 // Polled buttons are written without timing, with a timestamp of 0, directly into

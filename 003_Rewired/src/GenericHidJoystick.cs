@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// buttons go into one flat list sorted by usage. Incoming input reports are translated into
 /// element-changed callbacks.
 /// </summary>
-internal sealed class GenericJoystickFactory : HidJoystick, System.IDisposable, IHidDevice, IControllerDevice {
+internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHidDevice, IControllerDevice {
     private List<HidDeviceElementSet> sticks;
     private List<HidElement> buttons;
     private List<List<HidElement>> collections;
@@ -13,7 +13,7 @@ internal sealed class GenericJoystickFactory : HidJoystick, System.IDisposable, 
     private IInputSource forceFeedbackDevice;
     private bool disposed;
 
-    private GenericJoystickFactory(HidDevice device) : base(device) {
+    private GenericHidJoystick(HidDevice device) : base(device) {
         try {
             buttons = new List<HidElement>();
             sticks = new List<HidDeviceElementSet>();
@@ -371,7 +371,7 @@ internal sealed class GenericJoystickFactory : HidJoystick, System.IDisposable, 
     public override bool Matches(HidJoystick other, bool strict) {
         // Call base first or anything that can't be matched will match!
         if(!base.Matches(other, strict)) return false;
-        GenericJoystickFactory o = other as GenericJoystickFactory;
+        GenericHidJoystick o = other as GenericHidJoystick;
         if(o == null) return false;
         // Devices with the same base identity but a different number of sticks are treated as
         // different devices.
@@ -528,7 +528,7 @@ internal sealed class GenericJoystickFactory : HidJoystick, System.IDisposable, 
         }
     }
 
-    ~GenericJoystickFactory() {
+    ~GenericHidJoystick() {
         Dispose(false);
     }
 
@@ -551,13 +551,13 @@ internal sealed class GenericJoystickFactory : HidJoystick, System.IDisposable, 
         base.Dispose(disposing);
     }
 
-    public static GenericJoystickFactory Create(HidDevice hidDevice) {
+    public static GenericHidJoystick Create(HidDevice hidDevice) {
         // A null device, a constructor exception, or a device with no usable elements all produce
         // null.
         if(hidDevice == null) return null;
-        GenericJoystickFactory result;
+        GenericHidJoystick result;
         try {
-            GenericJoystickFactory joystick = new GenericJoystickFactory(hidDevice);
+            GenericHidJoystick joystick = new GenericHidJoystick(hidDevice);
             if(joystick.IsConnected) {
                 result = joystick;
             } else {

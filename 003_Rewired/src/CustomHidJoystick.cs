@@ -4,7 +4,7 @@ using Rewired.HID.Drivers;
 using Rewired.Utils;
 using System;
 
-internal sealed class HidJoystickBuilder : HidJoystick, IDisposable, IHidDevice, IControllerDevice {
+internal sealed class CustomHidJoystick : HidJoystick, IDisposable, IHidDevice, IControllerDevice {
 
     private ElementChangedCallback inputArrivedDelegate;
     private ButtonLoopSet currentPolledDataSet;
@@ -27,7 +27,7 @@ internal sealed class HidJoystickBuilder : HidJoystick, IDisposable, IHidDevice,
     /// Any failure after this point disposes the half-built instance and rethrows, so Create can
     /// return null without leaving a live object behind.
     /// </summary>
-    private HidJoystickBuilder(HidDevice hidDevice, HIDDeviceDriver driver, HidOutputReportHandler hidOutputReportHandler) : base(hidDevice) {
+    private CustomHidJoystick(HidDevice hidDevice, HIDDeviceDriver driver, HidOutputReportHandler hidOutputReportHandler) : base(hidDevice) {
         try {
             if((object)driver == null) throw new System.ArgumentNullException("driver");
             hidDevice.SetDriver(hidOutputReportHandler, driver);
@@ -86,8 +86,8 @@ internal sealed class HidJoystickBuilder : HidJoystick, IDisposable, IHidDevice,
 
     public override bool Matches(HidJoystick other, bool strict) {
         if(!base.Matches(other, strict)) return false;
-        // Only another builder of this type that also passes the base criteria counts as a match.
-        HidJoystickBuilder other_ = other as HidJoystickBuilder;
+        // Only another joystick of this type that also passes the base criteria counts as a match.
+        CustomHidJoystick other_ = other as CustomHidJoystick;
         if(other_ == null) return false; // different type
         return true;
     }
@@ -228,7 +228,7 @@ internal sealed class HidJoystickBuilder : HidJoystick, IDisposable, IHidDevice,
         ReadHats();
     }
 
-    ~HidJoystickBuilder() {
+    ~CustomHidJoystick() {
         Dispose(false);
     }
 
@@ -240,11 +240,11 @@ internal sealed class HidJoystickBuilder : HidJoystick, IDisposable, IHidDevice,
         base.Dispose(disposing);
     }
 
-    public static HidJoystickBuilder Create(HidDevice hidDevice, HIDDeviceDriver driver, HidOutputReportHandler hidOutputReportHandler) {
+    public static CustomHidJoystick Create(HidDevice hidDevice, HIDDeviceDriver driver, HidOutputReportHandler hidOutputReportHandler) {
         // Returns null both for missing arguments and for a failed construction.
         if(hidDevice == null || (object)driver == null) return null;
         try {
-            return new HidJoystickBuilder(hidDevice, driver, hidOutputReportHandler);
+            return new CustomHidJoystick(hidDevice, driver, hidOutputReportHandler);
         } catch {
             return null;
         }
