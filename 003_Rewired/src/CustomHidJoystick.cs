@@ -133,9 +133,9 @@ internal sealed class CustomHidJoystick : HidJoystick, IDisposable, IHidDevice, 
     public override int AxisCount { get { return axisCount; } }
     public override int HatCount { get { return hatCount; } }
     public override bool SupportsVibration { get { return hidDevice.Driver.VibrationMotorCount > 0; } }
-    public override int ElementCount { get { return hidDevice.Driver.VibrationMotorCount; } }
+    public override int VibrationMotorCount { get { return hidDevice.Driver.VibrationMotorCount; } }
     public override void SetVibration(int index, float power, bool autoStop) { hidDevice.Driver.SetVibration(index, power); }
-    public override void StopVibration() { for(int i = 0; i < ElementCount; i++) SetVibration(i, 0f, false); }
+    public override void StopVibration() { for(int i = 0; i < VibrationMotorCount; i++) SetVibration(i, 0f, false); }
 
     private float NormalizeAxisValue(int value) {
         if(value == 0) return 0.0f;

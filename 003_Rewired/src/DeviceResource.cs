@@ -1,12 +1,12 @@
-internal abstract class DeviceResource : System.IDisposable, IInputSource
+internal abstract class DeviceResource : System.IDisposable, IForceFeedbackDevice
 {
 protected nint DeviceHandle;
 
 protected ForceFeedbackCapabilities Capabilities;
 
-protected nint ViewHandle;
+protected nint EffectHandle;
 
-protected float[] ValueBuffer;
+protected float[] MotorLevels;
 
 protected bool IsDirty;
 
@@ -20,15 +20,15 @@ return DeviceHandle != System.IntPtr.Zero;
 }
 }
 
-protected bool HasView
+protected bool HasEffect
 {
 get
 {
-return ViewHandle != System.IntPtr.Zero;
+return EffectHandle != System.IntPtr.Zero;
 }
 }
 
-public int Index
+public int MotorCount
 {
 get
 {
@@ -40,7 +40,7 @@ public DeviceResource(nint deviceRef, ForceFeedbackCapabilities capabilities)
 {
 DeviceHandle = deviceRef;
 Capabilities = capabilities;
-ValueBuffer = new float[(int)capabilities.AxisCount];
+MotorLevels = new float[(int)capabilities.AxisCount];
 }
 
 public virtual void Update()

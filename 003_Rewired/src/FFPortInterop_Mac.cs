@@ -205,9 +205,9 @@ internal enum ForceFeedbackProperty : uint
     AutoCenter = 0x3
 }
 
-internal interface IInputSource : IDisposable
+internal interface IForceFeedbackDevice : IDisposable
 {
-    int Index { get; }
+    int MotorCount { get; }
     void Update();
 }
 

@@ -36,18 +36,18 @@ internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
     }
 
     public void SetVibration(int motorIndex, float motorLevel, bool forceUpdate) {
-        if (motorIndex < 0 || motorIndex >= this.Index) return;
+        if (motorIndex < 0 || motorIndex >= this.MotorCount) return;
         if (!this.HasDevice) return;
         // forceUpdate zeroes every other motor so only the level set here remains.
-        if (forceUpdate) System.Array.Clear(this.ValueBuffer, 0, this.ValueBuffer.Length);
+        if (forceUpdate) System.Array.Clear(this.MotorLevels, 0, this.MotorLevels.Length);
         // Levels are kept in 0..1; the change is applied on the next Commit via IsDirty.
-        this.ValueBuffer[motorIndex] = Rewired.Utils.MathTools.Clamp01(motorLevel);
+        this.MotorLevels[motorIndex] = Rewired.Utils.MathTools.Clamp01(motorLevel);
         this.IsDirty = true;
     }
 
     public void StopVibration() {
-        if (!this.HasDevice || this.Index == 0) return;
-        System.Array.Clear(this.ValueBuffer, 0, this.ValueBuffer.Length);
+        if (!this.HasDevice || this.MotorCount == 0) return;
+        System.Array.Clear(this.MotorLevels, 0, this.MotorLevels.Length);
         Stop();
         ReleaseEffect();
     }
@@ -55,7 +55,7 @@ internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
 
     private void UpdateEffect() {
         if (!this.HasDevice) return;
-        if(this.Index == 0) return;
+        if(this.MotorCount == 0) return;
 
         // Any previous effect is torn down first, so at most one effect exists per device.
         ReleaseEffect();
@@ -74,7 +74,7 @@ internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
 
 
         // Level scaled to 0..10000, e.g. 0.5 becomes 5000.
-        diEffect.Payload = Rewired.Utils.MathTools.Clamp((int)(this.ValueBuffer[0] * 10000.0f), 0, 10000); // DirectInput force range is 0-10000
+        diEffect.Payload = Rewired.Utils.MathTools.Clamp((int)(this.MotorLevels[0] * 10000.0f), 0, 10000); // DirectInput force range is 0-10000
 
 
 
@@ -82,8 +82,8 @@ internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
         try {
             // A non-zero result or null effect handle counts as failure and leaves no effect
             // behind.
-            if ((int)ForceFeedbackInterop.FFDeviceCreateEffect(this.DeviceHandle, NativeConstants.ConstantUuid96, ref effect, ref this.ViewHandle) != 0
-                    || this.ViewHandle == System.IntPtr.Zero) {
+            if ((int)ForceFeedbackInterop.FFDeviceCreateEffect(this.DeviceHandle, NativeConstants.ConstantUuid96, ref effect, ref this.EffectHandle) != 0
+                    || this.EffectHandle == System.IntPtr.Zero) {
                 throw new System.Exception();
             }
         } catch {
@@ -101,54 +101,54 @@ internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
     }
 
     private bool Start(uint iterations, AccessFlags flags) {
-        if (!this.HasDevice || !this.HasView) return false;
+        if (!this.HasDevice || !this.HasEffect) return false;
         try {
-            return ForceFeedbackInterop.FFEffectStart(this.ViewHandle, iterations, flags)
+            return ForceFeedbackInterop.FFEffectStart(this.EffectHandle, iterations, flags)
                     == ResultCode.Success;
         } catch {}
         return false;
     }
 
     private bool Stop() {
-        if (!this.HasDevice || !this.HasView) return false;
+        if (!this.HasDevice || !this.HasEffect) return false;
         try {
-            return ForceFeedbackInterop.FFEffectStop(this.ViewHandle)
+            return ForceFeedbackInterop.FFEffectStop(this.EffectHandle)
                     == ResultCode.Success;
         } catch {}
         return false;
     }
 
     private bool Unload() {
-        if (!this.HasDevice || !this.HasView) return false;
+        if (!this.HasDevice || !this.HasEffect) return false;
         try {
-            return ForceFeedbackInterop.FFEffectUnload(this.ViewHandle)
+            return ForceFeedbackInterop.FFEffectUnload(this.EffectHandle)
                     == ResultCode.Success;
         } catch {}
         return false;
     }
 
     private bool Download() {
-        if (!this.HasDevice || !this.HasView) return false;
+        if (!this.HasDevice || !this.HasEffect) return false;
         try {
-            return ForceFeedbackInterop.FFEffectDownload(this.ViewHandle)
+            return ForceFeedbackInterop.FFEffectDownload(this.EffectHandle)
                     == ResultCode.Success;
         } catch {}
         return false;
     }
 
     /// <summary>
-    /// Unloads, then releases; ViewHandle is cleared even when release fails or throws, so a stale
+    /// Unloads, then releases; EffectHandle is cleared even when release fails or throws, so a stale
     /// handle is never reused.
     /// </summary>
     private bool ReleaseEffect() {
-        if (!this.HasDevice || !this.HasView) return false;
+        if (!this.HasDevice || !this.HasEffect) return false;
         Unload();
         try {
-            return ForceFeedbackInterop.FFDeviceReleaseEffect(this.DeviceHandle, this.ViewHandle)
+            return ForceFeedbackInterop.FFDeviceReleaseEffect(this.DeviceHandle, this.EffectHandle)
                     == ResultCode.Success;
         } catch {
         } finally {
-            this.ViewHandle = IntPtr.Zero;
+            this.EffectHandle = IntPtr.Zero;
         }
         return false;
     }

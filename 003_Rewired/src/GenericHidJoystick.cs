@@ -10,7 +10,7 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
     private List<HidElement> buttons;
     private List<List<HidElement>> collections;
     private ElementChangedCallback elementChangedCallback;
-    private IInputSource forceFeedbackDevice;
+    private IForceFeedbackDevice forceFeedbackDevice;
     private bool disposed;
 
     private GenericHidJoystick(HidDevice device) : base(device) {
@@ -458,10 +458,10 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
         }
     }
 
-    public override int ElementCount {
+    public override int VibrationMotorCount {
         get {
             if(forceFeedbackDevice == null) return 0;
-            return forceFeedbackDevice.Index;
+            return forceFeedbackDevice.MotorCount;
         }
     }
     /// <summary>

@@ -26,7 +26,7 @@ internal abstract class HidJoystick : IDisposable, IHidDevice,  IControllerDevic
     public abstract int AxisCount { get; }
     public abstract int HatCount { get; }
     public abstract bool SupportsVibration { get; }
-    public abstract int ElementCount { get; }
+    public abstract int VibrationMotorCount { get; }
 
     public abstract void SetVibration(int motorIndex, float motorLevel, bool stopOtherMotors);
     public abstract void StopVibration();

@@ -50,10 +50,10 @@ internal class HidRumbleDevice : DeviceResource, IVibrationDevice
     {
         public byte LowMotor;
         public byte HighMotor;
-        public MotorPair(byte byte1, byte byte2)
+        public MotorPair(byte lowMotor, byte highMotor)
         {
-            LowMotor = byte1;
-            HighMotor = byte2;
+            LowMotor = lowMotor;
+            HighMotor = highMotor;
         }
     }
 
@@ -94,16 +94,16 @@ internal class HidRumbleDevice : DeviceResource, IVibrationDevice
 
     public void SetMotorLevels(float leftSpeed, float rightSpeed)
     {
-        if (HasDevice && this.Index != 0)
+        if (HasDevice && this.MotorCount != 0)
         {
-            if (this.Index >= 1)
+            if (this.MotorCount >= 1)
             {
-                this.ValueBuffer[0] = MathTools.Clamp01(leftSpeed);
+                this.MotorLevels[0] = MathTools.Clamp01(leftSpeed);
             }
 
-            if (this.Index > 1)
+            if (this.MotorCount > 1)
             {
-                this.ValueBuffer[1] = MathTools.Clamp01(rightSpeed);
+                this.MotorLevels[1] = MathTools.Clamp01(rightSpeed);
             }
 
             this.IsDirty = true;
@@ -152,23 +152,23 @@ internal class HidRumbleDevice : DeviceResource, IVibrationDevice
 
     public void SetVibration(int index, float speed, bool stopOtherMotors)
     {
-        if (HasDevice && index >= 0 && index < this.Index)
+        if (HasDevice && index >= 0 && index < this.MotorCount)
         {
             if (stopOtherMotors)
             {
-                Array.Clear(this.ValueBuffer, 0, this.ValueBuffer.Length);
+                Array.Clear(this.MotorLevels, 0, this.MotorLevels.Length);
             }
 
-            this.ValueBuffer[index] = MathTools.Clamp01(speed);
+            this.MotorLevels[index] = MathTools.Clamp01(speed);
             this.IsDirty = true;
         }
     }
 
     public void StopVibration()
     {
-        if (HasDevice && this.Index != 0)
+        if (HasDevice && this.MotorCount != 0)
         {
-            Array.Clear(this.ValueBuffer, 0, this.ValueBuffer.Length);
+            Array.Clear(this.MotorLevels, 0, this.MotorLevels.Length);
             this.Commit();
         }
     }
@@ -177,13 +177,13 @@ internal class HidRumbleDevice : DeviceResource, IVibrationDevice
     {
         if (HasDevice)
         {
-            if (this.Index == 0)
+            if (this.MotorCount == 0)
             {
                 return;
             }
             // Zeros are written directly rather than queued, so the stop reaches the device before
             // returning.
-            Array.Clear(this.ValueBuffer, 0, this.ValueBuffer.Length);
+            Array.Clear(this.MotorLevels, 0, this.MotorLevels.Length);
             lock (this.syncRoot)
             {
                 base.Commit();
@@ -194,7 +194,7 @@ internal class HidRumbleDevice : DeviceResource, IVibrationDevice
 
     private void WriteVibration(bool queued = true)
     {
-        if (!HasDevice || this.Index == 0)
+        if (!HasDevice || this.MotorCount == 0)
         {
             return;
         }
@@ -207,9 +207,9 @@ internal class HidRumbleDevice : DeviceResource, IVibrationDevice
                 // the first motor level.
                 this.InitializeOutput();
 
-                for (int i = 0; i < reportBuffer.Length && i < this.ValueBuffer.Length; i++)
+                for (int i = 0; i < reportBuffer.Length && i < this.MotorLevels.Length; i++)
                 {
-                    reportBuffer.Write((byte)MathTools.Clamp((int)(this.ValueBuffer[i] * 255), 0, 255), i);
+                    reportBuffer.Write((byte)MathTools.Clamp((int)(this.MotorLevels[i] * 255), 0, 255), i);
                 }
 
                 this.SendCommand(OutputCommand.Write);
@@ -217,11 +217,11 @@ internal class HidRumbleDevice : DeviceResource, IVibrationDevice
         }
         else
         {
-            float b1 = this.Index > 0 ? this.ValueBuffer[0] : 0.0f;
-            float b2 = this.Index > 1 ? this.ValueBuffer[1] : 0.0f;
+            float lowMotor = this.MotorCount > 0 ? this.MotorLevels[0] : 0.0f;
+            float highMotor = this.MotorCount > 1 ? this.MotorLevels[1] : 0.0f;
             // Levels become bytes by truncation: 0.5 gives 127, 1.0 gives 255, and anything
             // negative clamps to 0.
-            MotorPair motorPair = new MotorPair((byte)MathTools.Clamp((int)(b1 * 255), 0, 255), (byte)MathTools.Clamp((int)(b2 * 255), 0, 255));
+            MotorPair motorPair = new MotorPair((byte)MathTools.Clamp((int)(lowMotor * 255), 0, 255), (byte)MathTools.Clamp((int)(highMotor * 255), 0, 255));
             this.messageQueue.Enqueue(motorPair);
         }
 
@@ -241,17 +241,17 @@ internal class HidRumbleDevice : DeviceResource, IVibrationDevice
 
     private void RefreshVibration()
     {
-        if (!HasDevice || this.Index == 0)
+        if (!HasDevice || this.MotorCount == 0)
         {
             return;
         }
 
         bool active = false;
 
-        for (int i = 0; i < ValueBuffer.Length; i++)
+        for (int i = 0; i < MotorLevels.Length; i++)
         {
             // Negative or near-zero levels count as off, so an idle device is never resent.
-            if (ValueBuffer[i] < 0 || MathTools.Approximately(ValueBuffer[i], 0))
+            if (MotorLevels[i] < 0 || MathTools.Approximately(MotorLevels[i], 0))
             {
                 continue;
             }

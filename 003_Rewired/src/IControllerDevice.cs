@@ -14,7 +14,7 @@ internal interface IControllerDevice : IHidDevice
 
     bool SupportsVibration { get; }
 
-    int ElementCount { get; }
+    int VibrationMotorCount { get; }
 
     string HardwareIdentifier { get; }
 

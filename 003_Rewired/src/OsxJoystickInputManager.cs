@@ -765,9 +765,9 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             info.hw_vendorId = this.hardwareJoystick.VendorId;
             info.hw_version = (int)this.hardwareJoystick.VersionNumber;
             info.hw_supportsVibration = this.hardwareJoystick.SupportsVibration;
-            // Vibration motor count is taken from the device's ElementCount. The result is 0 when
+            // Vibration motor count is taken from the device's VibrationMotorCount. The result is 0 when
             // there is no device.
-            info.hw_localVibrationMotorCount = this.hardwareJoystick != null ? hardwareJoystick.ElementCount : 0;
+            info.hw_localVibrationMotorCount = this.hardwareJoystick != null ? hardwareJoystick.VibrationMotorCount : 0;
         }
 
         private void FillHWInfo(Rewired.BridgedController controller) {
