@@ -235,11 +235,3 @@ internal static class CoreFoundation
 	public static extern CFIndex CFArrayGetTypeID();
 
 }
-
-internal static class ArrayTypeIds
-{
-	public static int GetTypeId()
-	{
-		return CoreFoundation.CFArrayGetTypeID();
-	}
-}

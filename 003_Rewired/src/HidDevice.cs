@@ -462,7 +462,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
             this.driver.Update(updateLoop);
         }
         if(this.inputListener != null) {
-            this.inputListener.Placeholder();
+            this.inputListener.Update();
         }
     }
 
@@ -538,7 +538,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
             }
             // The copied elements are only read as a CFArray after the returned object is
             // confirmed to be one.
-            if((int) CoreFoundation.CFGetTypeID(referenceArray) != ArrayTypeIds.GetTypeId()) {
+            if((int) CoreFoundation.CFGetTypeID(referenceArray) != (int) CoreFoundation.CFArrayGetTypeID()) {
                 throw new Exception("Error creating all device elements array!");
             }
 
@@ -587,9 +587,9 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
             // The indexer is used rather than Add, so a repeated cookie does not throw; the
             // element visited last wins.
             elementDictionary[e.Cookie] = e;
-            var list2 = e.Children;
-            if(list2 != null) {
-                PopulateCookieDictionaryMemberElements(list2);
+            var children = e.Children;
+            if(children != null) {
+                PopulateCookieDictionaryMemberElements(children);
             }
         }
     }

@@ -83,7 +83,7 @@ internal sealed class HidInputListener : IDisposable {
         _disposed = true;
     }
 
-    public void Placeholder() {
+    public void Update() {
     }
 
     public void StartListening() {
