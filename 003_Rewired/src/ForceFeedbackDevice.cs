@@ -82,7 +82,7 @@ internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
         try {
             // A non-zero result or null effect handle counts as failure and leaves no effect
             // behind.
-            if ((int)ForceFeedbackInterop.FFDeviceCreateEffect(this.DeviceHandle, NativeConstants.ConstantUuid96, ref effect, ref this.EffectHandle) != 0
+            if ((int)ForceFeedbackInterop.FFDeviceCreateEffect(this.DeviceHandle, NativeConstants.ConstantForceEffectType, ref effect, ref this.EffectHandle) != 0
                     || this.EffectHandle == System.IntPtr.Zero) {
                 throw new System.Exception();
             }

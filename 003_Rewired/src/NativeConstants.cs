@@ -170,9 +170,9 @@ internal static class NativeConstants {
     /// IntPtr.Zero selects the default allocator. A constant UUID from this function is owned by
     /// CoreFoundation and must not be released by the caller.
     /// </summary>
-    public static IntPtr ConstantUuid96 {
+    public static IntPtr ConstantForceEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(IntPtr.Zero,
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(IntPtr.Zero,
                                                                 0xE5,
                                                                 0x59,
                                                                 0xC4,
@@ -193,12 +193,12 @@ internal static class NativeConstants {
     }
 
     /// <summary>
-    /// The UUID getters from 96 to 107 differ only in their fourth byte, which rises by one each
+    /// The effect type UUID getters differ only in their fourth byte, which rises by one each
     /// time from 0x60 to 0x6B. Keep the other fifteen bytes identical when adding another.
     /// </summary>
-    public static IntPtr ConstantUuid97 {
+    public static IntPtr RampForceEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(IntPtr.Zero,
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(IntPtr.Zero,
                                                                 0xE5,
                                                                 0x59,
                                                                 0xC4,
@@ -218,9 +218,9 @@ internal static class NativeConstants {
         }
     }
 
-    public static IntPtr ConstantUuid98 {
+    public static IntPtr SquareEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(
                 IntPtr.Zero,
                 0xE5,
                 0x59,
@@ -241,9 +241,9 @@ internal static class NativeConstants {
         }
     }
 
-    public static IntPtr ConstantUuid99 {
+    public static IntPtr SineEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(
                 IntPtr.Zero,
                 0xE5,
                 0x59,
@@ -264,9 +264,9 @@ internal static class NativeConstants {
         }
     }
 
-    public static IntPtr ConstantUuid100 {
+    public static IntPtr TriangleEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(
                 IntPtr.Zero,
                 0xE5,
                 0x59,
@@ -287,9 +287,9 @@ internal static class NativeConstants {
         }
     }
 
-    public static IntPtr ConstantUuid101 {
+    public static IntPtr SawtoothUpEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(
                 IntPtr.Zero,
                 0xE5,
                 0x59,
@@ -310,9 +310,9 @@ internal static class NativeConstants {
         }
     }
 
-    public static IntPtr ConstantUuid102 {
+    public static IntPtr SawtoothDownEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(
                 IntPtr.Zero,
                 0xE5,
                 0x59,
@@ -333,9 +333,9 @@ internal static class NativeConstants {
         }
     }
 
-    public static IntPtr ConstantUuid103 {
+    public static IntPtr SpringEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(
                 IntPtr.Zero,
                 0xE5,
                 0x59,
@@ -356,9 +356,9 @@ internal static class NativeConstants {
         }
     }
 
-    public static IntPtr ConstantUuid104 {
+    public static IntPtr DamperEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(
                 IntPtr.Zero,
                 0xE5,
                 0x59,
@@ -379,9 +379,9 @@ internal static class NativeConstants {
         }
     }
 
-    public static IntPtr ConstantUuid105 {
+    public static IntPtr InertiaEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(
                 IntPtr.Zero,
                 0xE5,
                 0x59,
@@ -402,9 +402,9 @@ internal static class NativeConstants {
         }
     }
 
-    public static IntPtr ConstantUuid106 {
+    public static IntPtr FrictionEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(
                 IntPtr.Zero,
                 0xE5,
                 0x59,
@@ -425,9 +425,9 @@ internal static class NativeConstants {
         }
     }
 
-    public static IntPtr ConstantUuid107 {
+    public static IntPtr CustomForceEffectType {
         get {
-            return CFIndexNative.CFUUIDGetConstantUUIDWithBytes(
+            return CFUUIDNative.CFUUIDGetConstantUUIDWithBytes(
                 IntPtr.Zero,
                 0xE5,
                 0x59,

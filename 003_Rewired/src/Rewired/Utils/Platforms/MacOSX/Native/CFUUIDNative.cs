@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace Rewired.Utils.Platforms.MacOSX.Native
 {
-    internal static class CFIndexNative
+    internal static class CFUUIDNative
     {
         /// <summary>
         /// A constant CFUUID made from its 16 bytes; CoreFoundation owns it, so it is never released.
