@@ -61,7 +61,7 @@ internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
         ReleaseEffect();
 
         EffectDefinition effect = new EffectDefinition();
-        IntWrapper diEffect = new IntWrapper();
+        ForceFeedbackConstantForce diEffect = new ForceFeedbackConstantForce();
 
         effect.Size = (uint)(Marshal.SizeOf(effect)); // structure size
 
@@ -70,11 +70,11 @@ internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
         // Pinned so the native call can read the payload through a fixed address; freed in finally
         // whatever the outcome.
         GCHandle handle = GCHandle.Alloc(diEffect, GCHandleType.Pinned);
-        effect.ConstantForcePointer = handle.AddrOfPinnedObject();
+        effect.TypeSpecificParams = handle.AddrOfPinnedObject();
 
 
         // Level scaled to 0..10000, e.g. 0.5 becomes 5000.
-        diEffect.Payload = Rewired.Utils.MathTools.Clamp((int)(this.MotorLevels[0] * 10000.0f), 0, 10000); // DirectInput force range is 0-10000
+        diEffect.Magnitude = Rewired.Utils.MathTools.Clamp((int)(this.MotorLevels[0] * 10000.0f), 0, 10000); // DirectInput force range is 0-10000
 
 
 

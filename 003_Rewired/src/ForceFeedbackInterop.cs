@@ -297,32 +297,32 @@ internal unsafe struct ForceFeedbackCapabilities
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Ansi)]
-internal struct DeviceStateSnapshot
+internal struct ForceFeedbackEnvelope
 {
-    public uint Flags1;
-    public uint Flags2;
-    public uint Flags3;
-    public uint Flags4;
-    public uint Flags5;
+    public uint Size;
+    public uint AttackLevel;
+    public uint AttackTime;
+    public uint FadeLevel;
+    public uint FadeTime;
 }
 
 /// <summary>
 /// This struct has no StructLayout attribute, but C# structs default to sequential layout, so it
 /// still marshals in declared order.
 /// </summary>
-internal struct ForceFeedbackEnvelope
+internal struct ForceFeedbackPeriodic
 {
-    public uint AttackLevel;
-    public int AttackTime;
-    public uint FadeLevel;
-    public uint FadeTime;
+    public uint Magnitude;
+    public int Offset;
+    public uint Phase;
+    public uint Period;
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Ansi)]
-internal struct AxisRange
+internal struct ForceFeedbackRampForce
 {
-    public int Minimum;
-    public int Maximum;
+    public int Start;
+    public int End;
 }
 
 /// <summary>
@@ -344,9 +344,9 @@ internal struct EffectDefinition
     public IntPtr AxesPointer;
     public IntPtr DirectionPointer;
     public IntPtr EnvelopePointer;
+    public uint TypeSpecificParamsSize;
+    public IntPtr TypeSpecificParams;
     public uint StartDelay;
-    public IntPtr ConstantForcePointer;
-    public uint ConstantForceMagnitude;
 }
 
 internal enum Direction : int
@@ -357,14 +357,14 @@ internal enum Direction : int
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Ansi)]
-internal struct ForceFeedbackPeriodicEffect
+internal struct ForceFeedbackCondition
 {
-    public int Magnitude;
     public int Offset;
-    public int Phase;
-    public uint Period;
-    public uint Envelope;
-    public int Direction;
+    public int PositiveCoefficient;
+    public int NegativeCoefficient;
+    public uint PositiveSaturation;
+    public uint NegativeSaturation;
+    public int DeadBand;
 }
 
 internal enum EffectCommandFlags : uint

@@ -16,13 +16,13 @@ internal enum DeviceListMode : uint {
     Secondary = 2u,
 }
 
-internal struct RawInputState {
-    public uint ValueA;
-    public uint ValueB;
-    public uint ValueC;
-    public IntPtr Pointer;
+internal struct ForceFeedbackCustomForce {
+    public uint ChannelCount;
+    public uint SamplePeriod;
+    public uint SampleCount;
+    public IntPtr ForceData;
 }
 
-internal struct IntWrapper {
-    public int Payload;
+internal struct ForceFeedbackConstantForce {
+    public int Magnitude;
 }
