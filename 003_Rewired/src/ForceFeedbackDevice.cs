@@ -97,10 +97,10 @@ internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
         Download();
 
         // One iteration of an effect with maximum duration, so it keeps playing.
-        Start(1, default(AccessFlags));
+        Start(1, default(EffectStartFlags));
     }
 
-    private bool Start(uint iterations, AccessFlags flags) {
+    private bool Start(uint iterations, EffectStartFlags flags) {
         if (!this.HasDevice || !this.HasEffect) return false;
         try {
             return ForceFeedbackInterop.FFEffectStart(this.EffectHandle, iterations, flags)

@@ -109,7 +109,7 @@ internal static class ForceFeedbackInterop
 	/// </summary>
 	[ DllImport( ForceFeedbackFrameworkPath, CallingConvention = CallingConvention.Cdecl ) ]
 	[CustomObfuscation(rename=false)]
-	public static extern ResultCode FFEffectStart( IntPtr effectReference, uint iterations, AccessFlags flags );
+	public static extern ResultCode FFEffectStart( IntPtr effectReference, uint iterations, EffectStartFlags flags );
 
 	[ DllImport( ForceFeedbackFrameworkPath, CallingConvention = CallingConvention.Cdecl ) ]
 	[CustomObfuscation(rename=false)]
@@ -153,10 +153,10 @@ internal enum JoystickElementFlags : uint
 
 internal enum CooperativeLevelFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2,
-    Option3 = 0x4,
-    Option4 = 0x8
+    Exclusive = 0x1,
+    NonExclusive = 0x2,
+    Foreground = 0x4,
+    Background = 0x8
 }
 
 internal enum ElementInfo : int
@@ -369,35 +369,35 @@ internal struct ForceFeedbackCondition
 
 internal enum EffectCommandFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2,
-    Option3 = 0x4,
-    Option4 = 0x8,
-    Option5 = 0x10,
-    Option6 = 0x20
+    Reset = 0x1,
+    StopAll = 0x2,
+    Pause = 0x4,
+    Continue = 0x8,
+    SetActuatorsOn = 0x10,
+    SetActuatorsOff = 0x20
 }
 
 internal enum EffectParameterFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2,
-    Option3 = 0x4,
-    Option4 = 0x8,
-    Option5 = 0x10,
-    Option6 = 0x20,
-    Option7 = 0x40,
-    Option8 = 0x80,
-    Option9 = 0x100,
-    Option10 = 0x200,
+    Duration = 0x1,
+    SamplePeriod = 0x2,
+    Gain = 0x4,
+    TriggerButton = 0x8,
+    TriggerRepeatInterval = 0x10,
+    Axes = 0x20,
+    Direction = 0x40,
+    Envelope = 0x80,
+    TypeSpecificParams = 0x100,
+    StartDelay = 0x200,
     /// <summary>
-    /// This is the union of Option1 through Option10: 0x1 + 0x2 + ... + 0x200 = 0x3FF.
+    /// This is the union of Duration through StartDelay: 0x1 + 0x2 + ... + 0x200 = 0x3FF.
     /// </summary>
-    AllOptions = 0x3FF,
-    Option29 = 0x20000000,
-    Option30 = 0x40000000,
-    Option31 = 0x80000000,
+    AllParams = 0x3FF,
+    Start = 0x20000000,
+    NoRestart = 0x40000000,
+    NoDownload = 0x80000000,
     /// <summary>
-    /// Every bit is set here, including Option29 to Option31 and the unnamed bits between 0x400 and
+    /// Every bit is set here, including Start to NoDownload and the unnamed bits between 0x400 and
     /// 0x10000000.
     /// </summary>
     AllBits = 0xFFFFFFFF

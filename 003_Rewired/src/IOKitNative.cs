@@ -69,10 +69,10 @@ static internal class IOKitNative
 /// <summary>
 /// Bit flags, so values may be combined with bitwise OR.
 /// </summary>
-internal enum AccessFlags : uint
+internal enum EffectStartFlags : uint
 {
-    Readable = 0x00000001,
-    Exclusive = 0x80000000
+    Solo = 0x00000001,
+    NoDownload = 0x80000000
 }
 
 internal enum DeviceOptions : uint
