@@ -143,7 +143,7 @@ internal sealed class HidInputListener : IDisposable {
 
             // The id is passed as a 32-bit value and read back with ToInt32 in OnInputReport; both
             // sides have to agree.
-            IOHidNative.IOHIDDeviceRegisterInputReportCallback(_deviceRef, (IntPtr)_buffer, (CFIndex)_buffer.Length, _callback, new IntPtr((int)_id));
+            IOHidNative.IOHIDDeviceRegisterInputReportCallback(_deviceRef, (IntPtr)_buffer, _buffer.Length, _callback, new IntPtr((int)_id));
 
             return true;
         } catch {
@@ -155,7 +155,7 @@ internal sealed class HidInputListener : IDisposable {
         try {
 
             // Registering a null callback with a zero-length buffer is what stops report delivery.
-            IOHidNative.IOHIDDeviceRegisterInputReportCallback(_deviceRef, IntPtr.Zero, (CFIndex)0, null, IntPtr.Zero);
+            IOHidNative.IOHIDDeviceRegisterInputReportCallback(_deviceRef, IntPtr.Zero, 0, null, IntPtr.Zero);
 
             return true;
         } catch {
@@ -219,8 +219,8 @@ internal sealed class HidInputListener : IDisposable {
         if(result != 0) return;
         if((int)reportLength <= 0) return;
         if(report == IntPtr.Zero) return;
-        // Only report type zero is forwarded; every other type is dropped.
-        if(reportType != 0) return;
+        // Only input reports are forwarded; every other type is dropped.
+        if(reportType != DeviceKeys.IOHIDReportType.Input) return;
 
         HidInputListener monitor;
         if(!ObjectInstanceTracker.Default.TryGetInstance((uint)context.ToInt32(), out monitor)) return;

@@ -28,7 +28,7 @@ internal struct HidValueHandle
         {
             try
             {
-                cookie = (uint)IOHidNative.CreateElementCookie(element);
+                cookie = IOHidNative.CreateElementCookie(element);
             }
             catch
             {

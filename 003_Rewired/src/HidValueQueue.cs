@@ -15,7 +15,7 @@ internal sealed class HidValueQueue : IDisposable {
     private delegate void ValueAvailableCallback(IntPtr context, int result, IntPtr sender);
 
     private IntPtr _hidQueueRef;
-    private IntPtr _rlSource;
+    private IntPtr _runLoopRef;
     private bool _isRunning = false;
     private Action<HidValueQueue> _valueAvailableCallback;
     private readonly uint _instanceId;
@@ -59,7 +59,7 @@ internal sealed class HidValueQueue : IDisposable {
         try {
             if(hidDeviceRef == IntPtr.Zero) throw new System.ArgumentNullException("hidDeviceRef");
             // The uint size is cast through int, so values above int.MaxValue wrap negative.
-            _hidQueueRef = IOHidNative.IOHIDQueueCreate(CoreFoundation.NullPointer, hidDeviceRef, (CFIndex)(int)size, 0);
+            _hidQueueRef = IOHidNative.IOHIDQueueCreate(CoreFoundation.NullPointer, hidDeviceRef, (int)size, 0);
             if(_hidQueueRef != IntPtr.Zero) {
                 IOHidNative.SetNamedIntProperty(hidDeviceRef, _hidQueueRef);
             }
@@ -90,9 +90,9 @@ internal sealed class HidValueQueue : IDisposable {
     public void AddElements(List<HidElement> elements, bool recursive) {
         if(elements == null) return;
         for(int i = 0; i < elements.Count; i++) {
-            var o = elements[i];
-            AddElement(o);
-            if(recursive) AddElements(o.Children, true);
+            var element = elements[i];
+            AddElement(element);
+            if(recursive) AddElements(element.Children, true);
         }
     }
 
@@ -116,7 +116,7 @@ internal sealed class HidValueQueue : IDisposable {
         // A second schedule is ignored while running, so the run loop is retained at most once.
         if(_isRunning) return;
         try {
-            _rlSource = CoreFoundation.CFRetain(cfRunLoop);
+            _runLoopRef = CoreFoundation.CFRetain(cfRunLoop);
         } catch { return; }
         if(_queueCallback == null) {
             _queueCallback = new ValueAvailableCallback(Internal_ValueAvailableCallback);
@@ -125,11 +125,11 @@ internal sealed class HidValueQueue : IDisposable {
             // The context is the tracker id, matched by the cast back to uint in the static
             // callback.
             IOHidNative.IOHIDQueueRegisterValueAvailableCallback(_hidQueueRef, Marshal.GetFunctionPointerForDelegate(_queueCallback), new IntPtr((int)_instanceId));
-            IOHidNative.IOHIDQueueScheduleWithRunLoop(_hidQueueRef, _rlSource, CoreFoundation.DefaultRunLoopMode);
+            IOHidNative.IOHIDQueueScheduleWithRunLoop(_hidQueueRef, _runLoopRef, CoreFoundation.DefaultRunLoopMode);
             IOHidNative.IOHIDQueueStart(_hidQueueRef);
         } catch {
             // Undoes the retain taken above so a failed schedule leaves no extra reference.
-            if(_rlSource != IntPtr.Zero) CoreFoundation.CFRelease(_rlSource);
+            if(_runLoopRef != IntPtr.Zero) CoreFoundation.CFRelease(_runLoopRef);
             return;
         }
         // Set only after every native call succeeded, so Unschedule runs only for a fully
@@ -140,18 +140,18 @@ internal sealed class HidValueQueue : IDisposable {
     public void UnscheduleFromRunLoop() {
         if(!_isRunning) return;
         try {
-            IOHidNative.IOHIDQueueUnscheduleFromRunLoop(_hidQueueRef, _rlSource, CoreFoundation.DefaultRunLoopMode);
+            IOHidNative.IOHIDQueueUnscheduleFromRunLoop(_hidQueueRef, _runLoopRef, CoreFoundation.DefaultRunLoopMode);
             IOHidNative.IOHIDQueueStop(_hidQueueRef);
-            CoreFoundation.CFRelease(_rlSource);
+            CoreFoundation.CFRelease(_runLoopRef);
         } catch { }
         // Cleared even if the native calls threw, so the queue can be scheduled again.
-        _rlSource = IntPtr.Zero;
+        _runLoopRef = IntPtr.Zero;
         _isRunning = false;
     }
 
     #endregion
 
-    public bool TryReadValue(ref HidValueHandle e) {
+    public bool TryReadValue(ref HidValueHandle value) {
         IntPtr valueRef;
         try {
             // A zero timeout makes this a non-blocking poll; an empty queue returns false.
@@ -160,7 +160,7 @@ internal sealed class HidValueQueue : IDisposable {
             return false;
         }
         if(valueRef == IntPtr.Zero) return false;
-        e.Assign(valueRef);
+        value.Assign(valueRef);
         return true;
     }
 

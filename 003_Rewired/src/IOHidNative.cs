@@ -15,9 +15,9 @@ internal static class IOHidNative {
     /// These values are sent to IOKit as IOOptionBits, so renumbering them changes the options
     /// passed.
     /// </summary>
-    public enum ElementFlag : uint { // IOOptionBits
-        Default = 0, // kIOHIDOptionsTypeNone = 0x00
-        Alternate = 1 // kIOHIDOptionsTypeSeizeDevice = 0x01
+    public enum OptionsType : uint { // IOOptionBits
+        None = 0, // kIOHIDOptionsTypeNone = 0x00
+        SeizeDevice = 1 // kIOHIDOptionsTypeSeizeDevice = 0x01
     }
 
     public enum ToggleOption : uint {
@@ -26,7 +26,7 @@ internal static class IOHidNative {
     }
 
     /// <summary>
-    /// Passed as IOOptionBits when no option is wanted, and equal to ElementFlag.Default.
+    /// Passed as IOOptionBits when no option is wanted, and equal to OptionsType.None.
     /// </summary>
     public const uint DefaultOptions = 0;
     public enum ReportFlag : uint { // IOOptionBits
