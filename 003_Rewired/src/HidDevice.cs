@@ -291,7 +291,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
     /// Adds the elements to the value queue.
     /// </summary>
     public void UpdateQueueElements() {
-        if(!HidSettings.AsyncUpdates) return;
+        if(!HidManager.AsyncUpdates) return;
         if(this.valueQueue == null) return;
         // An explicit element list set through SetQueueElements takes priority over the full
         // element list.
@@ -599,7 +599,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
         // while already listening.
         if(this.listening) return;
         // Without async updates no queue is created, and InputReader stays null.
-        if(!HidSettings.AsyncUpdates) return;
+        if(!HidManager.AsyncUpdates) return;
 
         this.valueQueue = CreateValueQueue(QueueDepth);
         if(this.valueQueue == null) {
@@ -617,7 +617,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
 
     private void StopValueQueue() {
         if(!this.listening) return;
-        if(HidSettings.AsyncUpdates && this.valueQueue != null) {
+        if(HidManager.AsyncUpdates && this.valueQueue != null) {
             this.valueQueue.Dispose();
             this.valueQueue = null;
         }

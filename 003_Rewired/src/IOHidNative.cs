@@ -572,7 +572,7 @@ internal static class IOHidNative {
     public static void SetNamedIntProperty(IntPtr device, IntPtr queue) {
         // The key string is released when the using block ends, after the property has been set.
         using (var deviceQueueKey = new CfStringRef(DeviceQueueKey)) { // kIOHIDDeviceQueueRefKey
-            if (HidSettings.Is64BitProcess) {
+            if (HidManager.Is64BitProcess) {
                 SetInt64Property(device, deviceQueueKey.Handle, (long)queue);
             } else {
                 // Casting through int keeps all 32 bits, e.g. a handle of 0x80000000 is stored as
@@ -596,7 +596,7 @@ internal static class IOHidNative {
     public static ElementCookie CreateElementCookie(IntPtr element) {
         // The native cookie is a 32-bit integer in a 64-bit process and a pointer-sized value in a
         // 32-bit one, so each branch calls the binding whose return type matches that width.
-        if (HidSettings.Is64BitProcess) {
+        if (HidManager.Is64BitProcess) {
             return new ElementCookie(IOHIDElementGetCookieUInt32(element));
         } else {
             return new ElementCookie(IOHIDElementGetCookiePointer(element));
@@ -610,7 +610,7 @@ internal static class IOHidNative {
     /// </summary>
     public static IntPtr GetDeviceIntProperty(IntPtr device) {
         using (var deviceQueueKey = new CfStringRef(DeviceQueueKey)) { // kIOHIDDeviceQueueRefKey
-            if (HidSettings.Is64BitProcess) {
+            if (HidManager.Is64BitProcess) {
                 long retVal;
                 TryReadInt64Property(device, deviceQueueKey.Handle, out retVal);
                 return new IntPtr(retVal);

@@ -211,7 +211,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 	}
 	
 	private Rewired.Internal.GUIText guiText;
-	private HidSettings hidSettings;
+	private HidManager hidManager;
 	private string output;
 	private int selectedIndex;
 	private bool devicesChanged;
@@ -219,7 +219,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 	
 	public void Initialize(Rewired.Internal.GUIText guiText) { 
 		this.guiText = guiText;
-		this.hidSettings = new HidSettings(true, true, 
+		this.hidManager = new HidManager(true, true, 
 			(device, type, stickIndex, index, value) => this.OnElementValueChanged(device, (StickElementKind)type, stickIndex, index, value),
 			() => this.HandleDevicesChanged(),
 			() => this.HandleDeviceDetached()
@@ -371,12 +371,12 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 	}
 	
 	/// <summary>
-	/// Disposes the HID settings once. Clearing the field makes a repeated call do nothing.
+	/// Disposes the HID manager once. Clearing the field makes a repeated call do nothing.
 	/// </summary>
 	public void OnDestroy() {
-		if (this.hidSettings != null) {
-			this.hidSettings.Dispose();
-			this.hidSettings = null;
+		if (this.hidManager != null) {
+			this.hidManager.Dispose();
+			this.hidManager = null;
 		}
 	}
 	
@@ -398,7 +398,7 @@ internal sealed class JoystickInfoTool : IElementIdentifierTool {
 	private List<HidJoystick> GetDeviceList() {
 		// The device list is refreshed before it is read, and the result is copied into a new
 		// list.
-		this.hidSettings.RefreshAndGetCount();
-		return new List<HidJoystick>(this.hidSettings.GetDevices());
+		this.hidManager.RefreshAndGetCount();
+		return new List<HidJoystick>(this.hidManager.GetDevices());
 	}
 }

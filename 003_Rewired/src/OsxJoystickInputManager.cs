@@ -1224,7 +1224,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     }
 
     private Rewired.Data.ConfigVars configVars;
-    private HidSettings hidSettings;
+    private HidManager hidManager;
     private int joystickCount;
     private System.Collections.Generic.List<OsxJoystick> joysticks;
     private JoystickRegistry registry;
@@ -1279,7 +1279,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     public override void Initialize() {
         this.registry = new JoystickRegistry();
         this.pendingEvents = new System.Collections.Generic.Queue<PendingEvent>(24);
-        this.hidSettings = new HidSettings(true, this.configVars.osxStandalone_useEnhancedDeviceSupport, new ElementChangedHandler(this.OnElementChanged), new DeviceAttachedHandler(this.OnDeviceAttached), new DeviceDetachedHandler(this.OnDeviceDetached));
+        this.hidManager = new HidManager(true, this.configVars.osxStandalone_useEnhancedDeviceSupport, new ElementChangedHandler(this.OnElementChanged), new DeviceAttachedHandler(this.OnDeviceAttached), new DeviceDetachedHandler(this.OnDeviceDetached));
     }
 
     /// <summary>
@@ -1295,7 +1295,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         if(this.devicesChanged) {
             this.CheckDeviceChanges();
         }
-        this.hidSettings.UpdateSynchronously();
+        this.hidManager.UpdateSynchronously();
 
         for(int i = 0; i < this.joystickCount; i++) {
             OsxJoystick joystick = this.joysticks[i];
@@ -1319,9 +1319,9 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
 
     [Rewired.CustomObfuscation(rename=false)]
     public override void OnDestroy() {
-        if(this.hidSettings != null) {
-            this.hidSettings.Dispose();
-            this.hidSettings = null;
+        if(this.hidManager != null) {
+            this.hidManager.Dispose();
+            this.hidManager = null;
         }
 
         if(this.sleepHelper != null) {
@@ -1492,8 +1492,8 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     }
 
     private System.Collections.Generic.List<HidJoystick> GetCurrentDevices() {
-        this.hidSettings.RefreshAndGetCount();
-        return new System.Collections.Generic.List<HidJoystick>(this.hidSettings.GetDevices());
+        this.hidManager.RefreshAndGetCount();
+        return new System.Collections.Generic.List<HidJoystick>(this.hidManager.GetDevices());
     }
 
     /// <summary>

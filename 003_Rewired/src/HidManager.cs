@@ -8,11 +8,11 @@ using Rewired.Utils.Attributes;
 using Rewired.Utils.Classes;
 using Rewired.Utils.Classes.Utility;
 
-internal sealed class HidSettings : IDisposable
+internal sealed class HidManager : IDisposable
 {
     public static bool AsyncUpdates
     {
-        get { return HidSettings.asyncUpdates; }
+        get { return HidManager.asyncUpdates; }
     }
 
     public static bool Is64BitProcess
@@ -30,14 +30,14 @@ internal sealed class HidSettings : IDisposable
     private DeviceMatchedCallback deviceMatchedCallback;
     private DeviceRemovedCallback deviceRemovedCallback;
 
-    public HidSettings(bool updateAsync, bool useCustomDrivers, ElementChangedHandler elementChangedCallback, DeviceAttachedHandler attachedCallback, DeviceDetachedHandler detachedCallback)
+    public HidManager(bool updateAsync, bool useCustomDrivers, ElementChangedHandler elementChangedCallback, DeviceAttachedHandler attachedCallback, DeviceDetachedHandler detachedCallback)
     {
         this.instanceId = ObjectInstanceTracker.Default.Register(this);
 
         this.useCustomDrivers = useCustomDrivers;
         // The flag is static, so the last instance created sets the update mode for every
         // instance.
-        HidSettings.asyncUpdates = updateAsync;
+        HidManager.asyncUpdates = updateAsync;
 
         this.joystickManager = new JoystickManager(this.useCustomDrivers, elementChangedCallback, attachedCallback, detachedCallback);
         this.Initialize();
@@ -74,7 +74,7 @@ internal sealed class HidSettings : IDisposable
         this.disposed = true;
     }
 
-    ~HidSettings()
+    ~HidManager()
     {
         this.Dispose(false);
     }
@@ -106,7 +106,7 @@ internal sealed class HidSettings : IDisposable
     public void UpdateSynchronously()
     {
         // In async mode values are updated elsewhere, so this call does nothing.
-        if (!HidSettings.AsyncUpdates)
+        if (!HidManager.AsyncUpdates)
         {
             this.UpdateDevices();
         }
@@ -222,7 +222,7 @@ internal sealed class HidSettings : IDisposable
     [MonoPInvokeCallback(typeof(DeviceRemovedCallback))]
     private static void OnDeviceRemoved(IntPtr inContext, Int32 inResult, nint inSender, nint inIOHIDDeviceRef)
     {
-        HidSettings h;
+        HidManager h;
         // The context is cast back to the id given at registration; an id with no live instance
         // means the callback is ignored.
         if (ObjectInstanceTracker.Default.TryGetInstance((uint)inContext.ToInt32(), out h))
@@ -237,7 +237,7 @@ internal sealed class HidSettings : IDisposable
     [MonoPInvokeCallback(typeof(DeviceMatchedCallback))]
     private static void OnDeviceMatched(IntPtr inContext, Int32 inResult, nint inSender, nint inIOHIDDeviceRef)
     {
-        HidSettings h;
+        HidManager h;
         if (ObjectInstanceTracker.Default.TryGetInstance((uint)inContext.ToInt32(), out h))
         {
             h.joystickManager.OnJoystickAttached();
