@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Rewired;
 
-internal static class CoreFoundationInterop2
+internal static class CoreFoundationRetainRelease
 {
 	/// <summary>
 	/// CFRelease does not accept a null reference, and CoreFoundation stops the process on one, so

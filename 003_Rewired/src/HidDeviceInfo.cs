@@ -33,8 +33,8 @@ internal static class HidDeviceInfo
         AddNumberProperty(device, dict, "MaxOutputReportSize", DeviceKeys.MaxOutputReportSizeKey, true);
     }
 
-    // When isChild is set, elements that have a parent are skipped. Children of collections are listed in full.
-    public static List<object> BuildElementList(IntPtr[] elements, bool isChild)
+    // When topLevelOnly is set, elements that have a parent are skipped. Children of collections are listed in full.
+    public static List<object> BuildElementList(IntPtr[] elements, bool topLevelOnly)
     {
         if (elements == null)
             return null;
@@ -52,7 +52,7 @@ internal static class HidDeviceInfo
             bool hasParent = IOHidNative.IOHIDElementGetParent(element) != IntPtr.Zero;
             // Only the top-level call passes true; the recursive call for a collection's children
             // passes false so none of them are dropped for having a parent.
-            if (isChild && hasParent)
+            if (topLevelOnly && hasParent)
                 continue;
 
             uint usagePage = IOHidNative.IOHIDElementGetUsagePage(element);
