@@ -14,93 +14,93 @@ internal static class NativeConstants {
     /// </summary>
     public const uint MaxUnsigned = 0xffffffff;
 
-    public const uint Hundred = 100;
+    public const uint Degrees = 100;
 
-    public const uint TenThousand = 10000;
+    public const uint NominalMax = 10000;
 
-    public const uint OneMillion = 1000000;
+    public const uint Seconds = 1000000;
 
     public const uint Two = 0x00000002;
 
-    public const uint Zero = 0x00000000;
+    public const uint JoystickOffsetX = 0x00000000;
 
-    public const uint Four = 0x00000004;
+    public const uint JoystickOffsetY = 0x00000004;
 
-    public const uint Eight = 0x00000008;
+    public const uint JoystickOffsetZ = 0x00000008;
 
-    public const uint Twelve = 0x0000000C;
+    public const uint JoystickOffsetRx = 0x0000000C;
 
-    public const uint Sixteen = 0x00000010;
+    public const uint JoystickOffsetRy = 0x00000010;
 
-    public const uint Twenty = 0x00000014;
+    public const uint JoystickOffsetRz = 0x00000014;
 
     /// <summary>
-    /// IndexPlusN always equals IndexBase + N. That runs from 0x30 to 0x4F, and GetIndexFromBase
-    /// returns the same values.
+    /// JoystickOffsetButtonN always equals JoystickOffsetButton0 + N. That runs from 0x30 to 0x4F,
+    /// and JoystickOffsetButton returns the same values.
     /// </summary>
-    public const uint IndexBase = 0x00000030;
+    public const uint JoystickOffsetButton0 = 0x00000030;
 
-    public const uint IndexPlus1 = 0x00000031;
+    public const uint JoystickOffsetButton1 = 0x00000031;
 
-    public const uint IndexPlus2 = 0x00000032;
+    public const uint JoystickOffsetButton2 = 0x00000032;
 
-    public const uint IndexPlus3 = 0x00000033;
+    public const uint JoystickOffsetButton3 = 0x00000033;
 
-    public const uint IndexPlus4 = 0x00000034;
+    public const uint JoystickOffsetButton4 = 0x00000034;
 
-    public const uint IndexPlus5 = 0x00000035;
+    public const uint JoystickOffsetButton5 = 0x00000035;
 
-    public const uint IndexPlus6 = 0x00000036;
+    public const uint JoystickOffsetButton6 = 0x00000036;
 
-    public const uint IndexPlus7 = 0x00000037;
+    public const uint JoystickOffsetButton7 = 0x00000037;
 
-    public const uint IndexPlus8 = 0x00000038;
+    public const uint JoystickOffsetButton8 = 0x00000038;
 
-    public const uint IndexPlus9 = 0x00000039;
+    public const uint JoystickOffsetButton9 = 0x00000039;
 
-    public const uint IndexPlus10 = 0x0000003a;
+    public const uint JoystickOffsetButton10 = 0x0000003a;
 
-    public const uint IndexPlus11 = 0x0000003b;
+    public const uint JoystickOffsetButton11 = 0x0000003b;
 
-    public const uint IndexPlus12 = 0x0000003c;
+    public const uint JoystickOffsetButton12 = 0x0000003c;
 
-    public const uint IndexPlus13 = 0x0000003d;
+    public const uint JoystickOffsetButton13 = 0x0000003d;
 
-    public const uint IndexPlus14 = 0x0000003e;
+    public const uint JoystickOffsetButton14 = 0x0000003e;
 
-    public const uint IndexPlus15 = 0x0000003f;
+    public const uint JoystickOffsetButton15 = 0x0000003f;
 
-    public const uint IndexPlus16 = 0x00000040;
+    public const uint JoystickOffsetButton16 = 0x00000040;
 
-    public const uint IndexPlus17 = 0x00000041;
+    public const uint JoystickOffsetButton17 = 0x00000041;
 
-    public const uint IndexPlus18 = 0x00000042;
+    public const uint JoystickOffsetButton18 = 0x00000042;
 
-    public const uint IndexPlus19 = 0x00000043;
+    public const uint JoystickOffsetButton19 = 0x00000043;
 
-    public const uint IndexPlus20 = 0x00000044;
+    public const uint JoystickOffsetButton20 = 0x00000044;
 
-    public const uint IndexPlus21 = 0x00000045;
+    public const uint JoystickOffsetButton21 = 0x00000045;
 
-    public const uint IndexPlus22 = 0x00000046;
+    public const uint JoystickOffsetButton22 = 0x00000046;
 
-    public const uint IndexPlus23 = 0x00000047;
+    public const uint JoystickOffsetButton23 = 0x00000047;
 
-    public const uint IndexPlus24 = 0x00000048;
+    public const uint JoystickOffsetButton24 = 0x00000048;
 
-    public const uint IndexPlus25 = 0x00000049;
+    public const uint JoystickOffsetButton25 = 0x00000049;
 
-    public const uint IndexPlus26 = 0x0000004A;
+    public const uint JoystickOffsetButton26 = 0x0000004A;
 
-    public const uint IndexPlus27 = 0x0000004B;
+    public const uint JoystickOffsetButton27 = 0x0000004B;
 
-    public const uint IndexPlus28 = 0x0000004C;
+    public const uint JoystickOffsetButton28 = 0x0000004C;
 
-    public const uint IndexPlus29 = 0x0000004D;
+    public const uint JoystickOffsetButton29 = 0x0000004D;
 
-    public const uint IndexPlus30 = 0x0000004E;
+    public const uint JoystickOffsetButton30 = 0x0000004E;
 
-    public const uint IndexPlus31 = 0x0000004F;
+    public const uint JoystickOffsetButton31 = 0x0000004F;
 
     /// <summary>
     /// These are int counterparts of the uint values above, for call sites that need a signed type.
@@ -452,23 +452,23 @@ internal static class NativeConstants {
     /// This returns 24 plus four bytes per index, so index 3 gives 36. The arithmetic is unchecked
     /// uint, so a very large index wraps around rather than throwing.
     /// </summary>
-    public static uint GetOffset24(uint index) {
+    public static uint JoystickOffsetSlider(uint index) {
         return 24u + (index * 4);
     }
 
     /// <summary>
-    /// This works like GetOffset24 but starts at 32, so index 2 gives 40.
+    /// This works like JoystickOffsetSlider but starts at 32, so index 2 gives 40.
     /// </summary>
-    public static uint GetOffset32(uint index) {
+    public static uint JoystickOffsetPov(uint index) {
         return 32u + (index * 4);
     }
 
     /// <summary>
-    /// Index 5 gives 0x35, which is IndexPlus5, and index 31 gives 0x4F. Higher indexes continue
-    /// past IndexPlus31 without any check.
+    /// Index 5 gives 0x35, which is JoystickOffsetButton5, and index 31 gives 0x4F. Higher indexes
+    /// continue past JoystickOffsetButton31 without any check.
     /// </summary>
-    public static uint GetIndexFromBase(uint index) {
-        return IndexBase + index;
+    public static uint JoystickOffsetButton(uint index) {
+        return JoystickOffsetButton0 + index;
     }
 
     #endregion Public Members
