@@ -160,7 +160,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
         }
     }
 
-    public int InterfaceVersion {
+    public int InterfaceCount {
         get {
             return 1;
         }
@@ -360,9 +360,9 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
     public string ProductName {
         get {
             string name = CollectionTools.GetDictionaryValueSafe<string>(this.deviceProperties, "Product");
-            // InterfaceVersion is always 1, so this suffix is never added here. At a higher
-            // version, logical device 0 would be named "... #1".
-            if(this.InterfaceVersion > 1) {
+            // InterfaceCount is always 1, so this suffix is never added here. With more
+            // interfaces, logical device 0 would be named "... #1".
+            if(this.InterfaceCount > 1) {
                 name = name + " #" + (this.logicalDeviceNumber + 1);
             }
             return StringTools.SanitizeDeviceString(name);

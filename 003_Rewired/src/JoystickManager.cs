@@ -222,15 +222,15 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
     private List<HidDevice> CopyIOHIDDevices(System.IntPtr matchingDictionary, bool requireLocationId)
     {
         // Get HID devices
-        uint devices = 0u;
+        uint iterator = 0u;
         var result = new List<HidDevice>();
         try {
-            IOKitNative.IOServiceGetMatchingServices(0u, matchingDictionary, out devices); // devices is passed out
+            IOKitNative.IOServiceGetMatchingServices(0u, matchingDictionary, out iterator); // iterator is passed out
             // No matching services, or a failed call, gives an empty list, and the finally block
             // then has nothing to release.
-            if(devices == 0u) return new List<HidDevice>();
+            if(iterator == 0u) return new List<HidDevice>();
             uint device;
-            while((device = IOKitNative.IOIteratorNext(devices)) != 0u) {
+            while((device = IOKitNative.IOIteratorNext(iterator)) != 0u) {
                 // One device that fails to copy is skipped so that the remaining devices are still
                 // enumerated. Each device reference is released whether the copy succeeds or not.
                 try {
@@ -241,7 +241,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
             }
             result.Sort(HidDevice.CompareById);
         } finally {
-            if(devices != 0u) IOKitNative.IOObjectRelease(devices);
+            if(iterator != 0u) IOKitNative.IOObjectRelease(iterator);
         }
         return result;
     }
@@ -252,9 +252,9 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         if(list == null) list = new List<HidDevice>();
         HidDevice item = HidDevice.Create(device, 0);
         if(item == null) return;
-        // The location-id and ignore-list checks only apply when SteamControllerTypeValue is 0.
+        // The location-id and ignore-list checks only apply when SteamControllerTypeValue is None.
         // Other devices are kept regardless.
-        if(item.SteamControllerTypeValue == 0) {
+        if(item.SteamControllerTypeValue == SteamControllerType.None) {
             if(requireLocationId && item.LocationId == 0L) { item.Dispose(); return; }
             if(IgnoredDeviceFilter.IsDeviceIgnored((ushort)item.VendorId, (ushort)item.ProductId)) { item.Dispose(); return; }
         }
@@ -265,7 +265,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         hasElements |= item.HasElements;
         // Interface 0 is the item created above, so the loop starts at 1. All interface items are
         // added together, or none if not one of them has elements.
-        int interfaceCount = item.InterfaceVersion;
+        int interfaceCount = item.InterfaceCount;
         for(int i = 1; i < interfaceCount; i++) {
             var interfaceItem = HidDevice.Create(device, i);
             if(interfaceItem == null) continue;
@@ -320,7 +320,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
             }
         } catch {
         }
-        if(device.Mode != 0) device.Mode = HidDevice.DeviceMode.Input; // device handled by native driver
+        if(device.Mode != HidDevice.DeviceMode.Input) device.Mode = HidDevice.DeviceMode.Input; // device handled by native driver
         // Create a new joystick instance
         return GenericHidJoystick.Create(device);
     }
