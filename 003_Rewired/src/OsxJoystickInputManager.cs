@@ -127,7 +127,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             this.hardwareJoystick = joystick;
             this.getHardwareMap = getHardwareJoystickMap_InputManager;
             this.wakeSystem = wakeSystemDelegate;
-            this.hardwareStickCount = joystick.Elements == ElementInfo.Generic ? ((object)joystick as GenericHidJoystick).StickCount : 0;
+            this.hardwareStickCount = joystick.Elements == ElementInfo.Generic ? (joystick as GenericHidJoystick).StickCount : 0;
             this.axisCount = joystick.AxisCount;
             this.buttonCount = joystick.ButtonCount;
             this.hardwareAxisCount = this.axisCount;
@@ -154,7 +154,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             switch(joystick.Elements) {
                 case ElementInfo.Generic:
                     for(int i = 0; i < this.hardwareStickCount; i++) {
-                        this.sticks[i] = new AxisState(((object)joystick as GenericHidJoystick).GetStick(i));
+                        this.sticks[i] = new AxisState((joystick as GenericHidJoystick).GetStick(i));
                     }
                     this.axisRawValues = new float[0];
                     this.hatValues = new int[0];
@@ -1905,13 +1905,12 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         }
 
         static PendingEvent() {
-            int size = PoolSize;
             if(factory == null) {
                 factory = new Func<PendingEvent>(CreateInstance);
             }
             // The pool starts with room for 24 events. Null is passed as the return callback, so a
             // returned instance keeps its old field values until Create overwrites all of them.
-            pool = new Rewired.Utils.Classes.Utility.ObjectPool<PendingEvent>(size, factory, (Action<PendingEvent>)null);
+            pool = new Rewired.Utils.Classes.Utility.ObjectPool<PendingEvent>(PoolSize, factory, (Action<PendingEvent>)null);
         }
 
         /// <summary>
