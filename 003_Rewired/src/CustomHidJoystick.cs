@@ -6,7 +6,7 @@ using System;
 
 internal sealed class CustomHidJoystick : HidJoystick, IDisposable, IHidDevice, IControllerDevice {
 
-    private ElementChangedCallback inputArrivedDelegate;
+    private ElementChangedCallback elementChangedCallback;
     private ButtonLoopSet currentPolledDataSet;
     private HidAxisElement[] axisElements;
     private HidHatElement[] hatElements;
@@ -92,8 +92,8 @@ internal sealed class CustomHidJoystick : HidJoystick, IDisposable, IHidDevice, 
         return true;
     }
 
-    public override void SetElementChangedDelegate(ElementChangedCallback del) {
-        inputArrivedDelegate = del;
+    public override void SetElementChangedDelegate(ElementChangedCallback callback) {
+        elementChangedCallback = callback;
     }
 
     // The driver already holds every element's latest value, so this reads them all again.
@@ -181,7 +181,7 @@ internal sealed class CustomHidJoystick : HidJoystick, IDisposable, IHidDevice, 
             HIDButton[] buttons = hidDevice.Driver.buttons;
             for(int i = 0; i < buttonCount; i++) {
                 currentPolledDataSet.SetValue(i, buttons[i].rawValue, buttons[i].timestamp);
-                inputArrivedDelegate.ElementValueChanged_Button(this, i, buttons[i].rawValue ? 1 : 0);
+                elementChangedCallback.ElementValueChanged_Button(this, i, buttons[i].rawValue ? 1 : 0);
             }
         }
     }

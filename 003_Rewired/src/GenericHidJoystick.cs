@@ -379,8 +379,8 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
         return true;
     }
 
-    public override void SetElementChangedDelegate(ElementChangedCallback del) {
-        elementChangedCallback = del;
+    public override void SetElementChangedDelegate(ElementChangedCallback callback) {
+        elementChangedCallback = callback;
     }
 
     public override void UpdateValueOfAllElements() {
