@@ -134,7 +134,7 @@ internal sealed class CustomHidJoystick : HidJoystick, IDisposable, IHidDevice, 
     public override int HatCount { get { return hatCount; } }
     public override bool SupportsVibration { get { return hidDevice.Driver.VibrationMotorCount > 0; } }
     public override int VibrationMotorCount { get { return hidDevice.Driver.VibrationMotorCount; } }
-    public override void SetVibration(int index, float power, bool autoStop) { hidDevice.Driver.SetVibration(index, power); }
+    public override void SetVibration(int index, float power, bool stopOtherMotors) { hidDevice.Driver.SetVibration(index, power); }
     public override void StopVibration() { for(int i = 0; i < VibrationMotorCount; i++) SetVibration(i, 0f, false); }
 
     private float NormalizeAxisValue(int value) {

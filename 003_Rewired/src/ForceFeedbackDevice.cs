@@ -35,11 +35,11 @@ internal class ForceFeedbackDevice : DeviceResource, IVibrationDevice {
         return base.ReleaseFFDevice();
     }
 
-    public void SetVibration(int motorIndex, float motorLevel, bool forceUpdate) {
+    public void SetVibration(int motorIndex, float motorLevel, bool stopOtherMotors) {
         if (motorIndex < 0 || motorIndex >= this.MotorCount) return;
         if (!this.HasDevice) return;
-        // forceUpdate zeroes every other motor so only the level set here remains.
-        if (forceUpdate) System.Array.Clear(this.MotorLevels, 0, this.MotorLevels.Length);
+        // stopOtherMotors zeroes every other motor so only the level set here remains.
+        if (stopOtherMotors) System.Array.Clear(this.MotorLevels, 0, this.MotorLevels.Length);
         // Levels are kept in 0..1; the change is applied on the next Commit via IsDirty.
         this.MotorLevels[motorIndex] = Rewired.Utils.MathTools.Clamp01(motorLevel);
         this.IsDirty = true;

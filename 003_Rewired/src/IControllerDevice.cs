@@ -18,7 +18,7 @@ internal interface IControllerDevice : IHidDevice
 
     string HardwareIdentifier { get; }
 
-    void SetVibration(int motorIndex, float level, bool option);
+    void SetVibration(int motorIndex, float level, bool stopOtherMotors);
     void StopVibration();
 
     /// <summary>
