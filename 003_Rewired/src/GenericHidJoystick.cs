@@ -111,7 +111,7 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
 
     private void ParseCollection(List<HidElement> elements) {
         bool found = false;
-        HidDeviceElementSet newDevice = new HidDeviceElementSet();
+        HidDeviceElementSet newStick = new HidDeviceElementSet();
 
         // Parse each element
         for(int i = 0; i < elements.Count; i++) {
@@ -133,7 +133,7 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
             if(usagePage == 1u && usage == 1u) continue;
 
             // Search for axes and POVs
-            if(newDevice.TryAddElement(element)) {
+            if(newStick.TryAddElement(element)) {
                 found = true;
                 continue;
             }
@@ -145,7 +145,7 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
         }
 
         // A set is kept only if it received at least one axis or POV.
-        if(found) sticks.Add(newDevice);
+        if(found) sticks.Add(newStick);
     }
 
     private void InitializeForceFeedback() {
@@ -242,14 +242,14 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
 
     // Specialized device element getters
 
-    bool TryGetXAxis(out int deviceIndex, out HidElement element, uint cookie) {
-        deviceIndex = 0;
+    bool TryGetXAxis(out int stickIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
         element = null;
         for(int i = 0; i < sticks.Count; i++) {
             // Cookies are matched by linear search, and the first stick in list order wins.
             HidElement axis = sticks[i].XAxisElement;
             if(axis != null && axis.Cookie == cookie) {
-                deviceIndex = i;
+                stickIndex = i;
                 element = axis;
                 return true;
             }
@@ -257,14 +257,14 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
         return false;
     }
 
-    bool TryGetYAxis(out int deviceIndex, out HidElement element, uint cookie) {
-        deviceIndex = 0;
+    bool TryGetYAxis(out int stickIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
         element = null;
         for(int i = 0; i < sticks.Count; i++) {
             HidElement axis = sticks[i].YAxisElement;
             if(axis == null) continue;
             if(axis.Cookie == cookie) {
-                deviceIndex = i;
+                stickIndex = i;
                 element = axis;
                 return true;
             }
@@ -274,16 +274,16 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
         return false;
     }
 
-    bool TryGetOtherAxis(out int deviceIndex, out int axisIndex, out HidElement element, uint cookie) {
-        deviceIndex = 0;
+    bool TryGetOtherAxis(out int stickIndex, out int axisIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
         axisIndex = 0;
         element = null;
         for(int i = 0; i < sticks.Count; i++) {
-            HidDeviceElementSet device = sticks[i];
-            for(int j = 0; j < device.OtherAxisCount; j++) {
-                HidElement axis = device.GetOtherAxis(j);
+            HidDeviceElementSet stick = sticks[i];
+            for(int j = 0; j < stick.OtherAxisCount; j++) {
+                HidElement axis = stick.GetOtherAxis(j);
                 if(axis != null && axis.Cookie == cookie) {
-                    deviceIndex = i;
+                    stickIndex = i;
                     axisIndex = j;
                     element = axis;
                     return true;
@@ -295,16 +295,16 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
         return false;
     }
 
-    bool TryGetPov(out int deviceIndex, out int povIndex, out HidElement element, uint cookie) {
-        deviceIndex = 0;
+    bool TryGetPov(out int stickIndex, out int povIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
         povIndex = 0;
         element = null;
         for(int i = 0; i < sticks.Count; i++) {
-            HidDeviceElementSet device = sticks[i];
-            for(int j = 0; j < device.PovCount; j++) {
-                HidElement pov = device.GetPov(j);
+            HidDeviceElementSet stick = sticks[i];
+            for(int j = 0; j < stick.PovCount; j++) {
+                HidElement pov = stick.GetPov(j);
                 if(pov != null && pov.Cookie == cookie) {
-                    deviceIndex = i;
+                    stickIndex = i;
                     povIndex = j;
                     element = pov;
                     return true;
@@ -392,29 +392,29 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
         }
 
         for(int d = 0; d < sticks.Count; d++) {
-            HidDeviceElementSet device = sticks[d];
+            HidDeviceElementSet stick = sticks[d];
 
             // X Axis
-            if(device.XAxisElement != null) {
-                HidElement axis = device.XAxisElement;
+            if(stick.XAxisElement != null) {
+                HidElement axis = stick.XAxisElement;
                 elementChangedCallback.ElementValueChanged_XAxis(this, d, ConvertValue(axis, hidDevice.GetElementValue(axis), false));
             }
 
             // Y Axis
-            if(device.YAxisElement != null) {
-                HidElement axis = device.YAxisElement;
+            if(stick.YAxisElement != null) {
+                HidElement axis = stick.YAxisElement;
                 elementChangedCallback.ElementValueChanged_YAxis(this, d, ConvertValue(axis, hidDevice.GetElementValue(axis), false));
             }
 
             // Other Axes
-            for(int j = 0; j < device.OtherAxisCount; j++) {
-                HidElement axis = device.GetOtherAxis(j);
+            for(int j = 0; j < stick.OtherAxisCount; j++) {
+                HidElement axis = stick.GetOtherAxis(j);
                 elementChangedCallback.ElementValueChanged_OtherAxis(this, d, j, ConvertValue(axis, hidDevice.GetElementValue(axis), false));
             }
 
             // Update all pov elements
-            for(int j = 0; j < device.PovCount; j++) {
-                HidElement pov = device.GetPov(j);
+            for(int j = 0; j < stick.PovCount; j++) {
+                HidElement pov = stick.GetPov(j);
                 elementChangedCallback.ElementValueChanged_Pov(this, d, j, ConvertPovValue(pov, hidDevice.GetElementValue(pov)));
             }
         }
@@ -490,22 +490,22 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
             // Find matching element by cookie
             uint cookie = result.Cookie;
             int value = result.IntegerValue;
-            int deviceIndex;
+            int stickIndex;
             int index;
             HidElement element;
 
-            if(TryGetXAxis(out deviceIndex, out element, cookie)) {
+            if(TryGetXAxis(out stickIndex, out element, cookie)) {
                 // X Axis
-                elementChangedCallback.ElementValueChanged_XAxis(this, deviceIndex, ConvertValue(element, value, false));
-            } else if(TryGetYAxis(out deviceIndex, out element, cookie)) {
+                elementChangedCallback.ElementValueChanged_XAxis(this, stickIndex, ConvertValue(element, value, false));
+            } else if(TryGetYAxis(out stickIndex, out element, cookie)) {
                 // Y Axis
-                elementChangedCallback.ElementValueChanged_YAxis(this, deviceIndex, ConvertValue(element, value, false));
-            } else if(TryGetOtherAxis(out deviceIndex, out index, out element, cookie)) {
+                elementChangedCallback.ElementValueChanged_YAxis(this, stickIndex, ConvertValue(element, value, false));
+            } else if(TryGetOtherAxis(out stickIndex, out index, out element, cookie)) {
                 // Other Axes
-                elementChangedCallback.ElementValueChanged_OtherAxis(this, deviceIndex, index, ConvertValue(element, value, false));
-            } else if(TryGetPov(out deviceIndex, out index, out element, cookie)) {
+                elementChangedCallback.ElementValueChanged_OtherAxis(this, stickIndex, index, ConvertValue(element, value, false));
+            } else if(TryGetPov(out stickIndex, out index, out element, cookie)) {
                 // POV
-                elementChangedCallback.ElementValueChanged_Pov(this, deviceIndex, index, ConvertPovValue(element, value));
+                elementChangedCallback.ElementValueChanged_Pov(this, stickIndex, index, ConvertPovValue(element, value));
             } else {
                 // Buttons
                 for(int i = 0; i < buttons.Count; i++) {
