@@ -98,7 +98,7 @@ internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHid
             uint usage = element.Usage.UsageId;
 
             // Only desktop elements (joysticks, gamepads, multi-axis controllers)
-            if(usagePage != 1u) continue;
+            if(usagePage != HidUsageClassifier.GenericDesktopPage) continue;
             if(usage != 4u && usage != 5u && usage != 8u) continue;
 
             List<HidElement> collection = new List<HidElement>();

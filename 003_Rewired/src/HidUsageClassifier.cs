@@ -84,7 +84,7 @@ internal class HidUsageClassifier {
 	/// returns false.
 	/// </summary>
 	public static bool IsHatSwitch(ushort usagePage, ushort usage) {
-		if (usagePage != 1)  return false;
+		if (usagePage != GenericDesktopPage)  return false;
 		return usage == 0x39;
 	}
 

@@ -286,7 +286,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         if(device == null) return null;
         // Only Generic Desktop (page 1) joystick usages count as joysticks. Any other device is
         // tried only through a custom driver and dropped if no driver claims it.
-        bool isNotJoystick = device.PrimaryUsagePage != 1 || !HidUsageClassifier.GenericDesktop.IsJoystick(device.PrimaryUsage);
+        bool isNotJoystick = device.PrimaryUsagePage != HidUsageClassifier.GenericDesktopPage || !HidUsageClassifier.GenericDesktop.IsJoystick(device.PrimaryUsage);
         if(isNotJoystick && !useCustomDrivers) return null;
         try {
             if(useCustomDrivers) { // device is handled by custom drivers
