@@ -782,25 +782,25 @@ internal static class DeviceKeys {
     }
 
     /// <summary>
-    /// Each member is one bit, and the member name gives the resulting value. For example, Bit16 =
-    /// 1 &lt;&lt; 4 = 16 and Bit256 = 1 &lt;&lt; 8 = 256. Members can be combined with bitwise OR,
-    /// so Bit1 | Bit4 = 5. The enum has no [Flags] attribute, so ToString on a combined value
+    /// Each member is one bit. For example, NonLinearMask = 1 &lt;&lt; 4 = 16 and BufferedByteMask
+    /// = 1 &lt;&lt; 8 = 256. Members can be combined with bitwise OR, so ConstantMask |
+    /// RelativeMask = 5. The enum has no [Flags] attribute, so ToString on a combined value
     /// prints the number, not the member names.
     /// </summary>
     public enum ElementFlags {
-        Bit1 = 1 << 0,
-        Bit2 = 1 << 1,
-        Bit4 = 1 << 2,
-        Bit8 = 1 << 3,
-        Bit16 = 1 << 4,
-        Bit32 = 1 << 5,
-        Bit64 = 1 << 6,
-        Bit128 = 1 << 7,
+        ConstantMask = 1 << 0,
+        VariableMask = 1 << 1,
+        RelativeMask = 1 << 2,
+        WrapMask = 1 << 3,
+        NonLinearMask = 1 << 4,
+        NoPreferredMask = 1 << 5,
+        NullStateMask = 1 << 6,
+        VolatileMask = 1 << 7,
         /// <summary>
         /// The highest bit is 256, so all nine members together give 511. That needs more than one
         /// byte to store.
         /// </summary>
-        Bit256 = 1 << 8
+        BufferedByteMask = 1 << 8
     }
 
     /// <summary>

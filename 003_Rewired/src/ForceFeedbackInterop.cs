@@ -135,20 +135,20 @@ internal enum SteamControllerType : int
 /// Each member is a single bit and 0x8 is left unassigned. Choose new members by bit value, not by
 /// counting up from the previous option.
 /// </summary>
-internal enum JoystickElementFlags : uint
+internal enum ForceFeedbackStateFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2,
-    Option3 = 0x4,
-    Option4 = 0x10,
-    Option5 = 0x20,
-    Option6 = 0x40,
-    Option7 = 0x80,
-    Option8 = 0x100,
-    Option9 = 0x200,
-    Option10 = 0x400,
-    Option11 = 0x800,
-    Option12 = 0x80000000
+    Empty = 0x1,
+    Stopped = 0x2,
+    Paused = 0x4,
+    ActuatorsOn = 0x10,
+    ActuatorsOff = 0x20,
+    PowerOn = 0x40,
+    PowerOff = 0x80,
+    SafetySwitchOn = 0x100,
+    SafetySwitchOff = 0x200,
+    UserSwitchOn = 0x400,
+    UserSwitchOff = 0x800,
+    DeviceLost = 0x80000000
 }
 
 internal enum CooperativeLevelFlags : uint
@@ -165,10 +165,10 @@ internal enum ElementInfo : int
 	Hid = 1,
 }
 
-internal enum FlagSet : uint
+internal enum EffectObjectFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2
+    ObjectIds = 0x1,
+    ObjectOffsets = 0x2
 }
 
 /// <summary>
@@ -403,18 +403,18 @@ internal enum EffectParameterFlags : uint
     AllBits = 0xFFFFFFFF
 }
 
-internal enum HidCapabilityFlags : uint
+internal enum EffectTypeFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2,
-    Option3 = 0x4,
-    Option4 = 0x8,
-    Option5 = 0x10,
-    Option6 = 0x20,
-    Option7 = 0x40,
-    Option8 = 0x80,
-    Option9 = 0x100,
-    Option10 = 0x200,
-    Option11 = 0x400,
-    Option12 = 0x800
+    ConstantForce = 0x1,
+    RampForce = 0x2,
+    Square = 0x4,
+    Sine = 0x8,
+    Triangle = 0x10,
+    SawtoothUp = 0x20,
+    SawtoothDown = 0x40,
+    Spring = 0x80,
+    Damper = 0x100,
+    Inertia = 0x200,
+    Friction = 0x400,
+    CustomForce = 0x800
 }

@@ -75,11 +75,11 @@ internal enum EffectStartFlags : uint
     NoDownload = 0x80000000
 }
 
-internal enum DeviceOptions : uint
+internal enum EffectCoordinateFlags : uint
 {
-    Option10 = 0x00000010,
-    Option20 = 0x00000020,
-    Option40 = 0x00000040
+    Cartesian = 0x00000010,
+    Polar = 0x00000020,
+    Spherical = 0x00000040
 }
 
 
