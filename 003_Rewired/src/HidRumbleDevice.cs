@@ -72,10 +72,10 @@ internal class HidRumbleDevice : DeviceResource, IVibrationDevice
         {
             this.syncRoot = new object();
             this.reportBuffer = new NativeBuffer(ReportLength);
-            this.requestBuffer = new NativeBuffer(Marshal.SizeOf(typeof(IoControlRequest)));
+            this.requestBuffer = new NativeBuffer(Marshal.SizeOf(typeof(ForceFeedbackEscape)));
 
-            IoControlRequest* ptrStruct = (IoControlRequest*)requestBuffer.Pointer;
-            ptrStruct->Size = (uint)Marshal.SizeOf(typeof(IoControlRequest));
+            ForceFeedbackEscape* ptrStruct = (ForceFeedbackEscape*)requestBuffer.Pointer;
+            ptrStruct->Size = (uint)Marshal.SizeOf(typeof(ForceFeedbackEscape));
             // The request points at reportBuffer once, here, so every later escape call sends
             // whatever reportBuffer holds at that moment. reportBuffer must stay alive as long as
             // requestBuffer is used.
@@ -326,7 +326,7 @@ internal class HidRumbleDevice : DeviceResource, IVibrationDevice
 
         lock (this.syncRoot)
         {
-            IoControlRequest* ptrStruct = (IoControlRequest*)requestBuffer.Pointer;
+            ForceFeedbackEscape* ptrStruct = (ForceFeedbackEscape*)requestBuffer.Pointer;
             ptrStruct->InputBufferLength = GetInputLength(outputType);
             ptrStruct->Command = (uint)outputType;
 

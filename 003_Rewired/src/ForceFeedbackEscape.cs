@@ -4,7 +4,7 @@ using System;
 /// This is a plain value record that holds a command and its input and output buffers. It copies
 /// nothing and owns neither buffer pointer.
 /// </summary>
-internal struct IoControlRequest {
+internal struct ForceFeedbackEscape {
     public uint Size;
 
     public uint Command;
