@@ -20,7 +20,7 @@ internal static class NativeConstants {
 
     public const uint Seconds = 1000000;
 
-    public const uint Two = 0x00000002;
+    public const uint ObjectOffsets = 0x00000002;
 
     public const uint JoystickOffsetX = 0x00000000;
 
@@ -103,67 +103,67 @@ internal static class NativeConstants {
     public const uint JoystickOffsetButton31 = 0x0000004F;
 
     /// <summary>
-    /// These are int counterparts of the uint values above, for call sites that need a signed type.
+    /// The success codes of the ForceFeedback calls; the error codes follow below.
     /// </summary>
-    public const int SignedZero = 0;
+    public const int ResultOk = 0;
 
-    public const int SignedOne = 1;
+    public const int ResultFalse = 1;
 
-    public const int SignedThree = 3;
+    public const int ResultDownloadSkipped = 3;
 
-    public const int SignedFour = 4;
+    public const int ResultEffectRestarted = 4;
 
-    public const int SignedEight = 8;
+    public const int ResultTruncated = 8;
 
-    public const int SignedTwelve = 12;
+    public const int ResultTruncatedAndRestarted = 12;
 
     /// <summary>
     /// These codes are above int.MaxValue as unsigned numbers. The unchecked cast keeps their bit
     /// pattern, so each one is stored as a negative int.
     /// </summary>
-    public const int ErrorCode1 = unchecked((int)0x80040154);
+    public const int ErrorDeviceNotRegistered = unchecked((int)0x80040154);
 
-    public const int ErrorCode2 = unchecked((int)0x80000003);
+    public const int ErrorInvalidParameter = unchecked((int)0x80000003);
 
-    public const int ErrorCode3 = unchecked((int)0x80000004);
+    public const int ErrorNoInterface = unchecked((int)0x80000004);
 
-    public const int ErrorCode4 = unchecked((int)0x80000008);
+    public const int ErrorGeneric = unchecked((int)0x80000008);
 
-    public const int ErrorCode5 = unchecked((int)0x80000002);
+    public const int ErrorOutOfMemory = unchecked((int)0x80000002);
 
-    public const int ErrorCode6 = unchecked((int)0x80000001);
+    public const int ErrorUnsupported = unchecked((int)0x80000001);
 
-    public const int ErrorCode7 = unchecked((int)0x8000000A);
+    public const int ErrorPending = unchecked((int)0x8000000A);
 
-    public const int ErrorCode8 = unchecked((int)0x80040201);
+    public const int ErrorDeviceFull = unchecked((int)0x80040201);
 
-    public const int ErrorCode9 = unchecked((int)0x80040202);
+    public const int ErrorMoreData = unchecked((int)0x80040202);
 
-    public const int ErrorCode10 = unchecked((int)0x80040203);
+    public const int ErrorNotDownloaded = unchecked((int)0x80040203);
 
-    public const int ErrorCode11 = unchecked((int)0x80040204);
+    public const int ErrorHasEffects = unchecked((int)0x80040204);
 
-    public const int ErrorCode12 = unchecked((int)0x80040206);
+    public const int ErrorIncompleteEffect = unchecked((int)0x80040206);
 
-    public const int ErrorCode13 = unchecked((int)0x80040208);
+    public const int ErrorEffectPlaying = unchecked((int)0x80040208);
 
-    public const int ErrorCode14 = unchecked((int)0x80040209);
+    public const int ErrorUnplugged = unchecked((int)0x80040209);
 
-    public const int ErrorCode15 = unchecked((int)0x80040300);
+    public const int ErrorInvalidDownloadId = unchecked((int)0x80040300);
 
-    public const int ErrorCode16 = unchecked((int)0x80040301);
+    public const int ErrorDevicePaused = unchecked((int)0x80040301);
 
-    public const int ErrorCode17 = unchecked((int)0x80040302);
+    public const int ErrorInternal = unchecked((int)0x80040302);
 
-    public const int ErrorCode18 = unchecked((int)0x80040303);
+    public const int ErrorEffectTypeMismatch = unchecked((int)0x80040303);
 
-    public const int ErrorCode19 = unchecked((int)0x80040304);
+    public const int ErrorUnsupportedAxis = unchecked((int)0x80040304);
 
-    public const int ErrorCode20 = unchecked((int)0x80040305);
+    public const int ErrorNotInitialized = unchecked((int)0x80040305);
 
-    public const int ErrorCode21 = unchecked((int)0x80040306);
+    public const int ErrorEffectTypeNotSupported = unchecked((int)0x80040306);
 
-    public const int ErrorCode22 = unchecked((int)0x80040307);
+    public const int ErrorDeviceReleased = unchecked((int)0x80040307);
 
     /// <summary>
     /// Each read calls into CoreFoundation again, because the result is never cached here.
