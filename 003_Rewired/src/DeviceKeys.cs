@@ -782,25 +782,25 @@ internal static class DeviceKeys {
     }
 
     /// <summary>
-    /// Each member is one bit, and the member name gives the resulting value. For example, Bit16 =
-    /// 1 &lt;&lt; 4 = 16 and Bit256 = 1 &lt;&lt; 8 = 256. Members can be combined with bitwise OR,
-    /// so Bit1 | Bit4 = 5. The enum has no [Flags] attribute, so ToString on a combined value
+    /// Each member is one bit. For example, NonLinearMask = 1 &lt;&lt; 4 = 16 and BufferedByteMask
+    /// = 1 &lt;&lt; 8 = 256. Members can be combined with bitwise OR, so ConstantMask |
+    /// RelativeMask = 5. The enum has no [Flags] attribute, so ToString on a combined value
     /// prints the number, not the member names.
     /// </summary>
     public enum ElementFlags {
-        Bit1 = 1 << 0,
-        Bit2 = 1 << 1,
-        Bit4 = 1 << 2,
-        Bit8 = 1 << 3,
-        Bit16 = 1 << 4,
-        Bit32 = 1 << 5,
-        Bit64 = 1 << 6,
-        Bit128 = 1 << 7,
+        ConstantMask = 1 << 0,
+        VariableMask = 1 << 1,
+        RelativeMask = 1 << 2,
+        WrapMask = 1 << 3,
+        NonLinearMask = 1 << 4,
+        NoPreferredMask = 1 << 5,
+        NullStateMask = 1 << 6,
+        VolatileMask = 1 << 7,
         /// <summary>
         /// The highest bit is 256, so all nine members together give 511. That needs more than one
         /// byte to store.
         /// </summary>
-        Bit256 = 1 << 8
+        BufferedByteMask = 1 << 8
     }
 
     /// <summary>
@@ -813,27 +813,27 @@ internal static class DeviceKeys {
 
     /// <summary>
     /// The values are not contiguous: 1 to 4, then 129, 257 and 513. Do not treat them as indexes
-    /// or bit flags; for example, Option3 is 3, which equals Option1 | Option2. Compare them only
+    /// or bit flags; for example, InputAxis is 3, which equals InputMisc | InputButton. Compare them only
     /// for equality.
     /// </summary>
-    public enum ReportOptions {
-        Option1 = 1,
-        Option2 = 2,
-        Option3 = 3,
-        Option4 = 4,
-        Option129 = 129,
-        Option257 = 257,
-        Option513 = 513
+    public enum IOHIDElementType {
+        InputMisc = 1,
+        InputButton = 2,
+        InputAxis = 3,
+        InputScanCodes = 4,
+        Output = 129,
+        Feature = 257,
+        Collection = 513
     }
 
     /// <summary>
-    /// Ordered levels from 0 to 3. Because the values are ascending, numeric comparison gives their
-    /// order, for example Level2 &gt; Level1.
+    /// Ordered values from 0 to 3. Because the values are ascending, numeric comparison gives their
+    /// order, for example Feature &gt; Output.
     /// </summary>
-    public enum PowerLevel {
-        Level0 = 0,
-        Level1 = 1,
-        Level2 = 2,
-        Level3 = 3
+    public enum IOHIDReportType {
+        Input = 0,
+        Output = 1,
+        Feature = 2,
+        Count = 3
     }
 }

@@ -160,7 +160,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
         }
     }
 
-    public int InterfaceVersion {
+    public int InterfaceCount {
         get {
             return 1;
         }
@@ -291,7 +291,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
     /// Adds the elements to the value queue.
     /// </summary>
     public void UpdateQueueElements() {
-        if(!HidSettings.AsyncUpdates) return;
+        if(!HidManager.AsyncUpdates) return;
         if(this.valueQueue == null) return;
         // An explicit element list set through SetQueueElements takes priority over the full
         // element list.
@@ -360,9 +360,9 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
     public string ProductName {
         get {
             string name = CollectionTools.GetDictionaryValueSafe<string>(this.deviceProperties, "Product");
-            // InterfaceVersion is always 1, so this suffix is never added here. At a higher
-            // version, logical device 0 would be named "... #1".
-            if(this.InterfaceVersion > 1) {
+            // InterfaceCount is always 1, so this suffix is never added here. With more
+            // interfaces, logical device 0 would be named "... #1".
+            if(this.InterfaceCount > 1) {
                 name = name + " #" + (this.logicalDeviceNumber + 1);
             }
             return StringTools.SanitizeDeviceString(name);
@@ -462,7 +462,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
             this.driver.Update(updateLoop);
         }
         if(this.inputListener != null) {
-            this.inputListener.Placeholder();
+            this.inputListener.Update();
         }
     }
 
@@ -538,7 +538,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
             }
             // The copied elements are only read as a CFArray after the returned object is
             // confirmed to be one.
-            if((int) CoreFoundation.CFGetTypeID(referenceArray) != ArrayTypeIds.GetTypeId()) {
+            if((int) CoreFoundation.CFGetTypeID(referenceArray) != (int) CoreFoundation.CFArrayGetTypeID()) {
                 throw new Exception("Error creating all device elements array!");
             }
 
@@ -587,9 +587,9 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
             // The indexer is used rather than Add, so a repeated cookie does not throw; the
             // element visited last wins.
             elementDictionary[e.Cookie] = e;
-            var list2 = e.Children;
-            if(list2 != null) {
-                PopulateCookieDictionaryMemberElements(list2);
+            var children = e.Children;
+            if(children != null) {
+                PopulateCookieDictionaryMemberElements(children);
             }
         }
     }
@@ -599,7 +599,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
         // while already listening.
         if(this.listening) return;
         // Without async updates no queue is created, and InputReader stays null.
-        if(!HidSettings.AsyncUpdates) return;
+        if(!HidManager.AsyncUpdates) return;
 
         this.valueQueue = CreateValueQueue(QueueDepth);
         if(this.valueQueue == null) {
@@ -617,7 +617,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
 
     private void StopValueQueue() {
         if(!this.listening) return;
-        if(HidSettings.AsyncUpdates && this.valueQueue != null) {
+        if(HidManager.AsyncUpdates && this.valueQueue != null) {
             this.valueQueue.Dispose();
             this.valueQueue = null;
         }
@@ -677,7 +677,7 @@ internal sealed class HidDevice : IDisposable, IHidDevice {
         if(!this.opened) return false;
         try {
             int result;
-            result = IOHidNative.IOHIDDeviceSetReport(deviceRef, DeviceKeys.PowerLevel.Level1, (CFIndex) report.reportId, report.buffer, (CFIndex) report.reportLength);
+            result = IOHidNative.IOHIDDeviceSetReport(deviceRef, DeviceKeys.IOHIDReportType.Output, report.reportId, report.buffer, report.reportLength);
             return result == 0;
         } catch {
             return false;

@@ -14,11 +14,11 @@ internal interface IControllerDevice : IHidDevice
 
     bool SupportsVibration { get; }
 
-    int ElementCount { get; }
+    int VibrationMotorCount { get; }
 
     string HardwareIdentifier { get; }
 
-    void SetVibration(int motorIndex, float level, bool option);
+    void SetVibration(int motorIndex, float level, bool stopOtherMotors);
     void StopVibration();
 
     /// <summary>
@@ -31,4 +31,4 @@ internal interface IControllerDevice : IHidDevice
 }
 
 
-internal delegate void ElementChangedHandler2();
+internal delegate void DeviceAttachedHandler();

@@ -3,15 +3,15 @@ using System.Collections.Generic;
 
 internal sealed partial class JoystickManager : System.IDisposable, ElementChangedCallback
 {
-    private HidDevice2[] joysticks;
+    private HidJoystick[] joysticks;
     private int joystickCount;
     private readonly bool useCustomDrivers;
     private ElementChangedHandler joystickElementChangedCallback;
-    private ElementChangedHandler2 joystickAttachedCallback;
+    private DeviceAttachedHandler joystickAttachedCallback;
     private DeviceDetachedHandler joystickDetachedCallback;
     private bool disposed;
 
-    public HidDevice2[] Joysticks
+    public HidJoystick[] Joysticks
     {
         get
         {
@@ -27,7 +27,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         }
     }
 
-    public JoystickManager(bool useCustomDrivers, ElementChangedHandler joystickElementChangedCallback, ElementChangedHandler2 joystickAttachedCallback, DeviceDetachedHandler joystickDetachedCallback)
+    public JoystickManager(bool useCustomDrivers, ElementChangedHandler joystickElementChangedCallback, DeviceAttachedHandler joystickAttachedCallback, DeviceDetachedHandler joystickDetachedCallback)
     {
         this.useCustomDrivers = useCustomDrivers;
         this.joystickElementChangedCallback = joystickElementChangedCallback;
@@ -38,12 +38,12 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
     public void RefreshJoysticks()
     {
         try {
-            List<HidDevice2> usedJoysticks = ConvertToUsedJoysticks();
-            HidDevice2[] originalJoysticks = this.joysticks;
+            List<HidJoystick> usedJoysticks = ConvertToUsedJoysticks();
+            HidJoystick[] originalJoysticks = this.joysticks;
             if(originalJoysticks == null) {
-                originalJoysticks = new HidDevice2[0];
+                originalJoysticks = new HidJoystick[0];
             }
-            var newJoysticks = new List<HidDevice2>();
+            var newJoysticks = new List<HidJoystick>();
             // Start listening to joysticks that were not in the original array
             foreach(var joystick in usedJoysticks) {
                 newJoysticks.Add(joystick);
@@ -79,7 +79,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
                 instance.Dispose();
             }
             // Sort the joysticks by id so Joystick slot retention is based on Joystick id
-            newJoysticks.Sort(HidDevice2.CompareById);
+            newJoysticks.Sort(HidJoystick.CompareById);
             ResizeJoysticks(newJoysticks.ToArray());
         } catch(Exception) {
             Rewired.Logger.LogError("Encountered an exception during joystick refresh!");
@@ -135,10 +135,10 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         if(joystickElementChangedCallback != null) joystickElementChangedCallback(joystick, 4, 0, buttonIndex, value);
     }
 
-    private List<HidDevice2> ConvertToUsedJoysticks()
+    private List<HidJoystick> ConvertToUsedJoysticks()
     {
         var devices = GetAllDevices();
-        var usedInstances = new List<HidDevice2>();
+        var usedInstances = new List<HidJoystick>();
         // Walks backwards so RemoveAt(i) never shifts an entry not yet visited. A device whose
         // InstanceGuid matches a current joystick keeps that joystick object and only the freshly
         // copied HidDevice is disposed.
@@ -162,7 +162,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         }
         // Both new and reused instances end up ordered by id, so RefreshJoysticks sees a stable
         // order whatever the device order was.
-        usedInstances.Sort(HidDevice2.CompareById);
+        usedInstances.Sort(HidJoystick.CompareById);
         return usedInstances;
     }
 
@@ -222,15 +222,15 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
     private List<HidDevice> CopyIOHIDDevices(System.IntPtr matchingDictionary, bool requireLocationId)
     {
         // Get HID devices
-        uint devices = 0u;
+        uint iterator = 0u;
         var result = new List<HidDevice>();
         try {
-            IOKitNative.IOServiceGetMatchingServices(0u, matchingDictionary, out devices); // devices is passed out
+            IOKitNative.IOServiceGetMatchingServices(0u, matchingDictionary, out iterator); // iterator is passed out
             // No matching services, or a failed call, gives an empty list, and the finally block
             // then has nothing to release.
-            if(devices == 0u) return new List<HidDevice>();
+            if(iterator == 0u) return new List<HidDevice>();
             uint device;
-            while((device = IOKitNative.IOIteratorNext(devices)) != 0u) {
+            while((device = IOKitNative.IOIteratorNext(iterator)) != 0u) {
                 // One device that fails to copy is skipped so that the remaining devices are still
                 // enumerated. Each device reference is released whether the copy succeeds or not.
                 try {
@@ -241,7 +241,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
             }
             result.Sort(HidDevice.CompareById);
         } finally {
-            if(devices != 0u) IOKitNative.IOObjectRelease(devices);
+            if(iterator != 0u) IOKitNative.IOObjectRelease(iterator);
         }
         return result;
     }
@@ -252,9 +252,9 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         if(list == null) list = new List<HidDevice>();
         HidDevice item = HidDevice.Create(device, 0);
         if(item == null) return;
-        // The location-id and ignore-list checks only apply when SteamControllerTypeValue is 0.
+        // The location-id and ignore-list checks only apply when SteamControllerTypeValue is None.
         // Other devices are kept regardless.
-        if(item.SteamControllerTypeValue == 0) {
+        if(item.SteamControllerTypeValue == SteamControllerType.None) {
             if(requireLocationId && item.LocationId == 0L) { item.Dispose(); return; }
             if(IgnoredDeviceFilter.IsDeviceIgnored((ushort)item.VendorId, (ushort)item.ProductId)) { item.Dispose(); return; }
         }
@@ -265,7 +265,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         hasElements |= item.HasElements;
         // Interface 0 is the item created above, so the loop starts at 1. All interface items are
         // added together, or none if not one of them has elements.
-        int interfaceCount = item.InterfaceVersion;
+        int interfaceCount = item.InterfaceCount;
         for(int i = 1; i < interfaceCount; i++) {
             var interfaceItem = HidDevice.Create(device, i);
             if(interfaceItem == null) continue;
@@ -281,12 +281,12 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         }
     }
 
-    private HidDevice2 CreateJoystick(HidDevice device)
+    private HidJoystick CreateJoystick(HidDevice device)
     {
         if(device == null) return null;
         // Only Generic Desktop (page 1) joystick usages count as joysticks. Any other device is
         // tried only through a custom driver and dropped if no driver claims it.
-        bool isNotJoystick = device.PrimaryUsagePage != 1 || !HidUsageClassifier.GenericDesktop.IsJoystick(device.PrimaryUsage);
+        bool isNotJoystick = device.PrimaryUsagePage != HidUsageClassifier.GenericDesktopPage || !HidUsageClassifier.GenericDesktop.IsJoystick(device.PrimaryUsage);
         if(isNotJoystick && !useCustomDrivers) return null;
         try {
             if(useCustomDrivers) { // device is handled by custom drivers
@@ -309,9 +309,9 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
                         new Action<Rewired.HID.OutputReport>(newWriteReportHandler.WriteReport)
                     ));
                     if(driver != null) {
-                        var instance = HidJoystickBuilder.Create(device, driver, newWriteReportHandler);
+                        var instance = CustomHidJoystick.Create(device, driver, newWriteReportHandler);
                         // Throwing here lands in the empty catch, so a failed build falls through
-                        // to the generic factory.
+                        // to the generic joystick.
                         if(instance == null) throw new Exception(); // create failed
                         return instance;
                     }
@@ -320,12 +320,12 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
             }
         } catch {
         }
-        if(device.Mode != 0) device.Mode = HidDevice.DeviceMode.Input; // device handled by native driver
+        if(device.Mode != HidDevice.DeviceMode.Input) device.Mode = HidDevice.DeviceMode.Input; // device handled by native driver
         // Create a new joystick instance
-        return GenericJoystickFactory.Create(device);
+        return GenericHidJoystick.Create(device);
     }
 
-    private void ResizeJoysticks(HidDevice2[] joysticks)
+    private void ResizeJoysticks(HidJoystick[] joysticks)
     {
         // Returns early when given the same array, so the count is never recomputed for it.
         if(this.joysticks == joysticks) return;
@@ -342,7 +342,7 @@ internal sealed partial class JoystickManager : System.IDisposable, ElementChang
         return -1;
     }
 
-    private int IndexOfJoystick(HidDevice2[] joysticks, Guid deviceUniqueIdentifier)
+    private int IndexOfJoystick(HidJoystick[] joysticks, Guid deviceUniqueIdentifier)
     {
         if(joysticks == null) return -1;
         for(int i = 0; i < joysticks.Length; i++) {

@@ -15,7 +15,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         public readonly int hardwareIndex;
         public Guid controllerGuid;
         public string controllerName;
-        public readonly HidDevice2 hardwareJoystick;
+        public readonly HidJoystick hardwareJoystick;
         public readonly int hardwareStickCount;
         public int axisCount;
         public int buttonCount;
@@ -122,12 +122,12 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         /// per-element arrays below are sized from the hardware counts, and the mapped arrays from
         /// the map's counts.
         /// </summary>
-        public OsxJoystick(HidDevice2 joystick, int hardwareIndex, Func<Rewired.BridgedControllerHWInfo, Rewired.HardwareJoystickMap_InputManager> getHardwareJoystickMap_InputManager, Action wakeSystemDelegate) {
+        public OsxJoystick(HidJoystick joystick, int hardwareIndex, Func<Rewired.BridgedControllerHWInfo, Rewired.HardwareJoystickMap_InputManager> getHardwareJoystickMap_InputManager, Action wakeSystemDelegate) {
             // Set values
             this.hardwareJoystick = joystick;
             this.getHardwareMap = getHardwareJoystickMap_InputManager;
             this.wakeSystem = wakeSystemDelegate;
-            this.hardwareStickCount = joystick.Elements == ElementInfo.Generic ? ((object)joystick as GenericJoystickFactory).StickCount : 0;
+            this.hardwareStickCount = joystick.Elements == ElementInfo.Generic ? (joystick as GenericHidJoystick).StickCount : 0;
             this.axisCount = joystick.AxisCount;
             this.buttonCount = joystick.ButtonCount;
             this.hardwareAxisCount = this.axisCount;
@@ -154,7 +154,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             switch(joystick.Elements) {
                 case ElementInfo.Generic:
                     for(int i = 0; i < this.hardwareStickCount; i++) {
-                        this.sticks[i] = new AxisState(((object)joystick as GenericJoystickFactory).GetStick(i));
+                        this.sticks[i] = new AxisState((joystick as GenericHidJoystick).GetStick(i));
                     }
                     this.axisRawValues = new float[0];
                     this.hatValues = new int[0];
@@ -765,9 +765,9 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
             info.hw_vendorId = this.hardwareJoystick.VendorId;
             info.hw_version = (int)this.hardwareJoystick.VersionNumber;
             info.hw_supportsVibration = this.hardwareJoystick.SupportsVibration;
-            // Vibration motor count is taken from the device's ElementCount. The result is 0 when
+            // Vibration motor count is taken from the device's VibrationMotorCount. The result is 0 when
             // there is no device.
-            info.hw_localVibrationMotorCount = this.hardwareJoystick != null ? hardwareJoystick.ElementCount : 0;
+            info.hw_localVibrationMotorCount = this.hardwareJoystick != null ? hardwareJoystick.VibrationMotorCount : 0;
         }
 
         private void FillHWInfo(Rewired.BridgedController controller) {
@@ -814,7 +814,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
 
         // Reads the current button, axis and hat values directly from the device
         private void PollDevice() {
-            HidJoystickBuilder device = this.hardwareJoystick as HidJoystickBuilder;
+            CustomHidJoystick device = this.hardwareJoystick as CustomHidJoystick;
             if(device == null) return;
             for(int i = 0; i < this.hardwareButtonCount; i++) {
                 // Polled buttons are written without timing, with a timestamp of 0, directly into
@@ -1005,11 +1005,11 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         }
 
         ~OsxJoystick() {
-            this.Dispose4(false);
+            this.Dispose(false);
         }
 
         public void Dispose() {
-            this.Dispose4(true);
+            this.Dispose(true);
             System.GC.SuppressFinalize(this);
         }
 
@@ -1017,7 +1017,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         /// Disposal releases nothing beyond setting the flag. Repeated calls, including from the
         /// finalizer, do nothing.
         /// </summary>
-        protected virtual void Dispose4(bool disposing) {
+        protected virtual void Dispose(bool disposing) {
             if(this.disposed) return;
 
             this.disposed = true;
@@ -1224,7 +1224,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     }
 
     private Rewired.Data.ConfigVars configVars;
-    private HidSettings hidSettings;
+    private HidManager hidManager;
     private int joystickCount;
     private System.Collections.Generic.List<OsxJoystick> joysticks;
     private JoystickRegistry registry;
@@ -1279,7 +1279,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     public override void Initialize() {
         this.registry = new JoystickRegistry();
         this.pendingEvents = new System.Collections.Generic.Queue<PendingEvent>(24);
-        this.hidSettings = new HidSettings(true, this.configVars.osxStandalone_useEnhancedDeviceSupport, new ElementChangedHandler(this.OnElementChanged), new ElementChangedHandler2(this.OnDeviceAttached), new DeviceDetachedHandler(this.OnDeviceDetached));
+        this.hidManager = new HidManager(true, this.configVars.osxStandalone_useEnhancedDeviceSupport, new ElementChangedHandler(this.OnElementChanged), new DeviceAttachedHandler(this.OnDeviceAttached), new DeviceDetachedHandler(this.OnDeviceDetached));
     }
 
     /// <summary>
@@ -1295,7 +1295,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         if(this.devicesChanged) {
             this.CheckDeviceChanges();
         }
-        this.hidSettings.UpdateSynchronously();
+        this.hidManager.UpdateSynchronously();
 
         for(int i = 0; i < this.joystickCount; i++) {
             OsxJoystick joystick = this.joysticks[i];
@@ -1319,9 +1319,9 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
 
     [Rewired.CustomObfuscation(rename=false)]
     public override void OnDestroy() {
-        if(this.hidSettings != null) {
-            this.hidSettings.Dispose();
-            this.hidSettings = null;
+        if(this.hidManager != null) {
+            this.hidManager.Dispose();
+            this.hidManager = null;
         }
 
         if(this.sleepHelper != null) {
@@ -1390,7 +1390,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     /// the previous list or the registry, and then disconnect events are raised before connect
     /// events.
     /// </summary>
-    private void RefreshJoysticks(System.Collections.Generic.List<HidDevice2> devices) {
+    private void RefreshJoysticks(System.Collections.Generic.List<HidJoystick> devices) {
         // The old list is kept as previous so ids and live state can be copied from it. A new list
         // object replaces it instead of being edited in place.
         System.Collections.Generic.List<OsxJoystick> previous = this.joysticks;
@@ -1491,9 +1491,9 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         }
     }
 
-    private System.Collections.Generic.List<HidDevice2> GetCurrentDevices() {
-        this.hidSettings.RefreshAndGetCount();
-        return new System.Collections.Generic.List<HidDevice2>(this.hidSettings.GetDevices());
+    private System.Collections.Generic.List<HidJoystick> GetCurrentDevices() {
+        this.hidManager.RefreshAndGetCount();
+        return new System.Collections.Generic.List<HidJoystick>(this.hidManager.GetDevices());
     }
 
     /// <summary>
@@ -1654,7 +1654,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     /// unchanged. A spurious attach or detach notification costs one enumeration and nothing more.
     /// </summary>
     private void CheckDeviceChanges() {
-        System.Collections.Generic.List<HidDevice2> devices = this.GetCurrentDevices();
+        System.Collections.Generic.List<HidJoystick> devices = this.GetCurrentDevices();
         if(this.HaveDevicesChanged(devices)) {
             this.RefreshJoysticks(devices);
         }
@@ -1667,7 +1667,7 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
     /// has no strict match among the joysticks, or any joystick has no strict match among the
     /// devices. Equal counts alone do not count as unchanged.
     /// </summary>
-    private bool HaveDevicesChanged(System.Collections.Generic.List<HidDevice2> devices) {
+    private bool HaveDevicesChanged(System.Collections.Generic.List<HidJoystick> devices) {
         for(int i = 0; i < this.joystickCount; i++) {
             if(this.joysticks[i] != null && !this.joysticks[i].IsActive) return true;
         }
@@ -1905,13 +1905,12 @@ internal class OsxJoystickInputManager : Rewired.PlatformInputManager {
         }
 
         static PendingEvent() {
-            int size = PoolSize;
             if(factory == null) {
                 factory = new Func<PendingEvent>(CreateInstance);
             }
             // The pool starts with room for 24 events. Null is passed as the return callback, so a
             // returned instance keeps its old field values until Create overwrites all of them.
-            pool = new Rewired.Utils.Classes.Utility.ObjectPool<PendingEvent>(size, factory, (Action<PendingEvent>)null);
+            pool = new Rewired.Utils.Classes.Utility.ObjectPool<PendingEvent>(PoolSize, factory, (Action<PendingEvent>)null);
         }
 
         /// <summary>

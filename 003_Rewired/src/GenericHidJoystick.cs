@@ -5,15 +5,15 @@ using System.Collections.Generic;
 /// buttons go into one flat list sorted by usage. Incoming input reports are translated into
 /// element-changed callbacks.
 /// </summary>
-internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, IHidDevice, IControllerDevice {
+internal sealed class GenericHidJoystick : HidJoystick, System.IDisposable, IHidDevice, IControllerDevice {
     private List<HidDeviceElementSet> sticks;
     private List<HidElement> buttons;
     private List<List<HidElement>> collections;
     private ElementChangedCallback elementChangedCallback;
-    private IInputSource forceFeedbackDevice;
+    private IForceFeedbackDevice forceFeedbackDevice;
     private bool disposed;
 
-    private GenericJoystickFactory(HidDevice device) : base(device) {
+    private GenericHidJoystick(HidDevice device) : base(device) {
         try {
             buttons = new List<HidElement>();
             sticks = new List<HidDeviceElementSet>();
@@ -98,7 +98,7 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
             uint usage = element.Usage.UsageId;
 
             // Only desktop elements (joysticks, gamepads, multi-axis controllers)
-            if(usagePage != 1u) continue;
+            if(usagePage != HidUsageClassifier.GenericDesktopPage) continue;
             if(usage != 4u && usage != 5u && usage != 8u) continue;
 
             List<HidElement> collection = new List<HidElement>();
@@ -111,7 +111,7 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
 
     private void ParseCollection(List<HidElement> elements) {
         bool found = false;
-        HidDeviceElementSet newDevice = new HidDeviceElementSet();
+        HidDeviceElementSet newStick = new HidDeviceElementSet();
 
         // Parse each element
         for(int i = 0; i < elements.Count; i++) {
@@ -133,7 +133,7 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
             if(usagePage == 1u && usage == 1u) continue;
 
             // Search for axes and POVs
-            if(newDevice.TryAddElement(element)) {
+            if(newStick.TryAddElement(element)) {
                 found = true;
                 continue;
             }
@@ -145,7 +145,7 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         }
 
         // A set is kept only if it received at least one axis or POV.
-        if(found) sticks.Add(newDevice);
+        if(found) sticks.Add(newStick);
     }
 
     private void InitializeForceFeedback() {
@@ -242,14 +242,14 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
 
     // Specialized device element getters
 
-    bool TryGetXAxis(out int deviceIndex, out HidElement element, uint cookie) {
-        deviceIndex = 0;
+    bool TryGetXAxis(out int stickIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
         element = null;
         for(int i = 0; i < sticks.Count; i++) {
             // Cookies are matched by linear search, and the first stick in list order wins.
             HidElement axis = sticks[i].XAxisElement;
             if(axis != null && axis.Cookie == cookie) {
-                deviceIndex = i;
+                stickIndex = i;
                 element = axis;
                 return true;
             }
@@ -257,14 +257,14 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         return false;
     }
 
-    bool TryGetYAxis(out int deviceIndex, out HidElement element, uint cookie) {
-        deviceIndex = 0;
+    bool TryGetYAxis(out int stickIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
         element = null;
         for(int i = 0; i < sticks.Count; i++) {
             HidElement axis = sticks[i].YAxisElement;
             if(axis == null) continue;
             if(axis.Cookie == cookie) {
-                deviceIndex = i;
+                stickIndex = i;
                 element = axis;
                 return true;
             }
@@ -274,16 +274,16 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         return false;
     }
 
-    bool TryGetOtherAxis(out int deviceIndex, out int axisIndex, out HidElement element, uint cookie) {
-        deviceIndex = 0;
+    bool TryGetOtherAxis(out int stickIndex, out int axisIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
         axisIndex = 0;
         element = null;
         for(int i = 0; i < sticks.Count; i++) {
-            HidDeviceElementSet device = sticks[i];
-            for(int j = 0; j < device.OtherAxisCount; j++) {
-                HidElement axis = device.GetOtherAxis(j);
+            HidDeviceElementSet stick = sticks[i];
+            for(int j = 0; j < stick.OtherAxisCount; j++) {
+                HidElement axis = stick.GetOtherAxis(j);
                 if(axis != null && axis.Cookie == cookie) {
-                    deviceIndex = i;
+                    stickIndex = i;
                     axisIndex = j;
                     element = axis;
                     return true;
@@ -295,16 +295,16 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         return false;
     }
 
-    bool TryGetPov(out int deviceIndex, out int povIndex, out HidElement element, uint cookie) {
-        deviceIndex = 0;
+    bool TryGetPov(out int stickIndex, out int povIndex, out HidElement element, uint cookie) {
+        stickIndex = 0;
         povIndex = 0;
         element = null;
         for(int i = 0; i < sticks.Count; i++) {
-            HidDeviceElementSet device = sticks[i];
-            for(int j = 0; j < device.PovCount; j++) {
-                HidElement pov = device.GetPov(j);
+            HidDeviceElementSet stick = sticks[i];
+            for(int j = 0; j < stick.PovCount; j++) {
+                HidElement pov = stick.GetPov(j);
                 if(pov != null && pov.Cookie == cookie) {
-                    deviceIndex = i;
+                    stickIndex = i;
                     povIndex = j;
                     element = pov;
                     return true;
@@ -368,10 +368,10 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         }
     }
 
-    public override bool Matches(HidDevice2 other, bool careAboutHardwareIdentifier) {
+    public override bool Matches(HidJoystick other, bool strict) {
         // Call base first or anything that can't be matched will match!
-        if(!base.Matches(other, careAboutHardwareIdentifier)) return false;
-        GenericJoystickFactory o = other as GenericJoystickFactory;
+        if(!base.Matches(other, strict)) return false;
+        GenericHidJoystick o = other as GenericHidJoystick;
         if(o == null) return false;
         // Devices with the same base identity but a different number of sticks are treated as
         // different devices.
@@ -379,8 +379,8 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         return true;
     }
 
-    public override void SetElementChangedDelegate(ElementChangedCallback del) {
-        elementChangedCallback = del;
+    public override void SetElementChangedDelegate(ElementChangedCallback callback) {
+        elementChangedCallback = callback;
     }
 
     public override void UpdateValueOfAllElements() {
@@ -392,29 +392,29 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         }
 
         for(int d = 0; d < sticks.Count; d++) {
-            HidDeviceElementSet device = sticks[d];
+            HidDeviceElementSet stick = sticks[d];
 
             // X Axis
-            if(device.XAxisElement != null) {
-                HidElement axis = device.XAxisElement;
+            if(stick.XAxisElement != null) {
+                HidElement axis = stick.XAxisElement;
                 elementChangedCallback.ElementValueChanged_XAxis(this, d, ConvertValue(axis, hidDevice.GetElementValue(axis), false));
             }
 
             // Y Axis
-            if(device.YAxisElement != null) {
-                HidElement axis = device.YAxisElement;
+            if(stick.YAxisElement != null) {
+                HidElement axis = stick.YAxisElement;
                 elementChangedCallback.ElementValueChanged_YAxis(this, d, ConvertValue(axis, hidDevice.GetElementValue(axis), false));
             }
 
             // Other Axes
-            for(int j = 0; j < device.OtherAxisCount; j++) {
-                HidElement axis = device.GetOtherAxis(j);
+            for(int j = 0; j < stick.OtherAxisCount; j++) {
+                HidElement axis = stick.GetOtherAxis(j);
                 elementChangedCallback.ElementValueChanged_OtherAxis(this, d, j, ConvertValue(axis, hidDevice.GetElementValue(axis), false));
             }
 
             // Update all pov elements
-            for(int j = 0; j < device.PovCount; j++) {
-                HidElement pov = device.GetPov(j);
+            for(int j = 0; j < stick.PovCount; j++) {
+                HidElement pov = stick.GetPov(j);
                 elementChangedCallback.ElementValueChanged_Pov(this, d, j, ConvertPovValue(pov, hidDevice.GetElementValue(pov)));
             }
         }
@@ -458,10 +458,10 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         }
     }
 
-    public override int ElementCount {
+    public override int VibrationMotorCount {
         get {
             if(forceFeedbackDevice == null) return 0;
-            return forceFeedbackDevice.Index;
+            return forceFeedbackDevice.MotorCount;
         }
     }
     /// <summary>
@@ -490,22 +490,22 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
             // Find matching element by cookie
             uint cookie = result.Cookie;
             int value = result.IntegerValue;
-            int deviceIndex;
+            int stickIndex;
             int index;
             HidElement element;
 
-            if(TryGetXAxis(out deviceIndex, out element, cookie)) {
+            if(TryGetXAxis(out stickIndex, out element, cookie)) {
                 // X Axis
-                elementChangedCallback.ElementValueChanged_XAxis(this, deviceIndex, ConvertValue(element, value, false));
-            } else if(TryGetYAxis(out deviceIndex, out element, cookie)) {
+                elementChangedCallback.ElementValueChanged_XAxis(this, stickIndex, ConvertValue(element, value, false));
+            } else if(TryGetYAxis(out stickIndex, out element, cookie)) {
                 // Y Axis
-                elementChangedCallback.ElementValueChanged_YAxis(this, deviceIndex, ConvertValue(element, value, false));
-            } else if(TryGetOtherAxis(out deviceIndex, out index, out element, cookie)) {
+                elementChangedCallback.ElementValueChanged_YAxis(this, stickIndex, ConvertValue(element, value, false));
+            } else if(TryGetOtherAxis(out stickIndex, out index, out element, cookie)) {
                 // Other Axes
-                elementChangedCallback.ElementValueChanged_OtherAxis(this, deviceIndex, index, ConvertValue(element, value, false));
-            } else if(TryGetPov(out deviceIndex, out index, out element, cookie)) {
+                elementChangedCallback.ElementValueChanged_OtherAxis(this, stickIndex, index, ConvertValue(element, value, false));
+            } else if(TryGetPov(out stickIndex, out index, out element, cookie)) {
                 // POV
-                elementChangedCallback.ElementValueChanged_Pov(this, deviceIndex, index, ConvertPovValue(element, value));
+                elementChangedCallback.ElementValueChanged_Pov(this, stickIndex, index, ConvertPovValue(element, value));
             } else {
                 // Buttons
                 for(int i = 0; i < buttons.Count; i++) {
@@ -528,7 +528,7 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         }
     }
 
-    ~GenericJoystickFactory() {
+    ~GenericHidJoystick() {
         Dispose(false);
     }
 
@@ -551,13 +551,13 @@ internal sealed class GenericJoystickFactory : HidDevice2, System.IDisposable, I
         base.Dispose(disposing);
     }
 
-    public static GenericJoystickFactory Create(HidDevice hidDevice) {
+    public static GenericHidJoystick Create(HidDevice hidDevice) {
         // A null device, a constructor exception, or a device with no usable elements all produce
         // null.
         if(hidDevice == null) return null;
-        GenericJoystickFactory result;
+        GenericHidJoystick result;
         try {
-            GenericJoystickFactory joystick = new GenericJoystickFactory(hidDevice);
+            GenericHidJoystick joystick = new GenericHidJoystick(hidDevice);
             if(joystick.IsConnected) {
                 result = joystick;
             } else {

@@ -69,17 +69,17 @@ static internal class IOKitNative
 /// <summary>
 /// Bit flags, so values may be combined with bitwise OR.
 /// </summary>
-internal enum AccessFlags : uint
+internal enum EffectStartFlags : uint
 {
-    Readable = 0x00000001,
-    Exclusive = 0x80000000
+    Solo = 0x00000001,
+    NoDownload = 0x80000000
 }
 
-internal enum DeviceOptions : uint
+internal enum EffectCoordinateFlags : uint
 {
-    Option10 = 0x00000010,
-    Option20 = 0x00000020,
-    Option40 = 0x00000040
+    Cartesian = 0x00000010,
+    Polar = 0x00000020,
+    Spherical = 0x00000040
 }
 
 

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Rewired;
 
-internal static class CoreFoundationInterop2
+internal static class CoreFoundationRetainRelease
 {
 	/// <summary>
 	/// CFRelease does not accept a null reference, and CoreFoundation stops the process on one, so
@@ -109,7 +109,7 @@ internal static class ForceFeedbackInterop
 	/// </summary>
 	[ DllImport( ForceFeedbackFrameworkPath, CallingConvention = CallingConvention.Cdecl ) ]
 	[CustomObfuscation(rename=false)]
-	public static extern ResultCode FFEffectStart( IntPtr effectReference, uint iterations, AccessFlags flags );
+	public static extern ResultCode FFEffectStart( IntPtr effectReference, uint iterations, EffectStartFlags flags );
 
 	[ DllImport( ForceFeedbackFrameworkPath, CallingConvention = CallingConvention.Cdecl ) ]
 	[CustomObfuscation(rename=false)]
@@ -135,28 +135,28 @@ internal enum SteamControllerType : int
 /// Each member is a single bit and 0x8 is left unassigned. Choose new members by bit value, not by
 /// counting up from the previous option.
 /// </summary>
-internal enum JoystickElementFlags : uint
+internal enum ForceFeedbackStateFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2,
-    Option3 = 0x4,
-    Option4 = 0x10,
-    Option5 = 0x20,
-    Option6 = 0x40,
-    Option7 = 0x80,
-    Option8 = 0x100,
-    Option9 = 0x200,
-    Option10 = 0x400,
-    Option11 = 0x800,
-    Option12 = 0x80000000
+    Empty = 0x1,
+    Stopped = 0x2,
+    Paused = 0x4,
+    ActuatorsOn = 0x10,
+    ActuatorsOff = 0x20,
+    PowerOn = 0x40,
+    PowerOff = 0x80,
+    SafetySwitchOn = 0x100,
+    SafetySwitchOff = 0x200,
+    UserSwitchOn = 0x400,
+    UserSwitchOff = 0x800,
+    DeviceLost = 0x80000000
 }
 
 internal enum CooperativeLevelFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2,
-    Option3 = 0x4,
-    Option4 = 0x8
+    Exclusive = 0x1,
+    NonExclusive = 0x2,
+    Foreground = 0x4,
+    Background = 0x8
 }
 
 internal enum ElementInfo : int
@@ -165,10 +165,10 @@ internal enum ElementInfo : int
 	Hid = 1,
 }
 
-internal enum FlagSet : uint
+internal enum EffectObjectFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2
+    ObjectIds = 0x1,
+    ObjectOffsets = 0x2
 }
 
 /// <summary>
@@ -205,9 +205,9 @@ internal enum ForceFeedbackProperty : uint
     AutoCenter = 0x3
 }
 
-internal interface IInputSource : IDisposable
+internal interface IForceFeedbackDevice : IDisposable
 {
-    int Index { get; }
+    int MotorCount { get; }
     void Update();
 }
 
@@ -297,32 +297,32 @@ internal unsafe struct ForceFeedbackCapabilities
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Ansi)]
-internal struct DeviceStateSnapshot
+internal struct ForceFeedbackEnvelope
 {
-    public uint Flags1;
-    public uint Flags2;
-    public uint Flags3;
-    public uint Flags4;
-    public uint Flags5;
+    public uint Size;
+    public uint AttackLevel;
+    public uint AttackTime;
+    public uint FadeLevel;
+    public uint FadeTime;
 }
 
 /// <summary>
 /// This struct has no StructLayout attribute, but C# structs default to sequential layout, so it
 /// still marshals in declared order.
 /// </summary>
-internal struct ForceFeedbackEnvelope
+internal struct ForceFeedbackPeriodic
 {
-    public uint AttackLevel;
-    public int AttackTime;
-    public uint FadeLevel;
-    public uint FadeTime;
+    public uint Magnitude;
+    public int Offset;
+    public uint Phase;
+    public uint Period;
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Ansi)]
-internal struct AxisRange
+internal struct ForceFeedbackRampForce
 {
-    public int Minimum;
-    public int Maximum;
+    public int Start;
+    public int End;
 }
 
 /// <summary>
@@ -344,9 +344,9 @@ internal struct EffectDefinition
     public IntPtr AxesPointer;
     public IntPtr DirectionPointer;
     public IntPtr EnvelopePointer;
+    public uint TypeSpecificParamsSize;
+    public IntPtr TypeSpecificParams;
     public uint StartDelay;
-    public IntPtr ConstantForcePointer;
-    public uint ConstantForceMagnitude;
 }
 
 internal enum Direction : int
@@ -357,64 +357,64 @@ internal enum Direction : int
 }
 
 [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Ansi)]
-internal struct ForceFeedbackPeriodicEffect
+internal struct ForceFeedbackCondition
 {
-    public int Magnitude;
     public int Offset;
-    public int Phase;
-    public uint Period;
-    public uint Envelope;
-    public int Direction;
+    public int PositiveCoefficient;
+    public int NegativeCoefficient;
+    public uint PositiveSaturation;
+    public uint NegativeSaturation;
+    public int DeadBand;
 }
 
 internal enum EffectCommandFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2,
-    Option3 = 0x4,
-    Option4 = 0x8,
-    Option5 = 0x10,
-    Option6 = 0x20
+    Reset = 0x1,
+    StopAll = 0x2,
+    Pause = 0x4,
+    Continue = 0x8,
+    SetActuatorsOn = 0x10,
+    SetActuatorsOff = 0x20
 }
 
 internal enum EffectParameterFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2,
-    Option3 = 0x4,
-    Option4 = 0x8,
-    Option5 = 0x10,
-    Option6 = 0x20,
-    Option7 = 0x40,
-    Option8 = 0x80,
-    Option9 = 0x100,
-    Option10 = 0x200,
+    Duration = 0x1,
+    SamplePeriod = 0x2,
+    Gain = 0x4,
+    TriggerButton = 0x8,
+    TriggerRepeatInterval = 0x10,
+    Axes = 0x20,
+    Direction = 0x40,
+    Envelope = 0x80,
+    TypeSpecificParams = 0x100,
+    StartDelay = 0x200,
     /// <summary>
-    /// This is the union of Option1 through Option10: 0x1 + 0x2 + ... + 0x200 = 0x3FF.
+    /// This is the union of Duration through StartDelay: 0x1 + 0x2 + ... + 0x200 = 0x3FF.
     /// </summary>
-    AllOptions = 0x3FF,
-    Option29 = 0x20000000,
-    Option30 = 0x40000000,
-    Option31 = 0x80000000,
+    AllParams = 0x3FF,
+    Start = 0x20000000,
+    NoRestart = 0x40000000,
+    NoDownload = 0x80000000,
     /// <summary>
-    /// Every bit is set here, including Option29 to Option31 and the unnamed bits between 0x400 and
+    /// Every bit is set here, including Start to NoDownload and the unnamed bits between 0x400 and
     /// 0x10000000.
     /// </summary>
     AllBits = 0xFFFFFFFF
 }
 
-internal enum HidCapabilityFlags : uint
+internal enum EffectTypeFlags : uint
 {
-    Option1 = 0x1,
-    Option2 = 0x2,
-    Option3 = 0x4,
-    Option4 = 0x8,
-    Option5 = 0x10,
-    Option6 = 0x20,
-    Option7 = 0x40,
-    Option8 = 0x80,
-    Option9 = 0x100,
-    Option10 = 0x200,
-    Option11 = 0x400,
-    Option12 = 0x800
+    ConstantForce = 0x1,
+    RampForce = 0x2,
+    Square = 0x4,
+    Sine = 0x8,
+    Triangle = 0x10,
+    SawtoothUp = 0x20,
+    SawtoothDown = 0x40,
+    Spring = 0x80,
+    Damper = 0x100,
+    Inertia = 0x200,
+    Friction = 0x400,
+    CustomForce = 0x800
 }

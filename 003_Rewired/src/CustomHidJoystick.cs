@@ -4,9 +4,9 @@ using Rewired.HID.Drivers;
 using Rewired.Utils;
 using System;
 
-internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, IControllerDevice {
+internal sealed class CustomHidJoystick : HidJoystick, IDisposable, IHidDevice, IControllerDevice {
 
-    private ElementChangedCallback inputArrivedDelegate;
+    private ElementChangedCallback elementChangedCallback;
     private ButtonLoopSet currentPolledDataSet;
     private HidAxisElement[] axisElements;
     private HidHatElement[] hatElements;
@@ -27,7 +27,7 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
     /// Any failure after this point disposes the half-built instance and rethrows, so Create can
     /// return null without leaving a live object behind.
     /// </summary>
-    private HidJoystickBuilder(HidDevice hidDevice, HIDDeviceDriver driver, HidOutputReportHandler hidOutputReportHandler) : base(hidDevice) {
+    private CustomHidJoystick(HidDevice hidDevice, HIDDeviceDriver driver, HidOutputReportHandler hidOutputReportHandler) : base(hidDevice) {
         try {
             if((object)driver == null) throw new System.ArgumentNullException("driver");
             hidDevice.SetDriver(hidOutputReportHandler, driver);
@@ -84,16 +84,16 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
 
     public override bool IsConnected { get { return base.IsConnected && !disposed; } }
 
-    public override bool Matches(HidDevice2 other, bool optionalMatchCriteria) {
-        if(!base.Matches(other, optionalMatchCriteria)) return false;
-        // Only another builder of this type that also passes the base criteria counts as a match.
-        HidJoystickBuilder other_ = other as HidJoystickBuilder;
+    public override bool Matches(HidJoystick other, bool strict) {
+        if(!base.Matches(other, strict)) return false;
+        // Only another joystick of this type that also passes the base criteria counts as a match.
+        CustomHidJoystick other_ = other as CustomHidJoystick;
         if(other_ == null) return false; // different type
         return true;
     }
 
-    public override void SetElementChangedDelegate(ElementChangedCallback del) {
-        inputArrivedDelegate = del;
+    public override void SetElementChangedDelegate(ElementChangedCallback callback) {
+        elementChangedCallback = callback;
     }
 
     // The driver already holds every element's latest value, so this reads them all again.
@@ -133,9 +133,9 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
     public override int AxisCount { get { return axisCount; } }
     public override int HatCount { get { return hatCount; } }
     public override bool SupportsVibration { get { return hidDevice.Driver.VibrationMotorCount > 0; } }
-    public override int ElementCount { get { return hidDevice.Driver.VibrationMotorCount; } }
-    public override void SetVibration(int index, float power, bool autoStop) { hidDevice.Driver.SetVibration(index, power); }
-    public override void StopVibration() { for(int i = 0; i < ElementCount; i++) SetVibration(i, 0f, false); }
+    public override int VibrationMotorCount { get { return hidDevice.Driver.VibrationMotorCount; } }
+    public override void SetVibration(int index, float power, bool stopOtherMotors) { hidDevice.Driver.SetVibration(index, power); }
+    public override void StopVibration() { for(int i = 0; i < VibrationMotorCount; i++) SetVibration(i, 0f, false); }
 
     private float NormalizeAxisValue(int value) {
         if(value == 0) return 0.0f;
@@ -181,7 +181,7 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
             HIDButton[] buttons = hidDevice.Driver.buttons;
             for(int i = 0; i < buttonCount; i++) {
                 currentPolledDataSet.SetValue(i, buttons[i].rawValue, buttons[i].timestamp);
-                inputArrivedDelegate.ElementValueChanged_Button(this, i, buttons[i].rawValue ? 1 : 0);
+                elementChangedCallback.ElementValueChanged_Button(this, i, buttons[i].rawValue ? 1 : 0);
             }
         }
     }
@@ -228,7 +228,7 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
         ReadHats();
     }
 
-    ~HidJoystickBuilder() {
+    ~CustomHidJoystick() {
         Dispose(false);
     }
 
@@ -240,11 +240,11 @@ internal sealed class HidJoystickBuilder : HidDevice2, IDisposable, IHidDevice, 
         base.Dispose(disposing);
     }
 
-    public static HidJoystickBuilder Create(HidDevice hidDevice, HIDDeviceDriver driver, HidOutputReportHandler hidOutputReportHandler) {
+    public static CustomHidJoystick Create(HidDevice hidDevice, HIDDeviceDriver driver, HidOutputReportHandler hidOutputReportHandler) {
         // Returns null both for missing arguments and for a failed construction.
         if(hidDevice == null || (object)driver == null) return null;
         try {
-            return new HidJoystickBuilder(hidDevice, driver, hidOutputReportHandler);
+            return new CustomHidJoystick(hidDevice, driver, hidOutputReportHandler);
         } catch {
             return null;
         }
