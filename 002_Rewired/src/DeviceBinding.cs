@@ -3,30 +3,30 @@ using System;
 using Rewired.Utils;
 
 /// <summary>
-/// Describes one device entry. Two entries match only when their ids, variant, hidden flag and
-/// identifier are all equal.
+/// Describes one device entry. Two entries match only when their ids, product name, bluetooth flag
+/// and identifier are all equal.
 /// </summary>
 internal class DeviceBinding {
-    public string Description;
-    public readonly BindingLabels Labels;
+    public string ParentSysPath;
+    public readonly CapabilityMasks Capabilities;
     public readonly ForceFeedbackFlags ForceFeedback;
-    public string Category, Suffix,
-        Alias, Tag,
-        Identifier, Path, Name;
-    public bool IsEnabled, IsHidden;
-    public string Group;
-    public string Caption;
-    public string Tooltip;
+    public string SysPath, SysName,
+        SysNum, DevNode,
+        Identifier, DevType, Name;
+    public bool IsInitialized, IsBluetooth;
+    public string BusType;
+    public string BluetoothAddress;
+    public string Version;
     public int VendorId;
     public int ProductId;
-    public string Notes;
-    public string Variant;
-    public string Subtitle;
+    public string Manufacturer;
+    public string ProductName;
+    public string SerialNumber;
     public Rewired.PidVid DeviceIds;
     public Guid HashId;
 
     public DeviceBinding() {
-        Labels = new BindingLabels();
+        Capabilities = new CapabilityMasks();
         ForceFeedback = new ForceFeedbackFlags();
     }
 
@@ -35,16 +35,16 @@ internal class DeviceBinding {
         DeviceIds = new Rewired.PidVid((ushort)ProductId, (ushort)VendorId);
 
         string hashSource = Identifier;
-        if (!string.IsNullOrEmpty(Suffix))
-            hashSource = string.Concat(Identifier, Suffix);
+        if (!string.IsNullOrEmpty(SysName))
+            hashSource = string.Concat(Identifier, SysName);
 
-        // The hash is built from Identifier and Suffix, so equal identifiers with different
-        // suffixes give different HashIds.
+        // The hash is built from Identifier and SysName, so equal identifiers with different
+        // sys names give different HashIds.
         HashId = Rewired.Utils.MiscTools.CreateGuidHashSHA1(hashSource);
     }
 
     /// <summary>
-    /// Null never matches. Description, labels and the other text fields are not compared.
+    /// Null never matches. The sys paths, capabilities and the other text fields are not compared.
     /// </summary>
     public bool MatchesBinding(DeviceBinding other) {
         if (other == null)
@@ -53,9 +53,9 @@ internal class DeviceBinding {
             return false;
         if (ProductId != other.ProductId)
             return false;
-        if (Variant != other.Variant)
+        if (ProductName != other.ProductName)
             return false;
-        if (IsHidden != other.IsHidden)
+        if (IsBluetooth != other.IsBluetooth)
             return false;
         if (Identifier != other.Identifier)
             return false;
@@ -63,12 +63,12 @@ internal class DeviceBinding {
     }
 
 
-    public class BindingLabels {
+    public class CapabilityMasks {
         public string Abs, Ev, Ff,
             Key, Led, Msc, Rel,
             Snd, Sw;
 
-        public BindingLabels() {
+        public CapabilityMasks() {
         }
     }
 }

@@ -85,12 +85,12 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 
 	public string Path
 	{
-		get { return _deviceInfo.Variant; }
+		get { return _deviceInfo.ProductName; }
 	}
 
 	public string ProductString
 	{
-		get { return _deviceInfo.Notes; }
+		get { return _deviceInfo.Manufacturer; }
 	}
 
 	public int VendorId
@@ -115,7 +115,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 
 	public bool IsBluetooth
 	{
-		get { return _deviceInfo.IsHidden; }
+		get { return _deviceInfo.IsBluetooth; }
 	}
 
 	public HIDDeviceDriver HidDriver
@@ -155,9 +155,9 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 	public bool SupportsVibration => HasRumble;
 	public int VibrationMotorCount => RumbleMotorCount;
 	public InputKind DeviceKind => LoopMode;
-	// Tooltip holds the hex sysfs id/version. It is empty when that attribute is missing, and
+	// Version holds the hex sysfs id/version. It is empty when that attribute is missing, and
 	// Convert.ToInt32 throws on an empty string, so that case reads as 0.
-	public int DeviceVersion => string.IsNullOrEmpty(_deviceInfo.Tooltip) ? 0 : Convert.ToInt32(_deviceInfo.Tooltip, 16);
+	public int DeviceVersion => string.IsNullOrEmpty(_deviceInfo.Version) ? 0 : Convert.ToInt32(_deviceInfo.Version, 16);
 
 	public void Acquire()
 	{

@@ -156,10 +156,10 @@ internal class InputDeviceMonitor : IDisposable {
 					if (parent != IntPtr.Zero && UdevBackendRouter.DeviceSysName(parent).ToString().StartsWith("input") && IsJoystick(parent)) {
 						var binding = new DeviceBinding();
 						IntPtr bluetoothDevice = UdevBackendRouter.FindDeviceBySubsystem(device, "bluetooth", "link");
-						// A bluetooth link ancestor marks the device hidden; its address is read
+						// A bluetooth link ancestor marks the device as bluetooth; its address is read
 						// later instead of USB strings.
-						binding.IsHidden = (bluetoothDevice != IntPtr.Zero);
-						binding.Description = (string)UdevBackendRouter.DeviceSysPath(parent);
+						binding.IsBluetooth = (bluetoothDevice != IntPtr.Zero);
+						binding.ParentSysPath = (string)UdevBackendRouter.DeviceSysPath(parent);
 						binding.Name = StringTools.SanitizeDeviceString((string)UdevBackendRouter.DeviceSysattrValue(parent, "name"));
 						// A missing or non-hex id leaves the field at its default; the failure is
 						// swallowed so one bad device does not stop enumeration.
@@ -175,39 +175,39 @@ internal class InputDeviceMonitor : IDisposable {
 						// 0x1054C becomes 0x054C.
 						if (!ControllerIgnoreList.IsDeviceIgnored((ushort)binding.VendorId, (ushort)binding.ProductId)) {
 							list.Add(binding);
-							binding.Group = (string)UdevBackendRouter.DeviceSysattrValue(parent, "id/bustype");
-							binding.Tooltip = (string)UdevBackendRouter.DeviceSysattrValue(parent, "id/version");
-							if (!binding.IsHidden) {
+							binding.BusType = (string)UdevBackendRouter.DeviceSysattrValue(parent, "id/bustype");
+							binding.Version = (string)UdevBackendRouter.DeviceSysattrValue(parent, "id/version");
+							if (!binding.IsBluetooth) {
 								IntPtr usbDevice = UdevBackendRouter.FindDeviceBySubsystem(device, "usb", "usb_device");
 								if (usbDevice != IntPtr.Zero) {
-									binding.Notes = StringTools.SanitizeDeviceString((string)UdevBackendRouter.DeviceSysattrValue(usbDevice, "manufacturer"));
-									binding.Variant = StringTools.SanitizeDeviceString((string)UdevBackendRouter.DeviceSysattrValue(usbDevice, "product"));
-									binding.Subtitle = StringTools.SanitizeDeviceString((string)UdevBackendRouter.DeviceSysattrValue(usbDevice, "serial"));
+									binding.Manufacturer = StringTools.SanitizeDeviceString((string)UdevBackendRouter.DeviceSysattrValue(usbDevice, "manufacturer"));
+									binding.ProductName = StringTools.SanitizeDeviceString((string)UdevBackendRouter.DeviceSysattrValue(usbDevice, "product"));
+									binding.SerialNumber = StringTools.SanitizeDeviceString((string)UdevBackendRouter.DeviceSysattrValue(usbDevice, "serial"));
 								} else {
 									// Without a USB ancestor the sanitized device name stands in
 									// for the product string.
-									binding.Variant = binding.Name;
+									binding.ProductName = binding.Name;
 								}
 							} else {
-								binding.Caption = (string)UdevBackendRouter.DeviceSysattrValue(bluetoothDevice, "address");
-								binding.Variant = binding.Name;
+								binding.BluetoothAddress = (string)UdevBackendRouter.DeviceSysattrValue(bluetoothDevice, "address");
+								binding.ProductName = binding.Name;
 							}
-							binding.Labels.Abs = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/abs");
-							binding.Labels.Ev = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/ev");
-							binding.Labels.Ff = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/ff");
-							binding.Labels.Key = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/key");
-							binding.Labels.Led = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/led");
-							binding.Labels.Msc = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/msc");
-							binding.Labels.Rel = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/rel");
-							binding.Labels.Snd = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/snd");
-							binding.Labels.Sw = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/sw");
-							binding.Category = (string)UdevBackendRouter.DeviceSysPath(device);
-							binding.Suffix = (string)UdevBackendRouter.DeviceSysName(device);
-							binding.Alias = (string)UdevBackendRouter.DeviceSysNum(device);
-							binding.Tag = (string)UdevBackendRouter.DeviceNode(device);
+							binding.Capabilities.Abs = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/abs");
+							binding.Capabilities.Ev = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/ev");
+							binding.Capabilities.Ff = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/ff");
+							binding.Capabilities.Key = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/key");
+							binding.Capabilities.Led = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/led");
+							binding.Capabilities.Msc = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/msc");
+							binding.Capabilities.Rel = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/rel");
+							binding.Capabilities.Snd = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/snd");
+							binding.Capabilities.Sw = (string)UdevBackendRouter.DeviceSysattrValue(parent, "capabilities/sw");
+							binding.SysPath = (string)UdevBackendRouter.DeviceSysPath(device);
+							binding.SysName = (string)UdevBackendRouter.DeviceSysName(device);
+							binding.SysNum = (string)UdevBackendRouter.DeviceSysNum(device);
+							binding.DevNode = (string)UdevBackendRouter.DeviceNode(device);
 							binding.Identifier = (string)UdevBackendRouter.DeviceNode(device);
-							binding.Path = (string)UdevBackendRouter.DeviceType(device);
-							binding.IsEnabled = (UdevBackendRouter.IsDeviceInitialized(device) == 1);
+							binding.DevType = (string)UdevBackendRouter.DeviceType(device);
+							binding.IsInitialized = (UdevBackendRouter.IsDeviceInitialized(device) == 1);
 							binding.ComputeHashId();
 						}
 					}
