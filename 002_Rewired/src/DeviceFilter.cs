@@ -75,7 +75,7 @@ internal partial class DeviceFilter : DeviceMatcher,
         get { return feedback; }
     }
     
-    public override InputKind LoopMode {
+    public override InputKind DeviceKind {
         get { return InputKind.Unknown; }
     }
 

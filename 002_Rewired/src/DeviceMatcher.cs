@@ -17,7 +17,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 
 	private int _fd = -1;
 
-	public abstract InputKind LoopMode { get; }
+	public abstract InputKind DeviceKind { get; }
 
 	protected abstract void Initialize();
 
@@ -83,12 +83,12 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		get { return _deviceInfo.Name; }
 	}
 
-	public string Path
+	public string ProductName
 	{
 		get { return _deviceInfo.ProductName; }
 	}
 
-	public string ProductString
+	public string Manufacturer
 	{
 		get { return _deviceInfo.Manufacturer; }
 	}
@@ -147,14 +147,11 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 
 	// IDeviceUpdater names for the members above.
 	public string HardwareName => Name;
-	public string ProductName => Path;
-	public string Manufacturer => ProductString;
 	public string Identifier => _deviceInfo.Identifier;
 	public PidVid PidVid => VendorProductId;
 	public bool IsBluetoothDevice => IsBluetooth;
 	public bool SupportsVibration => HasRumble;
 	public int VibrationMotorCount => RumbleMotorCount;
-	public InputKind DeviceKind => LoopMode;
 	// Version holds the hex sysfs id/version. It is empty when that attribute is missing, and
 	// Convert.ToInt32 throws on an empty string, so that case reads as 0.
 	public int DeviceVersion => string.IsNullOrEmpty(_deviceInfo.Version) ? 0 : Convert.ToInt32(_deviceInfo.Version, 16);
