@@ -16,11 +16,11 @@ internal partial class DeviceFilter : DeviceMatcher,
     private int buttonCount;
     private int axisCount;
     private int hatCount;
-    private int connectionKind;
+    private int ballCount;
     private AnalogKeyState[] axes;
     private ButtonInput[] buttons;
     private StickInput[] hats;
-    private UnboundInput feedback;
+    private UnboundInput ball;
     private Dictionary<int, AnalogKeyState> axesByCode;
     private Dictionary<int, ButtonInput> buttonsByCode;
     private Dictionary<int, StickInput> hatsByCode;
@@ -55,8 +55,8 @@ internal partial class DeviceFilter : DeviceMatcher,
         get { return hatCount; }
     }
 
-    public int ConnectionKind {
-        get { return connectionKind; }
+    public int BallCount {
+        get { return ballCount; }
     }
 
     public AnalogKeyState[] Axes {
@@ -71,8 +71,8 @@ internal partial class DeviceFilter : DeviceMatcher,
         get { return hats; }
     }
 
-    public UnboundInput Feedback {
-        get { return feedback; }
+    public UnboundInput Ball {
+        get { return ball; }
     }
     
     public override InputKind DeviceKind {
@@ -141,11 +141,11 @@ internal partial class DeviceFilter : DeviceMatcher,
         // Vibration goes out after input is read, and only when a level changed since the last
         // frame.
         ReadEvents();
-        if (IsRunning) {
+        if (VibrationChanged) {
             SendVibration();
             // The flag is cleared even when SendVibration returns early, so the levels are not
             // resent until another Set call.
-            IsRunning = false;
+            VibrationChanged = false;
         }
     }
 
@@ -181,7 +181,7 @@ internal partial class DeviceFilter : DeviceMatcher,
                     break;
                 }
         }
-        IsRunning = true; // flag an output update
+        VibrationChanged = true; // flag an output update
     }
 
     public void SetMotorLevels(float motor1, float motor2) {
@@ -190,7 +190,7 @@ internal partial class DeviceFilter : DeviceMatcher,
         // used by index 1.
         vibrationRecord.StrongMagnitude = (ushort)(MathTools.Clamp01(motor1) * 65535f);
         vibrationRecord.WeakMagnitude = (ushort)(MathTools.Clamp01(motor2) * 65535f);
-        IsRunning = true; // flag an output update
+        VibrationChanged = true; // flag an output update
     }
 
     public override void StopVibration() {
@@ -198,7 +198,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     private void SendVibration() {
-        if (!IsConnected) return;
+        if (!IsWritable) return;
         // The effect is uploaded before the play write that refers to its id.
         UploadEffect(vibrationRecord);
         PlayEffect(vibrationRecord);
@@ -367,11 +367,10 @@ internal partial class DeviceFilter : DeviceMatcher,
                     hatList.Add(new StickInput(code, code + 1, xData, (AxisData)absInfo));
                 }
 
-                // Bit 0 or 1 of the relative set creates feedback, which also makes connectionKind
-                // 1.
+                // Bit 0 or 1 of the relative set creates the ball, which also makes ballCount 1.
                 if (WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.RelX, relBitsBuf) ||
                     WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.RelY, relBitsBuf)) {
-                    feedback = new UnboundInput();
+                    ball = new UnboundInput();
                 }
 
                 initialized = true;
@@ -392,7 +391,7 @@ internal partial class DeviceFilter : DeviceMatcher,
         buttonCount = buttons.Length;
         axisCount = axes.Length;
         hatCount = hats.Length;
-        connectionKind = feedback != null ? 1 : 0;
+        ballCount = ball != null ? 1 : 0;
     }
 
     // GetData

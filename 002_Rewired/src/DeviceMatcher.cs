@@ -9,9 +9,9 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 
 	private readonly DeviceBinding _deviceInfo;
 
-	private HandleState _handleState;
+	private OpenMode _openMode;
 
-	protected bool IsRunning;
+	protected bool VibrationChanged;
 
 	private bool _disposed;
 
@@ -40,9 +40,9 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 	}
 
 	/// <summary>
-	/// A handle opened in Closed mode still reports as not connected.
+	/// A handle opened read-only reports as not writable.
 	/// </summary>
-	protected bool IsConnected
+	protected bool IsWritable
 	{
 		get
 		{
@@ -50,11 +50,11 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 			{
 				return false;
 			}
-			if (_handleState == HandleState.Ready)
+			if (_openMode == OpenMode.ReadWrite)
 			{
 				return true;
 			}
-			return _handleState == HandleState.Opened;
+			return _openMode == OpenMode.WriteOnly;
 		}
 	}
 
@@ -183,11 +183,11 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 	/// current handle first; if that close fails, the old handle and mode are kept and false is
 	/// returned.
 	/// </summary>
-	protected bool TryOpenHandle(HandleState state)
+	protected bool TryOpenHandle(OpenMode state)
 	{
 		if (IsHandleOpen)
 		{
-			if (_handleState == state)
+			if (_openMode == state)
 			{
 				return true;
 			}
@@ -202,7 +202,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 			return false;
 		}
 		SyncApi.Fcntl(_fd, 4, 4000);
-		_handleState = state;
+		_openMode = state;
 		return true;
 	}
 
@@ -219,24 +219,24 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		// Reset only after a successful close, so a failed close leaves the handle reported as
 		// open.
 		_fd = -1;
-		_handleState = HandleState.Closed;
+		_openMode = OpenMode.ReadOnly;
 		return true;
 	}
 
 	/// <summary>
-	/// Opens in Closed mode to read the capability bits, then reopens in Ready mode. If that reopen
-	/// fails, it falls back to Closed mode so a handle stays open. Initialize runs only when the
+	/// Opens read-only to read the capability bits, then reopens read-write. If that reopen fails,
+	/// it falls back to read-only so a handle stays open. Initialize runs only when the
 	/// first open succeeded.
 	/// </summary>
 	private void OpenDevice()
 	{
-		if (!TryOpenHandle(HandleState.Closed))
+		if (!TryOpenHandle(OpenMode.ReadOnly))
 		{
 			return;
 		}
-		if (ReadCapabilities(_deviceInfo.ForceFeedback) && !TryOpenHandle(HandleState.Ready))
+		if (ReadCapabilities(_deviceInfo.ForceFeedback) && !TryOpenHandle(OpenMode.ReadWrite))
 		{
-			TryOpenHandle(HandleState.Closed);
+			TryOpenHandle(OpenMode.ReadOnly);
 		}
 		// This is called from the base constructor, so it runs before the derived constructor body
 		// has set any fields.
@@ -280,15 +280,15 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		return true;
 	}
 
-	private int GetOpenFlags(HandleState state)
+	private int GetOpenFlags(OpenMode state)
 	{
 		switch (state)
 		{
-		case HandleState.Closed:
+		case OpenMode.ReadOnly:
 			return 0;
-		case HandleState.Opened:
+		case OpenMode.WriteOnly:
 			return 1;
-		case HandleState.Ready:
+		case OpenMode.ReadWrite:
 			return 2;
 		default:
 			throw new ArgumentOutOfRangeException("state");
@@ -319,10 +319,10 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		_disposed = true;
 	}
 
-	protected enum HandleState
+	protected enum OpenMode
 	{
-		Closed = 0,
-		Opened = 1,
-		Ready = 2
+		ReadOnly = 0,
+		WriteOnly = 1,
+		ReadWrite = 2
 	}
 }
