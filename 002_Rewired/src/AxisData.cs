@@ -58,7 +58,7 @@ internal class AxisData
 		return new AxisData(source);
 	}
 
-	public static implicit operator AxisData(DeviceDescriptorLayouts.IntGridRecord absInfo)
+	public static implicit operator AxisData(DeviceDescriptorLayouts.InputAbsInfo absInfo)
 	{
 		return new AxisData(absInfo.Value, absInfo.Minimum, absInfo.Maximum, absInfo.Fuzz, absInfo.Flat, absInfo.Resolution);
 	}

@@ -774,7 +774,7 @@ internal static class DeviceDescriptorLayouts
     public const ushort FfEffectMin = 80;
     public const ushort FfEffectMax = 87;
     /// <summary>
-    /// Waveform codes go in DeviceSettingsRecord.Waveform, not in the effect Type.
+    /// Waveform codes go in FfPeriodicEffect.Waveform, not in the effect Type.
     /// </summary>
     public const ushort FfSquare = 88;
     public const ushort FfTriangle = 89;
@@ -798,10 +798,10 @@ internal static class DeviceDescriptorLayouts
     /// structure that differ only in which union member follows the header.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct RangePairRecord
+    public struct FfEffectWithRamp
     {
-        public ExtendedHeaderRecord Header;
-        public ButtonRangeRecord Ramp;
+        public FfEffectHeader Header;
+        public FfRampEffect Ramp;
     }
 
     /// <summary>
@@ -809,7 +809,7 @@ internal static class DeviceDescriptorLayouts
     /// with no padding.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct ExtentRecord
+    public struct FfConditionEffect
     {
         public ushort RightSaturation;
         public ushort LeftSaturation;
@@ -820,34 +820,34 @@ internal static class DeviceDescriptorLayouts
     }
 
     /// <summary>
-    /// Condition effects carry one ExtentRecord per axis, in the order First then Second.
+    /// Condition effects carry one FfConditionEffect per axis, in the order First then Second.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct CompositeRecord
+    public struct FfEffectWithCondition
     {
-        public ExtendedHeaderRecord Header;
-        public ExtentRecord First;
-        public ExtentRecord Second;
+        public FfEffectHeader Header;
+        public FfConditionEffect First;
+        public FfConditionEffect Second;
     }
 
     /// <summary>
     /// Header followed by the constant-force parameters.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct ReferenceRecord
+    public struct FfEffectWithConstant
     {
-        public ExtendedHeaderRecord Header;
-        public TaggedRecord Constant;
+        public FfEffectHeader Header;
+        public FfConstantEffect Constant;
     }
 
     /// <summary>
     /// Header followed by the rumble magnitudes.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct ChainRecord
+    public struct FfEffectWithRumble
     {
-        public ExtendedHeaderRecord Header;
-        public DimensionsRecord Rumble;
+        public FfEffectHeader Header;
+        public FfRumbleEffect Rumble;
     }
 
     /// <summary>
@@ -855,10 +855,10 @@ internal static class DeviceDescriptorLayouts
     /// pointer is what makes the kernel structure's size depend on the platform.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct PairedRecord
+    public struct FfEffectWithPeriodic
     {
-        public ExtendedHeaderRecord Header;
-        public DeviceSettingsRecord Periodic;
+        public FfEffectHeader Header;
+        public FfPeriodicEffect Periodic;
     }
 
     /// <summary>
@@ -866,7 +866,7 @@ internal static class DeviceDescriptorLayouts
     /// is the state: for keys 0 is release, 1 is press and 2 is autorepeat.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct ContextRecord
+    public struct InputEvent
     {
         /// <summary>
         /// The width of this field differs between 32-bit and 64-bit processes, so the record size
@@ -879,14 +879,14 @@ internal static class DeviceDescriptorLayouts
     }
 
     [StructLayout(LayoutKind.Sequential)]
-    public struct DimensionsRecord
+    public struct FfRumbleEffect
     {
         public ushort StrongMagnitude;
         public ushort WeakMagnitude;
     }
 
     [StructLayout(LayoutKind.Sequential)]
-    public struct BoundsRect
+    public struct FfEnvelope
     {
         public ushort AttackLength;
         public ushort AttackLevel;
@@ -899,14 +899,14 @@ internal static class DeviceDescriptorLayouts
     /// pads to 20, then 4 for CustomLength and 8 for CustomData, giving 32 bytes.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct DeviceSettingsRecord
+    public struct FfPeriodicEffect
     {
         public ushort Waveform;
         public ushort Period;
         public short Magnitude;
         public short Offset;
         public ushort Phase;
-        public BoundsRect Envelope;
+        public FfEnvelope Envelope;
         public uint CustomLength;
         /// <summary>
         /// This pointer is only read when Waveform is FfCustom, and the memory it points to must
@@ -920,13 +920,13 @@ internal static class DeviceDescriptorLayouts
     /// effect size for the upload request.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct DeviceInfoHeader
+    public struct FfEffect
     {
         public ushort Type;
         public short Id;
         public ushort Direction;
-        public PointRecord Trigger;
-        public SizeRecord Replay;
+        public FfTrigger Trigger;
+        public FfReplay Replay;
 
         /// <summary>
         /// Size of the whole kernel effect structure. The 14-byte header is aligned up to the
@@ -934,25 +934,25 @@ internal static class DeviceDescriptorLayouts
         /// 28 bytes at offset 16, giving 44. The upload request encodes this size rather than the
         /// marshaled size of any view above, so an upload buffer must be at least this large.
         /// </summary>
-        public static int PointerSizeOffset
+        public static int Size
         {
             get { return Rewired.Utils.SystemInfo.is64Bit ? 48 : 44; }
         }
     }
 
     [StructLayout(LayoutKind.Sequential)]
-    public struct ButtonRangeRecord
+    public struct FfRampEffect
     {
         /// <summary>
         /// Both levels are signed, so a ramp may cross zero.
         /// </summary>
         public short StartLevel;
         public short EndLevel;
-        public BoundsRect Envelope;
+        public FfEnvelope Envelope;
     }
 
     [StructLayout(LayoutKind.Sequential)]
-    public struct PointRecord
+    public struct FfTrigger
     {
         /// <summary>
         /// Button is a trigger button code and Interval is the retrigger time. A zero Button leaves
@@ -963,7 +963,7 @@ internal static class DeviceDescriptorLayouts
     }
 
     [StructLayout(LayoutKind.Sequential)]
-    public struct SizeRecord
+    public struct FfReplay
     {
         /// <summary>
         /// Length is the play duration and Delay is the start delay. A zero Length is how the
@@ -974,10 +974,10 @@ internal static class DeviceDescriptorLayouts
     }
 
     [StructLayout(LayoutKind.Sequential)]
-    public struct TaggedRecord
+    public struct FfConstantEffect
     {
         public short Level;
-        public BoundsRect Envelope;
+        public FfEnvelope Envelope;
     }
 
     /// <summary>
@@ -985,22 +985,22 @@ internal static class DeviceDescriptorLayouts
     /// member that follows starts at offset 16 on both 32-bit and 64-bit, where the kernel puts it.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct ExtendedHeaderRecord
+    public struct FfEffectHeader
     {
         public ushort Type;
         public short Id;
         public ushort Direction;
-        public PointRecord Trigger;
-        public SizeRecord Replay;
+        public FfTrigger Trigger;
+        public FfReplay Replay;
         private ushort padding;
     }
 
     /// <summary>
-    /// Device identity read by ReadHeaderRecord: four 16-bit fields, 8 bytes in all. BusType takes
+    /// Device identity read by GetIdRequest: four 16-bit fields, 8 bytes in all. BusType takes
     /// the Bus* values above.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct QuadWordRecord
+    public struct InputId
     {
         public ushort BusType;
         public ushort Vendor;
@@ -1013,7 +1013,7 @@ internal static class DeviceDescriptorLayouts
     /// the entry. Otherwise the first Length bytes of ScanCode are used.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct MarshaledBlobRecord
+    public struct InputKeymapEntry
     {
         public const int ByIndexFlag = 1;
         public byte Flags;
@@ -1034,7 +1034,7 @@ internal static class DeviceDescriptorLayouts
     /// that report a fixed value.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public struct IntGridRecord
+    public struct InputAbsInfo
     {
         public int Value;
         public int Minimum;
@@ -1056,7 +1056,7 @@ internal static class DeviceDescriptorLayouts
 
     public static long GetIdRequest()
     {
-        return IoctlNative.EncodeRead(69, 2, Marshal.SizeOf(typeof(QuadWordRecord)));
+        return IoctlNative.EncodeRead(69, 2, Marshal.SizeOf(typeof(InputId)));
     }
 
     /// <summary>
@@ -1085,7 +1085,7 @@ internal static class DeviceDescriptorLayouts
 
     public static long GetKeycodeEntryRequest()
     {
-        return IoctlNative.EncodeRead(69, 4, Marshal.SizeOf(typeof(MarshaledBlobRecord)));
+        return IoctlNative.EncodeRead(69, 4, Marshal.SizeOf(typeof(InputKeymapEntry)));
     }
 
     public static long SetKeycodeRequest()
@@ -1095,7 +1095,7 @@ internal static class DeviceDescriptorLayouts
 
     public static long SetKeycodeEntryRequest()
     {
-        return IoctlNative.EncodeWrite(69, 4, Marshal.SizeOf(typeof(MarshaledBlobRecord)));
+        return IoctlNative.EncodeWrite(69, 4, Marshal.SizeOf(typeof(InputKeymapEntry)));
     }
 
     /// <summary>
@@ -1174,16 +1174,16 @@ internal static class DeviceDescriptorLayouts
     /// </summary>
     public static long GetAbsRequest(int axis)
     {
-        return IoctlNative.EncodeRead(69, 64 + axis, Marshal.SizeOf(typeof(IntGridRecord)));
+        return IoctlNative.EncodeRead(69, 64 + axis, Marshal.SizeOf(typeof(InputAbsInfo)));
     }
 
     /// <summary>
     /// This encodes the write-direction request at 192 + axis, which sets the range of axis from an
-    /// IntGridRecord.
+    /// InputAbsInfo.
     /// </summary>
     public static long SetAbsRequest(int axis)
     {
-        return IoctlNative.EncodeWrite(69, 192 + axis, Marshal.SizeOf(typeof(IntGridRecord)));
+        return IoctlNative.EncodeWrite(69, 192 + axis, Marshal.SizeOf(typeof(InputAbsInfo)));
     }
 
     /// <summary>
@@ -1193,7 +1193,7 @@ internal static class DeviceDescriptorLayouts
     /// </summary>
     public static long UploadEffectRequest()
     {
-        return IoctlNative.EncodeIoctl(IoctlNative.IocDirWrite, 69, 128, DeviceInfoHeader.PointerSizeOffset);
+        return IoctlNative.EncodeIoctl(IoctlNative.IocDirWrite, 69, 128, FfEffect.Size);
     }
 
     /// <summary>
@@ -1230,7 +1230,7 @@ internal static class DeviceDescriptorLayouts
     }
 
     /// <summary>
-    /// Number 160 sets the clock that timestamps events in ContextRecord.Time.
+    /// Number 160 sets the clock that timestamps events in InputEvent.Time.
     /// </summary>
     public static long SetClockIdRequest()
     {

@@ -3,7 +3,7 @@ using Rewired;
 
 internal partial class DeviceFilter {
     /// <summary>
-    /// Drains the non-blocking device up to ContextRecordCount records per read, until read
+    /// Drains the non-blocking device up to EventBufferLength events per read, until read
     /// returns 0 or -1 (EAGAIN once the queue is empty). Codes without an element are skipped.
     /// </summary>
     private unsafe void ReadEvents() {
@@ -11,10 +11,10 @@ internal partial class DeviceFilter {
         AnalogKeyState axis;
         ButtonInput button;
         StickInput hat;
-        fixed (DeviceDescriptorLayouts.ContextRecord* records = contextRecords) {
+        fixed (DeviceDescriptorLayouts.InputEvent* records = events) {
             int bytesRead;
-            while ((bytesRead = PosixIo.Read(Handle, (IntPtr)records, contextRecordsSize)) > 0) {
-                int count = bytesRead / contextRecordSize;
+            while ((bytesRead = PosixIo.Read(Handle, (IntPtr)records, eventsSize)) > 0) {
+                int count = bytesRead / eventSize;
                 for (int i = 0; i < count; i++) {
                     int code = records[i].Code;
                     int value = records[i].Value;

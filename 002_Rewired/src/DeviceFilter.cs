@@ -8,7 +8,7 @@ using Rewired.Utils.Classes.Data;
 
 internal partial class DeviceFilter : DeviceMatcher,
     IDisposable, IDeviceUpdater, IJoystick {
-    private const int ContextRecordCount = 32;
+    private const int EventBufferLength = 32;
     private const int HatAxisX = 0;
     private const int MaxAbsoluteAxisCode = 46;
     private int joystickId;
@@ -27,9 +27,9 @@ internal partial class DeviceFilter : DeviceMatcher,
     private bool hasReceivedInput;
     private NativeAxis absInfo;
     private NativeBuffer keyStateBuffer;
-    private DeviceDescriptorLayouts.ContextRecord[] contextRecords;
-    private int contextRecordsSize;
-    private int contextRecordSize;
+    private DeviceDescriptorLayouts.InputEvent[] events;
+    private int eventsSize;
+    private int eventSize;
     private NativeBuffer outputBuffer;
     private RumbleEffectBuffer vibrationRecord;
     private static int nextJoystickId;
@@ -39,7 +39,7 @@ internal partial class DeviceFilter : DeviceMatcher,
         get {
             if (!initialized) return false;
             // Ready needs both a successful read and at least one button, axis or hat.
-            return IsAcquired ? true : false;
+            return HasElements ? true : false;
         }
     }
 
@@ -93,11 +93,11 @@ internal partial class DeviceFilter : DeviceMatcher,
         // The highest code read is 767, which lands in byte 95, within these 768 bytes.
         keyStateBuffer = new NativeBuffer(768);
 
-        contextRecords = new DeviceDescriptorLayouts.ContextRecord[ContextRecordCount];
-        contextRecordsSize = contextRecords.Length * Marshal.SizeOf(typeof(DeviceDescriptorLayouts.ContextRecord));
+        events = new DeviceDescriptorLayouts.InputEvent[EventBufferLength];
+        eventsSize = events.Length * Marshal.SizeOf(typeof(DeviceDescriptorLayouts.InputEvent));
 
         // Data packet size
-        contextRecordSize = Marshal.SizeOf(typeof(DeviceDescriptorLayouts.ContextRecord));
+        eventSize = Marshal.SizeOf(typeof(DeviceDescriptorLayouts.InputEvent));
 
         InitializeElements();
         // With no elements the code maps stay null.
@@ -130,7 +130,7 @@ internal partial class DeviceFilter : DeviceMatcher,
         // Create vibration data buffer if supported
         if (HasRumble) {
             vibrationRecord = new RumbleEffectBuffer();
-            outputBuffer = new NativeBuffer(Marshal.SizeOf(typeof(DeviceDescriptorLayouts.ContextRecord)));
+            outputBuffer = new NativeBuffer(Marshal.SizeOf(typeof(DeviceDescriptorLayouts.InputEvent)));
         }
     }
 
@@ -229,7 +229,7 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     // Active device
 
-    public bool IsAcquired {
+    public bool HasElements {
         get {
             if (buttonCount > 0) return true;
             if (axisCount > 0) return true;

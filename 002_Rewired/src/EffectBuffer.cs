@@ -110,10 +110,10 @@ internal class EffectBuffer : NativeBuffer
 	}
 
 	/// <summary>
-	/// The buffer size comes from DeviceDescriptorLayouts.DeviceInfoHeader.PointerSizeOffset.
+	/// The buffer size comes from DeviceDescriptorLayouts.FfEffect.Size.
 	/// </summary>
 	public EffectBuffer()
-		: base(DeviceDescriptorLayouts.DeviceInfoHeader.PointerSizeOffset)
+		: base(DeviceDescriptorLayouts.FfEffect.Size)
 	{
 	}
 }

@@ -14,7 +14,7 @@ internal interface IJoystick : IDisposable, IDeviceUpdater {
 
 	int HatCount { get; }
 
-	bool IsAcquired { get; }
+	bool HasElements { get; }
 
 	InputSource SourceType { get; }
 
