@@ -196,12 +196,12 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 				return false;
 			}
 		}
-		_fd = SyncApi.Open(_deviceInfo.Identifier, GetOpenFlags(state), 0);
+		_fd = PosixFile.Open(_deviceInfo.Identifier, GetOpenFlags(state), 0);
 		if (_fd < 0)
 		{
 			return false;
 		}
-		SyncApi.Fcntl(_fd, 4, 4000);
+		PosixFile.Fcntl(_fd, 4, 4000);
 		_openMode = state;
 		return true;
 	}
@@ -212,7 +212,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		{
 			return true;
 		}
-		if (SyncApi.Close(_fd) < 0)
+		if (PosixFile.Close(_fd) < 0)
 		{
 			return false;
 		}

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Raw libc open, fcntl and close for the device nodes; each returns -1 on error.
 /// </summary>
-internal static class SyncApi {
+internal static class PosixFile {
     [DllImport("libc.so.6", EntryPoint = "open")]
     public static extern int Open(string path, int flags, int mode);
 
