@@ -284,7 +284,7 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     public bool GetButtonValue(int index) {
         if (index < 0 || index >= buttonCount) return false;
-        return buttons[index].IsPressed2;
+        return buttons[index].IsPressed;
     }
 
     public int GetHatValue(int index) {
@@ -475,14 +475,14 @@ internal partial class DeviceFilter : DeviceMatcher,
         disposed = true;
     }
 
-    public void GetHatDebugData(int index, out string nonStdReason, out string debugReportString) {
-        nonStdReason = null;
-        debugReportString = null;
+    public void GetHatDebugData(int index, out string xDescription, out string yDescription) {
+        xDescription = null;
+        yDescription = null;
 
         // Out-of-range indices leave both outputs null.
         if (index < 0) return;
         if (index >= hatCount) return;
-        hats[index].Describe(out nonStdReason, out debugReportString);
+        hats[index].Describe(out xDescription, out yDescription);
     }
 
     public static bool IsSupportedSpecialDevice(ushort vendorId, ushort productId) {

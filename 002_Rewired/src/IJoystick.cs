@@ -30,5 +30,5 @@ internal interface IJoystick : IDisposable, IDeviceUpdater {
 
 	int GetHatValue(int index);
 
-	void GetHatDebugData(int index, out string rawData, out string valueData);
+	void GetHatDebugData(int index, out string xDescription, out string yDescription);
 }

@@ -84,7 +84,7 @@ internal class UnboundInput : KeyState {
 internal class ButtonInput : KeyState {
     private ButtonLoopSet valueSource;
 
-    public bool IsPressed2 { get { return ((UpdateLoopDataSet<ButtonLoopSet.ButtonData>)valueSource).Current.effectiveValue[0]; } }
+    public bool IsPressed { get { return ((UpdateLoopDataSet<ButtonLoopSet.ButtonData>)valueSource).Current.effectiveValue[0]; } }
 
     public ButtonInput(int keyCode, int initialValue) : base(keyCode) {
         valueSource = new ButtonLoopSet(ReInput.UserData.ConfigVars.updateLoop, 1);

@@ -14,7 +14,7 @@ internal abstract class KeyState {
         }
     }
 
-    public bool IsPressed {
+    public bool WasEverPressed {
         get {
             return WasSet;
         }
