@@ -402,13 +402,13 @@ internal partial class DeviceFilter : DeviceMatcher,
             // Only absolute axes are polled here. Relative axes are skipped.
             if (!axes[i].Info.IsAbsolute) continue;
             if (ReadAbsInfo(axes[i].Code, absInfo)) {
-                absInfo.PushToNative();
+                absInfo.LoadFromNative();
                 axes[i].SetValue(absInfo.Value, updateTime);
             }
         }
         for (int i = 0; i < hatCount; i++) {
             if (ReadAbsInfo(hats[i].Code, absInfo)) {
-                absInfo.PushToNative();
+                absInfo.LoadFromNative();
                 // Hat X comes from Code and Y from YKeyCode. Both use the same timestamp.
                 hats[i].SetAxisValue(absInfo.Value, HatAxisX, updateTime);
             }
@@ -426,9 +426,9 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     private bool ReadAbsInfo(int code, NativeAxis info) {
         int result = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetAbsRequest(code), (IntPtr)info);
-        // The info is pushed even when the read fails. Only a non-negative result counts as
+        // The info is loaded even when the read fails. Only a non-negative result counts as
         // success.
-        info.PushToNative();
+        info.LoadFromNative();
         return result >= 0;
     }
 

@@ -27,7 +27,7 @@ internal class NativeAxis
 	{
 		// Unmanaged block of AxisData.StructSize bytes, released only by the finalizer, so it
 		// lives as long as this object.
-		pointer = Marshal.AllocHGlobal(24);
+		pointer = Marshal.AllocHGlobal(AxisData.StructSize);
 		axis = new AxisData();
 	}
 
@@ -42,7 +42,7 @@ internal class NativeAxis
 	/// <summary>
 	/// Copies the native block's current contents into axis.
 	/// </summary>
-	public void PushToNative()
+	public void LoadFromNative()
 	{
 		axis.LoadFromNative(pointer);
 	}
