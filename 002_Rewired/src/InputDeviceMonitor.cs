@@ -428,12 +428,12 @@ internal class InputDeviceMonitor : IDisposable {
 	}
 
     public void Dispose() {
-		this.Dispose2(true);
+		this.Dispose(true);
         GC.SuppressFinalize(this);
     }
 
 	~InputDeviceMonitor() {
-		this.Dispose2(false);
+		this.Dispose(false);
 	}
 
 	/// <summary>
@@ -441,7 +441,7 @@ internal class InputDeviceMonitor : IDisposable {
 	/// path; the udev monitor and context are released on both. The disposed flag makes repeat
 	/// calls no-ops.
 	/// </summary>
-	protected virtual void Dispose2(Boolean disposing) {
+	protected virtual void Dispose(Boolean disposing) {
 		if (this.disposed) {
 			return;
 		}

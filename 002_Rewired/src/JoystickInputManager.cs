@@ -367,13 +367,13 @@ internal class JoystickInputManager : PlatformInputManager
     /// Rewired ID qualifies. The stable-guid pass accepts 1 for an identical model. IDs already in
     /// the new list are skipped so no ID is taken twice.
     /// </summary>
-    private void RestoreIds(int num, List<JoystickController> list, int num2, List<JoystickController> previousJoysticks, JoystickRegistry.GuidMatchMode matchMode) {
+    private void RestoreIds(int count, List<JoystickController> list, int previousCount, List<JoystickController> previousJoysticks, JoystickRegistry.GuidMatchMode matchMode) {
         // This is the minimum MatchScore accepted in this pass.
         int min = matchMode == JoystickRegistry.GuidMatchMode.ByInstanceGuid ? 2 : 1;
-        for (int i = 0; i < num; i++) {
+        for (int i = 0; i < count; i++) {
             JoystickController joystick = list[i];
             if (joystick == null || joystick.inputManagerId >= 0) continue; // inputManager already assigned
-            for (int j = 0; j < num2; j++) {
+            for (int j = 0; j < previousCount; j++) {
                 JoystickController previousJoystick = previousJoysticks[j];
                 if(previousJoystick == null) continue;
                 if(ContainsRewiredId(list, previousJoystick.rewiredId)) continue;
