@@ -67,8 +67,8 @@ namespace Rewired.Dev.Tools {
 			text.text = textBuffer;
 			// The index and guid are saved before key input so that a change of device can be
 			// detected further down.
-			int num = currentDeviceId;
-			Guid guid = deviceInstanceGuid;
+			int previousDeviceId = currentDeviceId;
+			Guid previousGuid = deviceInstanceGuid;
 			if (ReInput.controllers.Keyboard.GetKeyDown(KeyCode.Equals) || ReInput.controllers.Keyboard.GetKeyDown(KeyCode.Plus) || ReInput.controllers.Keyboard.GetKeyDown(KeyCode.KeypadPlus)) {
 				currentDeviceId++;
 			}
@@ -82,24 +82,24 @@ namespace Rewired.Dev.Tools {
 				refreshNow = false;
 			}
 			inputSource.UpdateDevices(ReInput.currentUpdateLoop);
-			int num2 = ((joysticks != null) ? joysticks.Count : 0);
-			if (num2 == 0) {
+			int deviceCount = ((joysticks != null) ? joysticks.Count : 0);
+			if (deviceCount == 0) {
 				return;
 			}
 			// Wraps in both directions: below 0 goes to the last device, past the end goes to 0.
 			if (currentDeviceId < 0) {
-				currentDeviceId = num2 - 1;
-			} else if (currentDeviceId >= num2) {
+				currentDeviceId = deviceCount - 1;
+			} else if (currentDeviceId >= deviceCount) {
 				currentDeviceId = 0;
 			}
 			deviceInstanceGuid = joysticks[currentDeviceId].InstanceGuid;
-			bool flag = false;
+			bool deviceChanged = false;
 			// A device change also counts when the index stays the same but a different device now
 			// sits at that slot.
-			if (num != currentDeviceId || guid != deviceInstanceGuid) {
-				flag = true;
+			if (previousDeviceId != currentDeviceId || previousGuid != deviceInstanceGuid) {
+				deviceChanged = true;
 			}
-			if (currentJoystick == null || flag) {
+			if (currentJoystick == null || deviceChanged) {
 				// The old joystick is released before the new one is acquired, so only one stays
 				// acquired at a time.
 				if (currentJoystick != null) {
@@ -111,15 +111,14 @@ namespace Rewired.Dev.Tools {
 				}
 				currentJoystick.Acquire();
 			}
-			if (num2 > 0) {
-				textBuffer = textBuffer + num2 + " connected devices:\n";
+			if (deviceCount > 0) {
+				textBuffer = textBuffer + deviceCount + " connected devices:\n";
 			}
-			for (int i = 0; i < num2; i++) {
+			for (int i = 0; i < deviceCount; i++) {
 				textBuffer = textBuffer + joysticks[i].HardwareName + "\n";
 			}
 			textBuffer += "\n";
-			LinuxJoystickElementIdentifier_Internal linuxJoystickElementIdentifier_Internal = this;
-			linuxJoystickElementIdentifier_Internal.textBuffer = linuxJoystickElementIdentifier_Internal.textBuffer + "Current Device " + currentDeviceId + ": \"" + currentJoystick.HardwareName + "\"\n";
+			textBuffer = textBuffer + "Current Device " + currentDeviceId + ": \"" + currentJoystick.HardwareName + "\"\n";
 			textBuffer += "(Press + or - to change monitored device id.)\n\n";
 			Log("System Name", "\"" + currentJoystick.HardwareName + "\"");
 			Log("Is Bluetooth Device", currentJoystick.IsBluetoothDevice);
@@ -132,7 +131,7 @@ namespace Rewired.Dev.Tools {
 			Log("Hat Count", currentJoystick.HatCount);
 			textBuffer += "\n";
 			// Writes to the log only on a selection change, not every frame.
-			if (flag) {
+			if (deviceChanged) {
 				string message = "";
 				message = message + "Device Name: \"" + joysticks[currentDeviceId].ProductName + "\"\n";
 				message = message + "Identifier: " + currentJoystick.Identifier + "\n";
@@ -145,8 +144,8 @@ namespace Rewired.Dev.Tools {
 			}
 			for (int k = 0; k < currentJoystick.HatCount; k++) {
 				int hatValue = currentJoystick.GetHatValue(k);
-				string key2 = "Hat " + k;
-				Log(key2, hatValue);
+				string key = "Hat " + k;
+				Log(key, hatValue);
 			}
 			// Lists pressed button indices separated by commas; it is empty when none are down.
 			string pressedButtons = "";
