@@ -54,7 +54,7 @@ internal static class ControllerIgnoreList {
 		// A nonempty except list wins: everything is ignored except Steam's vendor and the listed
 		// pairs, and the plain ignore list goes unused.
 		if (count > 0) {
-			if (vendorId == 10462) {
+			if (vendorId == SteamVendorId) {
 				return false;
 			}
 			for (int i = 0; i < count; i++) {
@@ -67,8 +67,8 @@ internal static class ControllerIgnoreList {
 		}
 		count = ignoredDevices.Count;
 		for (int j = 0; j < count; j++) {
-			PidVid pidVid2 = ignoredDevices[j];
-			if (pidVid2.productId == productId && pidVid2.vendorId == vendorId) {
+			PidVid pidVid = ignoredDevices[j];
+			if (pidVid.productId == productId && pidVid.vendorId == vendorId) {
 				return true;
 			}
 		}

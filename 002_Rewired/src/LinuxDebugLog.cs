@@ -6,18 +6,18 @@ internal static class LinuxDebugLog {
 	/// not even evaluated in normal builds.
 	/// </summary>
 	[Conditional("LINUXDEBUG")]
-	public static void LogDebug(object c) {
+	public static void LogDebug(object message) {
 		// A null argument logs just the prefix.
-		Rewired.Logger.Log($"[LINUXDEBUG] {(c ?? string.Empty)}");
+		Rewired.Logger.Log($"[LINUXDEBUG] {(message ?? string.Empty)}");
 	}
 	
 	[Conditional("LINUXDEBUG")]
-	public static void LogDebugWarning(object c) {
-		Rewired.Logger.LogWarning($"[LINUXDEBUG] {(c ?? string.Empty)}");
+	public static void LogDebugWarning(object message) {
+		Rewired.Logger.LogWarning($"[LINUXDEBUG] {(message ?? string.Empty)}");
 	}
 	
 	[Conditional("LINUXDEBUG")]
-	public static void LogDebugError(object c) {
-		Rewired.Logger.LogError($"[LINUXDEBUG] {(c ?? string.Empty)}");
+	public static void LogDebugError(object message) {
+		Rewired.Logger.LogError($"[LINUXDEBUG] {(message ?? string.Empty)}");
 	}
 }
