@@ -872,7 +872,7 @@ internal static class DeviceDescriptorLayouts
         /// The width of this field differs between 32-bit and 64-bit processes, so the record size
         /// does too.
         /// </summary>
-        public NativeStructs.NativePair Time;
+        public NativeStructs.TimeVal Time;
         public ushort Type;
         public ushort Code;
         public int Value;

@@ -210,8 +210,8 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     private void PlayEffect(EffectBuffer record) {
-        // The fields are written after the leading pair. The pair bytes are left as they are.
-        int offset = NativeStructs.NativePair.PairSize;
+        // The fields are written after the leading timestamp. Its bytes are left as they are.
+        int offset = NativeStructs.TimeVal.Size;
         outputBuffer.Write(DeviceDescriptorLayouts.EvFf, offset);
         offset += sizeof(ushort);
 

@@ -129,7 +129,7 @@ internal class InputDeviceMonitor : IDisposable {
 
 	private void InitializeMonitor(IntPtr context) {
 		this.readFdSet = NativeBitArray.CreateBitBuffer();
-		this.timeoutBuffer = new NativeBuffer(NativeStructs.NativePair.PairSize);
+		this.timeoutBuffer = new NativeBuffer(NativeStructs.TimeVal.Size);
 		this.udevMonitor = UdevBackendRouter.CreateNetlinkMonitor(context, "udev");
 		UdevBackendRouter.AddMonitorSubsystemFilter(this.udevMonitor, "input", null);
 		UdevBackendRouter.EnableMonitorReceiving(this.udevMonitor);

@@ -2,13 +2,13 @@ using System;
 
 internal static class NativeStructs {
 	/// <summary>
-	/// Two pointer-sized fields; PairSize is 16 bytes on 64-bit and 8 bytes on 32-bit.
+	/// A timeval: two pointer-sized fields; Size is 16 bytes on 64-bit and 8 bytes on 32-bit.
 	/// </summary>
-	public struct NativePair {
-		public IntPtr Low;
+	public struct TimeVal {
+		public IntPtr Seconds;
 
-		public IntPtr High;
+		public IntPtr Microseconds;
 
-		public static int PairSize => IntPtr.Size * 2;
+		public static int Size => IntPtr.Size * 2;
 	}
 }
