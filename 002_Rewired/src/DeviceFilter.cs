@@ -239,7 +239,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     public InputSource SourceType {
-        get { return (InputSource)7; }
+        get { return InputSource.Linux; }
     }
 
     public bool HasReceivedInput {

@@ -11,7 +11,7 @@ using HatAxisDirection = Rewired.Data.Mapping.AxisDirection;
 
 internal class JoystickInputManager : PlatformInputManager
 {
-    private const InputSource LinuxInputSource = (InputSource)7;
+    private const InputSource LinuxInputSource = InputSource.Linux;
 
     // Platform Input Source Interface
     private Rewired.Interfaces.IInputSource _inputSource;
@@ -505,10 +505,10 @@ internal class JoystickInputManager : PlatformInputManager
 
     private class JoystickController : Rewired.Interfaces.IInputManagerJoystick, Rewired.Interfaces.IInputManagerJoystickPublic
     {
-        private const InputPlatform LinuxPlatform = (InputPlatform)9;
-        private const HatAxisDirection HatVerticalAxis = (HatAxisDirection)0;
-        private const HatAxisDirection HatHorizontalAxis = (HatAxisDirection)1;
-        private const HatType EightWayHat = (HatType)1;
+        private const InputPlatform LinuxPlatform = InputPlatform.Linux;
+        private const HatAxisDirection HatVerticalAxis = HatAxisDirection.Vertical;
+        private const HatAxisDirection HatHorizontalAxis = HatAxisDirection.Horizontal;
+        private const HatType EightWayHat = HatType.EightWay;
 
         public Guid ControllerTypeGuid;
         public string RawControllerName;
@@ -970,12 +970,12 @@ internal class JoystickInputManager : PlatformInputManager
         }
 
         private Rewired.ControlDeviceType ToDeviceType(InputKind deviceType) {
-            if(deviceType == InputKind.Button) return (ControlDeviceType)0;
-            // An InputKind of zero has its own mapping; any kind not listed maps to 100.
-            if((int)deviceType == 0) return (ControlDeviceType)2;
-            if(deviceType == InputKind.Axis) return (ControlDeviceType)3;
-            if(deviceType == InputKind.Hat) return (ControlDeviceType)1;
-            return (ControlDeviceType)100;
+            if(deviceType == InputKind.Button) return ControlDeviceType.Button;
+            // Unknown has its own mapping; any kind not listed maps to Other.
+            if(deviceType == InputKind.Unknown) return ControlDeviceType.Unknown;
+            if(deviceType == InputKind.Axis) return ControlDeviceType.Axis;
+            if(deviceType == InputKind.Hat) return ControlDeviceType.Hat;
+            return ControlDeviceType.Other;
         }
 
         private void LoadHardwareMap()
