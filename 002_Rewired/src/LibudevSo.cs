@@ -273,7 +273,7 @@ internal static class LibudevSo {
     /// Restricts the scan to devices that the device manager has finished processing. This avoids
     /// reading half-populated properties from a device that was just plugged in.
     /// </summary>
-    public static int IsInitializedMatch(IntPtr enumerate) {
+    public static int AddMatchIsInitialized(IntPtr enumerate) {
         return udev_enumerate_add_match_is_initialized(enumerate);
     }
     public static int AddSysnameMatch(IntPtr enumerate, string sysname) {

@@ -91,7 +91,7 @@ internal static class LibudevSo1
     private static extern int NativeAddParentMatch(IntPtr enumerate, IntPtr parent);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_match_is_initialized", CharSet = CharSet.Unicode)]
-    private static extern int NativeIsInitializedMatch(IntPtr enumerate);
+    private static extern int NativeAddMatchIsInitialized(IntPtr enumerate);
 
     [DllImport("libudev.so.1", EntryPoint = "udev_enumerate_add_match_sysname", CharSet = CharSet.Unicode)]
     private static extern int NativeAddSysnameMatch(IntPtr enumerate, [MarshalAs(UnmanagedType.LPStr)] string sysname);
@@ -455,9 +455,9 @@ internal static class LibudevSo1
         return NativeAddParentMatch(c, d);
     }
 
-    public static int IsInitializedMatch(IntPtr c)
+    public static int AddMatchIsInitialized(IntPtr c)
     {
-        return NativeIsInitializedMatch(c);
+        return NativeAddMatchIsInitialized(c);
     }
 
     public static int AddSysnameMatch(IntPtr c, string d)

@@ -310,11 +310,11 @@ internal static class UdevBackendRouter {
     /// Restricts the enumerator to initialised devices. It returns the binding's result code, not a
     /// count.
     /// </summary>
-    public static int IsInitializedMatch(IntPtr handle) {
+    public static int AddMatchIsInitialized(IntPtr handle) {
       switch (activeBackend) {
-        case BackendKind.LibudevSo: return LibudevSo.IsInitializedMatch(handle);
+        case BackendKind.LibudevSo: return LibudevSo.AddMatchIsInitialized(handle);
         case BackendKind.LibudevSo0: return LibudevSo0.AddMatchIsInitialized(handle);
-        case BackendKind.LibudevSo1: return LibudevSo1.IsInitializedMatch(handle);
+        case BackendKind.LibudevSo1: return LibudevSo1.AddMatchIsInitialized(handle);
       }
       return -1;
     }
