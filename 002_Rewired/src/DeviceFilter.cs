@@ -8,7 +8,7 @@ using Rewired.Utils.Classes.Data;
 
 internal partial class DeviceFilter : DeviceMatcher,
     IDisposable, IDeviceUpdater, IJoystick {
-    private const int ContextRecordCount = 32;
+    private const int EventBufferLength = 32;
     private const int HatAxisX = 0;
     private const int MaxAbsoluteAxisCode = 46;
     private int joystickId;
@@ -16,20 +16,20 @@ internal partial class DeviceFilter : DeviceMatcher,
     private int buttonCount;
     private int axisCount;
     private int hatCount;
-    private int connectionKind;
+    private int ballCount;
     private AnalogKeyState[] axes;
     private ButtonInput[] buttons;
     private StickInput[] hats;
-    private UnboundInput feedback;
+    private UnboundInput ball;
     private Dictionary<int, AnalogKeyState> axesByCode;
     private Dictionary<int, ButtonInput> buttonsByCode;
     private Dictionary<int, StickInput> hatsByCode;
     private bool hasReceivedInput;
     private NativeAxis absInfo;
     private NativeBuffer keyStateBuffer;
-    private DeviceDescriptorLayouts.ContextRecord[] contextRecords;
-    private int contextRecordsSize;
-    private int contextRecordSize;
+    private DeviceDescriptorLayouts.InputEvent[] events;
+    private int eventsSize;
+    private int eventSize;
     private NativeBuffer outputBuffer;
     private RumbleEffectBuffer vibrationRecord;
     private static int nextJoystickId;
@@ -39,7 +39,7 @@ internal partial class DeviceFilter : DeviceMatcher,
         get {
             if (!initialized) return false;
             // Ready needs both a successful read and at least one button, axis or hat.
-            return IsAcquired ? true : false;
+            return HasElements ? true : false;
         }
     }
 
@@ -55,8 +55,8 @@ internal partial class DeviceFilter : DeviceMatcher,
         get { return hatCount; }
     }
 
-    public int ConnectionKind {
-        get { return connectionKind; }
+    public int BallCount {
+        get { return ballCount; }
     }
 
     public AnalogKeyState[] Axes {
@@ -71,11 +71,11 @@ internal partial class DeviceFilter : DeviceMatcher,
         get { return hats; }
     }
 
-    public UnboundInput Feedback {
-        get { return feedback; }
+    public UnboundInput Ball {
+        get { return ball; }
     }
     
-    public override InputKind LoopMode {
+    public override InputKind DeviceKind {
         get { return InputKind.Unknown; }
     }
 
@@ -93,11 +93,11 @@ internal partial class DeviceFilter : DeviceMatcher,
         // The highest code read is 767, which lands in byte 95, within these 768 bytes.
         keyStateBuffer = new NativeBuffer(768);
 
-        contextRecords = new DeviceDescriptorLayouts.ContextRecord[ContextRecordCount];
-        contextRecordsSize = contextRecords.Length * Marshal.SizeOf(typeof(DeviceDescriptorLayouts.ContextRecord));
+        events = new DeviceDescriptorLayouts.InputEvent[EventBufferLength];
+        eventsSize = events.Length * Marshal.SizeOf(typeof(DeviceDescriptorLayouts.InputEvent));
 
         // Data packet size
-        contextRecordSize = Marshal.SizeOf(typeof(DeviceDescriptorLayouts.ContextRecord));
+        eventSize = Marshal.SizeOf(typeof(DeviceDescriptorLayouts.InputEvent));
 
         InitializeElements();
         // With no elements the code maps stay null.
@@ -130,7 +130,7 @@ internal partial class DeviceFilter : DeviceMatcher,
         // Create vibration data buffer if supported
         if (HasRumble) {
             vibrationRecord = new RumbleEffectBuffer();
-            outputBuffer = new NativeBuffer(Marshal.SizeOf(typeof(DeviceDescriptorLayouts.ContextRecord)));
+            outputBuffer = new NativeBuffer(Marshal.SizeOf(typeof(DeviceDescriptorLayouts.InputEvent)));
         }
     }
 
@@ -141,11 +141,11 @@ internal partial class DeviceFilter : DeviceMatcher,
         // Vibration goes out after input is read, and only when a level changed since the last
         // frame.
         ReadEvents();
-        if (IsRunning) {
+        if (VibrationChanged) {
             SendVibration();
             // The flag is cleared even when SendVibration returns early, so the levels are not
             // resent until another Set call.
-            IsRunning = false;
+            VibrationChanged = false;
         }
     }
 
@@ -181,7 +181,7 @@ internal partial class DeviceFilter : DeviceMatcher,
                     break;
                 }
         }
-        IsRunning = true; // flag an output update
+        VibrationChanged = true; // flag an output update
     }
 
     public void SetMotorLevels(float motor1, float motor2) {
@@ -190,7 +190,7 @@ internal partial class DeviceFilter : DeviceMatcher,
         // used by index 1.
         vibrationRecord.StrongMagnitude = (ushort)(MathTools.Clamp01(motor1) * 65535f);
         vibrationRecord.WeakMagnitude = (ushort)(MathTools.Clamp01(motor2) * 65535f);
-        IsRunning = true; // flag an output update
+        VibrationChanged = true; // flag an output update
     }
 
     public override void StopVibration() {
@@ -198,7 +198,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     private void SendVibration() {
-        if (!IsConnected) return;
+        if (!IsWritable) return;
         // The effect is uploaded before the play write that refers to its id.
         UploadEffect(vibrationRecord);
         PlayEffect(vibrationRecord);
@@ -210,8 +210,8 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     private void PlayEffect(EffectBuffer record) {
-        // The fields are written after the leading pair. The pair bytes are left as they are.
-        int offset = NativeStructs.NativePair.PairSize;
+        // The fields are written after the leading timestamp. Its bytes are left as they are.
+        int offset = NativeStructs.TimeVal.Size;
         outputBuffer.Write(DeviceDescriptorLayouts.EvFf, offset);
         offset += sizeof(ushort);
 
@@ -229,7 +229,7 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     // Active device
 
-    public bool IsAcquired {
+    public bool HasElements {
         get {
             if (buttonCount > 0) return true;
             if (axisCount > 0) return true;
@@ -239,7 +239,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     public InputSource SourceType {
-        get { return (InputSource)7; }
+        get { return InputSource.Linux; }
     }
 
     public bool HasReceivedInput {
@@ -284,7 +284,7 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     public bool GetButtonValue(int index) {
         if (index < 0 || index >= buttonCount) return false;
-        return buttons[index].IsPressed2;
+        return buttons[index].IsPressed;
     }
 
     public int GetHatValue(int index) {
@@ -367,11 +367,10 @@ internal partial class DeviceFilter : DeviceMatcher,
                     hatList.Add(new StickInput(code, code + 1, xData, (AxisData)absInfo));
                 }
 
-                // Bit 0 or 1 of the relative set creates feedback, which also makes connectionKind
-                // 1.
+                // Bit 0 or 1 of the relative set creates the ball, which also makes ballCount 1.
                 if (WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.RelX, relBitsBuf) ||
                     WordSizeInfo.IsBitSet(DeviceDescriptorLayouts.RelY, relBitsBuf)) {
-                    feedback = new UnboundInput();
+                    ball = new UnboundInput();
                 }
 
                 initialized = true;
@@ -392,7 +391,7 @@ internal partial class DeviceFilter : DeviceMatcher,
         buttonCount = buttons.Length;
         axisCount = axes.Length;
         hatCount = hats.Length;
-        connectionKind = feedback != null ? 1 : 0;
+        ballCount = ball != null ? 1 : 0;
     }
 
     // GetData
@@ -403,13 +402,13 @@ internal partial class DeviceFilter : DeviceMatcher,
             // Only absolute axes are polled here. Relative axes are skipped.
             if (!axes[i].Info.IsAbsolute) continue;
             if (ReadAbsInfo(axes[i].Code, absInfo)) {
-                absInfo.PushToNative();
+                absInfo.LoadFromNative();
                 axes[i].SetValue(absInfo.Value, updateTime);
             }
         }
         for (int i = 0; i < hatCount; i++) {
             if (ReadAbsInfo(hats[i].Code, absInfo)) {
-                absInfo.PushToNative();
+                absInfo.LoadFromNative();
                 // Hat X comes from Code and Y from YKeyCode. Both use the same timestamp.
                 hats[i].SetAxisValue(absInfo.Value, HatAxisX, updateTime);
             }
@@ -427,9 +426,9 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     private bool ReadAbsInfo(int code, NativeAxis info) {
         int result = IoctlNative.InvokeIoctl(Handle, (ulong)DeviceDescriptorLayouts.GetAbsRequest(code), (IntPtr)info);
-        // The info is pushed even when the read fails. Only a non-negative result counts as
+        // The info is loaded even when the read fails. Only a non-negative result counts as
         // success.
-        info.PushToNative();
+        info.LoadFromNative();
         return result >= 0;
     }
 
@@ -476,14 +475,14 @@ internal partial class DeviceFilter : DeviceMatcher,
         disposed = true;
     }
 
-    public void GetHatDebugData(int index, out string nonStdReason, out string debugReportString) {
-        nonStdReason = null;
-        debugReportString = null;
+    public void GetHatDebugData(int index, out string xDescription, out string yDescription) {
+        xDescription = null;
+        yDescription = null;
 
         // Out-of-range indices leave both outputs null.
         if (index < 0) return;
         if (index >= hatCount) return;
-        hats[index].Describe(out nonStdReason, out debugReportString);
+        hats[index].Describe(out xDescription, out yDescription);
     }
 
     public static bool IsSupportedSpecialDevice(ushort vendorId, ushort productId) {
