@@ -281,16 +281,16 @@ internal static class LibudevSo0 {
     /// Adds a reference to the context and returns the same handle. Every Retain needs a matching
     /// ReleaseContext.
     /// </summary>
-    public static IntPtr RetainContext(IntPtr c) {
-        return UdevRef(c);
+    public static IntPtr RetainContext(IntPtr udev) {
+        return UdevRef(udev);
     }
 
     /// <summary>
     /// Drops one reference. Once the count reaches zero, every enumerator, device and monitor still
     /// holding that context handle can no longer be used.
     /// </summary>
-    public static void ReleaseContext(IntPtr c) {
-        UdevUnref(c);
+    public static void ReleaseContext(IntPtr udev) {
+        UdevUnref(udev);
     }
 
     /// <summary>
@@ -301,116 +301,116 @@ internal static class LibudevSo0 {
         return UdevNew();
     }
 
-    public static int GetLogPriority(IntPtr c) {
-        return UdevGetLogPriority(c);
+    public static int GetLogPriority(IntPtr udev) {
+        return UdevGetLogPriority(udev);
     }
 
-    public static void SetLogPriority(IntPtr c, int d) {
-        UdevSetLogPriority(c, d);
+    public static void SetLogPriority(IntPtr udev, int priority) {
+        UdevSetLogPriority(udev, priority);
     }
 
     /// <summary>
     /// The conversion to NativeUtf8String wraps the pointer without taking ownership of it. A null
     /// pointer from the library flows through unchanged.
     /// </summary>
-    public static unsafe NativeUtf8String GetSysPath(IntPtr c) {
-        return (NativeUtf8String)UdevGetSysPath(c);
+    public static unsafe NativeUtf8String GetSysPath(IntPtr udev) {
+        return (NativeUtf8String)UdevGetSysPath(udev);
     }
 
-    public static unsafe NativeUtf8String GetDevPath(IntPtr c) {
-        return (NativeUtf8String)UdevGetDevPath(c);
+    public static unsafe NativeUtf8String GetDevPath(IntPtr udev) {
+        return (NativeUtf8String)UdevGetDevPath(udev);
     }
 
-    public static unsafe NativeUtf8String GetRunPath(IntPtr c) {
-        return (NativeUtf8String)UdevGetRunPath(c);
+    public static unsafe NativeUtf8String GetRunPath(IntPtr udev) {
+        return (NativeUtf8String)UdevGetRunPath(udev);
     }
 
-    public static IntPtr GetUserData(IntPtr c) {
-        return UdevGetUserData(c);
+    public static IntPtr GetUserData(IntPtr udev) {
+        return UdevGetUserData(udev);
     }
 
-    public static void SetUserData(IntPtr c, IntPtr d) {
-        UdevSetUserData(c, d);
+    public static void SetUserData(IntPtr udev, IntPtr userdata) {
+        UdevSetUserData(udev, userdata);
     }
 
-    public static IntPtr RetainEnumerator(IntPtr c) {
-        return UdevEnumerateRef(c);
+    public static IntPtr RetainEnumerator(IntPtr enumerate) {
+        return UdevEnumerateRef(enumerate);
     }
 
-    public static void ReleaseEnumerator(IntPtr c) {
-        UdevEnumerateUnref(c);
+    public static void ReleaseEnumerator(IntPtr enumerate) {
+        UdevEnumerateUnref(enumerate);
     }
 
-    public static IntPtr GetEnumeratorContext(IntPtr c) {
-        return UdevEnumerateGetUdev(c);
+    public static IntPtr GetEnumeratorContext(IntPtr enumerate) {
+        return UdevEnumerateGetUdev(enumerate);
     }
 
     /// <summary>
     /// The enumerator takes its own reference to the context, but it must still be released with
     /// ReleaseEnumerator.
     /// </summary>
-    public static IntPtr CreateEnumerator(IntPtr c) {
-        return UdevEnumerateNew(c);
+    public static IntPtr CreateEnumerator(IntPtr udev) {
+        return UdevEnumerateNew(udev);
     }
 
     /// <summary>
     /// Match rules accumulate on the enumerator and take effect at the next ScanDevices call. They
     /// have no effect once a scan has already run.
     /// </summary>
-    public static int AddMatchSubsystem(IntPtr c, string d) {
-        return UdevEnumerateAddMatchSubsystem(c, d);
+    public static int AddMatchSubsystem(IntPtr enumerate, string subsystem) {
+        return UdevEnumerateAddMatchSubsystem(enumerate, subsystem);
     }
 
-    public static int AddNoMatchSubsystem(IntPtr c, string d) {
-        return UdevEnumerateAddNomatchSubsystem(c, d);
+    public static int AddNoMatchSubsystem(IntPtr enumerate, string subsystem) {
+        return UdevEnumerateAddNomatchSubsystem(enumerate, subsystem);
     }
 
-    public static int AddMatchSysattr(IntPtr c, string d, string e) {
-        return UdevEnumerateAddMatchSysattr(c, d, e);
+    public static int AddMatchSysattr(IntPtr enumerate, string sysattr, string value) {
+        return UdevEnumerateAddMatchSysattr(enumerate, sysattr, value);
     }
 
-    public static int AddNoMatchSysattr(IntPtr c, string d, string e) {
-        return UdevEnumerateAddNomatchSysattr(c, d, e);
+    public static int AddNoMatchSysattr(IntPtr enumerate, string sysattr, string value) {
+        return UdevEnumerateAddNomatchSysattr(enumerate, sysattr, value);
     }
 
-    public static int AddMatchProperty(IntPtr c, string d, string e) {
-        return UdevEnumerateAddMatchProperty(c, d, e);
+    public static int AddMatchProperty(IntPtr enumerate, string property, string value) {
+        return UdevEnumerateAddMatchProperty(enumerate, property, value);
     }
 
-    public static int AddMatchTag(IntPtr c, string d) {
-        return UdevEnumerateAddMatchTag(c, d);
+    public static int AddMatchTag(IntPtr enumerate, string tag) {
+        return UdevEnumerateAddMatchTag(enumerate, tag);
     }
 
-    public static int AddMatchParent(IntPtr c, IntPtr d) {
-        return UdevEnumerateAddMatchParent(c, d);
+    public static int AddMatchParent(IntPtr enumerate, IntPtr parent) {
+        return UdevEnumerateAddMatchParent(enumerate, parent);
     }
 
     /// <summary>
     /// Adds an "initialized only" match rule to the enumerator. Like the other Add calls, it
     /// returns the native status code.
     /// </summary>
-    public static int AddMatchIsInitialized(IntPtr c) {
-        return UdevEnumerateAddMatchIsInitialized(c);
+    public static int AddMatchIsInitialized(IntPtr enumerate) {
+        return UdevEnumerateAddMatchIsInitialized(enumerate);
     }
 
-    public static int AddMatchSysname(IntPtr c, string d) {
-        return UdevEnumerateAddMatchSysname(c, d);
+    public static int AddMatchSysname(IntPtr enumerate, string sysname) {
+        return UdevEnumerateAddMatchSysname(enumerate, sysname);
     }
 
-    public static int AddSyspath(IntPtr c, string d) {
-        return UdevEnumerateAddSyspath(c, d);
+    public static int AddSyspath(IntPtr enumerate, string syspath) {
+        return UdevEnumerateAddSyspath(enumerate, syspath);
     }
 
     /// <summary>
     /// A negative return means the scan failed. In that case the entry list read afterwards may be
     /// empty or missing.
     /// </summary>
-    public static int ScanDevices(IntPtr c) {
-        return UdevEnumerateScanDevices(c);
+    public static int ScanDevices(IntPtr enumerate) {
+        return UdevEnumerateScanDevices(enumerate);
     }
 
-    public static int ScanSubsystems(IntPtr c) {
-        return UdevEnumerateScanSubsystems(c);
+    public static int ScanSubsystems(IntPtr enumerate) {
+        return UdevEnumerateScanSubsystems(enumerate);
     }
 
     /// <summary>
@@ -418,219 +418,219 @@ internal static class LibudevSo0 {
     /// until a null entry is reached, and stop using it once the enumerator is released. An empty
     /// result is a null head.
     /// </summary>
-    public static IntPtr GetEnumeratedEntries(IntPtr c) {
-        return UdevEnumerateGetListEntry(c);
+    public static IntPtr GetEnumeratedEntries(IntPtr enumerate) {
+        return UdevEnumerateGetListEntry(enumerate);
     }
 
-    public static IntPtr RetainDevice(IntPtr c) {
-        return UdevDeviceRef(c);
+    public static IntPtr RetainDevice(IntPtr device) {
+        return UdevDeviceRef(device);
     }
 
-    public static void ReleaseDevice(IntPtr c) {
-        UdevDeviceUnref(c);
+    public static void ReleaseDevice(IntPtr device) {
+        UdevDeviceUnref(device);
     }
 
-    public static IntPtr GetDeviceContext(IntPtr c) {
-        return UdevDeviceGetUdev(c);
+    public static IntPtr GetDeviceContext(IntPtr device) {
+        return UdevDeviceGetUdev(device);
     }
 
     /// <summary>
     /// Returns a new device reference that the caller owns and must pass to ReleaseDevice. A null
     /// result means no device exists at that path.
     /// </summary>
-    public static IntPtr CreateDeviceFromSyspath(IntPtr c, string d) {
-        return UdevDeviceNewFromSyspath(c, d);
+    public static IntPtr CreateDeviceFromSyspath(IntPtr udev, string syspath) {
+        return UdevDeviceNewFromSyspath(udev, syspath);
     }
 
-    public static IntPtr CreateDeviceFromDevnum(IntPtr c, char d, IntPtr e) {
-        return UdevDeviceNewFromDevnum(c, d, e);
+    public static IntPtr CreateDeviceFromDevnum(IntPtr udev, char type, IntPtr devnum) {
+        return UdevDeviceNewFromDevnum(udev, type, devnum);
     }
 
-    public static IntPtr CreateDeviceFromSubsystemSysname(IntPtr c, string d, string e) {
-        return UdevDeviceNewFromSubsystemSysname(c, d, e);
+    public static IntPtr CreateDeviceFromSubsystemSysname(IntPtr udev, string subsystem, string sysname) {
+        return UdevDeviceNewFromSubsystemSysname(udev, subsystem, sysname);
     }
 
-    public static IntPtr CreateDeviceFromEnvironment(IntPtr c) {
-        return UdevDeviceNewFromEnvironment(c);
+    public static IntPtr CreateDeviceFromEnvironment(IntPtr udev) {
+        return UdevDeviceNewFromEnvironment(udev);
     }
 
     /// <summary>
     /// The parent returned here is owned by the child device and carries no extra reference. Never
     /// release it directly; it stays valid only while the child is alive.
     /// </summary>
-    public static IntPtr GetParentDevice(IntPtr c) {
-        return UdevDeviceGetParent(c);
+    public static IntPtr GetParentDevice(IntPtr device) {
+        return UdevDeviceGetParent(device);
     }
 
     /// <summary>
     /// Both strings filter the search, and a null devtype matches any devtype. Ownership is the
     /// same as for GetParentDevice.
     /// </summary>
-    public static IntPtr GetParentDeviceByType(IntPtr c, string d, string e) {
-        return UdevDeviceGetParentWithSubsystemDevtype(c, d, e);
+    public static IntPtr GetParentDeviceByType(IntPtr device, string subsystem, string devtype) {
+        return UdevDeviceGetParentWithSubsystemDevtype(device, subsystem, devtype);
     }
 
-    public static unsafe NativeUtf8String GetDevPathString(IntPtr c) {
-        return (NativeUtf8String)UdevDeviceGetDevpath(c);
+    public static unsafe NativeUtf8String GetDevPathString(IntPtr device) {
+        return (NativeUtf8String)UdevDeviceGetDevpath(device);
     }
 
-    public static unsafe NativeUtf8String GetSubsystemString(IntPtr c) {
-        return (NativeUtf8String)UdevDeviceGetSubsystem(c);
+    public static unsafe NativeUtf8String GetSubsystemString(IntPtr device) {
+        return (NativeUtf8String)UdevDeviceGetSubsystem(device);
     }
 
-    public static unsafe NativeUtf8String GetDevTypeString(IntPtr c) {
-        return (NativeUtf8String)UdevDeviceGetDevtype(c);
+    public static unsafe NativeUtf8String GetDevTypeString(IntPtr device) {
+        return (NativeUtf8String)UdevDeviceGetDevtype(device);
     }
 
-    public static unsafe NativeUtf8String GetSyspathString(IntPtr c) {
-        return (NativeUtf8String)UdevDeviceGetSyspath(c);
+    public static unsafe NativeUtf8String GetSyspathString(IntPtr device) {
+        return (NativeUtf8String)UdevDeviceGetSyspath(device);
     }
 
-    public static unsafe NativeUtf8String GetSysnameString(IntPtr c) {
-        return (NativeUtf8String)UdevDeviceGetSysname(c);
+    public static unsafe NativeUtf8String GetSysnameString(IntPtr device) {
+        return (NativeUtf8String)UdevDeviceGetSysname(device);
     }
 
-    public static unsafe NativeUtf8String GetSysnumString(IntPtr c) {
-        return (NativeUtf8String)UdevDeviceGetSysnum(c);
+    public static unsafe NativeUtf8String GetSysnumString(IntPtr device) {
+        return (NativeUtf8String)UdevDeviceGetSysnum(device);
     }
 
-    public static unsafe NativeUtf8String GetDevnodeString(IntPtr c) {
-        return (NativeUtf8String)UdevDeviceGetDevnode(c);
+    public static unsafe NativeUtf8String GetDevnodeString(IntPtr device) {
+        return (NativeUtf8String)UdevDeviceGetDevnode(device);
     }
 
     /// <summary>
     /// The native call returns 1 for initialized and 0 otherwise, and the wrapper passes that int
     /// through instead of converting it to a bool.
     /// </summary>
-    public static int IsDeviceInitialized(IntPtr c) {
-        return UdevDeviceGetIsInitialized(c);
+    public static int IsDeviceInitialized(IntPtr device) {
+        return UdevDeviceGetIsInitialized(device);
     }
 
     /// <summary>
     /// The devlinks, properties, tags and sysattr lists belong to the device and share its
     /// lifetime.
     /// </summary>
-    public static IntPtr GetDevlinksEntry(IntPtr c) {
-        return UdevDeviceGetDevlinksListEntry(c);
+    public static IntPtr GetDevlinksEntry(IntPtr device) {
+        return UdevDeviceGetDevlinksListEntry(device);
     }
 
-    public static IntPtr GetPropertiesEntry(IntPtr c) {
-        return UdevDeviceGetPropertiesListEntry(c);
+    public static IntPtr GetPropertiesEntry(IntPtr device) {
+        return UdevDeviceGetPropertiesListEntry(device);
     }
 
-    public static IntPtr GetTagsEntry(IntPtr c) {
-        return UdevDeviceGetTagsListEntry(c);
+    public static IntPtr GetTagsEntry(IntPtr device) {
+        return UdevDeviceGetTagsListEntry(device);
     }
 
-    public static unsafe NativeUtf8String GetPropertyValue(IntPtr c, string d) {
-        return (NativeUtf8String)UdevDeviceGetPropertyValue(c, d);
+    public static unsafe NativeUtf8String GetPropertyValue(IntPtr device, string key) {
+        return (NativeUtf8String)UdevDeviceGetPropertyValue(device, key);
     }
 
-    public static unsafe NativeUtf8String GetDriverString(IntPtr c) {
-        return (NativeUtf8String)UdevDeviceGetDriver(c);
+    public static unsafe NativeUtf8String GetDriverString(IntPtr device) {
+        return (NativeUtf8String)UdevDeviceGetDriver(device);
     }
 
     /// <summary>
     /// Returns the combined major and minor device number, widened to pointer size.
     /// </summary>
-    public static IntPtr GetDevnum(IntPtr c) {
-        return UdevDeviceGetDevnum(c);
+    public static IntPtr GetDevnum(IntPtr device) {
+        return UdevDeviceGetDevnum(device);
     }
 
     /// <summary>
     /// The action string is set only on devices received from a monitor, and names the change, such
     /// as add or remove. Devices obtained by enumeration yield a null pointer here.
     /// </summary>
-    public static unsafe NativeUtf8String GetActionString(IntPtr c) {
-        return (NativeUtf8String)UdevDeviceGetAction(c);
+    public static unsafe NativeUtf8String GetActionString(IntPtr device) {
+        return (NativeUtf8String)UdevDeviceGetAction(device);
     }
 
-    public static unsafe NativeUtf8String GetSysattrValue(IntPtr c, string d) {
-        return (NativeUtf8String)UdevDeviceGetSysattrValue(c, d);
+    public static unsafe NativeUtf8String GetSysattrValue(IntPtr device, string sysattr) {
+        return (NativeUtf8String)UdevDeviceGetSysattrValue(device, sysattr);
     }
 
-    public static IntPtr GetSysattrEntry(IntPtr c) {
-        return UdevDeviceGetSysattrListEntry(c);
+    public static IntPtr GetSysattrEntry(IntPtr device) {
+        return UdevDeviceGetSysattrListEntry(device);
     }
 
-    public static IntPtr GetSeqnum(IntPtr c) {
-        return UdevDeviceGetSeqnum(c);
+    public static IntPtr GetSeqnum(IntPtr device) {
+        return UdevDeviceGetSeqnum(device);
     }
 
-    public static IntPtr GetUsecSinceInitialized(IntPtr c) {
-        return UdevDeviceGetUsecSinceInitialized(c);
+    public static IntPtr GetUsecSinceInitialized(IntPtr device) {
+        return UdevDeviceGetUsecSinceInitialized(device);
     }
 
-    public static int HasTag(IntPtr c, string d) {
-        return UdevDeviceHasTag(c, d);
+    public static int HasTag(IntPtr device, string tag) {
+        return UdevDeviceHasTag(device, tag);
     }
 
     /// <summary>
     /// Returns null after the last entry. Loops must test for that before reading a name or value
     /// from the entry.
     /// </summary>
-    public static IntPtr GetNextListEntry(IntPtr c) {
-        return UdevListEntryGetNext(c);
+    public static IntPtr GetNextListEntry(IntPtr entry) {
+        return UdevListEntryGetNext(entry);
     }
 
-    public static IntPtr GetListEntryByName(IntPtr c, string d) {
-        return UdevListEntryGetByName(c, d);
+    public static IntPtr GetListEntryByName(IntPtr entry, string name) {
+        return UdevListEntryGetByName(entry, name);
     }
 
     /// <summary>
     /// Names and values point into the list entry, so they are valid only for as long as the list's
     /// owner is.
     /// </summary>
-    public static unsafe NativeUtf8String GetEntryName(IntPtr c) {
-        return (NativeUtf8String)UdevListEntryGetName(c);
+    public static unsafe NativeUtf8String GetEntryName(IntPtr entry) {
+        return (NativeUtf8String)UdevListEntryGetName(entry);
     }
 
-    public static unsafe NativeUtf8String GetEntryValue(IntPtr c) {
-        return (NativeUtf8String)UdevListEntryGetValue(c);
+    public static unsafe NativeUtf8String GetEntryValue(IntPtr entry) {
+        return (NativeUtf8String)UdevListEntryGetValue(entry);
     }
 
-    public static IntPtr RetainMonitor(IntPtr c) {
-        return UdevMonitorRef(c);
+    public static IntPtr RetainMonitor(IntPtr monitor) {
+        return UdevMonitorRef(monitor);
     }
 
-    public static void ReleaseMonitor(IntPtr c) {
-        UdevMonitorUnref(c);
+    public static void ReleaseMonitor(IntPtr monitor) {
+        UdevMonitorUnref(monitor);
     }
 
-    public static IntPtr GetMonitorContext(IntPtr c) {
-        return UdevMonitorGetUdev(c);
+    public static IntPtr GetMonitorContext(IntPtr monitor) {
+        return UdevMonitorGetUdev(monitor);
     }
 
     /// <summary>
     /// The string picks the netlink event source, such as "udev". A null result means the monitor
     /// could not be created.
     /// </summary>
-    public static IntPtr CreateMonitorFromNetlink(IntPtr c, string d) {
-        return UdevMonitorNewFromNetlink(c, d);
+    public static IntPtr CreateMonitorFromNetlink(IntPtr udev, string name) {
+        return UdevMonitorNewFromNetlink(udev, name);
     }
 
-    public static IntPtr CreateMonitorFromSocket(IntPtr c, string d) {
-        return UdevMonitorNewFromSocket(c, d);
+    public static IntPtr CreateMonitorFromSocket(IntPtr udev, string socketPath) {
+        return UdevMonitorNewFromSocket(udev, socketPath);
     }
 
     /// <summary>
     /// Filters should be added before this call. Filters added afterwards take effect only after
     /// UpdateFilter.
     /// </summary>
-    public static int EnableReceiving(IntPtr c) {
-        return UdevMonitorEnableReceiving(c);
+    public static int EnableReceiving(IntPtr monitor) {
+        return UdevMonitorEnableReceiving(monitor);
     }
 
-    public static int SetReceiveBufferSize(IntPtr c, int d) {
-        return UdevMonitorSetReceiveBufferSize(c, d);
+    public static int SetReceiveBufferSize(IntPtr monitor, int size) {
+        return UdevMonitorSetReceiveBufferSize(monitor, size);
     }
 
     /// <summary>
     /// The descriptor can be polled to learn when events are waiting. It belongs to the monitor and
     /// must not be closed by the caller.
     /// </summary>
-    public static int GetMonitorFd(IntPtr c) {
-        return UdevMonitorGetFd(c);
+    public static int GetMonitorFd(IntPtr monitor) {
+        return UdevMonitorGetFd(monitor);
     }
 
     /// <summary>
@@ -638,77 +638,77 @@ internal static class LibudevSo0 {
     /// or the receive failed, so polling callers should treat null as "no event" and not as an
     /// error to stop on.
     /// </summary>
-    public static IntPtr ReceiveDevice(IntPtr c) {
-        return UdevMonitorReceiveDevice(c);
+    public static IntPtr ReceiveDevice(IntPtr monitor) {
+        return UdevMonitorReceiveDevice(monitor);
     }
 
-    public static int AddFilterSubsystemDevtype(IntPtr c, string d, string e) {
-        return UdevMonitorFilterAddMatchSubsystemDevtype(c, d, e);
+    public static int AddFilterSubsystemDevtype(IntPtr monitor, string subsystem, string devtype) {
+        return UdevMonitorFilterAddMatchSubsystemDevtype(monitor, subsystem, devtype);
     }
 
-    public static int AddFilterTag(IntPtr c, string d) {
-        return UdevMonitorFilterAddMatchTag(c, d);
+    public static int AddFilterTag(IntPtr monitor, string tag) {
+        return UdevMonitorFilterAddMatchTag(monitor, tag);
     }
 
-    public static int UpdateFilter(IntPtr c) {
-        return UdevMonitorFilterUpdate(c);
+    public static int UpdateFilter(IntPtr monitor) {
+        return UdevMonitorFilterUpdate(monitor);
     }
 
     /// <summary>
     /// Clears every installed filter, so the monitor again passes all events.
     /// </summary>
-    public static int RemoveFilter(IntPtr c) {
-        return UdevMonitorFilterRemove(c);
+    public static int RemoveFilter(IntPtr monitor) {
+        return UdevMonitorFilterRemove(monitor);
     }
 
-    public static IntPtr RetainQueue(IntPtr c) {
-        return UdevQueueRef(c);
+    public static IntPtr RetainQueue(IntPtr queue) {
+        return UdevQueueRef(queue);
     }
 
-    public static void ReleaseQueue(IntPtr c) {
-        UdevQueueUnref(c);
+    public static void ReleaseQueue(IntPtr queue) {
+        UdevQueueUnref(queue);
     }
 
-    public static IntPtr GetQueueContext(IntPtr c) {
-        return UdevQueueGetUdev(c);
+    public static IntPtr GetQueueContext(IntPtr queue) {
+        return UdevQueueGetUdev(queue);
     }
 
-    public static IntPtr GetQueueContextAlt(IntPtr c) {
-        return UdevQueueGetUdevAlt(c);
+    public static IntPtr GetQueueContextAlt(IntPtr queue) {
+        return UdevQueueGetUdevAlt(queue);
     }
 
     /// <summary>
     /// The int results from the queue queries are status flags, passed through unconverted.
     /// </summary>
-    public static int IsQueueUdevActive(IntPtr c) {
-        return UdevQueueGetUdevIsActive(c);
+    public static int IsQueueUdevActive(IntPtr queue) {
+        return UdevQueueGetUdevIsActive(queue);
     }
 
-    public static int IsQueueEmpty(IntPtr c) {
-        return UdevQueueGetQueueIsEmpty(c);
+    public static int IsQueueEmpty(IntPtr queue) {
+        return UdevQueueGetQueueIsEmpty(queue);
     }
 
-    public static int IsSeqnumFinished(IntPtr c, IntPtr d) {
-        return UdevQueueGetSeqnumIsFinished(c, d);
+    public static int IsSeqnumFinished(IntPtr queue, IntPtr seqnum) {
+        return UdevQueueGetSeqnumIsFinished(queue, seqnum);
     }
 
-    public static int IsSeqnumSequenceFinished(IntPtr c, IntPtr d, IntPtr e) {
-        return UdevQueueGetSeqnumSequenceIsFinished(c, d, e);
+    public static int IsSeqnumSequenceFinished(IntPtr queue, IntPtr start, IntPtr end) {
+        return UdevQueueGetSeqnumSequenceIsFinished(queue, start, end);
     }
 
-    public static IntPtr GetQueuedEntry(IntPtr c) {
-        return UdevQueueGetQueuedListEntry(c);
+    public static IntPtr GetQueuedEntry(IntPtr queue) {
+        return UdevQueueGetQueuedListEntry(queue);
     }
 
-    public static IntPtr GetKernelSeqnum(IntPtr c) {
-        return UdevQueueGetKernelSeqnum(c);
+    public static IntPtr GetKernelSeqnum(IntPtr queue) {
+        return UdevQueueGetKernelSeqnum(queue);
     }
 
-    public static IntPtr GetUdevSeqnum(IntPtr c) {
-        return UdevQueueGetUdevSeqnum(c);
+    public static IntPtr GetUdevSeqnum(IntPtr queue) {
+        return UdevQueueGetUdevSeqnum(queue);
     }
 
-    public static int EncodeString(string c, IntPtr d, IntPtr e) {
-        return UdevUtilEncodeString(c, d, e);
+    public static int EncodeString(string str, IntPtr buffer, IntPtr length) {
+        return UdevUtilEncodeString(str, buffer, length);
     }
 }

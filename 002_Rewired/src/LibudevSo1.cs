@@ -334,18 +334,18 @@ internal static class LibudevSo1
     /// <summary>
     /// Returns the same context pointer with its reference count raised.
     /// </summary>
-    public static IntPtr RetainContext(IntPtr c)
+    public static IntPtr RetainContext(IntPtr udev)
     {
-        return NativeRetainContext(c);
+        return NativeRetainContext(udev);
     }
 
     /// <summary>
     /// Drops one reference. The context is freed when the count reaches zero, so it must outlive
     /// every enumerator, device, monitor and queue made from it that still needs it.
     /// </summary>
-    public static void ReleaseContext(IntPtr c)
+    public static void ReleaseContext(IntPtr udev)
     {
-        NativeReleaseContext(c);
+        NativeReleaseContext(udev);
     }
 
     public static IntPtr CreateContext()
@@ -353,462 +353,462 @@ internal static class LibudevSo1
         return NativeCreateContext();
     }
 
-    public static int ContextLogPriority(IntPtr c)
+    public static int ContextLogPriority(IntPtr udev)
     {
-        return NativeContextLogPriority(c);
+        return NativeContextLogPriority(udev);
     }
 
-    public static void SetContextLogPriority(IntPtr c, int d)
+    public static void SetContextLogPriority(IntPtr udev, int priority)
     {
-        NativeSetContextLogPriority(c, d);
+        NativeSetContextLogPriority(udev, priority);
     }
 
     /// <summary>
     /// The NativeUtf8String returned by these getters wraps memory owned by the source libudev
     /// object. Read or copy it before releasing that object.
     /// </summary>
-    public static unsafe NativeUtf8String ReadSysPath(IntPtr c)
+    public static unsafe NativeUtf8String ReadSysPath(IntPtr udev)
     {
-        return (NativeUtf8String)NativeReadSysPath(c);
+        return (NativeUtf8String)NativeReadSysPath(udev);
     }
 
-    public static unsafe NativeUtf8String ReadDevPath(IntPtr c)
+    public static unsafe NativeUtf8String ReadDevPath(IntPtr udev)
     {
-        return (NativeUtf8String)NativeReadDevPath(c);
+        return (NativeUtf8String)NativeReadDevPath(udev);
     }
 
-    public static unsafe NativeUtf8String ReadRunPath(IntPtr c)
+    public static unsafe NativeUtf8String ReadRunPath(IntPtr udev)
     {
-        return (NativeUtf8String)NativeReadRunPath(c);
+        return (NativeUtf8String)NativeReadRunPath(udev);
     }
 
     /// <summary>
     /// libudev only stores this pointer and never dereferences or frees it. Whatever it points to
     /// must be kept alive and freed by the caller.
     /// </summary>
-    public static IntPtr ReadUserData(IntPtr c)
+    public static IntPtr ReadUserData(IntPtr udev)
     {
-        return NativeReadUserData(c);
+        return NativeReadUserData(udev);
     }
 
-    public static void WriteUserData(IntPtr c, IntPtr d)
+    public static void WriteUserData(IntPtr udev, IntPtr userdata)
     {
-        NativeWriteUserData(c, d);
+        NativeWriteUserData(udev, userdata);
     }
 
-    public static IntPtr RetainEnumerator(IntPtr c)
+    public static IntPtr RetainEnumerator(IntPtr enumerate)
     {
-        return NativeRetainEnumerator(c);
+        return NativeRetainEnumerator(enumerate);
     }
 
-    public static void ReleaseEnumerator(IntPtr c)
+    public static void ReleaseEnumerator(IntPtr enumerate)
     {
-        NativeReleaseEnumerator(c);
+        NativeReleaseEnumerator(enumerate);
     }
 
-    public static IntPtr EnumeratorContext(IntPtr c)
+    public static IntPtr EnumeratorContext(IntPtr enumerate)
     {
-        return NativeEnumeratorContext(c);
+        return NativeEnumeratorContext(enumerate);
     }
 
-    public static IntPtr CreateEnumerator(IntPtr c)
+    public static IntPtr CreateEnumerator(IntPtr udev)
     {
-        return NativeCreateEnumerator(c);
+        return NativeCreateEnumerator(udev);
     }
 
     /// <summary>
     /// Match and exclusion calls accumulate on the enumerator. Each added filter further restricts
     /// the next scan.
     /// </summary>
-    public static int AddSubsystemMatch(IntPtr c, string d)
+    public static int AddSubsystemMatch(IntPtr enumerate, string subsystem)
     {
-        return NativeAddSubsystemMatch(c, d);
+        return NativeAddSubsystemMatch(enumerate, subsystem);
     }
 
-    public static int AddSubsystemExclusion(IntPtr c, string d)
+    public static int AddSubsystemExclusion(IntPtr enumerate, string subsystem)
     {
-        return NativeAddSubsystemExclusion(c, d);
+        return NativeAddSubsystemExclusion(enumerate, subsystem);
     }
 
-    public static int AddAttributeMatch(IntPtr c, string d, string e)
+    public static int AddAttributeMatch(IntPtr enumerate, string sysattr, string value)
     {
-        return NativeAddAttributeMatch(c, d, e);
+        return NativeAddAttributeMatch(enumerate, sysattr, value);
     }
 
-    public static int AddAttributeExclusion(IntPtr c, string d, string e)
+    public static int AddAttributeExclusion(IntPtr enumerate, string sysattr, string value)
     {
-        return NativeAddAttributeExclusion(c, d, e);
+        return NativeAddAttributeExclusion(enumerate, sysattr, value);
     }
 
-    public static int AddPropertyMatch(IntPtr c, string d, string e)
+    public static int AddPropertyMatch(IntPtr enumerate, string property, string value)
     {
-        return NativeAddPropertyMatch(c, d, e);
+        return NativeAddPropertyMatch(enumerate, property, value);
     }
 
-    public static int AddTagMatch(IntPtr c, string d)
+    public static int AddTagMatch(IntPtr enumerate, string tag)
     {
-        return NativeAddTagMatch(c, d);
+        return NativeAddTagMatch(enumerate, tag);
     }
 
-    public static int AddParentMatch(IntPtr c, IntPtr d)
+    public static int AddParentMatch(IntPtr enumerate, IntPtr parent)
     {
-        return NativeAddParentMatch(c, d);
+        return NativeAddParentMatch(enumerate, parent);
     }
 
-    public static int AddMatchIsInitialized(IntPtr c)
+    public static int AddMatchIsInitialized(IntPtr enumerate)
     {
-        return NativeAddMatchIsInitialized(c);
+        return NativeAddMatchIsInitialized(enumerate);
     }
 
-    public static int AddSysnameMatch(IntPtr c, string d)
+    public static int AddSysnameMatch(IntPtr enumerate, string sysname)
     {
-        return NativeAddSysnameMatch(c, d);
+        return NativeAddSysnameMatch(enumerate, sysname);
     }
 
-    public static int AddSyspathMatch(IntPtr c, string d)
+    public static int AddSyspathMatch(IntPtr enumerate, string syspath)
     {
-        return NativeAddSyspathMatch(c, d);
+        return NativeAddSyspathMatch(enumerate, syspath);
     }
 
     /// <summary>
     /// Returns 0 on success or a negative errno value. The result list is read afterwards from
     /// EnumerateListEntry.
     /// </summary>
-    public static int ScanDevices(IntPtr c)
+    public static int ScanDevices(IntPtr enumerate)
     {
-        return NativeScanDevices(c);
+        return NativeScanDevices(enumerate);
     }
 
-    public static int ScanSubsystems(IntPtr c)
+    public static int ScanSubsystems(IntPtr enumerate)
     {
-        return NativeScanSubsystems(c);
+        return NativeScanSubsystems(enumerate);
     }
 
     /// <summary>
     /// Returns IntPtr.Zero for an empty result. Loop with NextListEntry until it returns
     /// IntPtr.Zero.
     /// </summary>
-    public static IntPtr EnumerateListEntry(IntPtr c)
+    public static IntPtr EnumerateListEntry(IntPtr enumerate)
     {
-        return NativeEnumerateListEntry(c);
+        return NativeEnumerateListEntry(enumerate);
     }
 
-    public static IntPtr RetainDevice(IntPtr c)
+    public static IntPtr RetainDevice(IntPtr device)
     {
-        return NativeRetainDevice(c);
+        return NativeRetainDevice(device);
     }
 
-    public static void ReleaseDevice(IntPtr c)
+    public static void ReleaseDevice(IntPtr device)
     {
-        NativeReleaseDevice(c);
+        NativeReleaseDevice(device);
     }
 
-    public static IntPtr DeviceContext(IntPtr c)
+    public static IntPtr DeviceContext(IntPtr device)
     {
-        return NativeDeviceContext(c);
+        return NativeDeviceContext(device);
     }
 
-    public static IntPtr DeviceFromSyspath(IntPtr c, string d)
+    public static IntPtr DeviceFromSyspath(IntPtr udev, string syspath)
     {
-        return NativeDeviceFromSyspath(c, d);
+        return NativeDeviceFromSyspath(udev, syspath);
     }
 
-    public static IntPtr DeviceFromDevnum(IntPtr c, char d, IntPtr e)
+    public static IntPtr DeviceFromDevnum(IntPtr udev, char type, IntPtr devnum)
     {
-        return NativeDeviceFromDevnum(c, d, e);
+        return NativeDeviceFromDevnum(udev, type, devnum);
     }
 
-    public static IntPtr DeviceFromSubsystemSysname(IntPtr c, string d, string e)
+    public static IntPtr DeviceFromSubsystemSysname(IntPtr udev, string subsystem, string sysname)
     {
-        return NativeDeviceFromSubsystemSysname(c, d, e);
+        return NativeDeviceFromSubsystemSysname(udev, subsystem, sysname);
     }
 
-    public static IntPtr DeviceFromEnvironment(IntPtr c)
+    public static IntPtr DeviceFromEnvironment(IntPtr udev)
     {
-        return NativeDeviceFromEnvironment(c);
+        return NativeDeviceFromEnvironment(udev);
     }
 
     /// <summary>
     /// The returned parent is owned by the child device. Do not pass it to ReleaseDevice; call
     /// RetainDevice first if it must outlive the child.
     /// </summary>
-    public static IntPtr ParentDevice(IntPtr c)
+    public static IntPtr ParentDevice(IntPtr device)
     {
-        return NativeParentDevice(c);
+        return NativeParentDevice(device);
     }
 
-    public static IntPtr ParentDeviceBySubsystem(IntPtr c, string d, string e)
+    public static IntPtr ParentDeviceBySubsystem(IntPtr device, string subsystem, string devtype)
     {
-        return NativeParentDeviceBySubsystem(c, d, e);
+        return NativeParentDeviceBySubsystem(device, subsystem, devtype);
     }
 
-    public static unsafe NativeUtf8String DevicePath(IntPtr c)
+    public static unsafe NativeUtf8String DevicePath(IntPtr device)
     {
-        return (NativeUtf8String)NativeDevicePath(c);
+        return (NativeUtf8String)NativeDevicePath(device);
     }
 
-    public static unsafe NativeUtf8String DeviceSubsystem(IntPtr c)
+    public static unsafe NativeUtf8String DeviceSubsystem(IntPtr device)
     {
-        return (NativeUtf8String)NativeDeviceSubsystem(c);
+        return (NativeUtf8String)NativeDeviceSubsystem(device);
     }
 
-    public static unsafe NativeUtf8String DeviceType(IntPtr c)
+    public static unsafe NativeUtf8String DeviceType(IntPtr device)
     {
-        return (NativeUtf8String)NativeDeviceType(c);
+        return (NativeUtf8String)NativeDeviceType(device);
     }
 
-    public static unsafe NativeUtf8String DeviceSysPath(IntPtr c)
+    public static unsafe NativeUtf8String DeviceSysPath(IntPtr device)
     {
-        return (NativeUtf8String)NativeDeviceSysPath(c);
+        return (NativeUtf8String)NativeDeviceSysPath(device);
     }
 
-    public static unsafe NativeUtf8String DeviceSysName(IntPtr c)
+    public static unsafe NativeUtf8String DeviceSysName(IntPtr device)
     {
-        return (NativeUtf8String)NativeDeviceSysName(c);
+        return (NativeUtf8String)NativeDeviceSysName(device);
     }
 
-    public static unsafe NativeUtf8String DeviceSysNum(IntPtr c)
+    public static unsafe NativeUtf8String DeviceSysNum(IntPtr device)
     {
-        return (NativeUtf8String)NativeDeviceSysNum(c);
+        return (NativeUtf8String)NativeDeviceSysNum(device);
     }
 
-    public static unsafe NativeUtf8String DeviceNode(IntPtr c)
+    public static unsafe NativeUtf8String DeviceNode(IntPtr device)
     {
-        return (NativeUtf8String)NativeDeviceNode(c);
+        return (NativeUtf8String)NativeDeviceNode(device);
     }
 
-    public static int IsDeviceInitialized(IntPtr c)
+    public static int IsDeviceInitialized(IntPtr device)
     {
-        return NativeIsDeviceInitialized(c);
+        return NativeIsDeviceInitialized(device);
     }
 
-    public static IntPtr DeviceLinksEntry(IntPtr c)
+    public static IntPtr DeviceLinksEntry(IntPtr device)
     {
-        return NativeDeviceLinksEntry(c);
+        return NativeDeviceLinksEntry(device);
     }
 
-    public static IntPtr DevicePropertiesEntry(IntPtr c)
+    public static IntPtr DevicePropertiesEntry(IntPtr device)
     {
-        return NativeDevicePropertiesEntry(c);
+        return NativeDevicePropertiesEntry(device);
     }
 
-    public static IntPtr DeviceTagsEntry(IntPtr c)
+    public static IntPtr DeviceTagsEntry(IntPtr device)
     {
-        return NativeDeviceTagsEntry(c);
+        return NativeDeviceTagsEntry(device);
     }
 
     /// <summary>
     /// Returns a wrapper around a null pointer when the property is not set.
     /// </summary>
-    public static unsafe NativeUtf8String DevicePropertyValue(IntPtr c, string d)
+    public static unsafe NativeUtf8String DevicePropertyValue(IntPtr device, string key)
     {
-        return (NativeUtf8String)NativeDevicePropertyValue(c, d);
+        return (NativeUtf8String)NativeDevicePropertyValue(device, key);
     }
 
-    public static unsafe NativeUtf8String DeviceDriver(IntPtr c)
+    public static unsafe NativeUtf8String DeviceDriver(IntPtr device)
     {
-        return (NativeUtf8String)NativeDeviceDriver(c);
+        return (NativeUtf8String)NativeDeviceDriver(device);
     }
 
-    public static IntPtr DeviceNumber(IntPtr c)
+    public static IntPtr DeviceNumber(IntPtr device)
     {
-        return NativeDeviceNumber(c);
+        return NativeDeviceNumber(device);
     }
 
-    public static unsafe NativeUtf8String DeviceAction(IntPtr c)
+    public static unsafe NativeUtf8String DeviceAction(IntPtr device)
     {
-        return (NativeUtf8String)NativeDeviceAction(c);
+        return (NativeUtf8String)NativeDeviceAction(device);
     }
 
-    public static unsafe NativeUtf8String DeviceSysattrValue(IntPtr c, string d)
+    public static unsafe NativeUtf8String DeviceSysattrValue(IntPtr device, string sysattr)
     {
-        return (NativeUtf8String)NativeDeviceSysattrValue(c, d);
+        return (NativeUtf8String)NativeDeviceSysattrValue(device, sysattr);
     }
 
-    public static IntPtr DeviceSysattrEntry(IntPtr c)
+    public static IntPtr DeviceSysattrEntry(IntPtr device)
     {
-        return NativeDeviceSysattrEntry(c);
+        return NativeDeviceSysattrEntry(device);
     }
 
-    public static IntPtr DeviceSequenceNumber(IntPtr c)
+    public static IntPtr DeviceSequenceNumber(IntPtr device)
     {
-        return NativeDeviceSequenceNumber(c);
+        return NativeDeviceSequenceNumber(device);
     }
 
-    public static IntPtr DeviceUsecSinceInitialized(IntPtr c)
+    public static IntPtr DeviceUsecSinceInitialized(IntPtr device)
     {
-        return NativeDeviceUsecSinceInitialized(c);
+        return NativeDeviceUsecSinceInitialized(device);
     }
 
-    public static int DeviceHasTag(IntPtr c, string d)
+    public static int DeviceHasTag(IntPtr device, string tag)
     {
-        return NativeDeviceHasTag(c, d);
+        return NativeDeviceHasTag(device, tag);
     }
 
     /// <summary>
     /// Returns IntPtr.Zero after the last entry, which ends the iteration.
     /// </summary>
-    public static IntPtr NextListEntry(IntPtr c)
+    public static IntPtr NextListEntry(IntPtr entry)
     {
-        return NativeNextListEntry(c);
+        return NativeNextListEntry(entry);
     }
 
-    public static IntPtr ListEntryByName(IntPtr c, string d)
+    public static IntPtr ListEntryByName(IntPtr entry, string name)
     {
-        return NativeListEntryByName(c, d);
+        return NativeListEntryByName(entry, name);
     }
 
     /// <summary>
     /// The name and value strings live as long as the list's owning object, not the entry pointer
     /// itself.
     /// </summary>
-    public static unsafe NativeUtf8String ListEntryName(IntPtr c)
+    public static unsafe NativeUtf8String ListEntryName(IntPtr entry)
     {
-        return (NativeUtf8String)NativeListEntryName(c);
+        return (NativeUtf8String)NativeListEntryName(entry);
     }
 
-    public static unsafe NativeUtf8String ListEntryValue(IntPtr c)
+    public static unsafe NativeUtf8String ListEntryValue(IntPtr entry)
     {
-        return (NativeUtf8String)NativeListEntryValue(c);
+        return (NativeUtf8String)NativeListEntryValue(entry);
     }
 
-    public static IntPtr RetainMonitor(IntPtr c)
+    public static IntPtr RetainMonitor(IntPtr monitor)
     {
-        return NativeRetainMonitor(c);
+        return NativeRetainMonitor(monitor);
     }
 
-    public static void ReleaseMonitor(IntPtr c)
+    public static void ReleaseMonitor(IntPtr monitor)
     {
-        NativeReleaseMonitor(c);
+        NativeReleaseMonitor(monitor);
     }
 
-    public static IntPtr MonitorContext(IntPtr c)
+    public static IntPtr MonitorContext(IntPtr monitor)
     {
-        return NativeMonitorContext(c);
+        return NativeMonitorContext(monitor);
     }
 
-    public static IntPtr CreateNetlinkMonitor(IntPtr c, string d)
+    public static IntPtr CreateNetlinkMonitor(IntPtr udev, string name)
     {
-        return NativeCreateNetlinkMonitor(c, d);
+        return NativeCreateNetlinkMonitor(udev, name);
     }
 
-    public static IntPtr CreateSocketMonitor(IntPtr c, string d)
+    public static IntPtr CreateSocketMonitor(IntPtr udev, string socketPath)
     {
-        return NativeCreateSocketMonitor(c, d);
+        return NativeCreateSocketMonitor(udev, socketPath);
     }
 
     /// <summary>
     /// Starts delivery of events to the monitor's descriptor. Install filters first, or apply later
     /// changes with UpdateMonitorFilter.
     /// </summary>
-    public static int EnableMonitorReceiving(IntPtr c)
+    public static int EnableMonitorReceiving(IntPtr monitor)
     {
-        return NativeEnableMonitorReceiving(c);
+        return NativeEnableMonitorReceiving(monitor);
     }
 
     /// <summary>
     /// Returns 0 on success or a negative errno value. A larger buffer reduces the risk of dropped
     /// events when many devices change at once.
     /// </summary>
-    public static int SetMonitorBufferSize(IntPtr c, int d)
+    public static int SetMonitorBufferSize(IntPtr monitor, int size)
     {
-        return NativeSetMonitorBufferSize(c, d);
+        return NativeSetMonitorBufferSize(monitor, size);
     }
 
-    public static int MonitorFileDescriptor(IntPtr c)
+    public static int MonitorFileDescriptor(IntPtr monitor)
     {
-        return NativeMonitorFileDescriptor(c);
+        return NativeMonitorFileDescriptor(monitor);
     }
 
     /// <summary>
     /// Every non-zero result is a new device reference and must be balanced by ReleaseDevice.
     /// </summary>
-    public static IntPtr ReceiveDevice(IntPtr c)
+    public static IntPtr ReceiveDevice(IntPtr monitor)
     {
-        return NativeReceiveDevice(c);
+        return NativeReceiveDevice(monitor);
     }
 
-    public static int AddMonitorSubsystemFilter(IntPtr c, string d, string e)
+    public static int AddMonitorSubsystemFilter(IntPtr monitor, string subsystem, string devtype)
     {
-        return NativeAddMonitorSubsystemFilter(c, d, e);
+        return NativeAddMonitorSubsystemFilter(monitor, subsystem, devtype);
     }
 
-    public static int AddMonitorTagFilter(IntPtr c, string d)
+    public static int AddMonitorTagFilter(IntPtr monitor, string tag)
     {
-        return NativeAddMonitorTagFilter(c, d);
+        return NativeAddMonitorTagFilter(monitor, tag);
     }
 
     /// <summary>
     /// Applies filters added after receiving was enabled. Returns 0 on success or a negative errno
     /// value.
     /// </summary>
-    public static int UpdateMonitorFilter(IntPtr c)
+    public static int UpdateMonitorFilter(IntPtr monitor)
     {
-        return NativeUpdateMonitorFilter(c);
+        return NativeUpdateMonitorFilter(monitor);
     }
 
-    public static int RemoveMonitorFilter(IntPtr c)
+    public static int RemoveMonitorFilter(IntPtr monitor)
     {
-        return NativeRemoveMonitorFilter(c);
+        return NativeRemoveMonitorFilter(monitor);
     }
 
-    public static IntPtr RetainQueue(IntPtr c)
+    public static IntPtr RetainQueue(IntPtr queue)
     {
-        return NativeRetainQueue(c);
+        return NativeRetainQueue(queue);
     }
 
-    public static void ReleaseQueue(IntPtr c)
+    public static void ReleaseQueue(IntPtr queue)
     {
-        NativeReleaseQueue(c);
+        NativeReleaseQueue(queue);
     }
 
-    public static IntPtr QueueContext(IntPtr c)
+    public static IntPtr QueueContext(IntPtr queue)
     {
-        return NativeQueueContext(c);
+        return NativeQueueContext(queue);
     }
 
-    public static IntPtr QueueContextCopy(IntPtr c)
+    public static IntPtr QueueContextCopy(IntPtr queue)
     {
-        return NativeQueueContextCopy(c);
+        return NativeQueueContextCopy(queue);
     }
 
-    public static int IsQueueUdevActive(IntPtr c)
+    public static int IsQueueUdevActive(IntPtr queue)
     {
-        return NativeIsQueueUdevActive(c);
+        return NativeIsQueueUdevActive(queue);
     }
 
-    public static int IsQueueEmpty(IntPtr c)
+    public static int IsQueueEmpty(IntPtr queue)
     {
-        return NativeIsQueueEmpty(c);
+        return NativeIsQueueEmpty(queue);
     }
 
-    public static int IsSeqnumFinished(IntPtr c, IntPtr d)
+    public static int IsSeqnumFinished(IntPtr queue, IntPtr seqnum)
     {
-        return NativeIsSeqnumFinished(c, d);
+        return NativeIsSeqnumFinished(queue, seqnum);
     }
 
-    public static int IsSeqnumSequenceFinished(IntPtr c, IntPtr d, IntPtr e)
+    public static int IsSeqnumSequenceFinished(IntPtr queue, IntPtr start, IntPtr end)
     {
-        return NativeIsSeqnumSequenceFinished(c, d, e);
+        return NativeIsSeqnumSequenceFinished(queue, start, end);
     }
 
-    public static IntPtr QueuedListEntry(IntPtr c)
+    public static IntPtr QueuedListEntry(IntPtr queue)
     {
-        return NativeQueuedListEntry(c);
+        return NativeQueuedListEntry(queue);
     }
 
-    public static IntPtr KernelSeqnum(IntPtr c)
+    public static IntPtr KernelSeqnum(IntPtr queue)
     {
-        return NativeKernelSeqnum(c);
+        return NativeKernelSeqnum(queue);
     }
 
-    public static IntPtr UdevSeqnum(IntPtr c)
+    public static IntPtr UdevSeqnum(IntPtr queue)
     {
-        return NativeUdevSeqnum(c);
+        return NativeUdevSeqnum(queue);
     }
 
-    public static int EncodeString(string c, IntPtr d, IntPtr e)
+    public static int EncodeString(string str, IntPtr buffer, IntPtr length)
     {
-        return NativeEncodeString(c, d, e);
+        return NativeEncodeString(str, buffer, length);
     }
 }
