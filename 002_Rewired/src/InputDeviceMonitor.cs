@@ -88,12 +88,12 @@ internal class InputDeviceMonitor : IDisposable {
 		}
 		// Events are counted, not inspected: any number of events in one dispatch causes exactly
 		// one full re-enumeration.
-		var flag = false;
+		var hasEvents = false;
 		while (this.pendingEvents.Count > 0) {
 			this.pendingEvents.Dequeue();
-			flag = true;
+			hasEvents = true;
 		}
-		if (flag) {
+		if (hasEvents) {
 			this.RefreshDevices();
 		}
 	}
@@ -301,13 +301,13 @@ internal class InputDeviceMonitor : IDisposable {
 		if (HasJoystickProperty(device)) {
 			return true;
 		}
-		int num = 0;
-		while (num < 32) {
-			var text = (string)UdevBackendRouter.DeviceSysattrValue(device, "js" + num + "/dev");
-			if (!string.IsNullOrEmpty(text)) {
+		int index = 0;
+		while (index < 32) {
+			var joystickNode = (string)UdevBackendRouter.DeviceSysattrValue(device, "js" + index + "/dev");
+			if (!string.IsNullOrEmpty(joystickNode)) {
 				return true;
 			}
-			num++;
+			index++;
 		}
 		try {
 			var vendorId = (ushort)Convert.ToInt32((string)UdevBackendRouter.DeviceSysattrValue(device, "id/vendor"), 16);
@@ -337,39 +337,39 @@ internal class InputDeviceMonitor : IDisposable {
 	}
 
 	private static void LogProperties(IntPtr device) {
-		IntPtr intPtr = UdevBackendRouter.DevicePropertiesEntry(device);
-		while (intPtr != IntPtr.Zero) {
-			var text = (string)UdevBackendRouter.ListEntryName(intPtr);
-			var text2 = (string)UdevBackendRouter.ListEntryValue(intPtr);
-			Logger.Log("Property Name = " + text + " Value = " + text2);
-			intPtr = UdevBackendRouter.NextListEntry(intPtr);
+		IntPtr entry = UdevBackendRouter.DevicePropertiesEntry(device);
+		while (entry != IntPtr.Zero) {
+			var name = (string)UdevBackendRouter.ListEntryName(entry);
+			var value = (string)UdevBackendRouter.ListEntryValue(entry);
+			Logger.Log("Property Name = " + name + " Value = " + value);
+			entry = UdevBackendRouter.NextListEntry(entry);
 		}
 	}
 
 	private static void LogTags(IntPtr device) {
-		IntPtr intPtr = UdevBackendRouter.DeviceTagsEntry(device);
-		while (intPtr != IntPtr.Zero) {
-			var text = (string)UdevBackendRouter.ListEntryName(intPtr);
-			Logger.Log("Tag Name = " + text);
-			intPtr = UdevBackendRouter.NextListEntry(intPtr);
+		IntPtr entry = UdevBackendRouter.DeviceTagsEntry(device);
+		while (entry != IntPtr.Zero) {
+			var name = (string)UdevBackendRouter.ListEntryName(entry);
+			Logger.Log("Tag Name = " + name);
+			entry = UdevBackendRouter.NextListEntry(entry);
 		}
 	}
 
 	private static void LogSysattrs(IntPtr device) {
-		IntPtr intPtr = UdevBackendRouter.DeviceSysattrEntry(device);
-		while (intPtr != IntPtr.Zero) {
-			var text = (string)UdevBackendRouter.ListEntryName(intPtr);
-			Logger.Log("Sysattr = " + text);
-			intPtr = UdevBackendRouter.NextListEntry(intPtr);
+		IntPtr entry = UdevBackendRouter.DeviceSysattrEntry(device);
+		while (entry != IntPtr.Zero) {
+			var name = (string)UdevBackendRouter.ListEntryName(entry);
+			Logger.Log("Sysattr = " + name);
+			entry = UdevBackendRouter.NextListEntry(entry);
 		}
 	}
 
 	private static void LogDevlinks(IntPtr device) {
-		IntPtr intPtr = UdevBackendRouter.DeviceLinksEntry(device);
-		while (intPtr != IntPtr.Zero) {
-			var text = (string)UdevBackendRouter.ListEntryName(intPtr);
-			Logger.Log("Devlink = " + text);
-			intPtr = UdevBackendRouter.NextListEntry(intPtr);
+		IntPtr entry = UdevBackendRouter.DeviceLinksEntry(device);
+		while (entry != IntPtr.Zero) {
+			var name = (string)UdevBackendRouter.ListEntryName(entry);
+			Logger.Log("Devlink = " + name);
+			entry = UdevBackendRouter.NextListEntry(entry);
 		}
 	}
 
@@ -400,13 +400,13 @@ internal class InputDeviceMonitor : IDisposable {
 				if (!NativeBitArray.GetBit(fd, this.readFdSet)) {
 					break;
 				}
-				IntPtr intPtr = UdevBackendRouter.ReceiveDevice(monitor);
-				if (intPtr == IntPtr.Zero) {
+				IntPtr device = UdevBackendRouter.ReceiveDevice(monitor);
+				if (device == IntPtr.Zero) {
 					break;
 				}
-				var address = new DeviceAddress((string)UdevBackendRouter.DeviceNode(intPtr), (string)UdevBackendRouter.DeviceSubsystem(intPtr), (string)UdevBackendRouter.DeviceType(intPtr), (string)UdevBackendRouter.DeviceAction(intPtr));
+				var address = new DeviceAddress((string)UdevBackendRouter.DeviceNode(device), (string)UdevBackendRouter.DeviceSubsystem(device), (string)UdevBackendRouter.DeviceType(device), (string)UdevBackendRouter.DeviceAction(device));
 				this.incomingEvents.Enqueue(address);
-				UdevBackendRouter.ReleaseDevice(intPtr);
+				UdevBackendRouter.ReleaseDevice(device);
 			}
 		} finally {
 			Monitor.Exit(queue);
