@@ -128,7 +128,7 @@ internal partial class DeviceFilter : DeviceMatcher,
         }
 
         // Create vibration data buffer if supported
-        if (HasRumble) {
+        if (SupportsVibration) {
             vibrationRecord = new RumbleEffectBuffer();
             outputBuffer = new NativeBuffer(Marshal.SizeOf(typeof(DeviceDescriptorLayouts.InputEvent)));
         }
@@ -157,9 +157,9 @@ internal partial class DeviceFilter : DeviceMatcher,
 
     public override void SetVibration(int motorIndex, float motorLevel, bool isImmediate) {
         if (motorIndex < 0) return;
-        // Valid motor indices run from 0 to RumbleMotorCount minus 1.
-        if (motorIndex >= RumbleMotorCount) return;
-        if (!HasRumble) return; // vibration not supported
+        // Valid motor indices run from 0 to VibrationMotorCount minus 1.
+        if (motorIndex >= VibrationMotorCount) return;
+        if (!SupportsVibration) return; // vibration not supported
 
         // Both motors are zeroed first, so only the motor set below stays on.
         if (isImmediate) {
@@ -185,7 +185,7 @@ internal partial class DeviceFilter : DeviceMatcher,
     }
 
     public void SetMotorLevels(float motor1, float motor2) {
-        if (!HasRumble) return; // vibration not supported
+        if (!SupportsVibration) return; // vibration not supported
         // motor1 drives the field used by index 0 in SetVibration, and motor2 drives the field
         // used by index 1.
         vibrationRecord.StrongMagnitude = (ushort)(MathTools.Clamp01(motor1) * 65535f);

@@ -113,7 +113,7 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		get { return _deviceInfo.HashId; }
 	}
 
-	public bool IsBluetooth
+	public bool IsBluetoothDevice
 	{
 		get { return _deviceInfo.IsBluetooth; }
 	}
@@ -128,16 +128,16 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 		get { return null; }
 	}
 
-	public bool HasRumble
+	public bool SupportsVibration
 	{
 		get { return _deviceInfo.ForceFeedback.Rumble; }
 	}
 
-	public int RumbleMotorCount
+	public int VibrationMotorCount
 	{
 		get
 		{
-			if (!HasRumble)
+			if (!SupportsVibration)
 			{
 				return 0;
 			}
@@ -149,9 +149,6 @@ internal abstract class DeviceMatcher : IDisposable, IDeviceUpdater
 	public string HardwareName => Name;
 	public string Identifier => _deviceInfo.Identifier;
 	public PidVid PidVid => VendorProductId;
-	public bool IsBluetoothDevice => IsBluetooth;
-	public bool SupportsVibration => HasRumble;
-	public int VibrationMotorCount => RumbleMotorCount;
 	// Version holds the hex sysfs id/version. It is empty when that attribute is missing, and
 	// Convert.ToInt32 throws on an empty string, so that case reads as 0.
 	public int DeviceVersion => string.IsNullOrEmpty(_deviceInfo.Version) ? 0 : Convert.ToInt32(_deviceInfo.Version, 16);
